@@ -1,0 +1,156 @@
+// Stand-in for the framework: the plain input controls the module's views declare. Each derives
+// from the System.Web control it stands for, so that System.Web renders it; Bind names the
+// component property ("CompListId.Property.Path") the request cycle copies to and from.
+using System;
+using System.Web.UI;
+
+namespace Welririx.UI.Web.Controls
+{
+	#region Binding
+	/// <summary>
+	/// A control whose value the request cycle copies to and from a component property.
+	/// </summary>
+	public interface IBoundControl
+	{
+		/// <summary>"CompListId.Property.Path", or empty when the control is not bound.</summary>
+		string Bind { get; set; }
+
+		/// <summary>The control's value as the applet sees it.</summary>
+		object Value { get; set; }
+	}
+	#endregion
+
+	#region EditBox
+	/// <summary>
+	/// A text box.
+	/// </summary>
+	public class EditBox : System.Web.UI.WebControls.TextBox, IBoundControl
+	{
+		public string Bind { get; set; }
+
+		/// <summary>Marks a value the page's validation requires.</summary>
+		public bool Required { get; set; }
+
+		public object Value
+		{
+			get { return Text; }
+			set { Text = value == null ? "" : (value is DateTime ? ((DateTime)value).ToString("MM/dd/yyyy") : Convert.ToString(value)); }
+		}
+	}
+	#endregion
+
+	#region HTMLComments
+	/// <summary>
+	/// A multi-line text editor for longer comments.
+	/// </summary>
+	public class HTMLComments : EditBox
+	{
+		public HTMLComments()
+		{
+			TextMode = System.Web.UI.WebControls.TextBoxMode.MultiLine;
+		}
+	}
+	#endregion
+
+	#region CheckBox
+	/// <summary>
+	/// A check box; its value is a bool.
+	/// </summary>
+	public class CheckBox : System.Web.UI.WebControls.CheckBox, IBoundControl
+	{
+		public string Bind { get; set; }
+
+		public object Value
+		{
+			get { return Checked; }
+			set { Checked = value is bool ? (bool)value : (value is string && ((string)value == "Y" || (string)value == "true")); }
+		}
+	}
+	#endregion
+
+	#region DropDownBox
+	/// <summary>
+	/// An item of a drop-down box.
+	/// </summary>
+	public class DropDownItem
+	{
+		public string ID { get; set; }
+		public string Text { get; set; }
+		public string Value { get; set; }
+	}
+
+	/// <summary>
+	/// A drop-down list; its value is the selected item's value.
+	/// </summary>
+	public class DropDownBox : System.Web.UI.WebControls.DropDownList, IBoundControl
+	{
+		public string Bind { get; set; }
+
+		public object Value
+		{
+			get { return SelectedValue; }
+			set
+			{
+				string text = value == null ? "" : (value is Enum ? ((int)value).ToString() : Convert.ToString(value));
+				if (Items.FindByValue(text) == null)
+				{
+					Items.Add(new System.Web.UI.WebControls.ListItem(text, text));
+				}
+				SelectedValue = text;
+			}
+		}
+
+		/// <summary>Adds an item to the list.</summary>
+		public void AddItem(DropDownItem item)
+		{
+			Items.Add(new System.Web.UI.WebControls.ListItem(item.Text, item.Value));
+		}
+	}
+	#endregion
+
+	#region Button, GroupBox, SearchGridLayout
+	/// <summary>
+	/// A push button; clicking it posts the name of the applet method in CallMethod.
+	/// </summary>
+	public class Button : System.Web.UI.WebControls.Button
+	{
+		/// <summary>The applet method the button calls.</summary>
+		public string CallMethod { get; set; }
+
+		protected override void Render(HtmlTextWriter writer)
+		{
+			if (string.IsNullOrEmpty(CallMethod))
+			{
+				base.Render(writer);
+				return;
+			}
+			writer.AddAttribute(HtmlTextWriterAttribute.Id, ClientID);
+			writer.AddAttribute(HtmlTextWriterAttribute.Type, "submit");
+			writer.AddAttribute(HtmlTextWriterAttribute.Name, "__call");
+			writer.AddAttribute(HtmlTextWriterAttribute.Value, CallMethod);
+			writer.RenderBeginTag(HtmlTextWriterTag.Button);
+			writer.WriteEncodedText(Text);
+			writer.RenderEndTag();
+		}
+	}
+
+	/// <summary>
+	/// A titled frame around other controls.
+	/// </summary>
+	public class GroupBox : System.Web.UI.WebControls.Panel
+	{
+		public string Text
+		{
+			get { return GroupingText; }
+			set { GroupingText = value; }
+		}
+	}
+
+	/// <summary>
+	/// The frame of a search popup: its search fields and result grid.
+	/// </summary>
+	public class SearchGridLayout : System.Web.UI.WebControls.Panel
+	{
+	}
+	#endregion
+}

@@ -1,0 +1,247 @@
+// Stand-in for the framework: a grid. It shows the rows of its bound collection (Bind = CompList
+// id) or the data an applet put into its GridState, one selection box a row; where the view
+// allows it, the cells are editable and buttons post an added row, the changed rows or the
+// selected rows to delete. Posted fields: NAME$sel (selected keys), NAME$act (add, change,
+// delete, select), NAME$new$COLUMN and NAME$rINDEX$COLUMN (cell values).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Data;
+using System.Web;
+using System.Web.UI;
+
+namespace Welririx.UI.Web.Controls
+{
+	#region GridColumn
+	/// <summary>
+	/// A column as declared in markup.
+	/// </summary>
+	public class GridColumn : GridState.GridColumn
+	{
+	}
+	#endregion
+
+	#region Grid
+	/// <summary>
+	/// A grid, declared as &lt;Columns&gt;&lt;wx:GridColumn ID=".." Bind=".." HeaderText=".."/&gt;&lt;/Columns&gt;.
+	/// </summary>
+	[ParseChildren(true), PersistChildren(false)]
+	public class Grid : System.Web.UI.WebControls.WebControl
+	{
+		#region Fields
+		private readonly List<GridColumn> m_Columns = new List<GridColumn>();
+		private GridState m_State;
+		#endregion
+
+		public Grid() : base(HtmlTextWriterTag.Table)
+		{
+		}
+
+		#region Properties
+		[PersistenceMode(PersistenceMode.InnerProperty)]
+		public List<GridColumn> Columns
+		{
+			get { return m_Columns; }
+		}
+
+		/// <summary>The CompList id of the collection the grid shows.</summary>
+		public string Bind { get; set; }
+
+		/// <summary>The id of the column that holds a row's key; the first column when empty.</summary>
+		public string KeyColumn { get; set; }
+
+		public bool MultiSelect { get; set; }
+		public bool AllowAdd { get; set; }
+		public bool AllowChange { get; set; }
+		public bool AllowDelete { get; set; }
+
+		/// <summary>Shows a Select button that posts the selection (act = select).</summary>
+		public bool AllowSelect { get; set; }
+
+		/// <summary>Applet methods called for added, changed, deleted or selected rows instead of the grid hooks.</summary>
+		public string OnRowAdd { get; set; }
+		public string OnRowChange { get; set; }
+		public string OnRowDelete { get; set; }
+		public string OnRowSelected { get; set; }
+
+		/// <summary>The grid's state; the applet keeps it between requests.</summary>
+		public GridState State
+		{
+			get
+			{
+				if (m_State == null)
+				{
+					m_State = new GridState();
+				}
+				m_State.Bind = Bind;
+				return m_State;
+			}
+			set { m_State = value; }
+		}
+		#endregion
+
+		#region Methods
+		/// <summary>Shows the rows of a query result.</summary>
+		public void AddData(DataTable table)
+		{
+			State.AddData(table);
+		}
+
+		/// <summary>Builds a row from the values of its cells.</summary>
+		public GridState.GridRow MakeRow(Func<GridColumn, object> cellValue)
+		{
+			GridState.GridRow row = new GridState.GridRow();
+			foreach (GridColumn column in m_Columns)
+			{
+				row.Cells.Add(new GridState.GridCell { Column = column, Value = cellValue(column) });
+			}
+			string keyColumn = string.IsNullOrEmpty(KeyColumn) && m_Columns.Count > 0 ? m_Columns[0].ID : KeyColumn;
+			GridState.GridCell key = row.Cells[keyColumn];
+			row.Key = key == null ? null : key.Value;
+			return row;
+		}
+
+		/// <summary>Reads the posted selection and edits into the state (the rows of the last render stay).</summary>
+		public GridState ReadPost(System.Collections.Specialized.NameValueCollection form)
+		{
+			GridState state = State;
+			state.ClearEdits();
+			state.SelectedRows.Clear();
+			string[] selected = form.GetValues(UniqueID + "$sel") ?? new string[0];
+			for (int i = 0; i < state.Rows.Count; i++)
+			{
+				GridState.GridRow row = state.Rows[i];
+				if (Array.IndexOf(selected, Convert.ToString(row.Key)) >= 0)
+				{
+					state.SelectedRows.Add(row);
+				}
+			}
+			string action = form[UniqueID + "$act"];
+			if (action == "add")
+			{
+				state.AddedRows.Add(MakeRow(c => form[UniqueID + "$new$" + c.ID] ?? ""));
+			}
+			else if (action == "change")
+			{
+				for (int i = 0; i < state.Rows.Count; i++)
+				{
+					GridState.GridRow old = state.Rows[i];
+					bool changed = false;
+					GridState.GridRow row = MakeRow(c =>
+					{
+						string posted = form[UniqueID + "$r" + i + "$" + c.ID];
+						object before = old.Cells[c.ID] == null ? null : old.Cells[c.ID].Value;
+						if (posted == null || posted == FormatCell(before))
+						{
+							return before;
+						}
+						changed = true;
+						return posted;
+					});
+					row.Key = old.Key;
+					if (changed)
+					{
+						state.UpdatedRows.Add(row);
+					}
+				}
+			}
+			else if (action == "delete")
+			{
+				foreach (GridState.GridRow row in state.SelectedRows)
+				{
+					state.DeletedKeys.Add(row.Key);
+				}
+			}
+			return state;
+		}
+
+		/// <summary>The text a cell shows.</summary>
+		public static string FormatCell(object value)
+		{
+			if (value == null || value == DBNull.Value)
+			{
+				return "";
+			}
+			if (value is DateTime)
+			{
+				return ((DateTime)value).ToString("MM/dd/yyyy");
+			}
+			if (value is bool)
+			{
+				return (bool)value ? "Y" : "N";
+			}
+			return Convert.ToString(value);
+		}
+		#endregion
+
+		#region Rendering
+		protected override void RenderContents(HtmlTextWriter writer)
+		{
+			GridState state = State;
+			writer.Write("<tr><th></th>");
+			foreach (GridColumn column in m_Columns)
+			{
+				if (!column.Hidden)
+				{
+					writer.Write("<th>" + HttpUtility.HtmlEncode(column.HeaderText ?? column.ID) + "</th>");
+				}
+			}
+			writer.Write("</tr>");
+			for (int i = 0; i < state.Rows.Count; i++)
+			{
+				GridState.GridRow row = state.Rows[i];
+				string key = HttpUtility.HtmlAttributeEncode(FormatCell(row.Key));
+				bool selected = state.SelectedRows.Exists(r => Equals(FormatCell(r.Key), FormatCell(row.Key)));
+				writer.Write("<tr><td><input type=\"" + (MultiSelect ? "checkbox" : "radio") + "\" name=\"" + UniqueID + "$sel\" value=\"" + key + "\"" + (selected ? " checked" : "") + "/></td>");
+				foreach (GridState.GridCell cell in row.Cells)
+				{
+					if (cell.Column.Hidden)
+					{
+						continue;
+					}
+					string text = FormatCell(cell.Value);
+					writer.Write("<td class=\"" + cell.Column.ID + "\">");
+					if (AllowChange && !cell.Column.ReadOnly)
+					{
+						writer.Write("<input name=\"" + UniqueID + "$r" + i + "$" + cell.Column.ID + "\" value=\"" + HttpUtility.HtmlAttributeEncode(text) + "\"/>");
+					}
+					else
+					{
+						writer.Write(HttpUtility.HtmlEncode(text));
+					}
+					writer.Write("</td>");
+				}
+				writer.Write("</tr>");
+			}
+			if (AllowAdd)
+			{
+				writer.Write("<tr><td>+</td>");
+				foreach (GridColumn column in m_Columns)
+				{
+					if (!column.Hidden)
+					{
+						writer.Write("<td><input name=\"" + UniqueID + "$new$" + column.ID + "\"/></td>");
+					}
+				}
+				writer.Write("</tr>");
+			}
+			writer.Write("<tr><td colspan=\"" + (m_Columns.Count + 1) + "\">");
+			RenderAction(writer, AllowAdd, "add", "Add");
+			RenderAction(writer, AllowChange, "change", "Change");
+			RenderAction(writer, AllowDelete, "delete", "Delete");
+			RenderAction(writer, AllowSelect, "select", "Select");
+			writer.Write("</td></tr>");
+		}
+
+		private void RenderAction(HtmlTextWriter writer, bool allowed, string action, string text)
+		{
+			if (allowed)
+			{
+				writer.Write("<button type=\"submit\" name=\"" + UniqueID + "$act\" value=\"" + action + "\">" + text + "</button> ");
+			}
+		}
+		#endregion
+	}
+	#endregion
+}
