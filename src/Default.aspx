@@ -12,5 +12,12 @@
 	<li><a href="ProjApplicationEditDetailsAddOn.aspx">Application Details (add-on)</a></li>
 	<li><a href="Applet.aspx?view=ProjStatusCodePopup.ascx">Status Code Search</a></li>
 </ul>
+<h2>Popups other modules open</h2>
+<ul>
+	<li><a href="Applet.aspx?open=Welririx.CDR.Project.ProjStatusCodePopupApplet&amp;args=true,2">Status codes of application type BLDG</a></li>
+	<li><a href="Applet.aspx?open=Welririx.CDR.Project.ProjApplicationDetailsPopupApplet">Application detail types (all with a page)</a></li>
+	<li><a href="Applet.aspx?open=Welririx.CDR.Project.ProjApplicationDetailsPopupApplet&amp;args=2">Application detail types of BLDG</a></li>
+	<li><a href="Applet.aspx?open=Welririx.CDR.Project.ProjApplicationDetailsPopupApplet&amp;args=2,ISSUED,true">Application detail types of BLDG a user may add at status ISSUED</a></li>
+</ul>
 </body>
 </html>

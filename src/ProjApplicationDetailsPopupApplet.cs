@@ -259,11 +259,11 @@ namespace Welririx.CDR.Project
 			operativesEffective.Add(new IDOperativeByCommonID("CDR.Project", "ApplicationDetailType.EffectiveDate", ComparisonOperator.IsNull, "null"));
 			operativesEffective.Add(new IDOperativeByCommonID("CDR.Project", "ApplicationDetailType.EffectiveDate", ComparisonOperator.LessThanEqualTo, ServerApplication.GetDateNow()));
 
-			// Each nest is joined to the rest with AND and opened in parentheses. The null test
-			// and the date test inside it give a row that passes when the date is blank or within
+			// Each nest is joined to the rest with AND; the null test and the date test inside it
+			// are joined with OR, so a row passes when the date is blank or within
 			// range. For example, an effective date of null passes, and so does one on or before
 			// now.
-			operatives.Add(new IDOpNestCollection(operativesEffective, Concatinator.And, Concatinator.OpenParenthasis));
+			operatives.Add(new IDOpNestCollection(operativesEffective, Concatinator.Or, Concatinator.And));
 
 			//and an expire date can exist w/no effective date
 			DBOperativeCollection operativesExpire = new DBOperativeCollection();
@@ -273,7 +273,7 @@ namespace Welririx.CDR.Project
 			// therefore still listed for the whole day.
 			operativesExpire.Add(new IDOperativeByCommonID("CDR.Project", "ApplicationDetailType.ExpireDate", ComparisonOperator.GreaterThanEqualTo, ServerApplication.GetDateToday()));
 
-			operatives.Add(new IDOpNestCollection(operativesExpire, Concatinator.And, Concatinator.OpenParenthasis));
+			operatives.Add(new IDOpNestCollection(operativesExpire, Concatinator.Or, Concatinator.And));
 
 			//add the where section to the q
 			if (operatives.Count > 0)

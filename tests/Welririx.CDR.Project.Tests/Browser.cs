@@ -78,10 +78,6 @@ namespace Welririx.CDR.Project.Tests
 				{
 					form.Remove(name);
 				}
-				else if (name.EndsWith("$sel") && form.ContainsKey(name) && fields[i] != name)
-				{
-					form[name].Add(fields[i + 1]);
-				}
 				else
 				{
 					form[name] = new List<string> { fields[i + 1] };
@@ -101,6 +97,19 @@ namespace Welririx.CDR.Project.Tests
 		{
 			Match m = Regex.Match(Html, "name=\"([^\"]*?" + Regex.Escape(id) + ")\"");
 			return m.Success ? m.Groups[1].Value : id;
+		}
+
+		/// <summary>The texts of the grid cells of a column (by its class, the column id), in order.</summary>
+		public List<string> Column(string columnId)
+		{
+			return Regex.Matches(Html, "<td class=\"" + columnId + "\">(?:<input[^>]*value=\"([^\"]*)\"/>|([^<]*))</td>").Cast<Match>()
+				.Select(m => HttpUtility.HtmlDecode(m.Groups[1].Success ? m.Groups[1].Value : m.Groups[2].Value)).ToList();
+		}
+
+		/// <summary>The messages the page shows (message area and validation messages).</summary>
+		public string Messages
+		{
+			get { return HttpUtility.HtmlDecode(Regex.Replace(Regex.Match(Html, "<div id=\"__messages\">(.*?)</div><!--/messages-->", RegexOptions.Singleline).Groups[1].Value, "<[^>]*>", " ")); }
 		}
 
 		/// <summary>The value rendered for the input whose name ends with the given id.</summary>

@@ -151,6 +151,13 @@ namespace Welririx.UI.Web.Controls
 	/// </summary>
 	public class SearchGridLayout : System.Web.UI.WebControls.Panel
 	{
+		public SearchGridLayout()
+		{
+			Application = "CDR.Project";
+		}
+
+		/// <summary>The application whose objects the search fields' paths name.</summary>
+		public string Application { get; set; }
 	}
 	#endregion
 }

@@ -65,6 +65,9 @@ namespace Welririx.UI.Web.Controls
 		public string OnRowDelete { get; set; }
 		public string OnRowSelected { get; set; }
 
+		/// <summary>Applet method a double click on a row calls, with that row selected.</summary>
+		public string OnDoubleClick { get; set; }
+
 		/// <summary>The grid's state; the applet keeps it between requests.</summary>
 		public GridState State
 		{
@@ -193,7 +196,8 @@ namespace Welririx.UI.Web.Controls
 				GridState.GridRow row = state.Rows[i];
 				string key = HttpUtility.HtmlAttributeEncode(FormatCell(row.Key));
 				bool selected = state.SelectedRows.Exists(r => Equals(FormatCell(r.Key), FormatCell(row.Key)));
-				writer.Write("<tr><td><input type=\"" + (MultiSelect ? "checkbox" : "radio") + "\" name=\"" + UniqueID + "$sel\" value=\"" + key + "\"" + (selected ? " checked" : "") + "/></td>");
+				string dblclick = string.IsNullOrEmpty(OnDoubleClick) ? "" : " ondblclick=\"var r=this.getElementsByTagName('input')[0];r.checked=true;var h=document.createElement('input');h.type='hidden';h.name='__call';h.value='" + OnDoubleClick + "';r.form.appendChild(h);r.form.submit();\"";
+				writer.Write("<tr" + dblclick + "><td><input type=\"" + (MultiSelect ? "checkbox" : "radio") + "\" name=\"" + UniqueID + "$sel\" value=\"" + key + "\"" + (selected ? " checked" : "") + "/></td>");
 				foreach (GridState.GridCell cell in row.Cells)
 				{
 					if (cell.Column.Hidden)

@@ -30,8 +30,12 @@ namespace Welririx.UI.Web.Controls
 	{
 		#region Fields
 		private readonly ScriptManager m_ScriptMgr = new ScriptManager();
-		private readonly List<object> m_Commands = new List<object>();
 		#endregion
+
+		public Page()
+		{
+			EnableViewState = false;
+		}
 
 		#region Properties
 		/// <summary>The title shown in the page's header.</summary>
@@ -42,24 +46,62 @@ namespace Welririx.UI.Web.Controls
 			get { return m_ScriptMgr; }
 		}
 
-		/// <summary>The commands queued for this render.</summary>
-		public List<object> Commands
-		{
-			get { return m_Commands; }
-		}
+		/// <summary>The applet whose view this is; null for a page shown on its own.</summary>
+		public VisualApplet Owner { get; set; }
 		#endregion
 
 		#region Methods
 		/// <summary>Queues a command; the page applies it when it renders.</summary>
-		public Result AddCommand(object command)
+		public Result AddCommand(Command command)
 		{
-			m_Commands.Add(command);
+			if (Owner != null)
+			{
+				Owner.PendingCommands.Add(command);
+			}
 			return Result.Success;
+		}
+
+		/// <summary>Finds the applet the request names and loads the views its containers show.</summary>
+		protected override void OnInit(EventArgs e)
+		{
+			base.OnInit(e);
+			Owner = AppletHost.Find(Context);
+			if (Owner != null)
+			{
+				Owner.VContext.Page = this;
+				LoadAppletView();
+				foreach (string container in new List<string>(Owner.Swaps.Keys))
+				{
+					AppletHost.ApplySwap(Owner, container);
+				}
+			}
+		}
+
+		/// <summary>Loads the applet's current view where it is a user control.</summary>
+		protected virtual void LoadAppletView()
+		{
+		}
+
+		protected override void OnLoad(EventArgs e)
+		{
+			base.OnLoad(e);
+			if (Owner != null)
+			{
+				AppletHost.Run(this, Owner);
+				if (AppletHost.RedirectUrl != null)
+				{
+					Response.Redirect(AppletHost.RedirectUrl, true);
+				}
+			}
 		}
 
 		protected override void OnPreRender(EventArgs e)
 		{
 			base.OnPreRender(e);
+			if (Owner != null)
+			{
+				AppletHost.Render(this, Owner);
+			}
 			if (Header != null && !string.IsNullOrEmpty(HeaderTitle))
 			{
 				Title = HeaderTitle;

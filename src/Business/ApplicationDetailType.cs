@@ -1,0 +1,87 @@
+using System;
+using Welririx.Core;
+using Welririx.Core.AccessControl;
+using Welririx.Core.Business;
+
+namespace Welririx.CDR.Project
+{
+	#region Interfaces
+	/// <summary>
+	/// An application detail type: a page of extra details an application of a type may have.
+	/// </summary>
+	public interface IApplicationDetailType : IComponent
+	{
+		int ApplicationDetailTypeKey { get; set; }
+		IApplicationType ApplicationType { get; set; }
+		string Description { get; set; }
+
+		/// <summary>The full type name of the detail page ("Namespace.Class"); null when it has none.</summary>
+		string ClassName { get; set; }
+		DateTime EffectiveDate { get; set; }
+		DateTime ExpireDate { get; set; }
+		IEventHandler AddOnConditionFormula { get; set; }
+		IApplicationProcessState AddOnProcessState { get; set; }
+		bool IsShownInStartApplication { get; set; }
+		int DisplayOrder { get; set; }
+		IAccessItem AccessItem { get; set; }
+	}
+
+	public interface IApplicationDetailTypeCollection : IComponentCollection
+	{
+	}
+	#endregion
+
+	#region ApplicationDetailType
+	/// <summary>
+	/// An application detail type.
+	/// </summary>
+	[Table("PROJAPPLDETAILTYPE", Key = "ApplicationDetailTypeKey")]
+	public class ApplicationDetailType : Component, IApplicationDetailType
+	{
+		#region Properties
+		[Column("PROJAPPLDETAILTYPEKEY")]
+		public int ApplicationDetailTypeKey { get; set; }
+
+		public IApplicationType ApplicationType
+		{
+			get { return Ref<IApplicationType>(); }
+			set { SetRef(value); }
+		}
+
+		public string Description { get; set; }
+		public string ClassName { get; set; }
+		public DateTime EffectiveDate { get; set; }
+		public DateTime ExpireDate { get; set; }
+
+		public IEventHandler AddOnConditionFormula
+		{
+			get { return Ref<IEventHandler>(); }
+			set { SetRef(value); }
+		}
+
+		public IApplicationProcessState AddOnProcessState
+		{
+			get { return Ref<IApplicationProcessState>(); }
+			set { SetRef(value); }
+		}
+
+		public bool IsShownInStartApplication { get; set; }
+		public int DisplayOrder { get; set; }
+
+		[Column("ACCESSID")]
+		public IAccessItem AccessItem
+		{
+			get { return Ref<IAccessItem>(); }
+			set { SetRef(value); }
+		}
+		#endregion
+	}
+
+	/// <summary>
+	/// Application detail types.
+	/// </summary>
+	public class ApplicationDetailTypeCollection : ComponentCollection<ApplicationDetailType>, IApplicationDetailTypeCollection
+	{
+	}
+	#endregion
+}

@@ -1,0 +1,501 @@
+// Stand-in for the framework: the request cycle of the applets. Applet.aspx?open=<type>&args=a,b
+// creates an applet and shows its view; each view request (?inst=<InstanceId>) finds the applet
+// in the session, copies posted values into controls and bound components, runs the posted grid
+// edits, message-box answer and applet method (__call, arguments in __args), then the calls left
+// by a closed modal or child, and renders the components' values and the queued commands.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Web;
+using System.Web.UI;
+using Welririx.Core;
+using Welririx.Core.Business;
+using Welririx.UI.Web.Controls;
+using Page = Welririx.UI.Web.Controls.Page;
+
+namespace Welririx.UI.Web
+{
+	/// <summary>
+	/// Runs applets for the pages that serve their views.
+	/// </summary>
+	public static class AppletHost
+	{
+		#region Fields
+		private const string SessionPrefix = "Welririx.Applet.";
+		private const string RedirectKey = "Welririx.Redirect";
+		public const string ReturnedKey = "Welririx.Returned";
+		public const string OpenedKey = "Welririx.Opened";
+		private static int s_NextInstance;
+		#endregion
+
+		#region Opening and closing
+		/// <summary>Creates an applet, runs SetDefaultValues and the InitView that fits the arguments.</summary>
+		public static Result Open(string typeName, object[] args, bool fromUrl, VisualApplet parent, EventDelegate callback)
+		{
+			Type type = ServerApplication.FindType(typeName);
+			if (type == null)
+			{
+				return new Result(1, ResultSeverity.Error, "Unknown applet " + typeName);
+			}
+			VisualApplet applet = (VisualApplet)Activator.CreateInstance(type);
+			applet.VContext.InstanceId = "A" + System.Threading.Interlocked.Increment(ref s_NextInstance);
+			applet.Parent = parent;
+			applet.Callback = callback;
+			if (HttpContext.Current != null && HttpContext.Current.Session != null)
+			{
+				HttpContext.Current.Session[SessionPrefix + applet.VContext.InstanceId] = applet;
+				HttpContext.Current.Items[OpenedKey] = applet;
+			}
+			Result result = applet.RunSetDefaultValues();
+			object[] converted;
+			MethodInfo initView = Choose(type, "InitView", args ?? new object[0], fromUrl, out converted);
+			if (initView == null)
+			{
+				return new Result(1, ResultSeverity.Error, "No InitView of " + typeName + " takes these arguments.");
+			}
+			return result + (Result)initView.Invoke(applet, converted);
+		}
+
+		/// <summary>Closes an applet: its values go to its parent's delegate, or to the opener page when it has no parent.</summary>
+		public static Result Close(VisualApplet applet, object[] values)
+		{
+			applet.RunCleanUpStateSettings();
+			HttpContext context = HttpContext.Current;
+			if (context != null && context.Session != null)
+			{
+				context.Session.Remove(SessionPrefix + applet.VContext.InstanceId);
+			}
+			if (applet.Parent != null)
+			{
+				applet.Parent.PendingCalls.Add(new KeyValuePair<Delegate, object[]>(applet.Callback, values ?? new object[0]));
+				Show(applet.Parent);
+			}
+			else if (context != null)
+			{
+				if (values != null && context.Session != null)
+				{
+					context.Session[ReturnedKey] = values;
+				}
+				context.Items[RedirectKey] = values != null ? "/Applet.aspx?returned=1" : "/Default.aspx";
+			}
+			return Result.Success;
+		}
+
+		/// <summary>Makes the applet's current view the page the browser goes to after this request.</summary>
+		public static void Show(VisualApplet applet)
+		{
+			if (HttpContext.Current != null && applet.Views.Count > 0)
+			{
+				string url = applet.Views[applet.Views.Count - 1];
+				url = url.EndsWith(".ascx") ? "/Applet.aspx?inst=" : url + (url.Contains("?") ? "&" : "?") + "inst=";
+				HttpContext.Current.Items[RedirectKey] = url + applet.VContext.InstanceId;
+			}
+		}
+
+		/// <summary>The page the browser goes to after this request; null to render this one.</summary>
+		public static string RedirectUrl
+		{
+			get { return HttpContext.Current == null ? null : (string)HttpContext.Current.Items[RedirectKey]; }
+		}
+
+		/// <summary>The applet a view request names (?inst=).</summary>
+		public static VisualApplet Find(HttpContext context)
+		{
+			string instance = context.Request.QueryString["inst"];
+			return instance == null || context.Session == null ? null : (VisualApplet)context.Session[SessionPrefix + instance];
+		}
+		#endregion
+
+		#region Calls
+		/// <summary>The public method with the name that fits the arguments (posted strings are converted).</summary>
+		public static MethodInfo Choose(Type type, string name, object[] args, bool convert, out object[] converted)
+		{
+			MethodInfo best = null;
+			int bestCost = int.MaxValue;
+			converted = args;
+			foreach (MethodInfo method in type.GetMethods(BindingFlags.Public | BindingFlags.Instance))
+			{
+				ParameterInfo[] parameters = method.GetParameters();
+				bool paramsArray = parameters.Length == 1 && parameters[0].ParameterType == typeof(object[]) && !(args.Length == 1 && args[0] is object[]);
+				if (method.Name != name || (parameters.Length != args.Length && !paramsArray))
+				{
+					continue;
+				}
+				object[] values = paramsArray ? new object[] { args } : new object[args.Length];
+				int cost = paramsArray ? 50 : 0;
+				for (int i = 0; i < args.Length && !paramsArray && cost < int.MaxValue; i++)
+				{
+					Type target = parameters[i].ParameterType;
+					if (convert && args[i] is string && target == typeof(object))
+					{
+						values[i] = Guess((string)args[i]);
+						cost += 1;
+					}
+					else if (args[i] == null ? !target.IsValueType : target.IsInstanceOfType(args[i]))
+					{
+						values[i] = args[i];
+						cost += target == typeof(object) ? 1 : 0;
+					}
+					else if (convert && args[i] is string)
+					{
+						try
+						{
+							values[i] = target == typeof(object) ? Guess((string)args[i]) : Converter.ChangeType(args[i], target);
+							cost += 10;
+						}
+						catch (Exception)
+						{
+							cost = int.MaxValue;
+						}
+					}
+					else
+					{
+						cost = int.MaxValue;
+					}
+				}
+				for (Type declaring = type; cost < int.MaxValue && declaring != method.DeclaringType && declaring != null; declaring = declaring.BaseType)
+				{
+					cost += 2;
+				}
+				if (cost < bestCost)
+				{
+					best = method;
+					bestCost = cost;
+					converted = values;
+				}
+			}
+			return best;
+		}
+
+		private static object Guess(string text)
+		{
+			int number;
+			bool flag;
+			return int.TryParse(text, out number) ? (object)number : bool.TryParse(text, out flag) ? (object)flag : text;
+		}
+
+		/// <summary>Calls a method of the applet by name.</summary>
+		public static object Invoke(VisualApplet applet, string method, object[] args)
+		{
+			object[] converted;
+			MethodInfo target = Choose(applet.GetType(), method, args ?? new object[0], true, out converted);
+			if (target == null)
+			{
+				throw new ResultException(new Result(1, ResultSeverity.Error, "No method " + method + " of " + applet.GetType().Name + " takes these arguments."));
+			}
+			try
+			{
+				return target.Invoke(applet, converted);
+			}
+			catch (TargetInvocationException exception)
+			{
+				throw exception.InnerException;
+			}
+		}
+		#endregion
+
+		#region Request cycle
+		/// <summary>All controls below a control.</summary>
+		public static IEnumerable<Control> AllControls(Control root)
+		{
+			if (root == null)
+			{
+				yield break;
+			}
+			foreach (Control child in root.Controls)
+			{
+				yield return child;
+				foreach (Control below in AllControls(child))
+				{
+					yield return below;
+				}
+			}
+		}
+
+		/// <summary>Loads the user controls the applet's containers show.</summary>
+		public static void ApplySwap(VisualApplet applet, string containerId)
+		{
+			Page page = applet.VContext.Page;
+			Control container = applet.FindControl(containerId);
+			if (page == null || container == null)
+			{
+				return;
+			}
+			container.Controls.Clear();
+			string url;
+			if (applet.Swaps.TryGetValue(containerId, out url))
+			{
+				Control view = page.LoadControl("~" + url);
+				view.ID = containerId + "_view";
+				container.Controls.Add(view);
+			}
+		}
+
+		/// <summary>Runs the applet's part of a view request, after the page has loaded.</summary>
+		public static void Run(Page page, VisualApplet applet)
+		{
+			HttpRequest request = page.Request;
+			bool post = request.HttpMethod == "POST";
+			VContext context = applet.VContext;
+			context.ControlValues.Clear();
+			applet.ValidationMessages.Clear();
+			context.SourceID = request.Form["__source"];
+			List<KeyValuePair<Grid, string>> gridActions = new List<KeyValuePair<Grid, string>>();
+			try
+			{
+				Report(applet, applet.RunRetrieveStateSettings());
+				foreach (Control control in AllControls(page).ToList())
+				{
+					Grid grid = control as Grid;
+					IBoundControl bound = control as IBoundControl;
+					if (grid != null)
+					{
+						GridState state;
+						if (!applet.GridStates.TryGetValue(grid.ClientID, out state))
+						{
+							applet.GridStates[grid.ClientID] = state = grid.State;
+						}
+						grid.State = state;
+						if (post)
+						{
+							grid.ReadPost(request.Form);
+							string action = request.Form[grid.UniqueID + "$act"];
+							if (action != null)
+							{
+								gridActions.Add(new KeyValuePair<Grid, string>(grid, action));
+							}
+						}
+						context.ControlValues[grid.ClientID] = grid.State;
+					}
+					else if (bound != null && control.ID != null)
+					{
+						if (post)
+						{
+							Post(control, request.Form[control.UniqueID]);
+						}
+						context.ControlValues[control.ClientID] = bound.Value;
+					}
+				}
+				if (!post && applet.NeedsInitialLoad)
+				{
+					applet.NeedsInitialLoad = false;
+					Report(applet, applet.RunInitialLoad());
+				}
+				if (post)
+				{
+					foreach (Control control in AllControls(page))
+					{
+						IBoundControl bound = control as IBoundControl;
+						if (bound != null && !string.IsNullOrEmpty(bound.Bind))
+						{
+							SetPath(applet, bound.Bind, bound.Value);
+						}
+					}
+					foreach (KeyValuePair<Grid, string> action in gridActions)
+					{
+						RunGridAction(applet, action.Key, action.Value);
+					}
+					string answer = request.Form["__answer"];
+					if (answer != null && applet.QuestionDelegate != null)
+					{
+						EventDelegate question = applet.QuestionDelegate;
+						applet.QuestionDelegate = null;
+						Report(applet, question(answer));
+					}
+					string call = request.Form["__call"];
+					if (!string.IsNullOrEmpty(call))
+					{
+						string args = request.Form["__args"];
+						Report(applet, Invoke(applet, call, string.IsNullOrEmpty(args) ? new object[0] : args.Split(',')));
+					}
+				}
+				while (applet.PendingCalls.Count > 0)
+				{
+					KeyValuePair<Delegate, object[]> pending = applet.PendingCalls[0];
+					applet.PendingCalls.RemoveAt(0);
+					Report(applet, pending.Key.DynamicInvoke(new object[] { pending.Value }));
+				}
+			}
+			catch (Exception exception)
+			{
+				Exception shown = exception is TargetInvocationException ? exception.InnerException : exception;
+				applet.OpenMessageBox(shown.GetType().Name + ": " + shown.Message);
+			}
+			Report(applet, applet.RunSaveStateSettings());
+		}
+
+		private static void RunGridAction(VisualApplet applet, Grid grid, string action)
+		{
+			string handler = action == "add" ? grid.OnRowAdd : action == "change" ? grid.OnRowChange : action == "delete" ? grid.OnRowDelete : grid.OnRowSelected;
+			if (!string.IsNullOrEmpty(handler))
+			{
+				Report(applet, Invoke(applet, handler, new object[0]));
+			}
+			else if (action != "select")
+			{
+				Report(applet, applet.RunGridHook(action, grid.State));
+			}
+		}
+
+		/// <summary>Shows a failed result returned by an applet method.</summary>
+		private static void Report(VisualApplet applet, object returned)
+		{
+			Result result = returned as Result;
+			if (result != null && !result.IsSuccess && result.Description.Length > 0)
+			{
+				applet.OpenMessageBox(result.Description);
+			}
+		}
+
+		private static void Post(Control control, string value)
+		{
+			if (control is Welririx.UI.Web.Controls.CheckBox)
+			{
+				((Welririx.UI.Web.Controls.CheckBox)control).Checked = value != null;
+			}
+			else if (value != null)
+			{
+				((IBoundControl)control).Value = value;
+			}
+		}
+
+		/// <summary>Puts the components' values and the queued commands into the view before it renders.</summary>
+		public static void Render(Page page, VisualApplet applet)
+		{
+			string html = "";
+			foreach (Command command in applet.PendingCommands.ToList())
+			{
+				html += command.Apply(page, applet);
+			}
+			applet.PendingCommands.Clear();
+			foreach (Control control in AllControls(page).ToList())
+			{
+				IBoundControl bound = control as IBoundControl;
+				Grid grid = control as Grid;
+				NavigationBar bar = control as NavigationBar;
+				object value;
+				if (bound != null && !string.IsNullOrEmpty(bound.Bind) && TryGetPath(applet, bound.Bind, out value))
+				{
+					bound.Value = value;
+				}
+				if (bound != null && (applet.ControlSets.TryGetValue(control.ClientID, out value) || (control.ID != null && applet.ControlSets.TryGetValue(control.ID, out value))))
+				{
+					bound.Value = value;
+				}
+				if (grid != null)
+				{
+					FillGrid(applet, grid);
+				}
+				if (bar != null)
+				{
+					foreach (NavigationItem item in bar.Items)
+					{
+						bool disabled;
+						item.Disabled = item.ID != null && applet.DisabledButtons.TryGetValue(item.ID, out disabled) && disabled;
+					}
+				}
+			}
+			applet.ControlSets.Clear();
+			foreach (KeyValuePair<string, string> message in applet.ValidationMessages)
+			{
+				html += "<div class=\"validation\" data-for=\"" + HttpUtility.HtmlAttributeEncode(message.Key) + "\">" + HttpUtility.HtmlEncode(message.Value) + "</div>";
+			}
+			if (page.Form != null)
+			{
+				page.Form.Controls.AddAt(0, new LiteralControl("<div id=\"__messages\">" + html + "</div><!--/messages-->"));
+			}
+		}
+
+		private static void FillGrid(VisualApplet applet, Grid grid)
+		{
+			GridState state = grid.State;
+			state.Rows.Clear();
+			if (state.Data != null)
+			{
+				foreach (System.Data.DataRow row in state.Data.Rows)
+				{
+					state.Rows.Add(grid.MakeRow(column =>
+					{
+						foreach (System.Data.DataColumn data in state.Data.Columns)
+						{
+							if (data.ColumnName == column.Bind || (string)data.ExtendedProperties["Bind"] == column.Bind)
+							{
+								return row[data] == DBNull.Value ? null : row[data];
+							}
+						}
+						return null;
+					}));
+				}
+			}
+			else if (!string.IsNullOrEmpty(grid.Bind) && applet.CompList.GetByID(grid.Bind) is IEnumerable)
+			{
+				foreach (object item in (IEnumerable)applet.CompList.GetByID(grid.Bind))
+				{
+					state.Rows.Add(grid.MakeRow(column =>
+					{
+						object value;
+						return TryGetValue(item, column.Bind, out value) ? value : null;
+					}));
+				}
+			}
+		}
+		#endregion
+
+		#region Binding
+		/// <summary>The value a bind path ("CompListId.Property.Path") reaches; false when it reaches none.</summary>
+		public static bool TryGetPath(VisualApplet applet, string bind, out object value)
+		{
+			int dot = bind.IndexOf('.');
+			object component = applet.CompList.GetByID(dot < 0 ? bind : bind.Substring(0, dot));
+			value = null;
+			return component != null && (dot < 0 || TryGetValue(component, bind.Substring(dot + 1), out value));
+		}
+
+		/// <summary>The value a property path reaches from an object.</summary>
+		public static bool TryGetValue(object target, string path, out object value)
+		{
+			value = target;
+			if (string.IsNullOrEmpty(path))
+			{
+				return false;
+			}
+			foreach (string name in path.Split('.'))
+			{
+				PropertyInfo property = value == null ? null : ComponentMetadata.Property(value.GetType(), name);
+				if (property == null)
+				{
+					value = null;
+					return false;
+				}
+				value = property.GetValue(value, null);
+			}
+			return true;
+		}
+
+		/// <summary>Sets the property a bind path names.</summary>
+		public static void SetPath(VisualApplet applet, string bind, object value)
+		{
+			int dot = bind.LastIndexOf('.');
+			object target;
+			if (dot < 0 || !TryGetPath(applet, bind.Substring(0, dot), out target) || target == null)
+			{
+				return;
+			}
+			PropertyInfo property = ComponentMetadata.Property(target.GetType(), bind.Substring(dot + 1));
+			if (property != null && property.CanWrite)
+			{
+				try
+				{
+					property.SetValue(target, Converter.ChangeType(value, property.PropertyType), null);
+				}
+				catch (FormatException)
+				{
+					applet.SetValidationMessage(bind, "The value is not valid.");
+				}
+			}
+		}
+		#endregion
+	}
+}
