@@ -3,6 +3,10 @@
 <head><title>Welririx CDR Project</title></head>
 <body>
 <h1>Project</h1>
+<h2>Menu</h2>
+<ul>
+	<li><a href="Applet.aspx?open=Welririx.CDR.Project.ProjStatusCodeApplet">Project Status Codes</a></li>
+</ul>
 <h2>Views</h2>
 <ul>
 	<li><a href="ProjApplicationTypeData.aspx">Application Type</a></li>

@@ -178,12 +178,12 @@ namespace Welririx.CDR.Project
 											}
 											else
 											{
-												oResult	+= oStatus.RollBackTransaction("UdpateStatus");
+												oResult	+= oStatus.RollBackTransaction("UpdateStatus");
 											}
 										}
 										else
 										{
-											oResult	+= oStatus.RollBackTransaction("UdpateStatus");
+											oResult	+= oStatus.RollBackTransaction("UpdateStatus");
 										}
 									}
 								}
@@ -214,18 +214,18 @@ namespace Welririx.CDR.Project
 											}
 											else
 											{
-												oResult	+= oStatus.RollBackTransaction("UdpateStatus");
+												oResult	+= oStatus.RollBackTransaction("UpdateStatus");
 											}
 										}
 									}
 									else
 									{
-										oResult	+= oStatus.RollBackTransaction("UdpateStatus");
+										oResult	+= oStatus.RollBackTransaction("UpdateStatus");
 									}
 								}
 								else
 								{
-									oResult	+= oStatus.RollBackTransaction("UdpateStatus");
+									oResult	+= oStatus.RollBackTransaction("UpdateStatus");
 								}
 							}
 						}
@@ -624,7 +624,7 @@ namespace Welririx.CDR.Project
 				}
 				else
 				{
-					oResult = oStatus.AccessItem.RollBackTransaction("UpdateStatusAccess");
+					oResult += oStatus.AccessItem.RollBackTransaction("UpdateStatusAccess");
 				}
 			}
 			return oResult;
@@ -654,7 +654,7 @@ namespace Welririx.CDR.Project
 					}
 					else
 					{
-						oResult	= oStatus.AccessItem.RollBackTransaction("AddStatusAccess");
+						oResult	+= oStatus.AccessItem.RollBackTransaction("AddStatusAccess");
 					}
 				}
 			}
@@ -688,7 +688,7 @@ namespace Welririx.CDR.Project
 					}
 					else
 					{
-						oResult	= oAccessItem.RollBackTransaction("AddGroupItem");
+						oResult	+= oAccessItem.RollBackTransaction("AddGroupItem");
 					}
 				}
 			}

@@ -17,6 +17,13 @@ namespace Welririx.CDR.Project
 		DateTime EffectiveDate { get; set; }
 		DateTime ExpireDate { get; set; }
 		IAccessItem AccessItem { get; set; }
+
+		/// <summary>Removes the copies of the code's access item from the virtual access groups.</summary>
+		Result RemoveVirtualItems();
+	}
+
+	public interface IProjectStatusCodeCollection : IComponentCollection
+	{
 	}
 
 	/// <summary>
@@ -51,6 +58,43 @@ namespace Welririx.CDR.Project
 			set { SetRef(value); }
 		}
 		#endregion
+
+		#region Methods
+		/// <summary>Refuses (code 6012) to delete a code that an application type still uses.</summary>
+		public override Result Delete()
+		{
+			StatusCodeLinkCollection links = new StatusCodeLinkCollection();
+			links.StatusCode = ProjectStatusCodeKey;
+			links.Load();
+			if (links.Count > 0)
+			{
+				return new Result(this, 6012, ResultSeverity.Error, "Status code " + Code + " is used by an application type.");
+			}
+			return base.Delete();
+		}
+
+		public Result RemoveVirtualItems()
+		{
+			Result result = Result.Success;
+			AccessItemCollection copies = new AccessItemCollection();
+			copies.SourceId = AccessItem.AccessId;
+			if (AccessItem.AccessId > 1 && copies.Load().IsSuccess)
+			{
+				foreach (AccessItem copy in copies)
+				{
+					result += copy.Delete();
+				}
+			}
+			return result;
+		}
+		#endregion
+	}
+
+	/// <summary>
+	/// Project status codes.
+	/// </summary>
+	public class ProjectStatusCodeCollection : ComponentCollection<ProjectStatusCode>, IProjectStatusCodeCollection
+	{
 	}
 	#endregion
 
@@ -71,6 +115,14 @@ namespace Welririx.CDR.Project
 			set { SetRef(value); }
 		}
 		#endregion
+	}
+
+	/// <summary>
+	/// Status code links; filtered by status code key when StatusCode is set.
+	/// </summary>
+	public class StatusCodeLinkCollection : ComponentCollection<StatusCodeLink>
+	{
+		public int StatusCode { get; set; }
 	}
 	#endregion
 }

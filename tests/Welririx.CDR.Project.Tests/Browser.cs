@@ -106,6 +106,18 @@ namespace Welririx.CDR.Project.Tests
 				.Select(m => HttpUtility.HtmlDecode(m.Groups[1].Success ? m.Groups[1].Value : m.Groups[2].Value)).ToList();
 		}
 
+		/// <summary>The field name prefix ("grid$rN") of the grid row whose editable cell shows the value.</summary>
+		public string RowOf(string columnId, string value)
+		{
+			return Regex.Match(Html, "name=\"([^\"]*)\\$" + columnId + "\" value=\"" + Regex.Escape(HttpUtility.HtmlAttributeEncode(value)) + "\"").Groups[1].Value;
+		}
+
+		/// <summary>The rows of a table of the host's data store that meet a DataTable filter.</summary>
+		public static string[] Data(string table, string filter)
+		{
+			return Host.Select(table, filter);
+		}
+
 		/// <summary>The messages the page shows (message area and validation messages).</summary>
 		public string Messages
 		{

@@ -57,6 +57,28 @@ namespace Welririx.Hosting
 			return new WebResponseData { Status = worker.Status, StatusText = worker.StatusText, HeaderNames = worker.OutNames.ToArray(), HeaderValues = worker.OutValues.ToArray(), Body = worker.Output.ToArray() };
 		}
 
+		/// <summary>
+		/// The rows of a table of the host's data store that meet a DataTable filter, each as "Column=value;...".
+		/// </summary>
+		public string[] Select(string table, string filter)
+		{
+			lock (Welririx.Core.Data.DataStore.Lock)
+			{
+				System.Data.DataTable data = Welririx.Core.Data.DataStore.Table(table);
+				List<string> rows = new List<string>();
+				foreach (System.Data.DataRow row in data.Select(filter))
+				{
+					List<string> cells = new List<string>();
+					foreach (System.Data.DataColumn column in data.Columns)
+					{
+						cells.Add(column.ColumnName + "=" + Convert.ToString(row[column], System.Globalization.CultureInfo.InvariantCulture));
+					}
+					rows.Add(string.Join(";", cells.ToArray()));
+				}
+				return rows.ToArray();
+			}
+		}
+
 		private sealed class Worker : SimpleWorkerRequest
 		{
 			private readonly string verb, rawUrl, path;

@@ -80,8 +80,12 @@ namespace Welririx.Core.AccessControl
 	{
 	}
 
+	/// <summary>
+	/// Access items; filtered by source item when SourceId is set.
+	/// </summary>
 	public class AccessItemCollection : ComponentCollection<AccessItem>, IAccessItemCollection
 	{
+		public int SourceId { get; set; }
 	}
 	#endregion
 }

@@ -42,6 +42,16 @@ namespace Welririx.Core.Data
 			}
 		}
 
+		/// <summary>A table of the store by name; null if there is none.</summary>
+		public static DataTable Table(string name)
+		{
+			lock (s_Lock)
+			{
+				EnsureLoaded();
+				return s_Data.Tables[name];
+			}
+		}
+
 		private static void EnsureLoaded()
 		{
 				if (s_Data == null)

@@ -34,7 +34,7 @@ namespace Welririx.UI.Web.Controls
 		public object Value
 		{
 			get { return Text; }
-			set { Text = value == null ? "" : (value is DateTime ? ((DateTime)value).ToString("MM/dd/yyyy") : Convert.ToString(value)); }
+			set { Text = Grid.FormatCell(value); }
 		}
 	}
 	#endregion

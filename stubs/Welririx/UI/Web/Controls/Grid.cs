@@ -168,7 +168,7 @@ namespace Welririx.UI.Web.Controls
 			}
 			if (value is DateTime)
 			{
-				return ((DateTime)value).ToString("MM/dd/yyyy");
+				return (DateTime)value == DateTime.MinValue ? "" : ((DateTime)value).ToString("MM/dd/yyyy");
 			}
 			if (value is bool)
 			{
