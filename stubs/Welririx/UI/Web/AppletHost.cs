@@ -243,6 +243,7 @@ namespace Welririx.UI.Web
 			applet.ValidationMessages.Clear();
 			context.SourceID = request.Form["__source"];
 			List<KeyValuePair<Grid, string>> gridActions = new List<KeyValuePair<Grid, string>>();
+			List<KeyValuePair<Tree, string>> treeActions = new List<KeyValuePair<Tree, string>>();
 			try
 			{
 				Report(applet, applet.RunRetrieveStateSettings());
@@ -250,7 +251,19 @@ namespace Welririx.UI.Web
 				{
 					Grid grid = control as Grid;
 					IBoundControl bound = control as IBoundControl;
-					if (grid != null)
+					Tree tree = control as Tree;
+					if (tree != null)
+					{
+						string action = post ? request.Form[tree.UniqueID + "$act"] : null;
+						TreeSelectionState selection = new TreeSelectionState();
+						if (action != null)
+						{
+							selection.ActionNodeId = action.Split('|')[1];
+							treeActions.Add(new KeyValuePair<Tree, string>(tree, action));
+						}
+						context.ControlValues[tree.ClientID] = selection;
+					}
+					else if (grid != null)
 					{
 						GridState state;
 						if (!applet.GridStates.TryGetValue(grid.ClientID, out state))
@@ -297,6 +310,10 @@ namespace Welririx.UI.Web
 					{
 						RunGridAction(applet, action.Key, action.Value);
 					}
+					foreach (KeyValuePair<Tree, string> action in treeActions)
+					{
+						RunTreeAction(applet, action.Key, action.Value.Split('|'));
+					}
 					string answer = request.Form["__answer"];
 					if (answer != null && applet.QuestionDelegate != null)
 					{
@@ -337,6 +354,41 @@ namespace Welririx.UI.Web
 			{
 				Report(applet, applet.RunGridHook(action, grid.State));
 			}
+		}
+
+		/// <summary>Expands (or collapses) a node, selects it or runs a context-menu method on it.</summary>
+		private static void RunTreeAction(VisualApplet applet, Tree tree, string[] action)
+		{
+			List<TreeNodeWeb> roots;
+			TreeNodeWeb node = applet.Trees.TryGetValue(tree.ID, out roots) ? FindNode(roots, action[1]) : null;
+			string method = action[0] == "expand" ? tree.OnExpand : action[0] == "select" ? tree.OnSelect : action[2];
+			if (action[0] == "expand" && node != null)
+			{
+				bool open = node.Expanded || node.IsInitiallyExpanded;
+				node.Expanded = !open;
+				node.IsInitiallyExpanded = false;
+				if (open)
+				{
+					return;
+				}
+			}
+			if (!string.IsNullOrEmpty(method))
+			{
+				Report(applet, Invoke(applet, method, new object[0]));
+			}
+		}
+
+		private static TreeNodeWeb FindNode(List<TreeNodeWeb> nodes, string nodeId)
+		{
+			foreach (TreeNodeWeb node in nodes)
+			{
+				TreeNodeWeb found = node.NodeId == nodeId ? node : FindNode(node.Children, nodeId);
+				if (found != null)
+				{
+					return found;
+				}
+			}
+			return null;
 		}
 
 		/// <summary>Shows a failed result returned by an applet method.</summary>
@@ -387,6 +439,11 @@ namespace Welririx.UI.Web
 				if (grid != null)
 				{
 					FillGrid(applet, grid);
+				}
+				if (control is Tree)
+				{
+					List<TreeNodeWeb> nodes;
+					((Tree)control).Nodes = applet.Trees.TryGetValue(control.ID, out nodes) ? nodes : null;
 				}
 				if (bar != null)
 				{

@@ -38,6 +38,7 @@ namespace Welririx.UI.Web
 			DisabledButtons = new Dictionary<string, bool>();
 			ControlSets = new Dictionary<string, object>();
 			GridStates = new Dictionary<string, GridState>();
+			Trees = new Dictionary<string, List<TreeNodeWeb>>();
 		}
 
 		#region Host state
@@ -62,6 +63,9 @@ namespace Welririx.UI.Web
 		public Dictionary<string, bool> DisabledButtons { get; private set; }
 		public Dictionary<string, object> ControlSets { get; private set; }
 		public Dictionary<string, GridState> GridStates { get; private set; }
+
+		/// <summary>The nodes of each tree, by tree id.</summary>
+		public Dictionary<string, List<TreeNodeWeb>> Trees { get; private set; }
 
 		/// <summary>The delegate the answer of an open question goes to.</summary>
 		public EventDelegate QuestionDelegate { get; set; }
