@@ -5,13 +5,8 @@ namespace Welririx.CDR.Project
   using System;
   using Welririx.CDR;
   using Welririx.Core;
-  using Welririx.Core.Business.Server;
   using Welririx.Core.Business;
   using Welririx.Core.AccessControl;
-  using Welririx.Persistence;
-  using Welririx.Persistence.Server;
-  using Welririx.Persistence.Business;
-  using Welririx.Persistence.Server.Business;
   using Welririx.UI.Web;
   using Welririx.UI.Web.Events;
   using Welririx.UI.Web.Controls;

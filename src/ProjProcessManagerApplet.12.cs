@@ -8,12 +8,7 @@ using Welririx.Core.Business;
 using Welririx.Core.Data;
 using Welririx.UI.Web;
 using Welririx.UI.Web.Controls;
-using Welririx.UI.Web.Controls.SelectionLists;
-using Welririx.UI.Web.Data;
-using Welririx.Core.Security;
 using System.Security.Cryptography;
-using Welririx.Core.Configuration;
-using Welririx.CDR.Project.JSInclude;
 
 
 namespace Welririx.CDR.Project

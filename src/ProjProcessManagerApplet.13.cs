@@ -5,15 +5,11 @@ using System.Data;
 
 using Welririx.Core;
 using Welririx.Core.Business;
-using Welririx.Data;
-using Welririx.Security;
 using Welririx.UI.Web;
-using Welririx.UI.Web.Converters;
 using Welririx.UI.Web.Controls;
 using Welririx.UI.Web.Events;
 
-using CDRCommonApplet;
-using Welririx.Xml;
+using Welririx.CDR.CDRCommonApplet;
 
 namespace Welririx.CDR.Project
 {

@@ -1,4 +1,3 @@
-using Welririx.CDR.Core;
 using Welririx.Core;
 using Welririx.Core.Business;
 using Welririx.Core.Data;

@@ -8,58 +8,8 @@ using System.Web.UI.WebControls;
 
 namespace Welririx.CDR.Project
 {
-	public class ProjProcessManagerApplet : CDRCommonApplet.CDRProcessManagerAppletBase
+	public partial class ProjProcessManagerApplet : CDRCommonApplet.CDRProcessManagerAppletBase
 	{
-		#region --- Private Members ---
-		protected string SessionPopupSource
-		{
-			get
-			{
-				return "Project.Process.PopupSource";
-			}
-		}
-        
-		// Fee Schedule Constants
-		private const string m_FEESCHEDULES_ID = "treeNodeFeeSchedules";
-		// component Ids
-		private const string m_FeeType = "FeeType";
-		private const string m_AppTypeCompId = "ApplType";
-		private const string m_InspTypeCollCompId = "InspectionType";
-		private const string m_ConditionTypeCollCompId = "ConditionType";
-		private const string m_ReviewTypeCollCompId = "ReviewType";
-		private const string m_InspTypeCVGroupCollId = "InspectionTypeCodeViolationGroup";
-		private const string m_InspTypeCVGroupId = "InspectionTypeCodeViolationGroupId";
-		private const string m_ReviewTypeCVGroupCollId = "ReviewTypeCodeViolationGroup";
-		private const string m_ReviewTypeCVGroupId = "ReviewTypeCodeViolationGroupId";
-		private const string m_PROCESSMANAGER_TREE_ID = "trProcessManagerTree";
-        
-		// Fee Schedule Display Text Constants
-		private const string CreateFeeGroupDisplayText = "Create Fee Group";
-		private const string CreateFeeTypeDisplayText = "Create Fee Type";
-		private const string EditFeeTypeDisplayText = "Open Fee Type";
-		private const string DeleteFeeTypeDisplayText = "Delete Fee Type";
-		private const string DeleteFeeGroupDisplayText = "Delete Fee Group";
-		private const string OpenFeeGroupDisplayText = "Open Fee Group";
-		private const string RenameFeeGroupDisplayText = "Rename Fee Group";
-        
-		// Fee Schedule Handler Text Constants
-		private const string CreateFeeGroupHandler = "OnAddFeeGroup";
-		private const string CreateFeeTypeHandler = "OnAddFeeType";
-		private const string EditFeeTypeHandler = "OnUpdateFeeType";
-		private const string DeleteFeeTypeHandler = "OnDeleteFeeType";
-		private const string DeleteFeeGroupHandler = "OnDeleteFeeGroup";
-        
-		// Fee Schedule Security ID Constants
-		private const int CreateFeeGroupAccessID = 2651;
-		private const int CreateFeeTypeAccessID = 2654;
-		private const int EditFeeTypeAccessID = 2656;
-		private const int DeleteFeeTypeAccessID = 2663;
-		private const int DeleteFeeGroupAccessID = 2652;
-		private const int OpenFeeGroupAccessID = 33345;
-		private const int RenameFeeGroupAccessID = 2653;
-
-		#endregion
-
 		#region --- Public Methods ---
 		public bool LoadApplicationTypes(string nodeID)
 		{

@@ -2,11 +2,9 @@ using System;
 using Welririx.Core;
 using Welririx.Core.Business;
 using Welririx.UI.Web.Controls;
-using Welririx.Core.CDR;
-using Welririx.COP;
 using Welririx.CDR;
 using Welririx.CDR.Project;
-using CDRCommonApplet;
+using Welririx.CDR.CDRCommonApplet;
 
 namespace Welririx.CDR.Project
 {

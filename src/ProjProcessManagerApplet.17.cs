@@ -2,7 +2,6 @@ using System;
 using Welririx.Core;
 using Welririx.CDR;
 using Welririx.CDR.Project;
-using Welririx.CDR.Inspection;
 using Welririx.UI.Web;
 using Welririx.UI.Web.Controls;
 using Welririx.UI.Web.Events;
@@ -107,8 +106,8 @@ namespace Welririx.CDR.Project
 			// The fee type class is taken from CurrentPage, so that state value must be set before
 			// the popup opens.
 			ApplicationFeeType type = this.GetFeeTypeClass();
-			code = (string)this.GetControlValContaining("ebFeeCode");
-			descrip = (string)this.GetControlValContaining("ebFeeDescription");
+			code = (string)this.GetControlValueContaining("ebFeeCode");
+			descrip = (string)this.GetControlValueContaining("ebFeeDescription");
 			r = this.CallChildApplet("Welririx.CDR.FeeLibraryPopupApplet", new EventDelegate(this.OnFeeLibraryPopupClosed),
 				(int)CDRProductFamily.Project, type, code, descrip);
 

@@ -9,11 +9,8 @@ namespace Welririx.CDR.Project
 
     using Welririx.UI.Web;
     using Welririx.UI.Web.Controls;
-    using Welririx.UI.Web.Delegates;
     using Welririx.UI.Web.Events;
 
-    using Welririx.Utility.Logging;
-    using Welririx.Utility.Monikers;
 
     public partial class ProjProcessManagerApplet : CDRCommonApplet.CDRProcessManagerAppletBase
     {

@@ -1,12 +1,10 @@
 using System;
 using System.Data;
 using System.Web.UI;
-using Welririx.CDR.Common;
 using CXN = Welririx.CDR.Project;
 using Welririx.Core;
 using Welririx.Billing;
 using Welririx.Core.Business;
-using Welririx.Core.Business.Security;
 using Welririx.Core.Data;
 using Welririx.Core.Data.Paging;
 using Welririx.UI.Web;

@@ -9,16 +9,14 @@ using System.Web.UI.HtmlControls;
 
 using Welririx.Core;
 using Welririx.Core.Business;
-using Welririx.ExceptionHandling;
 using Welririx.Billing;
 using Welririx.UI.Web;
 using Welririx.UI.Web.Controls;
 using Welririx.UI.Web.Events;
 using Welririx.CDR;
 using Welririx.CDR.CodeEnforcement;
-using Welririx.CDR.LandManagement;
 using Welririx.CDR.Project;
-using CDRCommonApplet;
+using Welririx.CDR.CDRCommonApplet;
 
 namespace Welririx.CDR.Project
 {

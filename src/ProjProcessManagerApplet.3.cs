@@ -3,12 +3,9 @@
 using Welririx.Core;
 using Welririx.Core.AccessControl;
 using Welririx.Core.Business;
-using Welririx.Core.Diagnostics;
 using Welririx.UI.Web;
 using Welririx.UI.Web.Controls;
 using Welririx.UI.Web.Events;
-using Welririx.UI.Web.Navigation;
-using Welririx.UI.Web.Util;
 using System;
 using System.Collections;
 using System.Web;

@@ -1,46 +1,14 @@
 using System;
 using System.Collections;
 using System.Security.Cryptography;
-using CDRBaseApplet;
-using CDRCommonApplet;
-using CDRCommon.Business.DataAccessInterface;
-using CDRCommon.Business.FeeCalculator;
-using Welririx.Common.Diagnostics.Assert;
+using Welririx.CDR.CDRCommonApplet;
 using Welririx.Core;
-using Welririx.Core.Business.TypedAttributes;
-using Welririx.Utilities.StringUtil;
-using Welririx.Utilities.PropertyGridKnob.PropertyGridData;
-using Welririx.CxfPersistence;
-using Welririx.CDR.BL.Common; 
-using Welririx.CDR.Common;
-using Welririx.CDR.Common.Business.Applet;
-using Welririx.CDR.Common.Params;
-using Welririx.CDR.Common.Result;
-using Welririx.Common.Uuid;
 using Welririx.Core.Business;
-using Welririx.Core.Common;
-using Welririx.Core.Common.Applet;
-using Welririx.Core.Common.InterfaceWrappers;
-using Welririx.Core.Exceptions;
-using Welririx.Core.Rules;
-using Welririx.Core.Services;
-using Welririx.CxfPersistence.Diagnostics;
 using Welririx.UI.Web.Controls;
 using Welririx.UI.Web.Utilities;
-using Welririx.Utilities.DateMath;
-using Welririx.Utilities.StringFormatting;
 using Component = Welririx.Core.Business.IComponent;
 using ComponentCollection = Welririx.Core.Business.IComponentCollection;
-using ComponentIDList = Welririx.Core.Business.IComponentIDList;
-using ComponentList = Welririx.Core.Business.IComponentList;
-using ComponentManager = Welririx.Core.Rules.ComponentManager;
-using DisplayMessageTypeEnum = Welririx.Core.DisplayMessageTypeEnum;
-using ListMaintenanceAppletBase = Welririx.Core.Common.Applet.ListMaintenanceAppletBase;
-using ListMaintenanceAppletDataAdapter = Welririx.Core.Common.Applet.ListMaintenanceAppletDataAdapter;
 using Result = Welririx.Core.Result;
-using Welririx.Utilities.Unit;
-using Welririx.Utilities.Unit.Wrapper;
-using Welririx.CDR.BL.WfProcessState;
 
 namespace Welririx.CDR.Project
 {
@@ -65,29 +33,29 @@ namespace Welririx.CDR.Project
             if (pStateStatCheck != null)
             {
                 if (pStateStatCheck.CheckType ==
-                            ProcessStateStatusCheckTypeEnum.ConditionWithinPeriod ||
+                            ProjectProcessStateCheckType.CheckConditionConditional ||
                         pStateStatCheck.CheckType ==
-                            ProcessStateStatusCheckTypeEnum.ConditionSomeTimeInPeriod)
+                            ProjectProcessStateCheckType.CheckConditionNotApproved)
                 {
                     result = AddConditionCheckType(false);
                 }
                 else if (pStateStatCheck.CheckType ==
-                            ProcessStateStatusCheckTypeEnum.Fee)
+                            ProjectProcessStateCheckType.CheckFee)
                 {
                     result = AddFeeCheckType(false);
                 }
                 else if (pStateStatCheck.CheckType ==
-                            ProcessStateStatusCheckTypeEnum.Inspection)
+                            ProjectProcessStateCheckType.CheckInspection)
                 {
                     result = AddInspectionCheckType(false);
                 }
                 else if (pStateStatCheck.CheckType ==
-                            ProcessStateStatusCheckTypeEnum.Review)
+                            ProjectProcessStateCheckType.CheckReview)
                 {
                     result = AddReviewCheckType(false);
                 }
                 else if (pStateStatCheck.CheckType ==
-                            ProcessStateStatusCheckTypeEnum.CaseStatus)
+                            ProjectProcessStateCheckType.CheckConditionOpenCase)
                 {
                     result = AddOpenCaseCheckType(false);
                 }
@@ -171,9 +139,9 @@ namespace Welririx.CDR.Project
             if (pStateStatCheck != null)
             {
                 if (pStateStatCheck.CheckType ==
-                            ProcessStateStatusCheckTypeEnum.ConditionWithinPeriod ||
+                            ProjectProcessStateCheckType.CheckConditionConditional ||
                         pStateStatCheck.CheckType ==
-                            ProcessStateStatusCheckTypeEnum.ConditionSomeTimeInPeriod)
+                            ProjectProcessStateCheckType.CheckConditionNotApproved)
                 {
                     GridState grid = (GridState)GetControlValueContaining("gCheckTypeCond");
                     if (grid == null || grid.DeletedKeys.Count == 0)
@@ -186,7 +154,7 @@ namespace Welririx.CDR.Project
                     result = DeleteConditionStatusCheck(nDeletedKey);
                 }
                 else if (pStateStatCheck.CheckType ==
-                            ProcessStateStatusCheckTypeEnum.Fee)
+                            ProjectProcessStateCheckType.CheckFee)
                 {
                     GridState grid = (GridState)GetControlValueContaining("gCheckTypeFee");
                     if (grid == null || grid.DeletedKeys.Count == 0)
@@ -198,7 +166,7 @@ namespace Welririx.CDR.Project
                     result = DeleteFeeStatusCheck(nDeletedKey);
                 }
                 else if (pStateStatCheck.CheckType ==
-                            ProcessStateStatusCheckTypeEnum.Inspection)
+                            ProjectProcessStateCheckType.CheckInspection)
                 {
                     GridState grid = (GridState)GetControlValueContaining("gCheckTypeInspection");
                     if (grid == null || grid.DeletedKeys.Count == 0)
@@ -210,7 +178,7 @@ namespace Welririx.CDR.Project
                     result = DeleteInspectionStatusCheck(nDeletedKey);
                 }
                 else if (pStateStatCheck.CheckType ==
-                            ProcessStateStatusCheckTypeEnum.Review)
+                            ProjectProcessStateCheckType.CheckReview)
                 {
                     GridState grid = (GridState)GetControlValueContaining("gCheckTypeReview");
                     if (grid == null || grid.DeletedKeys.Count == 0)
@@ -222,7 +190,7 @@ namespace Welririx.CDR.Project
                     result = DeleteReviewStatusCheck(nDeletedKey);
                 }
                 else if (pStateStatCheck.CheckType ==
-                            ProcessStateStatusCheckTypeEnum.CaseStatus)
+                            ProjectProcessStateCheckType.CheckConditionOpenCase)
                 {
                     GridState grid = (GridState)GetControlValueContaining("gOpenCheckTypeStatus");
                     if (grid == null || grid.DeletedKeys.Count == 0)

@@ -2,31 +2,17 @@ using System;
 using System.Collections;
 
 using Welririx.Core;
-using Welririx.Security;
-using Welririx.Core.Logging;
-using Welririx.Core.UserMetadata;
-using Welririx.Core.Resources;
-using Welririx.Core.Utils;
-using Welririx.Core.Optimisation;
 
 using Welririx.Core.Business;
-using Welririx.Core.Services;
 
-using Welririx.Persistence;
 
 using Welririx.UI.Web;
-using Welririx.UI.Web.Resources;
 using Welririx.UI.Web.Controls;
-using Welririx.UI.Web.Lookup;
-using Welririx.UI.Web.Session;
-using Welririx.UI.Web.Utils;
 
 using Welririx.CDR;
-using Welririx.CDR.Reference;
-using Welririx.CDR.Assessment;
 using Welririx.CDR.Project;
  
-using CDRCommonApplet;
+using Welririx.CDR.CDRCommonApplet;
 
 namespace Welririx.CDR.Project
 {
@@ -149,7 +135,7 @@ namespace Welririx.CDR.Project
 									{
 										// The child is linked to the parent's key before it is
 										// written, so the stored row belongs to this status check.
-										ocasecheck.ProcessStateStatusCheckKey.ProcessStateStatusCheckKey = obj.ProcessStateStatusCheckKey;
+										ocasecheck.ProcessStateStatusCheck.ProcessStateStatusCheckKey = obj.ProcessStateStatusCheckKey;
 									
 										if (bAdd) 
 										{

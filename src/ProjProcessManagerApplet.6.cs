@@ -1,12 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Collections;
-using CDRCommonApplet;
-using Welririx.UI.Applet;
+using Welririx.CDR.CDRCommonApplet;
 using Welririx.UI.Web;
 using Welririx.UI.Web.Events;
 using Welririx.Core.Business;
-using Welririx.Core.Search;
 using Welririx.Core;
 using Welririx.UI.Web.Controls;
 

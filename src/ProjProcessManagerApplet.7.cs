@@ -4,23 +4,15 @@ using System.Web.UI.WebControls;
 
 using Welririx.Core;
 using Welririx.Core.AccessControl;
-using Welririx.Core.Reflection;
 using Welririx.Core.Business;
 
-using Welririx.Data;
-using Welririx.Data.Sql;
 
 using Welririx.UI.Web;
 using Welririx.UI.Web.Controls;
-using Welririx.UI.Web.Validations;
 
-using Welririx.CDR.Common.Logging;
-using Welririx.CDR.CrossModule;
 using Welririx.CDR.Project;
-using Welririx.CDR.Common.Address;
-using Welririx.CDR.License;
 
-using CDRCommonApplet;
+using Welririx.CDR.CDRCommonApplet;
 
 namespace Welririx.CDR.Project
 {

@@ -9,7 +9,6 @@ namespace Welririx.CDR.Project
 	using Welririx.UI.Web;
 	using Welririx.UI.Web.Controls;
 	using Welririx.UI.Web.Events;
-	using Welririx.UI.Web.FindPopup;
 
 	/// <summary>
 	/// Summary description for ProjProcessManagerApplet.

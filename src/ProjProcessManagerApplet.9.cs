@@ -3,10 +3,9 @@ using System.Collections.Generic;
 using Welririx.Core;
 using Welririx.Core.Business;
 using Welririx.Core.AccessControl;
-using Welririx.Core.SessionService;
 using Welririx.CDR;
 using Welririx.CDR.Project;
-using CDRCommonApplet;
+using Welririx.CDR.CDRCommonApplet;
 using Welririx.UI.Web.Controls;
 using Welririx.UI.Web.Events;
 

@@ -5,17 +5,11 @@ namespace Welririx.CDR.Project
 	using System.Collections;
 	using System.Resources;
 	using System.Web.UI;
-	using System.Web.UI.WebControls;
 	using Welririx.Core;
 	using Welririx.Core.Business;
 	using Welririx.UI.Web;
-	using Welririx.Configuration;
-	using Welririx.Security;
-	using Welririx.Core.ComponentModel;
 	using Welririx.Search;
-	using Welririx.UI.Controls;
 	using Welririx.UI.Web.Controls;
-	using Welririx.Core.Configuration;
 	using Welririx.CDR.Project;
 	using Welririx.Billing;
 	#endregion

@@ -1,14 +1,9 @@
 using System;
 using Welririx.Core.Business;
-using Welririx.Core.Server;
-using Welririx.Core.Server.Validation;
-using Welririx.Core.Server.Validation.Client;
-using Welririx.Core.Server.Validation.Validators;
-using Welririx.Core.Server.Caching;
 using Welririx.Core;
 using Welririx.UI.Web.Events;
 using Welririx.UI.Web.Controls;
-using CDRCommonApplet;
+using Welririx.CDR.CDRCommonApplet;
 
 namespace Welririx.CDR.Project
 {

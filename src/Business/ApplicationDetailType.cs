@@ -28,6 +28,8 @@ namespace Welririx.CDR.Project
 
 	public interface IApplicationDetailTypeCollection : IComponentCollection
 	{
+		int ApplicationType { get; set; }
+		int AddOnProcessState { get; set; }
 	}
 	#endregion
 
@@ -78,10 +80,12 @@ namespace Welririx.CDR.Project
 	}
 
 	/// <summary>
-	/// Application detail types.
+	/// Application detail types; filtered by the properties that are set.
 	/// </summary>
 	public class ApplicationDetailTypeCollection : ComponentCollection<ApplicationDetailType>, IApplicationDetailTypeCollection
 	{
+		public int ApplicationType { get; set; }
+		public int AddOnProcessState { get; set; }
 	}
 	#endregion
 }

@@ -32,8 +32,16 @@ namespace Welririx.CDR.Project
 	public interface IStatusCodeLink : IComponent
 	{
 		int StatusCodeLinkKey { get; set; }
-		int ApplicationTypeKey { get; set; }
+		IApplicationType ApplicationTypeKey { get; set; }
 		IProjectStatusCode StatusCode { get; set; }
+		Result AddStatusLink();
+		Result DeleteStatusLink();
+	}
+
+	public interface IStatusCodeLinkCollection : IComponentCollection
+	{
+		int ApplicationTypeKey { get; set; }
+		int StatusCode { get; set; }
 	}
 	#endregion
 
@@ -107,7 +115,12 @@ namespace Welririx.CDR.Project
 	{
 		#region Properties
 		public int StatusCodeLinkKey { get; set; }
-		public int ApplicationTypeKey { get; set; }
+
+		public IApplicationType ApplicationTypeKey
+		{
+			get { return Ref<IApplicationType>(); }
+			set { SetRef(value); }
+		}
 
 		public IProjectStatusCode StatusCode
 		{
@@ -115,13 +128,26 @@ namespace Welririx.CDR.Project
 			set { SetRef(value); }
 		}
 		#endregion
+
+		#region Methods
+		public Result AddStatusLink()
+		{
+			return Add();
+		}
+
+		public Result DeleteStatusLink()
+		{
+			return Delete();
+		}
+		#endregion
 	}
 
 	/// <summary>
-	/// Status code links; filtered by status code key when StatusCode is set.
+	/// Status code links; filtered by the properties that are set.
 	/// </summary>
-	public class StatusCodeLinkCollection : ComponentCollection<StatusCodeLink>
+	public class StatusCodeLinkCollection : ComponentCollection<StatusCodeLink>, IStatusCodeLinkCollection
 	{
+		public int ApplicationTypeKey { get; set; }
 		public int StatusCode { get; set; }
 	}
 	#endregion

@@ -23,7 +23,7 @@ namespace Welririx.Core
 		}
 
 		/// <summary>Creates the component a moniker names, for a user (or its UserInfo).</summary>
-		public static object NewComponent(string moniker, object context, object user)
+		public static Business.IComponent NewComponent(string moniker, object context, object user)
 		{
 			Type type = FindType(moniker);
 			if (type == null)
@@ -36,12 +36,23 @@ namespace Welririx.Core
 			{
 				business.UserInfo = user is UserContext ? ((UserContext)user).UserInfo : user as UserInfo ?? UserContext.Current.UserInfo;
 			}
-			return component;
+			return (Business.IComponent)component;
 		}
 
-		public static object NewComponent(string moniker)
+		public static Business.IComponent NewComponent(string moniker)
 		{
 			return NewComponent(moniker, null, null);
+		}
+
+		public static Business.IComponent NewComponent(string moniker, object user)
+		{
+			return NewComponent(moniker, null, user);
+		}
+
+		/// <summary>The enum display texts.</summary>
+		public static EnumerationsConfig EnumerationsConfig
+		{
+			get { return new EnumerationsConfig(); }
 		}
 
 		public static DateTime GetDateToday()

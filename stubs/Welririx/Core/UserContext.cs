@@ -86,36 +86,88 @@ namespace Welririx.Core
 				return new Result(1, ResultSeverity.Error, "Access item " + accessId + " not found.");
 			}
 			List<string> names = new List<string> { item.AccessName };
-			for (AccessGroup group = (AccessGroup)item.AccessGroup; group != null && group.AccessGroupKey > 1; group = (AccessGroup)group.ParentGroup)
+			for (AccessGroup group = (AccessGroup)item.AccessGroup; group != null && group.AccessGroupKey > 1; group = (AccessGroup)group.AccessGroupParent)
 			{
 				group.LoadByKey();
-				names.Insert(0, group.Name);
+				names.Insert(0, group.AccessGroupName);
 			}
 			path = names;
 			return Result.Success;
 		}
 
+		public string UserName
+		{
+			get { return m_UserInfo.UserName; }
+		}
+
+		/// <summary>Licences are the host's; the stand-in user holds none.</summary>
+		public bool HasLicense(string license)
+		{
+			return false;
+		}
+
 		/// <summary>True when the access item the path names exists.</summary>
 		public bool HasAccess(IList<string> path)
 		{
+			Result result = Result.Success;
+			return GetAccessId(new List<string>(path).ToArray(), ref result) > 0;
+		}
+
+		/// <summary>True when the access item exists.</summary>
+		public bool HasAccess(int accessId)
+		{
+			return new AccessItem { AccessId = accessId }.LoadByKey().IsSuccess && accessId > 1;
+		}
+
+		/// <summary>The key of the access group a path ("CDR/Project/...") names; 0, with a failure, when there is none.</summary>
+		public int GetGroupId(string path, ref Result result)
+		{
+			int group = FindGroup(path.Split('/'), path.Split('/').Length);
+			if (group == 0)
+			{
+				result = new Result(2934001, ResultSeverity.Error, "Access group " + path + " not found.");
+			}
+			return group;
+		}
+
+		/// <summary>The id of the access item a path names (its group's path, then its name); 0, with a failure, when there is none.</summary>
+		public int GetAccessId(string path, ref Result result)
+		{
+			return GetAccessId(path.Split('/'), ref result);
+		}
+
+		public int GetAccessId(string[] path, ref Result result)
+		{
+			int group = FindGroup(path, path.Length - 1);
+			AccessItemCollection items = new AccessItemCollection { AccessGroup = group };
+			DBOperativeCollection where = new DBOperativeCollection();
+			where.Add(new IDOperativeByCommonID("Core.AccessControl", "AccessItem.AccessName", ComparisonOperator.Equal, path[path.Length - 1]));
+			where.Add(new IDOperativeByCommonID("Core.AccessControl", "AccessItem.AccessGroup", ComparisonOperator.Equal, group));
+			if (group > 0 && items.Load(where).IsSuccess && items.Count > 0)
+			{
+				return ((AccessItem)items[0]).AccessId;
+			}
+			result = new Result(2934002, ResultSeverity.Error, "Access item " + string.Join("/", path) + " not found.");
+			return 0;
+		}
+
+		/// <summary>The key of the group the first names of a path lead to from the root; 0 if none.</summary>
+		private static int FindGroup(string[] path, int count)
+		{
 			int parent = 1;
-			for (int i = 0; i < path.Count - 1; i++)
+			for (int i = 0; i < count; i++)
 			{
 				AccessGroupCollection groups = new AccessGroupCollection();
 				DBOperativeCollection where = new DBOperativeCollection();
-				where.Add(new IDOperativeByCommonID("Core.AccessControl", "AccessGroup.Name", ComparisonOperator.Equal, path[i]));
-				where.Add(new IDOperativeByCommonID("Core.AccessControl", "AccessGroup.ParentGroup", ComparisonOperator.Equal, parent));
+				where.Add(new IDOperativeByCommonID("Core.AccessControl", "AccessGroup.AccessGroupName", ComparisonOperator.Equal, path[i]));
+				where.Add(new IDOperativeByCommonID("Core.AccessControl", "AccessGroup.AccessGroupParent", ComparisonOperator.Equal, parent));
 				if (!groups.Load(where).IsSuccess || groups.Count == 0)
 				{
-					return false;
+					return 0;
 				}
 				parent = ((AccessGroup)groups[0]).AccessGroupKey;
 			}
-			AccessItemCollection items = new AccessItemCollection();
-			DBOperativeCollection itemWhere = new DBOperativeCollection();
-			itemWhere.Add(new IDOperativeByCommonID("Core.AccessControl", "AccessItem.AccessName", ComparisonOperator.Equal, path[path.Count - 1]));
-			itemWhere.Add(new IDOperativeByCommonID("Core.AccessControl", "AccessItem.AccessGroup", ComparisonOperator.Equal, parent));
-			return items.Load(itemWhere).IsSuccess && items.Count > 0;
+			return parent;
 		}
 	}
 	#endregion

@@ -12,20 +12,35 @@ namespace Welririx.Core.Business
 {
 	#region Interfaces
 	/// <summary>
+	/// What every component can do: load and clear itself.
+	/// </summary>
+	public interface IReadOnlyComponent
+	{
+		Result Load();
+		Result Load(DBOperativeCollection where);
+		Result Clear();
+	}
+
+	/// <summary>
 	/// A business component.
 	/// </summary>
-	public interface IComponent
+	public interface IComponent : IReadOnlyComponent
 	{
 		UserInfo UserInfo { get; set; }
 		bool IsLoaded { get; }
-		object PrimaryKey { get; }
+		object PrimaryKey { get; set; }
+
+		/// <summary>When set, Add and Update also store the child collections that were used.</summary>
+		bool ProcessCollectionsRecursively { get; set; }
+
+		/// <summary>True when today lies between the effective and expiry dates (blank dates are open).</summary>
+		bool IsEffective { get; }
 		Result Add();
 		Result Update();
 		Result Delete();
-		Result Load();
 		Result LoadByKey();
 		Result LoadByID();
-		Result Clear();
+		Result CopyFrom(IComponent source);
 		Result BeginTransaction();
 		Result BeginTransaction(string name);
 		Result CommitTransaction();
@@ -57,6 +72,7 @@ namespace Welririx.Core.Business
 	public abstract class Persistent
 	{
 		public UserInfo UserInfo { get; set; }
+		public bool ProcessCollectionsRecursively { get; set; }
 
 		#region Transactions
 		public Result BeginTransaction()
@@ -108,6 +124,20 @@ namespace Welririx.Core.Business
 		public object PrimaryKey
 		{
 			get { return Meta.Key.Property.GetValue(this, null); }
+			set { Meta.Key.Property.SetValue(this, Converter.ChangeType(value, Meta.Key.Property.PropertyType), null); }
+		}
+
+		public virtual bool IsEffective
+		{
+			get
+			{
+				DateTime today = ServerApplication.GetDateToday();
+				System.Reflection.PropertyInfo effective = GetType().GetProperty("EffectiveDate");
+				System.Reflection.PropertyInfo expire = GetType().GetProperty("ExpireDate");
+				DateTime from = effective == null ? DateTime.MinValue : (DateTime)effective.GetValue(this, null);
+				DateTime to = expire == null ? DateTime.MinValue : (DateTime)expire.GetValue(this, null);
+				return from <= today && (to == DateTime.MinValue || to >= today);
+			}
 		}
 
 		protected ComponentMetadata Meta
@@ -142,7 +172,7 @@ namespace Welririx.Core.Business
 			if (!m_Parts.TryGetValue(name, out part))
 			{
 				FieldMap field = Meta.Field(name);
-				T children = (T)Activator.CreateInstance(typeof(T));
+				T children = (T)Activator.CreateInstance(ComponentMetadata.Concrete(typeof(T)));
 				children.UserInfo = UserInfo;
 				DBOperativeCollection where = new DBOperativeCollection();
 				where.Add(new IDOperativeByCommonID("", field.ChildParent, ComparisonOperator.Equal, PrimaryKey));
@@ -234,6 +264,12 @@ namespace Welririx.Core.Business
 			return LoadWhere(where);
 		}
 
+		/// <summary>Loads the first component that meets the conditions.</summary>
+		public Result Load(DBOperativeCollection where)
+		{
+			return LoadWhere(where);
+		}
+
 		public virtual Result LoadByKey()
 		{
 			lock (DataStore.Lock)
@@ -264,6 +300,16 @@ namespace Welririx.Core.Business
 			}
 			m_Parts.Clear();
 			IsLoaded = false;
+			return Result.Success;
+		}
+
+		/// <summary>Copies the stored values (and references) of another component of the same class.</summary>
+		public virtual Result CopyFrom(IComponent source)
+		{
+			foreach (FieldMap field in Meta.Columns)
+			{
+				field.Property.SetValue(this, field.Property.GetValue(source, null), null);
+			}
 			return Result.Success;
 		}
 

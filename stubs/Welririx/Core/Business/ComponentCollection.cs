@@ -25,7 +25,16 @@ namespace Welririx.Core.Business
 		public object PrimaryKey
 		{
 			get { return null; }
+			set { }
 		}
+
+		public bool IsEffective
+		{
+			get { return true; }
+		}
+
+		/// <summary>The order Load uses when it is given none.</summary>
+		protected DBOperativeCollection DefaultSort { get; set; }
 
 		public int Count
 		{
@@ -63,6 +72,7 @@ namespace Welririx.Core.Business
 		public virtual Result Load(object options, DBOperativeCollection where, DBOperativeCollection sort)
 		{
 			ComponentMetadata meta = ComponentMetadata.Get(typeof(T));
+			sort = sort ?? DefaultSort;
 			lock (DataStore.Lock)
 			{
 				List<DataRow> rows = DataStore.Select(meta, where);
@@ -119,6 +129,17 @@ namespace Welririx.Core.Business
 		public Result Add(IComponent component)
 		{
 			m_Items.Add((T)component);
+			return Result.Success;
+		}
+
+		/// <summary>Takes the items of another collection.</summary>
+		public Result CopyFrom(IComponent source)
+		{
+			m_Items.Clear();
+			foreach (T item in (IEnumerable)source)
+			{
+				m_Items.Add(item);
+			}
 			return Result.Success;
 		}
 

@@ -111,12 +111,7 @@ namespace Welririx.Core.Business
 				ComponentMetadata meta;
 				if (!s_ByType.TryGetValue(type, out meta))
 				{
-					Type concrete = type;
-					if (type.IsInterface)
-					{
-						concrete = type.Assembly.GetType(type.Namespace + "." + type.Name.Substring(1), false)
-							?? ServerApplication.FindType(type.Namespace + "." + type.Name.Substring(1));
-					}
+					Type concrete = Concrete(type);
 					if (concrete == null || concrete.GetCustomAttributes(typeof(TableAttribute), true).Length == 0)
 					{
 						return null;
@@ -171,7 +166,7 @@ namespace Welririx.Core.Business
 				object[] children = property.GetCustomAttributes(typeof(ChildrenAttribute), true);
 				if (children.Length > 0)
 				{
-					Type itemType = property.PropertyType;
+					Type itemType = Concrete(property.PropertyType);
 					while (itemType != null && !(itemType.IsGenericType && itemType.GetGenericTypeDefinition() == typeof(ComponentCollection<>)))
 					{
 						itemType = itemType.BaseType;
@@ -201,6 +196,17 @@ namespace Welririx.Core.Business
 			{
 				Id.Add(Field(id.Trim()));
 			}
+		}
+
+		/// <summary>The class an interface IX names (X in the same namespace); a class stays as it is.</summary>
+		public static Type Concrete(Type type)
+		{
+			if (!type.IsInterface)
+			{
+				return type;
+			}
+			string name = type.Namespace + "." + type.Name.Substring(1);
+			return type.Assembly.GetType(name, false) ?? ServerApplication.FindType(name);
 		}
 
 		/// <summary>The name of a public property, or of an explicit interface implementation ("IX.Name" gives "Name"); null for others.</summary>

@@ -39,6 +39,12 @@ namespace Welririx.Core.Data
 		OR = 1,
 		OpenParenthasis = 2
 	}
+	/// <summary>The direction of an order.</summary>
+	public enum OrderByDirection
+	{
+		Ascending,
+		Descending
+	}
 	#endregion
 
 	#region Operatives

@@ -13,6 +13,7 @@ using System.Web.UI;
 using Welririx.Core;
 using Welririx.Core.Business;
 using Welririx.UI.Web.Controls;
+using Welririx.UI.Web.Events;
 using Page = Welririx.UI.Web.Controls.Page;
 
 namespace Welririx.UI.Web
@@ -259,6 +260,7 @@ namespace Welririx.UI.Web
 						if (action != null)
 						{
 							selection.ActionNodeId = action.Split('|')[1];
+							selection.SelectedNodeIds.Add(selection.ActionNodeId);
 							treeActions.Add(new KeyValuePair<Tree, string>(tree, action));
 						}
 						context.ControlValues[tree.ClientID] = selection;
@@ -340,7 +342,7 @@ namespace Welririx.UI.Web
 				Exception shown = exception is TargetInvocationException ? exception.InnerException : exception;
 				applet.OpenMessageBox(shown.GetType().Name + ": " + shown.Message);
 			}
-			Report(applet, applet.RunSaveStateSettings());
+			applet.RunSaveStateSettings();
 		}
 
 		private static void RunGridAction(VisualApplet applet, Grid grid, string action)
@@ -468,6 +470,10 @@ namespace Welririx.UI.Web
 		private static void FillGrid(VisualApplet applet, Grid grid)
 		{
 			GridState state = grid.State;
+			if (state.HasOwnRows)
+			{
+				return;
+			}
 			state.Rows.Clear();
 			if (state.Data != null)
 			{

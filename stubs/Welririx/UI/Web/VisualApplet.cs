@@ -9,6 +9,7 @@ using System.Web.UI;
 using Welririx.Core;
 using Welririx.Core.Business;
 using Welririx.UI.Web.Controls;
+using Welririx.UI.Web.Events;
 using Page = Welririx.UI.Web.Controls.Page;
 
 namespace Welririx.UI.Web
@@ -22,13 +23,13 @@ namespace Welririx.UI.Web
 		#region Fields
 		private readonly Dictionary<string, object> m_State = new Dictionary<string, object>();
 		private readonly VContext m_VContext = new VContext();
-		private readonly CompList m_CompList;
+		private readonly ComponentList m_CompList;
 		private readonly Page m_DetachedPage = new Page();
 		#endregion
 
 		protected VisualApplet()
 		{
-			m_CompList = new CompList(CurrentUser);
+			m_CompList = new ComponentList(CurrentUser);
 			m_DetachedPage.Owner = this;
 			Views = new List<string>();
 			Swaps = new Dictionary<string, string>();
@@ -77,7 +78,7 @@ namespace Welririx.UI.Web
 			get { return m_VContext; }
 		}
 
-		public CompList CompList
+		public ComponentList CompList
 		{
 			get { return m_CompList; }
 		}
@@ -126,9 +127,8 @@ namespace Welririx.UI.Web
 			return Result.Success;
 		}
 
-		protected virtual Result SaveStateSettings()
+		protected virtual void SaveStateSettings(bool final)
 		{
-			return Result.Success;
 		}
 
 		protected virtual void CleanUpStateSettings()
@@ -150,9 +150,9 @@ namespace Welririx.UI.Web
 			return RetrieveStateSettings();
 		}
 
-		internal Result RunSaveStateSettings()
+		internal void RunSaveStateSettings()
 		{
-			return SaveStateSettings();
+			SaveStateSettings(false);
 		}
 
 		internal void RunCleanUpStateSettings()
@@ -166,6 +166,13 @@ namespace Welririx.UI.Web
 		{
 			object value;
 			return m_State.TryGetValue(name, out value) ? value : null;
+		}
+
+		/// <summary>A state value as a type; the type's default when it is missing.</summary>
+		public T GetStateValue<T>(string name)
+		{
+			object value = GetStateValue(name);
+			return value == null ? default(T) : (T)value;
 		}
 
 		public Result SaveStateValue(string name, object value)
@@ -235,6 +242,13 @@ namespace Welririx.UI.Web
 			return AppletHost.Close(this, null);
 		}
 
+		/// <summary>Makes a container of the view show a user control, and gives the command that did it.</summary>
+		public Result SwapView(string containerId, string url, out CmdSwapView command)
+		{
+			command = new CmdSwapView(containerId, url);
+			return SwapView(containerId, url);
+		}
+
 		/// <summary>Makes a container of the view show a user control; null empties it.</summary>
 		public Result SwapView(string containerId, string url)
 		{
@@ -300,14 +314,33 @@ namespace Welririx.UI.Web
 		/// <summary>A string of the applet's resources (its .resx beside the class).</summary>
 		public string LoadLocalString(string key)
 		{
+			return LoadLocalString(key, GetType());
+		}
+
+		/// <summary>A string of the resources beside a class.</summary>
+		public string LoadLocalString(string key, Type type)
+		{
 			try
 			{
-				return new ResourceManager(GetType()).GetString(key) ?? key;
+				return new ResourceManager(type).GetString(key) ?? key;
 			}
 			catch (MissingManifestResourceException)
 			{
 				return key;
 			}
+		}
+
+		/// <summary>A resource string with its placeholders ({0} ...) filled.</summary>
+		public string LoadLocalString(string key, params object[] args)
+		{
+			return string.Format(LoadLocalString(key), args);
+		}
+
+		/// <summary>Puts a resource string into text.</summary>
+		public Result LoadLocalString(ref string text, string key)
+		{
+			text = LoadLocalString(key);
+			return Result.Success;
 		}
 		#endregion
 
@@ -347,6 +380,19 @@ namespace Welririx.UI.Web
 			return Result.Success;
 		}
 
+		/// <summary>Sets the value of the first control whose decorated name contains the text.</summary>
+		public Result SetControlValueContaining(string part, object value)
+		{
+			foreach (DictionaryEntry entry in VContext.ControlValues)
+			{
+				if (((string)entry.Key).Contains(part))
+				{
+					return SetControlValue((string)entry.Key, value);
+				}
+			}
+			return Result.Success;
+		}
+
 		/// <summary>The decorated name (ClientID) of the control with the id; null when the view has none.</summary>
 		public string GetDecoratedName(string id)
 		{
@@ -369,14 +415,31 @@ namespace Welririx.UI.Web
 		#endregion
 
 		#region Components
-		public object NewComponent(string moniker)
+		public IComponent NewComponent(string moniker)
 		{
 			return ServerApplication.NewComponent(moniker, null, CurrentUser);
 		}
 
-		public object NewComponent(string moniker, object user)
+		public IComponent NewComponent(string moniker, object user)
 		{
 			return ServerApplication.NewComponent(moniker, null, user);
+		}
+
+		/// <summary>Creates the component class an interface IX names.</summary>
+		public T NewComponent<T>() where T : class
+		{
+			return (T)ServerApplication.NewComponent(ComponentMetadata.Concrete(typeof(T)).FullName, null, CurrentUser);
+		}
+
+		/// <summary>Runs a method of another applet (by moniker) in the given context.</summary>
+		public static Result CallEventProc(VisualContext context, string method, object options, object[] args)
+		{
+			VisualApplet applet = (VisualApplet)Activator.CreateInstance(ServerApplication.FindType(context.AppletMoniker));
+			applet.VContext.Page = context.Page;
+			applet.VContext.SourceID = context.SourceID;
+			applet.VContext.Data = context.Data;
+			applet.RunSetDefaultValues();
+			return AppletHost.Invoke(applet, method, args) as Result ?? Result.Success;
 		}
 		#endregion
 
@@ -411,7 +474,7 @@ namespace Welririx.UI.Web
 			return DeleteGridRows(grid);
 		}
 
-		internal Result RunGridHook(string action, GridState grid)
+		protected internal virtual Result RunGridHook(string action, GridState grid)
 		{
 			switch (action)
 			{

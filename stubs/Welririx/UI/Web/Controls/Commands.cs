@@ -68,7 +68,8 @@ namespace Welririx.UI.Web.Controls
 			Information,
 			Warning,
 			Error,
-			QuestionYesNo
+			QuestionYesNo,
+			YesNo = QuestionYesNo
 		}
 
 		public enum MessageBoxButton
@@ -98,6 +99,52 @@ namespace Welririx.UI.Web.Controls
 				html += " <button type=\"submit\" name=\"__answer\" value=\"" + button + "\">" + button + "</button>";
 			}
 			return html + "</div>";
+		}
+	}
+
+	/// <summary>
+	/// The swap of a container's view (SwapView has already made it).
+	/// </summary>
+	public class CmdSwapView : Command
+	{
+		public CmdSwapView(string containerId, string url)
+		{
+			ContainerId = containerId;
+			Url = url;
+		}
+
+		public string ContainerId { get; private set; }
+		public string Url { get; private set; }
+
+		public override string Apply(Page page, VisualApplet applet)
+		{
+			return "";
+		}
+	}
+
+	/// <summary>
+	/// Removes the item with a text from a drop-down box.
+	/// </summary>
+	public class CmdRemoveDropDownSelection : Command
+	{
+		public CmdRemoveDropDownSelection(string controlId, string text)
+		{
+			ControlId = controlId;
+			Text = text;
+		}
+
+		public string ControlId { get; private set; }
+		public string Text { get; private set; }
+
+		public override string Apply(Page page, VisualApplet applet)
+		{
+			DropDownBox box = applet.FindControl(ControlId) as DropDownBox;
+			System.Web.UI.WebControls.ListItem item = box == null ? null : box.Items.FindByText(Text);
+			if (item != null)
+			{
+				box.Items.Remove(item);
+			}
+			return "";
 		}
 	}
 }

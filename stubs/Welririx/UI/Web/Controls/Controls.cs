@@ -31,6 +31,9 @@ namespace Welririx.UI.Web.Controls
 		/// <summary>Marks a value the page's validation requires.</summary>
 		public bool Required { get; set; }
 
+		/// <summary>The component a lookup of the box searches.</summary>
+		public string Moniker { get; set; }
+
 		public object Value
 		{
 			get { return Text; }

@@ -78,6 +78,11 @@ namespace Welririx.UI.Web.Controls
 					m_State = new GridState();
 				}
 				m_State.Bind = Bind;
+				m_State.ID = ID;
+				if (m_State.Columns.Count == 0)
+				{
+					m_State.Columns.AddRange(m_Columns);
+				}
 				return m_State;
 			}
 			set { m_State = value; }
@@ -89,6 +94,30 @@ namespace Welririx.UI.Web.Controls
 		public void AddData(DataTable table)
 		{
 			State.AddData(table);
+		}
+
+		/// <summary>The column the rows are sorted by, and the direction (the stand-in keeps the applet's order).</summary>
+		public string SortColumn { get; set; }
+		public bool SortAscending { get; set; }
+
+		public string AddRow()
+		{
+			return State.AddRow();
+		}
+
+		public void ClearData()
+		{
+			State.ClearData();
+		}
+
+		public void SetCellData(string rowKey, string columnId, object value)
+		{
+			State.SetCellData(rowKey, columnId, value);
+		}
+
+		public void SetCellValueList(string rowKey, string columnId, System.Collections.Specialized.ListDictionary options, string value)
+		{
+			State.SetCellValueList(rowKey, columnId, options, value);
 		}
 
 		/// <summary>Builds a row from the values of its cells.</summary>
@@ -206,7 +235,18 @@ namespace Welririx.UI.Web.Controls
 					}
 					string text = FormatCell(cell.Value);
 					writer.Write("<td class=\"" + cell.Column.ID + "\">");
-					if (AllowChange && !cell.Column.ReadOnly)
+					System.Collections.Specialized.ListDictionary options;
+					if (state.CellOptions.TryGetValue(Convert.ToString(row.Key) + "|" + cell.Column.ID, out options))
+					{
+						writer.Write("<select name=\"" + UniqueID + "$r" + i + "$" + cell.Column.ID + "\">");
+						foreach (DictionaryEntry option in options)
+						{
+							string value = Convert.ToString(option.Key);
+							writer.Write("<option value=\"" + HttpUtility.HtmlAttributeEncode(value) + "\"" + (value == text ? " selected=\"selected\"" : "") + ">" + HttpUtility.HtmlEncode(Convert.ToString(option.Value)) + "</option>");
+						}
+						writer.Write("</select>");
+					}
+					else if (AllowChange && !cell.Column.ReadOnly)
 					{
 						writer.Write("<input name=\"" + UniqueID + "$r" + i + "$" + cell.Column.ID + "\" value=\"" + HttpUtility.HtmlAttributeEncode(text) + "\"/>");
 					}
@@ -225,7 +265,9 @@ namespace Welririx.UI.Web.Controls
 				{
 					if (!column.Hidden)
 					{
-						writer.Write("<td><input name=\"" + UniqueID + "$new$" + column.ID + "\"/></td>");
+						object value;
+						state.EditorValues.TryGetValue(column.ID, out value);
+						writer.Write("<td><input name=\"" + UniqueID + "$new$" + column.ID + "\" value=\"" + HttpUtility.HtmlAttributeEncode(FormatCell(value)) + "\"/></td>");
 					}
 				}
 				writer.Write("</tr>");

@@ -25,6 +25,21 @@ namespace Welririx.UI.Web.Controls
 			public string HeaderText { get; set; }
 			public bool Hidden { get; set; }
 			public bool ReadOnly { get; set; }
+
+			public bool Visible
+			{
+				get { return !Hidden; }
+				set { Hidden = !value; }
+			}
+		}
+
+		/// <summary>The columns of a grid, found by id or by position.</summary>
+		public class GridColumnCollection : List<GridColumn>
+		{
+			public GridColumn this[string id]
+			{
+				get { return Find(c => c.ID == id); }
+			}
 		}
 
 		/// <summary>A cell of a row.</summary>
@@ -67,11 +82,17 @@ namespace Welririx.UI.Web.Controls
 		#endregion
 
 		#region Fields
+		/// <summary>The key of the row being added in the grid's editor.</summary>
+		public const string EditorRecordKey = "_EDITOR_RECORD_";
+
 		private readonly List<GridRow> m_Rows = new List<GridRow>();
 		#endregion
 
 		public GridState()
 		{
+			Columns = new GridColumnCollection();
+			EditorValues = new Dictionary<string, object>();
+			CellOptions = new Dictionary<string, System.Collections.Specialized.ListDictionary>();
 			AddedRows = new List<GridRow>();
 			UpdatedRows = new List<GridRow>();
 			SelectedRows = new List<GridRow>();
@@ -81,6 +102,26 @@ namespace Welririx.UI.Web.Controls
 		#region Properties
 		/// <summary>The grid's bind expression: the CompList id of the collection it shows.</summary>
 		public string Bind { get; set; }
+
+		/// <summary>The grid's id.</summary>
+		public string ID { get; set; }
+
+		public GridColumnCollection Columns { get; private set; }
+
+		/// <summary>The columns as the grid shows them (the stand-in groups no columns).</summary>
+		public GridColumnCollection DisplayedGroups
+		{
+			get { return Columns; }
+		}
+
+		/// <summary>Values put into the row being added (EditorRecordKey), by column id.</summary>
+		public Dictionary<string, object> EditorValues { get; private set; }
+
+		/// <summary>True when the applet fills the rows itself (AddRow); the grid then keeps them.</summary>
+		public bool HasOwnRows { get; private set; }
+
+		/// <summary>The choices of a cell ("row|column").</summary>
+		public Dictionary<string, System.Collections.Specialized.ListDictionary> CellOptions { get; private set; }
 
 		/// <summary>The rows shown on the last render.</summary>
 		public List<GridRow> Rows
@@ -121,6 +162,76 @@ namespace Welririx.UI.Web.Controls
 		{
 			ClearEdits();
 			return Result.Success;
+		}
+
+		/// <summary>Sets a cell of a row by key; EditorRecordKey names the row being added.</summary>
+		public Result SetCellValue(string rowKey, GridColumn column, object value)
+		{
+			if (column == null)
+			{
+				return Result.Success;
+			}
+			if (rowKey == EditorRecordKey)
+			{
+				EditorValues[column.ID] = value;
+				return Result.Success;
+			}
+			foreach (GridRow row in m_Rows)
+			{
+				if (Convert.ToString(row.Key) == rowKey && row.Cells[column.ID] != null)
+				{
+					row.Cells[column.ID].Value = value;
+				}
+			}
+			return Result.Success;
+		}
+
+		/// <summary>Finds the item of a collection whose key is the given one.</summary>
+		public Result FindSelectedComponent(int key, IEnumerable collection, out Welririx.Core.Business.IComponent found)
+		{
+			found = null;
+			foreach (Welririx.Core.Business.IComponent item in collection)
+			{
+				if (Convert.ToString(item.PrimaryKey) == key.ToString())
+				{
+					found = item;
+					return Result.Success;
+				}
+			}
+			return Result.NoDataFound;
+		}
+
+		/// <summary>Empties the rows the applet put in.</summary>
+		public void ClearData()
+		{
+			m_Rows.Clear();
+			Data = null;
+			HasOwnRows = true;
+		}
+
+		/// <summary>Adds an empty row the applet fills with SetCellData; answers its key.</summary>
+		public string AddRow()
+		{
+			HasOwnRows = true;
+			GridRow row = new GridRow { Key = m_Rows.Count.ToString() };
+			foreach (GridColumn column in Columns)
+			{
+				row.Cells.Add(new GridCell { Column = column });
+			}
+			m_Rows.Add(row);
+			return (string)row.Key;
+		}
+
+		public void SetCellData(string rowKey, string columnId, object value)
+		{
+			SetCellValue(rowKey, Columns[columnId], value);
+		}
+
+		/// <summary>Sets a cell that offers a choice of values.</summary>
+		public void SetCellValueList(string rowKey, string columnId, System.Collections.Specialized.ListDictionary options, string value)
+		{
+			CellOptions[rowKey + "|" + columnId] = options;
+			SetCellData(rowKey, columnId, value);
 		}
 
 		/// <summary>Forgets the edits of the last post.</summary>

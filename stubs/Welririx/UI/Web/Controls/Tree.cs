@@ -27,6 +27,13 @@ namespace Welririx.UI.Web.Controls
 	}
 
 	/// <summary>
+	/// Context menu entries.
+	/// </summary>
+	public class MenuCommandCollection : List<MenuCommand>
+	{
+	}
+
+	/// <summary>
 	/// A node of a tree.
 	/// </summary>
 	public class TreeNodeWeb
@@ -35,7 +42,7 @@ namespace Welririx.UI.Web.Controls
 		{
 			NodeId = nodeId;
 			Text = text;
-			ContextMenu = new List<MenuCommand>();
+			ContextMenu = new MenuCommandCollection();
 			Children = new List<TreeNodeWeb>();
 		}
 
@@ -43,7 +50,8 @@ namespace Welririx.UI.Web.Controls
 		public string Text { get; set; }
 		public string IconUrl { get; set; }
 		public bool IsInitiallyExpanded { get; set; }
-		public List<MenuCommand> ContextMenu { get; private set; }
+		public MenuCommandCollection ContextMenu { get; private set; }
+		public bool IsSortedByText { get; set; }
 
 		/// <summary>The children the applet has sent.</summary>
 		public List<TreeNodeWeb> Children { get; private set; }
@@ -58,7 +66,15 @@ namespace Welririx.UI.Web.Controls
 	/// </summary>
 	public class TreeSelectionState
 	{
+		public TreeSelectionState()
+		{
+			SelectedNodeIds = new List<string>();
+		}
+
 		public string ActionNodeId { get; set; }
+
+		/// <summary>The nodes selected (the stand-in selects the node acted on).</summary>
+		public List<string> SelectedNodeIds { get; private set; }
 	}
 	#endregion
 
@@ -151,6 +167,10 @@ namespace Welririx.UI.Web.Controls
 		public CmdAddTreeNode(string treeId, string parentId, TreeNodeWeb node, bool expandParent) : base(treeId, parentId)
 		{
 			m_Node = node;
+		}
+
+		public CmdAddTreeNode(string treeId, string parentId, TreeNodeWeb node) : this(treeId, parentId, node, true)
+		{
 		}
 
 		protected override void Apply(List<TreeNodeWeb> roots)

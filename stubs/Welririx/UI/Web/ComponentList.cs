@@ -10,21 +10,16 @@ using Welririx.Core.Business;
 
 namespace Welririx.UI.Web
 {
-	/// <summary>
-	/// The method a child applet or a message box answers to.
-	/// </summary>
-	public delegate Result EventDelegate(params object[] values);
-
-	#region CompList
+	#region ComponentList
 	/// <summary>
 	/// The components of an applet, by id; views bind to them ("Id.Property.Path").
 	/// </summary>
-	public class CompList
+	public class ComponentList
 	{
 		private readonly Dictionary<string, IComponent> m_Components = new Dictionary<string, IComponent>();
 		private readonly UserContext m_User;
 
-		public CompList(UserContext user)
+		public ComponentList(UserContext user)
 		{
 			m_User = user;
 		}
@@ -48,6 +43,17 @@ namespace Welririx.UI.Web
 			return id != null && m_Components.TryGetValue(id, out component) ? component : null;
 		}
 
+		public Result RemoveByID(string id)
+		{
+			m_Components.Remove(id);
+			return Result.Success;
+		}
+
+		public Result Remove(IComponent component, string id)
+		{
+			return RemoveByID(id);
+		}
+
 		public Result Clear()
 		{
 			m_Components.Clear();
@@ -55,7 +61,18 @@ namespace Welririx.UI.Web
 		}
 	}
 	#endregion
+}
 
+namespace Welririx.UI.Web.Events
+{
+	/// <summary>
+	/// The method a child applet or a message box answers to.
+	/// </summary>
+	public delegate Welririx.Core.Result EventDelegate(params object[] values);
+}
+
+namespace Welririx.UI.Web
+{
 	#region VContext
 	/// <summary>
 	/// The visual context of an applet.
@@ -82,6 +99,35 @@ namespace Welririx.UI.Web
 
 		/// <summary>The view being served.</summary>
 		public Welririx.UI.Web.Controls.Page Page { get; set; }
+
+		/// <summary>Data the host hands along with an event.</summary>
+		public object Data { get; set; }
+	}
+
+	/// <summary>
+	/// The context an event procedure of another applet runs in.
+	/// </summary>
+	public class VisualContext
+	{
+		public VisualContext(string sourceId, Welririx.UI.Web.Controls.Page page, Hashtable eventArgs, object control, string appletMoniker, object data, object options)
+		{
+			SourceID = sourceId;
+			Page = page;
+			AppletMoniker = appletMoniker;
+			Data = data;
+		}
+
+		public string SourceID { get; private set; }
+		public Welririx.UI.Web.Controls.Page Page { get; private set; }
+		public string AppletMoniker { get; private set; }
+		public object Data { get; private set; }
+	}
+
+	/// <summary>How a page validates its controls.</summary>
+	public enum PageValidationMode
+	{
+		Page,
+		Detail
 	}
 	#endregion
 }

@@ -1,0 +1,12 @@
+using System;
+using Welririx.UI.Web.Controls;
+
+namespace Welririx.CDR.Project
+{
+	/// <summary>
+	/// Code-behind of the initial deposit fee type page; the process manager finds its controls by id in the markup.
+	/// </summary>
+	public class ProjFeeInitialDeposit : Welririx.UI.Web.Controls.Page
+	{
+	}
+}
