@@ -5,6 +5,7 @@
 <h1>Project</h1>
 <h2>Menu</h2>
 <ul>
+	<li><a href="Applet.aspx?open=Welririx.CDR.Project.ProjProcessManagerApplet">Project Process Manager</a></li>
 	<li><a href="Applet.aspx?open=Welririx.CDR.Project.ProjStatusCodeApplet">Project Status Codes</a></li>
 </ul>
 <h2>Views</h2>

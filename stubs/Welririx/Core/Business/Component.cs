@@ -258,7 +258,7 @@ namespace Welririx.Core.Business
 				object value = Stored(field);
 				if (value != DBNull.Value && !IsDefault(value))
 				{
-					where.Add(new IDOperativeByCommonID("", field.Property.Name, ComparisonOperator.Equal, value));
+					where.Add(new IDOperativeByCommonID("", field.Name, ComparisonOperator.Equal, value));
 				}
 			}
 			return LoadWhere(where);
@@ -283,7 +283,7 @@ namespace Welririx.Core.Business
 			DBOperativeCollection where = new DBOperativeCollection();
 			foreach (FieldMap field in Meta.Id)
 			{
-				where.Add(new IDOperativeByCommonID("", field.Property.Name, ComparisonOperator.Equal, Stored(field)));
+				where.Add(new IDOperativeByCommonID("", field.Name, ComparisonOperator.Equal, Stored(field)));
 			}
 			return LoadWhere(where);
 		}
@@ -357,7 +357,7 @@ namespace Welririx.Core.Business
 			DBOperativeCollection where = new DBOperativeCollection();
 			foreach (FieldMap field in Meta.Id)
 			{
-				where.Add(new IDOperativeByCommonID("", field.Property.Name, ComparisonOperator.Equal, Stored(field)));
+				where.Add(new IDOperativeByCommonID("", field.Name, ComparisonOperator.Equal, Stored(field)));
 			}
 			List<DataRow> rows = DataStore.Select(Meta, where);
 			return rows.Count > 0 ? rows[0] : null;

@@ -61,6 +61,9 @@ namespace Welririx.Core.Business
 	public class FieldMap
 	{
 		public PropertyInfo Property { get; set; }
+
+		/// <summary>The property's name (for an explicit interface implementation, its last part).</summary>
+		public string Name { get; set; }
 		public string Column { get; set; }
 
 		/// <summary>The component class a reference points at; null for a simple value.</summary>
@@ -155,14 +158,14 @@ namespace Welririx.Core.Business
 			foreach (PropertyInfo property in Type.GetProperties(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance))
 			{
 				string name = Name(property);
-				if (name == null || property.DeclaringType == typeof(Component) || property.GetIndexParameters().Length > 0
+				if (name == null || property.DeclaringType.IsAssignableFrom(typeof(Component)) || property.GetIndexParameters().Length > 0
 					|| property.GetCustomAttributes(typeof(NotStoredAttribute), true).Length > 0 || m_Fields.ContainsKey(name))
 				{
 					continue;
 				}
-				FieldMap field = new FieldMap { Property = property };
+				FieldMap field = new FieldMap { Property = property, Name = name };
 				object[] column = property.GetCustomAttributes(typeof(ColumnAttribute), true);
-				field.Column = column.Length > 0 ? ((ColumnAttribute)column[0]).Name : property.Name;
+				field.Column = column.Length > 0 ? ((ColumnAttribute)column[0]).Name : name;
 				object[] children = property.GetCustomAttributes(typeof(ChildrenAttribute), true);
 				if (children.Length > 0)
 				{

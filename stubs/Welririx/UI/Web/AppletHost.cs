@@ -264,6 +264,10 @@ namespace Welririx.UI.Web
 							treeActions.Add(new KeyValuePair<Tree, string>(tree, action));
 						}
 						context.ControlValues[tree.ClientID] = selection;
+						if (!applet.Trees.ContainsKey(tree.ID))
+						{
+							applet.Trees[tree.ID] = new List<TreeNodeWeb>(tree.RootNodes);
+						}
 					}
 					else if (grid != null)
 					{

@@ -38,6 +38,11 @@ namespace Welririx.UI.Web.Controls
 	/// </summary>
 	public class TreeNodeWeb
 	{
+		/// <summary>A node declared in markup (NodeId, Text, Menu).</summary>
+		public TreeNodeWeb() : this(null, null)
+		{
+		}
+
 		public TreeNodeWeb(string nodeId, string text)
 		{
 			NodeId = nodeId;
@@ -52,6 +57,20 @@ namespace Welririx.UI.Web.Controls
 		public bool IsInitiallyExpanded { get; set; }
 		public MenuCommandCollection ContextMenu { get; private set; }
 		public bool IsSortedByText { get; set; }
+
+		/// <summary>The context menu as markup writes it: "Text:Method|Text:Method".</summary>
+		public string Menu
+		{
+			get { return string.Join("|", ContextMenu.ConvertAll(c => c.Text + ":" + c.Method).ToArray()); }
+			set
+			{
+				ContextMenu.Clear();
+				foreach (string entry in value.Split('|'))
+				{
+					ContextMenu.Add(new MenuCommand(entry.Split(':')[0], entry.Split(':')[1]));
+				}
+			}
+		}
 
 		/// <summary>The children the applet has sent.</summary>
 		public List<TreeNodeWeb> Children { get; private set; }
@@ -276,10 +295,21 @@ namespace Welririx.UI.Web.Controls
 	#region Tree
 	/// <summary>
 	/// A tree. OnExpand names the applet method that loads a node's children, OnSelect the one a
-	/// click on a node calls; both read the node from the tree's TreeSelectionState.
+	/// click on a node calls; both read the node from the tree's TreeSelectionState. The root
+	/// nodes may be declared in markup (&lt;RootNodes&gt;&lt;wx:TreeNodeWeb .../&gt;&lt;/RootNodes&gt;).
 	/// </summary>
+	[ParseChildren(true), PersistChildren(false)]
 	public class Tree : System.Web.UI.WebControls.Panel
 	{
+		private readonly List<TreeNodeWeb> m_RootNodes = new List<TreeNodeWeb>();
+
+		/// <summary>The root nodes the view declares; the tree starts with them.</summary>
+		[PersistenceMode(PersistenceMode.InnerProperty)]
+		public List<TreeNodeWeb> RootNodes
+		{
+			get { return m_RootNodes; }
+		}
+
 		public string OnExpand { get; set; }
 		public string OnSelect { get; set; }
 
