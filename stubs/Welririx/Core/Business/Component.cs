@@ -228,7 +228,7 @@ namespace Welririx.Core.Business
 				object value = Stored(field);
 				if (value != DBNull.Value && !IsDefault(value))
 				{
-					where.Add(new IDOperativeByCommonID("", field.Property.Name, ComparisonOperator.Equal, value));
+					where.Add(new IDOperativeByCommonID("", ComponentMetadata.Name(field.Property), ComparisonOperator.Equal, value));
 				}
 			}
 			return LoadWhere(where);
@@ -247,7 +247,7 @@ namespace Welririx.Core.Business
 			DBOperativeCollection where = new DBOperativeCollection();
 			foreach (FieldMap field in Meta.Id)
 			{
-				where.Add(new IDOperativeByCommonID("", field.Property.Name, ComparisonOperator.Equal, Stored(field)));
+				where.Add(new IDOperativeByCommonID("", ComponentMetadata.Name(field.Property), ComparisonOperator.Equal, Stored(field)));
 			}
 			return LoadWhere(where);
 		}
@@ -311,7 +311,7 @@ namespace Welririx.Core.Business
 			DBOperativeCollection where = new DBOperativeCollection();
 			foreach (FieldMap field in Meta.Id)
 			{
-				where.Add(new IDOperativeByCommonID("", field.Property.Name, ComparisonOperator.Equal, Stored(field)));
+				where.Add(new IDOperativeByCommonID("", ComponentMetadata.Name(field.Property), ComparisonOperator.Equal, Stored(field)));
 			}
 			List<DataRow> rows = DataStore.Select(Meta, where);
 			return rows.Count > 0 ? rows[0] : null;

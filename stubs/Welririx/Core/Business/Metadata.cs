@@ -167,7 +167,7 @@ namespace Welririx.Core.Business
 				}
 				FieldMap field = new FieldMap { Property = property };
 				object[] column = property.GetCustomAttributes(typeof(ColumnAttribute), true);
-				field.Column = column.Length > 0 ? ((ColumnAttribute)column[0]).Name : property.Name;
+				field.Column = column.Length > 0 ? ((ColumnAttribute)column[0]).Name : name;
 				object[] children = property.GetCustomAttributes(typeof(ChildrenAttribute), true);
 				if (children.Length > 0)
 				{

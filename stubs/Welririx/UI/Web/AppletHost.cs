@@ -143,7 +143,8 @@ namespace Welririx.UI.Web
 						try
 						{
 							values[i] = target == typeof(object) ? Guess((string)args[i]) : Converter.ChangeType(args[i], target);
-							cost += 10;
+							// A string that names a member of an enum parameter fits it better than a string parameter.
+							cost += target.IsEnum && Enum.IsDefined(target, args[i]) ? -2 : 10;
 						}
 						catch (Exception)
 						{
@@ -255,7 +256,9 @@ namespace Welririx.UI.Web
 					if (tree != null)
 					{
 						string action = post ? request.Form[tree.UniqueID + "$act"] : null;
-						TreeSelectionState selection = new TreeSelectionState();
+						// The node acted on last stays selected until another is (a question's answer reads it).
+						TreeSelectionState selection = applet.GetStateValue("__Tree." + tree.ClientID) as TreeSelectionState ?? new TreeSelectionState();
+						applet.SaveStateValue("__Tree." + tree.ClientID, selection);
 						if (action != null)
 						{
 							selection.ActionNodeId = action.Split('|')[1];
@@ -345,6 +348,15 @@ namespace Welririx.UI.Web
 
 		private static void RunGridAction(VisualApplet applet, Grid grid, string action)
 		{
+			if (action.StartsWith("lookup|"))
+			{
+				// A column's lookup: the new row's cell is the source the applet's popup answers into.
+				GridColumn column = grid.Columns.Find(c => c.ID == action.Substring(7));
+				applet.VContext.SourceID = grid.UniqueID + "$new$" + column.ID;
+				applet.VContext.ControlValues[applet.VContext.SourceID] = HttpContext.Current.Request.Form[applet.VContext.SourceID];
+				Report(applet, Invoke(applet, column.OnLookup, new object[0]));
+				return;
+			}
 			string handler = action == "add" ? grid.OnRowAdd : action == "change" ? grid.OnRowChange : action == "delete" ? grid.OnRowDelete : grid.OnRowSelected;
 			if (!string.IsNullOrEmpty(handler))
 			{
@@ -438,6 +450,14 @@ namespace Welririx.UI.Web
 				}
 				if (grid != null)
 				{
+					applet.GridStates[grid.ClientID] = grid.State;
+					foreach (GridColumn column in grid.Columns)
+					{
+						if (applet.ControlSets.TryGetValue(grid.UniqueID + "$new$" + column.ID, out value))
+						{
+							grid.NewValues[column.ID] = value;
+						}
+					}
 					FillGrid(applet, grid);
 				}
 				if (control is Tree)
@@ -497,6 +517,8 @@ namespace Welririx.UI.Web
 					}));
 				}
 			}
+			state.Rows.AddRange(state.AcceptedRows.FindAll(a => !state.Rows.Exists(r => Grid.FormatCell(r.Key) == Grid.FormatCell(a.Key))));
+			state.AcceptedRows.Clear();
 		}
 		#endregion
 
@@ -506,7 +528,7 @@ namespace Welririx.UI.Web
 		{
 			int dot = bind.IndexOf('.');
 			object component = applet.CompList.GetByID(dot < 0 ? bind : bind.Substring(0, dot));
-			value = null;
+			value = component;
 			return component != null && (dot < 0 || TryGetValue(component, bind.Substring(dot + 1), out value));
 		}
 

@@ -2,7 +2,8 @@
 // id) or the data an applet put into its GridState, one selection box a row; where the view
 // allows it, the cells are editable and buttons post an added row, the changed rows or the
 // selected rows to delete. Posted fields: NAME$sel (selected keys), NAME$act (add, change,
-// delete, select), NAME$new$COLUMN and NAME$rINDEX$COLUMN (cell values).
+// delete, select, or lookup|COLUMN for a column's lookup button), NAME$new$COLUMN and
+// NAME$rINDEX$COLUMN (cell values).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -19,6 +20,8 @@ namespace Welririx.UI.Web.Controls
 	/// </summary>
 	public class GridColumn : GridState.GridColumn
 	{
+		/// <summary>Applet method a lookup button beside the column's new-row cell calls (act = lookup|column).</summary>
+		public string OnLookup { get; set; }
 	}
 	#endregion
 
@@ -31,6 +34,7 @@ namespace Welririx.UI.Web.Controls
 	{
 		#region Fields
 		private readonly List<GridColumn> m_Columns = new List<GridColumn>();
+		private readonly Dictionary<string, object> m_NewValues = new Dictionary<string, object>();
 		private GridState m_State;
 		#endregion
 
@@ -47,6 +51,12 @@ namespace Welririx.UI.Web.Controls
 
 		/// <summary>The CompList id of the collection the grid shows.</summary>
 		public string Bind { get; set; }
+
+		/// <summary>Values the applet set into the new row's cells (by column id) for this render.</summary>
+		public Dictionary<string, object> NewValues
+		{
+			get { return m_NewValues; }
+		}
 
 		/// <summary>The id of the column that holds a row's key; the first column when empty.</summary>
 		public string KeyColumn { get; set; }
@@ -225,7 +235,13 @@ namespace Welririx.UI.Web.Controls
 				{
 					if (!column.Hidden)
 					{
-						writer.Write("<td><input name=\"" + UniqueID + "$new$" + column.ID + "\"/></td>");
+						object value;
+						writer.Write("<td><input name=\"" + UniqueID + "$new$" + column.ID + "\" value=\"" + HttpUtility.HtmlAttributeEncode(m_NewValues.TryGetValue(column.ID, out value) ? FormatCell(value) : "") + "\"/>");
+						if (!string.IsNullOrEmpty(column.OnLookup))
+						{
+							writer.Write("<button type=\"submit\" name=\"" + UniqueID + "$act\" value=\"lookup|" + column.ID + "\">...</button>");
+						}
+						writer.Write("</td>");
 					}
 				}
 				writer.Write("</tr>");

@@ -76,6 +76,7 @@ namespace Welririx.UI.Web.Controls
 			UpdatedRows = new List<GridRow>();
 			SelectedRows = new List<GridRow>();
 			DeletedKeys = new ArrayList();
+			AcceptedRows = new List<GridRow>();
 		}
 
 		#region Properties
@@ -92,6 +93,9 @@ namespace Welririx.UI.Web.Controls
 		public List<GridRow> UpdatedRows { get; private set; }
 		public List<GridRow> SelectedRows { get; private set; }
 		public ArrayList DeletedKeys { get; private set; }
+
+		/// <summary>Added rows the applet accepted; the next render shows them even where its data lacks them.</summary>
+		public List<GridRow> AcceptedRows { get; private set; }
 
 		/// <summary>The key of the first selected row; null when none is selected.</summary>
 		public object SelectedKey
@@ -119,6 +123,7 @@ namespace Welririx.UI.Web.Controls
 		/// <summary>Takes the posted edits as the grid's rows; the next render shows them.</summary>
 		public Result AcceptEdits()
 		{
+			AcceptedRows.AddRange(AddedRows);
 			ClearEdits();
 			return Result.Success;
 		}
