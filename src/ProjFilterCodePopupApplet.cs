@@ -1026,24 +1026,32 @@ namespace Welririx.CDR.Project
 				IWorkType newCode = (IWorkType) this.NewComponent("Welririx.CDR.Project.WorkType", this.CurrentUser.UserInfo);
 				if (this.ValidateWorkType(newCode))
 					result = newCode.Add();
+				else
+					result = new Result(1, ResultSeverity.Error, "");
 			}
 			else if (this.FilterCodeGroupType == CDRFilterCodeGroupType.OccupancyType || this.FilterCodeGroupType == CDRFilterCodeGroupType.OccupantLoadType)
 			{
 				IOccupancyType newCode = (IOccupancyType) this.NewComponent("Welririx.CDR.Project.OccupancyType", this.CurrentUser.UserInfo);
 				if (this.ValidateOccupancyType(newCode))
 					result = newCode.Add();
+				else
+					result = new Result(1, ResultSeverity.Error, "");
 			}
 			else if (this.FilterCodeGroupType == CDRFilterCodeGroupType.ReviewResult)
 			{
 				IReviewResult newCode = (IReviewResult) this.NewComponent("Welririx.CDR.Project.ReviewResult", this.CurrentUser.UserInfo);
 				if (this.ValidateReviewResult(newCode))
 					result = newCode.Add();
+				else
+					result = new Result(1, ResultSeverity.Error, "");
 			}
 			else if (this.FilterCodeGroupType == CDRFilterCodeGroupType.InspectionResult)
 			{
 				IInspectionResult newCode = (IInspectionResult) this.NewComponent("Welririx.CDR.Project.InspectionResult", this.CurrentUser.UserInfo);
 				if (this.ValidateInspectionResult(newCode))
 					result = newCode.Add();
+				else
+					result = new Result(1, ResultSeverity.Error, "");
 			}
 
 			if (result.IsSuccess)
@@ -1178,8 +1186,8 @@ namespace Welririx.CDR.Project
 		/// <summary>
 		/// Copies the first added row, or else the first updated row, into oCode. A new row needs a
 		/// non-empty code. An updated row must match an existing code. If there is no grid, the
-		/// result is false. Both date cells go through DateTime.Parse, so an empty or unreadable
-		/// date throws instead of returning false.
+		/// result is false. Both date cells go through ParseDate, so an empty date is left unset and
+		/// an unreadable date throws instead of returning false.
 		/// </summary>
 		private bool ValidateWorkType(IWorkType oCode)
 		{
@@ -1213,8 +1221,8 @@ namespace Welririx.CDR.Project
 					{
 						oCode.Code = code;
 						oCode.Description = description;
-						oCode.EffectiveDate = DateTime.Parse(effectiveDate);
-						oCode.ExpireDate = DateTime.Parse(expireDate);
+						oCode.EffectiveDate = ParseDate(effectiveDate);
+						oCode.ExpireDate = ParseDate(expireDate);
 					}
 				}
 				else if (grid.UpdatedRows.Count > 0)
@@ -1233,8 +1241,8 @@ namespace Welririx.CDR.Project
 
 						oCode.Code = code;
 						oCode.Description = description;
-						oCode.EffectiveDate = DateTime.Parse(effectiveDate);
-						oCode.ExpireDate = DateTime.Parse(expireDate);
+						oCode.EffectiveDate = ParseDate(effectiveDate);
+						oCode.ExpireDate = ParseDate(expireDate);
 					}
 					else
 					{
@@ -1283,8 +1291,8 @@ namespace Welririx.CDR.Project
 					{
 						oCode.Code = code;
 						oCode.Description = description;
-						oCode.EffectiveDate = DateTime.Parse(effectiveDate);
-						oCode.ExpireDate = DateTime.Parse(expireDate);
+						oCode.EffectiveDate = ParseDate(effectiveDate);
+						oCode.ExpireDate = ParseDate(expireDate);
 					}
 				}
 				else if (grid.UpdatedRows.Count > 0)
@@ -1301,8 +1309,8 @@ namespace Welririx.CDR.Project
 
 						oCode.Code = code;
 						oCode.Description = description;
-						oCode.EffectiveDate = DateTime.Parse(effectiveDate);
-						oCode.ExpireDate = DateTime.Parse(expireDate);
+						oCode.EffectiveDate = ParseDate(effectiveDate);
+						oCode.ExpireDate = ParseDate(expireDate);
 					}
 					else
 					{
@@ -1351,8 +1359,8 @@ namespace Welririx.CDR.Project
 					{
 						oCode.Code = code;
 						oCode.Description = description;
-						oCode.EffectiveDate = DateTime.Parse(effectiveDate);
-						oCode.ExpireDate = DateTime.Parse(expireDate);
+						oCode.EffectiveDate = ParseDate(effectiveDate);
+						oCode.ExpireDate = ParseDate(expireDate);
 					}
 				}
 				else if (grid.UpdatedRows.Count > 0)
@@ -1369,8 +1377,8 @@ namespace Welririx.CDR.Project
 
 						oCode.Code = code;
 						oCode.Description = description;
-						oCode.EffectiveDate = DateTime.Parse(effectiveDate);
-						oCode.ExpireDate = DateTime.Parse(expireDate);
+						oCode.EffectiveDate = ParseDate(effectiveDate);
+						oCode.ExpireDate = ParseDate(expireDate);
 					}
 					else
 					{
@@ -1419,8 +1427,8 @@ namespace Welririx.CDR.Project
 					{
 						oCode.Code = code;
 						oCode.Description = description;
-						oCode.EffectiveDate = DateTime.Parse(effectiveDate);
-						oCode.ExpireDate = DateTime.Parse(expireDate);
+						oCode.EffectiveDate = ParseDate(effectiveDate);
+						oCode.ExpireDate = ParseDate(expireDate);
 					}
 				}
 				else if (grid.UpdatedRows.Count > 0)
@@ -1437,8 +1445,8 @@ namespace Welririx.CDR.Project
 
 						oCode.Code = code;
 						oCode.Description = description;
-						oCode.EffectiveDate = DateTime.Parse(effectiveDate);
-						oCode.ExpireDate = DateTime.Parse(expireDate);
+						oCode.EffectiveDate = ParseDate(effectiveDate);
+						oCode.ExpireDate = ParseDate(expireDate);
 					}
 					else
 					{
@@ -1452,6 +1460,14 @@ namespace Welririx.CDR.Project
 				bValid = false;
 			}
 			return bValid;
+		}
+
+		/// <summary>
+		/// Reads a date cell; an empty cell gives DateTime.MinValue, which stores as no date.
+		/// </summary>
+		private static DateTime ParseDate(string text)
+		{
+			return text.Trim() == "" ? DateTime.MinValue : DateTime.Parse(text);
 		}
 
 		#endregion Validation

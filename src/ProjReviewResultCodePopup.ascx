@@ -1,0 +1,18 @@
+<%@ Control Language="C#" %>
+<wx:SearchGridLayout id="SearchGridLayout1" runat="server" Application="CDR.Project">
+	<label>Code <wx:EditBox id="ebCode" runat="server" Bind="ReviewResult.Code" /></label>
+	<label>Description <wx:EditBox id="ebDescription" runat="server" Bind="ReviewResult.Description" /></label>
+	<wx:Button id="bSearch" runat="server" Text="Search" CallMethod="OnSearch" />
+	<wx:Grid id="gdSearch" runat="server" KeyColumn="gcKey" OnDoubleClick="OnSelect">
+		<Columns>
+			<wx:GridColumn ID="gcKey" Bind="ReviewResult.Code" Hidden="true" />
+			<wx:GridColumn ID="gcCode" Bind="ReviewResult.Code" HeaderText="Code" />
+			<wx:GridColumn ID="gcDescription" Bind="ReviewResult.Description" HeaderText="Description" />
+		</Columns>
+	</wx:Grid>
+	<wx:NavigationBar id="nbSearch" runat="server">
+		<Items>
+			<wx:NavigationItem ID="Select" Text="Select" Method="OnSelect" />
+		</Items>
+	</wx:NavigationBar>
+</wx:SearchGridLayout>
