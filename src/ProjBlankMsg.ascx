@@ -1,2 +1,2 @@
 <%@ Control Language="C#" %>
-<p>There is nothing to maintain for this item.</p>
+<p>This group shows all codes: it has no list of its own.</p>

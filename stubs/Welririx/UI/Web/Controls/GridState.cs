@@ -97,6 +97,7 @@ namespace Welririx.UI.Web.Controls
 			UpdatedRows = new List<GridRow>();
 			SelectedRows = new List<GridRow>();
 			DeletedKeys = new ArrayList();
+			AcceptedRows = new List<GridRow>();
 		}
 
 		#region Properties
@@ -134,6 +135,9 @@ namespace Welririx.UI.Web.Controls
 		public List<GridRow> SelectedRows { get; private set; }
 		public ArrayList DeletedKeys { get; private set; }
 
+		/// <summary>Added rows the applet accepted; the next render shows them even where its data lacks them.</summary>
+		public List<GridRow> AcceptedRows { get; private set; }
+
 		/// <summary>The key of the first selected row; null when none is selected.</summary>
 		public object SelectedKey
 		{
@@ -160,6 +164,7 @@ namespace Welririx.UI.Web.Controls
 		/// <summary>Takes the posted edits as the grid's rows; the next render shows them.</summary>
 		public Result AcceptEdits()
 		{
+			AcceptedRows.AddRange(AddedRows);
 			ClearEdits();
 			return Result.Success;
 		}
