@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Welririx.Core;
 using Welririx.Core.AccessControl;
 using Welririx.Core.Business;
@@ -93,14 +94,32 @@ namespace Welririx.CDR.Project
 		#endregion
 
 		#region Methods
+		/// <summary>Why the type may not be deleted: the status checks, fees, code violation groups or detail types that still refer to it; empty when none does.</summary>
 		public string CheckCollectionConstraints()
 		{
-			return "";
+			return ActivityTypeRules.InUse("Inspection type " + Code, "InspectionType", InspectionTypeKey,
+				ActivityTypeRules.Use("status checks", new ProcessStateInspectionStatusCheckCollection()),
+				ActivityTypeRules.Use("fee types", new FeeInspectionTypeLinkCollection()),
+				ActivityTypeRules.Use("code violation groups", new InspectionTypeCodeViolationGroupCollection()),
+				ActivityTypeRules.Use("inspection detail types", new InspectionDetailTypeCollection()));
 		}
 
+		/// <summary>Loads the type its code names within its application type; NoDataFound when there is none in effect.</summary>
 		public Result ValidateInspectionType()
 		{
-			return Result.Success;
+			return ActivityTypeRules.Validate(this);
+		}
+
+		/// <summary>Adds the type (a blank milestone or formula as the blank row); refused when its add-on milestone code names no milestone of its application type.</summary>
+		public override Result Add()
+		{
+			return ActivityTypeRules.Save(base.Add, AddOnProcessState, ApplicationType, AddOnConditionFormula, MaximumInspectionFormula, AssignmentGroupFormula, ScheduleConditionFormula);
+		}
+
+		/// <summary>Updates the type; refused as Add is.</summary>
+		public override Result Update()
+		{
+			return ActivityTypeRules.Save(base.Update, AddOnProcessState, ApplicationType, AddOnConditionFormula, MaximumInspectionFormula, AssignmentGroupFormula, ScheduleConditionFormula);
 		}
 		#endregion
 	}
@@ -184,14 +203,32 @@ namespace Welririx.CDR.Project
 		#endregion
 
 		#region Methods
+		/// <summary>Why the type may not be deleted: the status checks, fees, code violation groups or detail types that still refer to it; empty when none does.</summary>
 		public string CheckCollectionConstraints()
 		{
-			return "";
+			return ActivityTypeRules.InUse("Review type " + Code, "ReviewType", ReviewTypeKey,
+				ActivityTypeRules.Use("status checks", new ProcessStateReviewStatusCheckCollection()),
+				ActivityTypeRules.Use("fee types", new FeeReviewTypeLinkCollection()),
+				ActivityTypeRules.Use("code violation groups", new ReviewTypeCodeViolationGroupCollection()),
+				ActivityTypeRules.Use("review detail types", new ReviewDetailTypeCollection()));
 		}
 
+		/// <summary>Loads the type its code names within its application type; NoDataFound when there is none in effect.</summary>
 		public Result ValidateReviewType()
 		{
-			return Result.Success;
+			return ActivityTypeRules.Validate(this);
+		}
+
+		/// <summary>Adds the type (a blank milestone or formula as the blank row); refused when its add-on milestone code names no milestone of its application type.</summary>
+		public override Result Add()
+		{
+			return ActivityTypeRules.Save(base.Add, AddOnProcessState, ApplicationType, AddOnConditionFormula, AssignmentGroupFormula);
+		}
+
+		/// <summary>Updates the type; refused as Add is.</summary>
+		public override Result Update()
+		{
+			return ActivityTypeRules.Save(base.Update, AddOnProcessState, ApplicationType, AddOnConditionFormula, AssignmentGroupFormula);
 		}
 		#endregion
 	}
@@ -266,9 +303,22 @@ namespace Welririx.CDR.Project
 		/// <summary>The event whose handlers are maximum inspection formulas.</summary>
 		public const string Event_MaximumInspection = "MaximumInspection";
 
+		/// <summary>Loads the type its code names within its application type; NoDataFound when there is none in effect.</summary>
 		public Result ValidateConditionType()
 		{
-			return Result.Success;
+			return ActivityTypeRules.Validate(this);
+		}
+
+		/// <summary>Adds the type (a blank milestone or formula as the blank row); refused when its add-on milestone code names no milestone of its application type.</summary>
+		public override Result Add()
+		{
+			return ActivityTypeRules.Save(base.Add, AddOnProcessState, ApplicationType, AddOnConditionFormula);
+		}
+
+		/// <summary>Updates the type; refused as Add is.</summary>
+		public override Result Update()
+		{
+			return ActivityTypeRules.Save(base.Update, AddOnProcessState, ApplicationType, AddOnConditionFormula);
 		}
 		#endregion
 	}
@@ -366,6 +416,66 @@ namespace Welririx.CDR.Project
 	public class ConditionCollection : ComponentCollection<Condition>, IConditionCollection
 	{
 		public int ConditionType { get; set; }
+	}
+	#endregion
+
+	#region ActivityTypeRules
+	/// <summary>
+	/// The rules inspection, review and condition types share.
+	/// </summary>
+	internal static class ActivityTypeRules
+	{
+		/// <summary>Saves a type (save is its base Add or Update): refused when its add-on milestone code names no
+		/// milestone of its application type; a blank milestone or formula is stored as the blank row (key 1).</summary>
+		public static Result Save(Func<Result> save, IApplicationProcessState milestone, IApplicationType applicationType, params IEventHandler[] formulas)
+		{
+			string code = (milestone.Code ?? "").Trim();
+			if (code.Length > 0 && !milestone.IsLoaded)
+			{
+				return new Result(1, ResultSeverity.Error, "Milestone " + code + " is not a milestone of application type " + applicationType.ApplicationType + ".");
+			}
+			if (milestone.ProcessStateKey <= 0)
+			{
+				milestone.ProcessStateKey = Lookup.PROCESSSTATE_Blank_Key;
+			}
+			foreach (IEventHandler formula in formulas)
+			{
+				if (formula.HandlerKey <= 0)
+				{
+					formula.HandlerKey = Lookup.RULE_Blank_Key;
+				}
+			}
+			return save();
+		}
+
+		/// <summary>Loads a type by its code within its application type; NoDataFound when there is none or it is not in effect.</summary>
+		public static Result Validate(IComponent type)
+		{
+			Result result = type.LoadByID();
+			return result.IsSuccess && !result.IsNoDataFound && !type.IsEffective ? Result.NoDataFound : result;
+		}
+
+		/// <summary>Records that may refer to a type, with what they are called in a refusal.</summary>
+		public static KeyValuePair<string, IComponentCollection> Use(string name, IComponentCollection records)
+		{
+			return new KeyValuePair<string, IComponentCollection>(name, records);
+		}
+
+		/// <summary>The refusal to delete a type (subject) that records still refer to by their property; empty when none does.</summary>
+		public static string InUse(string subject, string property, int key, params KeyValuePair<string, IComponentCollection>[] uses)
+		{
+			List<string> names = new List<string>();
+			foreach (KeyValuePair<string, IComponentCollection> use in uses)
+			{
+				DBOperativeCollection where = new DBOperativeCollection();
+				where.Add(new IDOperativeByCommonID("CDR.Project", property, ComparisonOperator.Equal, key));
+				if (use.Value.Load(where).IsSuccess && use.Value.Count > 0)
+				{
+					names.Add(use.Key);
+				}
+			}
+			return names.Count == 0 ? "" : subject + " is in use by " + string.Join(", ", names) + " and cannot be deleted.";
+		}
 	}
 	#endregion
 }

@@ -106,6 +106,13 @@ namespace Welririx.CDR.Project
 		{
 			return Result.Success;
 		}
+
+		/// <summary>Loads the milestone its code names within its application type (the grids name add-on milestones by
+		/// code); without a code, by the values that are set.</summary>
+		public override Result Load()
+		{
+			return string.IsNullOrEmpty(Code) || Code.Trim().Length == 0 ? base.Load() : LoadByID();
+		}
 		#endregion
 	}
 

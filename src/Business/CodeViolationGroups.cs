@@ -6,6 +6,58 @@ using Welririx.Core.Data;
 
 namespace Welririx.CDR.Project
 {
+	#region CodeViolationGroupLink
+	/// <summary>
+	/// A link of an inspection or review type to a code violation group, for a time. The applet
+	/// names the group by its code, so the link takes the group that code names whenever it is
+	/// found by its natural key or saved.
+	/// </summary>
+	public abstract class CodeViolationGroupLink : Component
+	{
+		#region Properties
+		public ICodeViolationGroup CodeViolationGroup
+		{
+			get { return Ref<ICodeViolationGroup>(); }
+			set { SetRef(value); }
+		}
+		public DateTime EffectiveDate { get; set; }
+		public DateTime ExpireDate { get; set; }
+		#endregion
+
+		#region Methods
+		/// <summary>Loads the link of the type to the group its code names.</summary>
+		public override Result LoadByID()
+		{
+			TakeGroupByCode();
+			return base.LoadByID();
+		}
+
+		public override Result Add()
+		{
+			TakeGroupByCode();
+			return base.Add();
+		}
+
+		public override Result Update()
+		{
+			TakeGroupByCode();
+			return base.Update();
+		}
+
+		/// <summary>Points the link at the group its code names (at none when the code names none).</summary>
+		private void TakeGroupByCode()
+		{
+			ICodeViolationGroup group = CodeViolationGroup;
+			if (!string.IsNullOrEmpty(group.Code))
+			{
+				group.CodeViolationGroupKey = 0;
+				group.LoadByID();
+			}
+		}
+		#endregion
+	}
+	#endregion
+
 	#region Interfaces
 	/// <summary>
 	/// A code violation group of an inspection type.
@@ -30,7 +82,7 @@ namespace Welririx.CDR.Project
 	/// A code violation group of an inspection type.
 	/// </summary>
 	[Table("PROJINSPTYPECVGROUP", Key = "InspectionTypeCodeViolationGroupKey", Id = "InspectionType,CodeViolationGroup")]
-	public class InspectionTypeCodeViolationGroup : Component, IInspectionTypeCodeViolationGroup
+	public class InspectionTypeCodeViolationGroup : CodeViolationGroupLink, IInspectionTypeCodeViolationGroup
 	{
 		#region Properties
 		public int InspectionTypeCodeViolationGroupKey { get; set; }
@@ -39,13 +91,6 @@ namespace Welririx.CDR.Project
 			get { return Ref<IInspectionType>(); }
 			set { SetRef(value); }
 		}
-		public ICodeViolationGroup CodeViolationGroup
-		{
-			get { return Ref<ICodeViolationGroup>(); }
-			set { SetRef(value); }
-		}
-		public DateTime EffectiveDate { get; set; }
-		public DateTime ExpireDate { get; set; }
 		#endregion
 	}
 
@@ -89,7 +134,7 @@ namespace Welririx.CDR.Project
 	/// A code violation group of a review type.
 	/// </summary>
 	[Table("PROJREVTYPECVGROUP", Key = "ReviewTypeCodeViolationGroupKey", Id = "ReviewType,CodeViolationGroup")]
-	public class ReviewTypeCodeViolationGroup : Component, IReviewTypeCodeViolationGroup
+	public class ReviewTypeCodeViolationGroup : CodeViolationGroupLink, IReviewTypeCodeViolationGroup
 	{
 		#region Properties
 		public int ReviewTypeCodeViolationGroupKey { get; set; }
@@ -98,13 +143,6 @@ namespace Welririx.CDR.Project
 			get { return Ref<IReviewType>(); }
 			set { SetRef(value); }
 		}
-		public ICodeViolationGroup CodeViolationGroup
-		{
-			get { return Ref<ICodeViolationGroup>(); }
-			set { SetRef(value); }
-		}
-		public DateTime EffectiveDate { get; set; }
-		public DateTime ExpireDate { get; set; }
 		#endregion
 	}
 

@@ -26,20 +26,10 @@ namespace Welririx.CDR
 
 	#region FeeType
 	/// <summary>
-	/// A library fee type of a product family; its natural key is its code within its family.
+	/// A library fee type of a product family (its class is the library's, CDRLibrary.FeeType).
 	/// </summary>
-	[Table("CDRFEETYPE", Key = "FeeTypeKey", Id = "FeeCode,CDRProductFamily")]
-	public class FeeType : Component, IFeeType
+	public class FeeType : CDRLibrary.FeeType
 	{
-		public int FeeTypeKey { get; set; }
-		public string FeeCode { get; set; }
-		public string FeeDescription { get; set; }
-		public CDRProductFamily CDRProductFamily { get; set; }
-		public ApplicationFeeType FeeClass { get; set; }
-
-		/// <summary>Whether the fee type loads itself when first used; the stand-in loads on request only.</summary>
-		[NotStored]
-		public bool AutoLoad { get; set; }
 	}
 	#endregion
 
@@ -76,9 +66,20 @@ namespace Welririx.CDR
 namespace Welririx.CDR.CDRLibrary
 {
 	/// <summary>
-	/// The library fee type as the module names it.
+	/// The library fee type as the module names it: a fee type of a product family; its natural key
+	/// is its code within its family.
 	/// </summary>
-	public class FeeType : Welririx.CDR.FeeType
+	[Table("CDRFEETYPE", Key = "FeeTypeKey", Id = "FeeCode,CDRProductFamily")]
+	public class FeeType : Component, IFeeType
 	{
+		public int FeeTypeKey { get; set; }
+		public string FeeCode { get; set; }
+		public string FeeDescription { get; set; }
+		public CDRProductFamily CDRProductFamily { get; set; }
+		public ApplicationFeeType FeeClass { get; set; }
+
+		/// <summary>Whether the fee type loads itself when first used; the stand-in loads on request only.</summary>
+		[NotStored]
+		public bool AutoLoad { get; set; }
 	}
 }

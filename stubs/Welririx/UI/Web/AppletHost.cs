@@ -351,6 +351,15 @@ namespace Welririx.UI.Web
 
 		private static void RunGridAction(VisualApplet applet, Grid grid, string action)
 		{
+			if (action.StartsWith("lookup|"))
+			{
+				// A column's lookup: the new row's cell is the source the applet's popup answers into.
+				GridColumn column = grid.Columns.Find(c => c.ID == action.Substring(7));
+				applet.VContext.SourceID = grid.UniqueID + "$new$" + column.ID;
+				applet.VContext.ControlValues[applet.VContext.SourceID] = HttpContext.Current.Request.Form[applet.VContext.SourceID];
+				Report(applet, Invoke(applet, column.OnLookup, new object[0]));
+				return;
+			}
 			string handler = action == "add" ? grid.OnRowAdd : action == "change" ? grid.OnRowChange : action == "delete" ? grid.OnRowDelete : grid.OnRowSelected;
 			if (!string.IsNullOrEmpty(handler))
 			{
@@ -444,6 +453,14 @@ namespace Welririx.UI.Web
 				}
 				if (grid != null)
 				{
+					applet.GridStates[grid.ClientID] = grid.State;
+					foreach (GridColumn column in grid.Columns)
+					{
+						if (applet.ControlSets.TryGetValue(grid.UniqueID + "$new$" + column.ID, out value))
+						{
+							grid.State.EditorValues[column.ID] = value;
+						}
+					}
 					FillGrid(applet, grid);
 				}
 				if (control is Tree)
