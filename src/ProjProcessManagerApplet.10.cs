@@ -511,6 +511,10 @@ namespace Welririx.CDR.Project
             // walk the editor rows and update the ones that are modified
             foreach (GridState.GridRow row in grid.UpdatedRows)
             {
+              // The flags and fee cells are reset per row so one row's blank cell or duplicate never carries into the next.
+              addOnCondName = maxInspFormulaName = maxInspFeeNull = assignGroupName = schedConditionName = false;
+              bProceed = true;
+              feeCode = feeDescription = "";
               // After the first failing result, the remaining rows are skipped.
               if (actionResult.IsSuccess)
               {

@@ -636,6 +636,8 @@ namespace Welririx.CDR.Project
 					  bool Clearhandler = false;
 						foreach (GridState.GridRow lGridRow in lGridState.UpdatedRows)
 						{
+							// Reset per row so one row's blank formula does not clear the next row's.
+							Clearhandler = false;
 							if (_Result.IsSuccess)
 							{
 								oConditionType = (IConditionType) ServerApplication.NewComponent("Welririx.CDR.Project.ConditionType", null, CurrentUser);
