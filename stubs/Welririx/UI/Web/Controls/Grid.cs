@@ -170,7 +170,7 @@ namespace Welririx.UI.Web.Controls
 						object before = old.Cells[c.ID] == null ? null : old.Cells[c.ID].Value;
 						if (posted == null || posted == FormatCell(before))
 						{
-							return before;
+							return before ?? "";
 						}
 						changed = true;
 						return posted;
@@ -245,8 +245,8 @@ namespace Welririx.UI.Web.Controls
 						writer.Write("<select name=\"" + UniqueID + "$r" + i + "$" + cell.Column.ID + "\">");
 						foreach (DictionaryEntry option in options)
 						{
-							string value = Convert.ToString(option.Key);
-							writer.Write("<option value=\"" + HttpUtility.HtmlAttributeEncode(value) + "\"" + (value == text ? " selected=\"selected\"" : "") + ">" + HttpUtility.HtmlEncode(Convert.ToString(option.Value)) + "</option>");
+							string value = Convert.ToString(option.Value);
+							writer.Write("<option " + (value == text ? "selected=\"selected\" " : "") + "value=\"" + HttpUtility.HtmlAttributeEncode(value) + "\">" + HttpUtility.HtmlEncode(Convert.ToString(option.Key)) + "</option>");
 						}
 						writer.Write("</select>");
 					}
@@ -264,7 +264,17 @@ namespace Welririx.UI.Web.Controls
 			}
 			if (AllowAdd)
 			{
-				writer.Write("<tr><td>+</td>");
+				writer.Write("<tr><td>+");
+				foreach (GridColumn column in m_Columns)
+				{
+					// A hidden cell of the new row keeps the value the applet put in it (a lookup's key).
+					object hidden;
+					if (column.Hidden && state.EditorValues.TryGetValue(column.ID, out hidden))
+					{
+						writer.Write("<input type=\"hidden\" name=\"" + UniqueID + "$new$" + column.ID + "\" value=\"" + HttpUtility.HtmlAttributeEncode(FormatCell(hidden)) + "\"/>");
+					}
+				}
+				writer.Write("</td>");
 				foreach (GridColumn column in m_Columns)
 				{
 					if (!column.Hidden)
