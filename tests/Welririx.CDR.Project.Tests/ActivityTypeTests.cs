@@ -124,7 +124,7 @@ namespace Welririx.CDR.Project.Tests
 			Assert.Empty(Browser.Data("PROJREVIEWTYPE", "Code = 'STRUCTR9'"));
 			Assert.Empty(Browser.Data("ACCESSGROUP", "AccessGroupName = 'STRUCTR9'"));
 			browser.Post(grid + "$sel", "2", grid + "$act", "delete");
-			Assert.Contains("Review type PLAN is in use by code violation groups and cannot be deleted.", browser.Messages);
+			Assert.Contains("Review type PLANCHK is in use by code violation groups and cannot be deleted.", browser.Messages);
 		}
 
 		[Fact]
@@ -164,23 +164,23 @@ namespace Welririx.CDR.Project.Tests
 			const string inspections = "grInspTypeCVGrps", reviews = "grReviewTypeCVGrps";
 			Browser browser = Select("VCAT_2@AT");
 			Assert.Contains("FOOTING", browser.Column("gcInspType"));
-			Add(browser, inspections, "gcInspType", "FINAL", "gcCVGrp", "FIRE");
+			Add(browser, inspections, "gcInspType", "FRAMING", "gcCVGrp", "FIRE");
 			const string link = "InspectionType = 3 AND CodeViolationGroup = 3";
 			string key = Stored("PROJINSPTYPECVGROUP", link, "InspectionTypeCodeViolationGroupKey");
-			Add(browser, inspections, "gcInspType", "FINAL", "gcCVGrp", "FIRE");
-			Assert.Contains("The Inspection Type FINAL already exist in Code Violation Group FIRE.", browser.Messages);
+			Add(browser, inspections, "gcInspType", "FRAMING", "gcCVGrp", "FIRE");
+			Assert.Contains("The Inspection Type FRAMING already exist in Code Violation Group FIRE.", browser.Messages);
 			string row = browser.RowOf("gcCVGrp", "FIRE");
 			browser.Post(row + "$gcExpDate", "12/31/2030", inspections + "$act", "change");
 			Assert.Equal("12/31/2030 00:00:00", Stored("PROJINSPTYPECVGROUP", "InspectionTypeCodeViolationGroupKey = " + key, "ExpireDate"));
 
 			browser.Post("trProcessManagerTree$act", "select|RCAT_2@AT");
-			Add(browser, reviews, "gcReviewType", "ZONING", "gcCVGrp", "STRUCT");
+			Add(browser, reviews, "gcReviewType", "FIRE", "gcCVGrp", "STRUCT");
 			key = Stored("PROJREVTYPECVGROUP", "ReviewType = 3", "ReviewTypeCodeViolationGroupKey");
-			row = browser.RowOf("gcReviewType", "ZONING");
+			row = browser.RowOf("gcReviewType", "FIRE");
 			browser.Post(row + "$gcCVGrp", "FIRE", reviews + "$act", "change");
 			Assert.Equal("3", Stored("PROJREVTYPECVGROUP", "ReviewTypeCodeViolationGroupKey = " + key, "CodeViolationGroup"));
-			Add(browser, reviews, "gcReviewType", "ZONING", "gcCVGrp", "FIRE");
-			Assert.Contains("The Review Type ZONING already exist in Code Violation Group FIRE.", browser.Messages);
+			Add(browser, reviews, "gcReviewType", "FIRE", "gcCVGrp", "FIRE");
+			Assert.Contains("The Review Type FIRE already exist in Code Violation Group FIRE.", browser.Messages);
 		}
 
 		[Fact]
