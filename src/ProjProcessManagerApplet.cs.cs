@@ -522,6 +522,7 @@ namespace Welririx.CDR.Project
                 // Without a registered component, nothing is deleted and success is returned.
                 if (AppTypeCat != null && !this.GetStateValue("Key").Equals(null))
                 {
+                    AppTypeCat.Clear();
                     AppTypeCat.ApplicationTypeCategoryKey = Converter.CastToInt(this.GetStateValue("Key"));
 
                     r = AppTypeCat.Load();

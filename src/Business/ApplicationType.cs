@@ -1,4 +1,7 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
 using Welririx.Core;
 using Welririx.Core.AccessControl;
 using Welririx.Core.Business;
@@ -153,14 +156,44 @@ namespace Welririx.CDR.Project
 		#endregion
 
 		#region Methods
+		/// <summary>
+		/// Links every effective project status code to the type, in its StatusCodes; Add stores
+		/// them with the type when ProcessCollectionsRecursively is set.
+		/// </summary>
+		/// <returns>Result.Success when the links are made.</returns>
 		public Result AddStatusCodes()
 		{
-			return Result.Success;
+			ProjectStatusCodeCollection codes = new ProjectStatusCodeCollection { UserInfo = UserInfo };
+			Result result = codes.Load();
+			foreach (ProjectStatusCode code in codes)
+			{
+				if (result.IsSuccess && code.IsEffective)
+				{
+					result += StatusCodes.Add(new StatusCodeLink { UserInfo = UserInfo, ApplicationTypeKey = this, StatusCode = code });
+				}
+			}
+			return result.IsSuccess ? Result.Success : result;
 		}
 
+		/// <summary>
+		/// Gives the type the constraints every type starts with: copies of those the "none" type
+		/// (key 1) holds outside any milestone, in its Constraints; Add stores them with the type
+		/// when ProcessCollectionsRecursively is set.
+		/// </summary>
+		/// <returns>Result.Success when the constraints are made.</returns>
 		public Result AddConstraints()
 		{
-			return Result.Success;
+			ConstraintCollection templates = new ConstraintCollection { UserInfo = UserInfo, ApplicationTypeKey = 1, Milestone = 1 };
+			Result result = templates.Load();
+			foreach (Constraint template in templates)
+			{
+				Constraint constraint = new Constraint { UserInfo = UserInfo };
+				result += constraint.CopyFrom(template);
+				constraint.ConstraintKey = 0;
+				constraint.ApplicationTypeKey = this;
+				result += Constraints.Add(constraint);
+			}
+			return result.IsSuccess ? Result.Success : result;
 		}
 
 		public bool CheckInitialState(ref string initialCode)
@@ -173,9 +206,136 @@ namespace Welririx.CDR.Project
 			return Result.Success;
 		}
 
+		/// <summary>
+		/// Stores a copy of the type under a new key with the children the rule's child rules name
+		/// (recursively; only the items a rule's filter lets through). In each copy, the references
+		/// its rule names and its reference to its parent point at the copies of what they pointed
+		/// at, when those were copied too.
+		/// </summary>
+		/// <param name="rule">The root rule ("this"), holding the rules of the children.</param>
+		/// <param name="clone">Gets the stored copy of the type.</param>
+		/// <returns>Result.Success when every copy is stored.</returns>
 		public Result CloneApplicationType(CloningRule rule, ref IComponent clone)
 		{
-			return Result.Success;
+			List<KeyValuePair<Component, List<string>>> copies = new List<KeyValuePair<Component, List<string>>>();
+			Dictionary<string, Component> copyOf = new Dictionary<string, Component>();
+			Component root = CopyItem(this, new List<string>(), copies, copyOf);
+			CopyChildren(this, rule, copies, copyOf);
+			foreach (KeyValuePair<Component, List<string>> copy in copies)
+			{
+				RepairReferences(copy.Key, copy.Value, copyOf);
+			}
+			Result result = Result.Success;
+			// Every copy is added before any is updated, so that the update writes the keys of
+			// copies added after the ones that refer to them.
+			foreach (KeyValuePair<Component, List<string>> copy in copies)
+			{
+				result += result.IsSuccess ? copy.Key.Add() : Result.Success;
+			}
+			foreach (KeyValuePair<Component, List<string>> copy in copies)
+			{
+				result += result.IsSuccess ? copy.Key.Update() : Result.Success;
+			}
+			if (result.IsSuccess)
+			{
+				clone = root;
+			}
+			return result;
+		}
+		#endregion
+
+		#region Persistence
+		/// <summary>
+		/// Adds the type; with ProcessCollectionsRecursively also the status code links and
+		/// constraints AddStatusCodes and AddConstraints gave it.
+		/// </summary>
+		/// <returns>Result of the adds.</returns>
+		public override Result Add()
+		{
+			Result result = base.Add();
+			if (result.IsSuccess && ProcessCollectionsRecursively)
+			{
+				result += StatusCodes.Update();
+				result += Constraints.Update();
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// Deletes the type with its status code links and constraints.
+		/// </summary>
+		/// <returns>Result of the deletes.</returns>
+		public override Result Delete()
+		{
+			Result result = StatusCodes.Delete();
+			result += Constraints.Delete();
+			return result.IsSuccess ? base.Delete() : result;
+		}
+		#endregion
+
+		#region Cloning helpers
+		/// <summary>
+		/// Copies the items of the child collections the rule's child rules name, and theirs.
+		/// </summary>
+		private static void CopyChildren(Component original, CloningRule rule, List<KeyValuePair<Component, List<string>>> copies, Dictionary<string, Component> copyOf)
+		{
+			foreach (CloningRule childRule in rule.Children)
+			{
+				FieldMap field = ComponentMetadata.Get(original.GetType()).Field(childRule.PropertyName);
+				if (field == null || field.ChildItem == null)
+				{
+					continue;
+				}
+				List<string> repairs = new List<string>(childRule.m_oReferenceRepairItems);
+				repairs.Add(field.ChildParent);
+				foreach (Component item in (IEnumerable)field.Property.GetValue(original, null))
+				{
+					if (childRule.Filter == null || childRule.Filter(item))
+					{
+						CopyItem(item, repairs, copies, copyOf);
+						CopyChildren(item, childRule, copies, copyOf);
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// A copy of a component without its key, noted with the references to repair.
+		/// </summary>
+		private static Component CopyItem(Component original, List<string> repairs, List<KeyValuePair<Component, List<string>>> copies, Dictionary<string, Component> copyOf)
+		{
+			Component copy = (Component)Activator.CreateInstance(original.GetType());
+			copy.UserInfo = original.UserInfo;
+			copy.CopyFrom(original);
+			copy.PrimaryKey = 0;
+			copyOf[Identity(original)] = copy;
+			copies.Add(new KeyValuePair<Component, List<string>>(copy, repairs));
+			return copy;
+		}
+
+		/// <summary>
+		/// Points the named references of a copy at the copies of what they point at.
+		/// </summary>
+		private static void RepairReferences(Component copy, List<string> repairs, Dictionary<string, Component> copyOf)
+		{
+			foreach (string name in repairs)
+			{
+				PropertyInfo property = ComponentMetadata.Property(copy.GetType(), name);
+				Component target = property == null || !property.CanWrite ? null : property.GetValue(copy, null) as Component;
+				Component replacement;
+				if (target != null && copyOf.TryGetValue(Identity(target), out replacement))
+				{
+					property.SetValue(copy, replacement, null);
+				}
+			}
+		}
+
+		/// <summary>
+		/// The table and key of a component ("PROJAPPLTYPE#2").
+		/// </summary>
+		private static string Identity(Component component)
+		{
+			return ComponentMetadata.Get(component.GetType()).Table + "#" + Convert.ToString(component.PrimaryKey);
 		}
 		#endregion
 	}

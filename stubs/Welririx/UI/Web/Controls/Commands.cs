@@ -94,7 +94,8 @@ namespace Welririx.UI.Web.Controls
 		public override string Apply(Page page, VisualApplet applet)
 		{
 			string html = "<div class=\"message " + Type + "\">" + HttpUtility.HtmlEncode(Text).Replace("\n", "<br/>");
-			foreach (MessageBoxButton button in Buttons)
+			// A Yes/No box always offers both answers; the buttons given name its default.
+			foreach (MessageBoxButton button in Type == MessageBoxType.QuestionYesNo ? new[] { MessageBoxButton.Yes, MessageBoxButton.No } : Buttons)
 			{
 				html += " <button type=\"submit\" name=\"__answer\" value=\"" + button + "\">" + button + "</button>";
 			}
