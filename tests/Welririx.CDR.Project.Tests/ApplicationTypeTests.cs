@@ -45,6 +45,7 @@ namespace Welririx.CDR.Project.Tests
 			Assert.Equal("True", Cell(row, "AutoFill"));
 			Assert.Equal("2", Cell(row, "RespAccountHolder"));
 			Assert.StartsWith("01/15/2024", Cell(row, "EffectiveDate"));
+			Assert.Equal("", Cell(row, "StandardOperatingProcedure"));
 			Group("T7CREATE", "1956");
 			Assert.NotEmpty(Browser.Data("PROJSTATUSCODELINK", "ApplicationTypeKey = " + key));
 			Assert.Equal(2, Browser.Data("PROJCONSTRAINT", "ApplicationTypeKey = " + key).Length);

@@ -64,7 +64,7 @@ namespace Welririx.CDR.Project.Tests
 			}
 			foreach (Match m in Regex.Matches(Html, "<textarea[^>]*name=\"([^\"]*)\"[^>]*>([^<]*)</textarea>"))
 			{
-				Add(form, m.Groups[1].Value, HttpUtility.HtmlDecode(m.Groups[2].Value));
+				Add(form, m.Groups[1].Value, Regex.Replace(HttpUtility.HtmlDecode(m.Groups[2].Value), "^\r?\n", ""));
 			}
 			foreach (Match m in Regex.Matches(Html, "<select[^>]*name=\"([^\"]*)\"[^>]*>(.*?)</select>", RegexOptions.Singleline))
 			{

@@ -52,6 +52,12 @@ namespace Welririx.UI.Web.Controls
 		{
 			TextMode = System.Web.UI.WebControls.TextBoxMode.MultiLine;
 		}
+
+		/// <summary>Renders without indentation, which would become part of the text.</summary>
+		protected override void Render(HtmlTextWriter writer)
+		{
+			base.Render(new HtmlTextWriter(writer.InnerWriter));
+		}
 	}
 	#endregion
 
