@@ -259,18 +259,14 @@ namespace Welririx.UI.Web
 					if (tree != null)
 					{
 						string action = post ? request.Form[tree.UniqueID + "$act"] : null;
-						TreeSelectionState selection;
+						// The node acted on last stays selected until another is (a question's answer reads it).
+						TreeSelectionState selection = applet.GetStateValue("__Tree." + tree.ClientID) as TreeSelectionState ?? new TreeSelectionState();
+						applet.SaveStateValue("__Tree." + tree.ClientID, selection);
 						if (action != null)
 						{
-							selection = new TreeSelectionState();
 							selection.ActionNodeId = action.Split('|')[1];
 							selection.SelectedNodeIds.Add(selection.ActionNodeId);
 							treeActions.Add(new KeyValuePair<Tree, string>(tree, action));
-							applet.TreeSelections[tree.ID] = selection;
-						}
-						else if (!applet.TreeSelections.TryGetValue(tree.ID, out selection))
-						{
-							selection = new TreeSelectionState();
 						}
 						context.ControlValues[tree.ClientID] = selection;
 						if (!applet.Trees.ContainsKey(tree.ID))
