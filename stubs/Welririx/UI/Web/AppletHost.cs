@@ -1,8 +1,9 @@
 // Stand-in for the framework: the request cycle of the applets. Applet.aspx?open=<type>&args=a,b
 // creates an applet and shows its view; each view request (?inst=<InstanceId>) finds the applet
 // in the session, copies posted values into controls and bound components, runs the posted grid
-// edits, message-box answer and applet method (__call, arguments in __args), then the calls left
-// by a closed modal or child, and renders the components' values and the queued commands.
+// edits, message-box answer and applet method (__call, arguments in __args), then the calls a
+// closed modal or child left for this view, and renders the components' values and the queued
+// commands.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -246,6 +247,8 @@ namespace Welririx.UI.Web
 			context.SourceID = request.Form["__source"];
 			List<KeyValuePair<Grid, string>> gridActions = new List<KeyValuePair<Grid, string>>();
 			List<KeyValuePair<Tree, string>> treeActions = new List<KeyValuePair<Tree, string>>();
+			// Calls queued during this request (CloseModalView) wait for the opener view's request.
+			int queued = applet.PendingCalls.Count;
 			try
 			{
 				Report(applet, applet.RunRetrieveStateSettings());
@@ -337,7 +340,7 @@ namespace Welririx.UI.Web
 						Report(applet, Invoke(applet, call, string.IsNullOrEmpty(args) ? new object[0] : args.Split(',')));
 					}
 				}
-				while (applet.PendingCalls.Count > 0)
+				for (; queued > 0 && applet.PendingCalls.Count > 0; queued--)
 				{
 					KeyValuePair<Delegate, object[]> pending = applet.PendingCalls[0];
 					applet.PendingCalls.RemoveAt(0);
