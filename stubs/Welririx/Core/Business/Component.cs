@@ -174,6 +174,12 @@ namespace Welririx.Core.Business
 				FieldMap field = Meta.Field(name);
 				T children = (T)Activator.CreateInstance(ComponentMetadata.Concrete(typeof(T)));
 				children.UserInfo = UserInfo;
+				// The collection's own filter of the parent is set too, so that a later Load() reads the same children.
+				System.Reflection.PropertyInfo filter = children.GetType().GetProperty(field.ChildParent);
+				if (filter != null && filter.CanWrite && filter.PropertyType == typeof(int))
+				{
+					filter.SetValue(children, Converter.CastToInt(PrimaryKey), null);
+				}
 				DBOperativeCollection where = new DBOperativeCollection();
 				where.Add(new IDOperativeByCommonID("", field.ChildParent, ComparisonOperator.Equal, PrimaryKey));
 				children.Load(where);
@@ -211,7 +217,7 @@ namespace Welririx.Core.Business
 				Write(row);
 				table.Rows.Add(row);
 				IsLoaded = true;
-				return Result.Success;
+				return ProcessCollectionsRecursively ? StoreChildren() : Result.Success;
 			}
 		}
 
@@ -230,8 +236,33 @@ namespace Welririx.Core.Business
 					return new Result(this, 1, ResultSeverity.Error, "Record already exists.");
 				}
 				Write(row);
-				return Result.Success;
+				return ProcessCollectionsRecursively ? StoreChildren() : Result.Success;
 			}
+		}
+
+		/// <summary>Stores the child collections that were used: each item points at this component; new items are added (with keys of their own), the others updated.</summary>
+		private Result StoreChildren()
+		{
+			Result result = Result.Success;
+			foreach (KeyValuePair<string, object> part in new List<KeyValuePair<string, object>>(m_Parts))
+			{
+				FieldMap field = Meta.Field(part.Key);
+				if (field == null || field.ChildItem == null)
+				{
+					continue;
+				}
+				foreach (Component item in (IEnumerable)part.Value)
+				{
+					field.ChildItem.Field(field.ChildParent).Property.SetValue(item, this, null);
+					if (!item.IsLoaded && item.Meta.Key.ColumnType == typeof(int))
+					{
+						item.PrimaryKey = 0;
+					}
+					item.ProcessCollectionsRecursively = true;
+					result += item.IsLoaded ? item.Update() : item.Add();
+				}
+			}
+			return result;
 		}
 
 		public virtual Result Delete()
@@ -249,7 +280,7 @@ namespace Welririx.Core.Business
 			}
 		}
 
-		/// <summary>Loads the first component whose stored values equal the values set here.</summary>
+		/// <summary>Loads the first component whose stored values equal the values set here; with none set, none (NoDataFound).</summary>
 		public virtual Result Load()
 		{
 			DBOperativeCollection where = new DBOperativeCollection();
@@ -261,7 +292,7 @@ namespace Welririx.Core.Business
 					where.Add(new IDOperativeByCommonID("", field.Name, ComparisonOperator.Equal, value));
 				}
 			}
-			return LoadWhere(where);
+			return where.Count == 0 ? Fill(null, 0) : LoadWhere(where);
 		}
 
 		/// <summary>Loads the first component that meets the conditions.</summary>

@@ -55,7 +55,7 @@ namespace Welririx.Core.Business
 			foreach (PropertyInfo property in GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly))
 			{
 				object value = property.CanRead && property.GetIndexParameters().Length == 0 ? property.GetValue(this, null) : null;
-				if (value != null && (value is string || value.GetType().IsValueType) && !value.Equals(Activator.CreateInstance(value.GetType())) && !(value is string && (string)value == ""))
+				if (value != null && (value is string || value.GetType().IsValueType) && !(value is string ? (string)value == "" : value.Equals(Activator.CreateInstance(value.GetType()))))
 				{
 					where.Add(new IDOperativeByCommonID("", property.Name, ComparisonOperator.Equal, value));
 				}

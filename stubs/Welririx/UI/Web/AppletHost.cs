@@ -1,8 +1,9 @@
 // Stand-in for the framework: the request cycle of the applets. Applet.aspx?open=<type>&args=a,b
 // creates an applet and shows its view; each view request (?inst=<InstanceId>) finds the applet
 // in the session, copies posted values into controls and bound components, runs the posted grid
-// edits, message-box answer and applet method (__call, arguments in __args), then the calls left
-// by a closed modal or child, and renders the components' values and the queued commands.
+// edits, message-box answer and applet method (__call, arguments in __args), then the calls a
+// closed modal or child left for this view, and renders the components' values and the queued
+// commands.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -245,6 +246,8 @@ namespace Welririx.UI.Web
 			context.SourceID = request.Form["__source"];
 			List<KeyValuePair<Grid, string>> gridActions = new List<KeyValuePair<Grid, string>>();
 			List<KeyValuePair<Tree, string>> treeActions = new List<KeyValuePair<Tree, string>>();
+			// Calls queued during this request (CloseModalView) wait for the opener view's request.
+			int queued = applet.PendingCalls.Count;
 			try
 			{
 				Report(applet, applet.RunRetrieveStateSettings());
@@ -256,7 +259,9 @@ namespace Welririx.UI.Web
 					if (tree != null)
 					{
 						string action = post ? request.Form[tree.UniqueID + "$act"] : null;
-						TreeSelectionState selection = new TreeSelectionState();
+						// The node acted on last stays selected until another is (a question's answer reads it).
+						TreeSelectionState selection = applet.GetStateValue("__Tree." + tree.ClientID) as TreeSelectionState ?? new TreeSelectionState();
+						applet.SaveStateValue("__Tree." + tree.ClientID, selection);
 						if (action != null)
 						{
 							selection.ActionNodeId = action.Split('|')[1];
@@ -334,7 +339,7 @@ namespace Welririx.UI.Web
 						Report(applet, Invoke(applet, call, string.IsNullOrEmpty(args) ? new object[0] : args.Split(',')));
 					}
 				}
-				while (applet.PendingCalls.Count > 0)
+				for (; queued > 0 && applet.PendingCalls.Count > 0; queued--)
 				{
 					KeyValuePair<Delegate, object[]> pending = applet.PendingCalls[0];
 					applet.PendingCalls.RemoveAt(0);
@@ -351,10 +356,22 @@ namespace Welririx.UI.Web
 
 		private static void RunGridAction(VisualApplet applet, Grid grid, string action)
 		{
+			if (action.StartsWith("lookup|"))
+			{
+				// A column's lookup: the new row's cell is the source the applet's popup answers into.
+				GridColumn column = grid.Columns.Find(c => c.ID == action.Substring(7));
+				applet.VContext.SourceID = grid.UniqueID + "$new$" + column.ID;
+				applet.VContext.ControlValues[applet.VContext.SourceID] = HttpContext.Current.Request.Form[applet.VContext.SourceID];
+				Report(applet, Invoke(applet, column.OnLookup, new object[0]));
+				return;
+			}
 			string handler = action == "add" ? grid.OnRowAdd : action == "change" ? grid.OnRowChange : action == "delete" ? grid.OnRowDelete : grid.OnRowSelected;
 			if (!string.IsNullOrEmpty(handler))
 			{
-				Report(applet, Invoke(applet, handler, new object[0]));
+				// A handler that takes one argument gets the key of the selected row.
+				object[] none;
+				bool takesKey = Choose(applet.GetType(), handler, new object[0], true, out none) == null && grid.State.SelectedKey != null;
+				Report(applet, Invoke(applet, handler, takesKey ? new object[] { grid.State.SelectedKey } : new object[0]));
 			}
 			else if (action != "select")
 			{
@@ -434,6 +451,18 @@ namespace Welririx.UI.Web
 				Grid grid = control as Grid;
 				NavigationBar bar = control as NavigationBar;
 				object value;
+				List<string> removed;
+				if (control is DropDownBox && control.ID != null && (applet.RemovedItems.TryGetValue(control.ClientID, out removed) || applet.RemovedItems.TryGetValue(control.ID, out removed)))
+				{
+					foreach (string text in removed)
+					{
+						System.Web.UI.WebControls.ListItem item = ((DropDownBox)control).Items.FindByText(text);
+						if (item != null)
+						{
+							((DropDownBox)control).Items.Remove(item);
+						}
+					}
+				}
 				if (bound != null && !string.IsNullOrEmpty(bound.Bind) && TryGetPath(applet, bound.Bind, out value))
 				{
 					bound.Value = value;
@@ -444,6 +473,14 @@ namespace Welririx.UI.Web
 				}
 				if (grid != null)
 				{
+					applet.GridStates[grid.ClientID] = grid.State;
+					foreach (GridColumn column in grid.Columns)
+					{
+						if (applet.ControlSets.TryGetValue(grid.UniqueID + "$new$" + column.ID, out value))
+						{
+							grid.State.EditorValues[column.ID] = value;
+						}
+					}
 					FillGrid(applet, grid);
 				}
 				if (control is Tree)
@@ -474,6 +511,7 @@ namespace Welririx.UI.Web
 		private static void FillGrid(VisualApplet applet, Grid grid)
 		{
 			GridState state = grid.State;
+			object bound;
 			if (state.HasOwnRows)
 			{
 				return;
@@ -496,9 +534,9 @@ namespace Welririx.UI.Web
 					}));
 				}
 			}
-			else if (!string.IsNullOrEmpty(grid.Bind) && applet.CompList.GetByID(grid.Bind) is IEnumerable)
+			else if (!string.IsNullOrEmpty(grid.Bind) && TryGetPath(applet, grid.Bind, out bound) && bound is IEnumerable)
 			{
-				foreach (object item in (IEnumerable)applet.CompList.GetByID(grid.Bind))
+				foreach (object item in (IEnumerable)bound)
 				{
 					state.Rows.Add(grid.MakeRow(column =>
 					{
@@ -516,7 +554,7 @@ namespace Welririx.UI.Web
 		{
 			int dot = bind.IndexOf('.');
 			object component = applet.CompList.GetByID(dot < 0 ? bind : bind.Substring(0, dot));
-			value = null;
+			value = component;
 			return component != null && (dot < 0 || TryGetValue(component, bind.Substring(dot + 1), out value));
 		}
 

@@ -37,6 +37,7 @@ namespace Welririx.UI.Web
 			PendingCommands = new List<Command>();
 			ValidationMessages = new List<KeyValuePair<string, string>>();
 			DisabledButtons = new Dictionary<string, bool>();
+			RemovedItems = new Dictionary<string, List<string>>();
 			ControlSets = new Dictionary<string, object>();
 			GridStates = new Dictionary<string, GridState>();
 			Trees = new Dictionary<string, List<TreeNodeWeb>>();
@@ -62,6 +63,9 @@ namespace Welririx.UI.Web
 		public List<Command> PendingCommands { get; private set; }
 		public List<KeyValuePair<string, string>> ValidationMessages { get; private set; }
 		public Dictionary<string, bool> DisabledButtons { get; private set; }
+
+		/// <summary>The items taken out of drop-down boxes (texts by control id); they stay out.</summary>
+		public Dictionary<string, List<string>> RemovedItems { get; private set; }
 		public Dictionary<string, object> ControlSets { get; private set; }
 		public Dictionary<string, GridState> GridStates { get; private set; }
 
@@ -236,9 +240,15 @@ namespace Welririx.UI.Web
 			return AppletHost.Close(this, values);
 		}
 
-		/// <summary>Closes the applet.</summary>
+		/// <summary>Closes the applet; where a modal view is open, closes that view and shows its opener again, loaded afresh.</summary>
 		public Result CloseView()
 		{
+			if (Views.Count > 1)
+			{
+				Views.RemoveAt(Views.Count - 1);
+				AppletHost.Show(this);
+				return SetDefaultValues();
+			}
 			return AppletHost.Close(this, null);
 		}
 

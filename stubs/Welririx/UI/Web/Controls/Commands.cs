@@ -123,7 +123,7 @@ namespace Welririx.UI.Web.Controls
 	}
 
 	/// <summary>
-	/// Removes the item with a text from a drop-down box.
+	/// Removes the item with a text from a drop-down box, on this and later renders of the applet's views.
 	/// </summary>
 	public class CmdRemoveDropDownSelection : Command
 	{
@@ -138,11 +138,13 @@ namespace Welririx.UI.Web.Controls
 
 		public override string Apply(Page page, VisualApplet applet)
 		{
-			DropDownBox box = applet.FindControl(ControlId) as DropDownBox;
-			System.Web.UI.WebControls.ListItem item = box == null ? null : box.Items.FindByText(Text);
-			if (item != null)
+			if (!applet.RemovedItems.ContainsKey(ControlId))
 			{
-				box.Items.Remove(item);
+				applet.RemovedItems[ControlId] = new System.Collections.Generic.List<string>();
+			}
+			if (!applet.RemovedItems[ControlId].Contains(Text))
+			{
+				applet.RemovedItems[ControlId].Add(Text);
 			}
 			return "";
 		}

@@ -120,12 +120,20 @@ namespace Welririx.UI.Web.Controls
 		/// <summary>The applet method the button calls.</summary>
 		public string CallMethod { get; set; }
 
+		/// <summary>The id of the control the button acts for (a popup answers into it); posted as __source.</summary>
+		public string SourceControl { get; set; }
+
 		protected override void Render(HtmlTextWriter writer)
 		{
 			if (string.IsNullOrEmpty(CallMethod))
 			{
 				base.Render(writer);
 				return;
+			}
+			Control source = string.IsNullOrEmpty(SourceControl) ? null : NamingContainer.FindControl(SourceControl);
+			if (source != null)
+			{
+				writer.AddAttribute(HtmlTextWriterAttribute.Onclick, "var h=document.createElement('input');h.type='hidden';h.name='__source';h.value='" + source.ClientID + "';this.form.appendChild(h);");
 			}
 			writer.AddAttribute(HtmlTextWriterAttribute.Id, ClientID);
 			writer.AddAttribute(HtmlTextWriterAttribute.Type, "submit");

@@ -157,10 +157,11 @@ namespace Welririx.UI.Web.Controls
 			return Result.Success;
 		}
 
-		/// <summary>Takes the posted edits as the grid's rows; the next render shows them.</summary>
+		/// <summary>Takes the posted edits as the grid's rows; the next render shows them (and an empty new row). The
+		/// edit lists stay as they are until the next post, since the applet may still be going through them.</summary>
 		public Result AcceptEdits()
 		{
-			ClearEdits();
+			EditorValues.Clear();
 			return Result.Success;
 		}
 
