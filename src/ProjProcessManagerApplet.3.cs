@@ -111,7 +111,8 @@ namespace Welririx.CDR.Project
                     if (tmp1 != null)
                     {
                         tmp1.Code = strNewName;
-                        result = tmp1.LoadByKey();
+                        tmp1.ApplicationType = ProjProcessState.ApplicationType;
+                        result = tmp1.LoadByID();
                         // A successful load that is not NoDataFound means a milestone with this
                         // trimmed code already exists, so the add is refused and the dialog stays
                         // open.
@@ -505,6 +506,7 @@ namespace Welririx.CDR.Project
                                     // original author and time.
                                     PSStatusCheck.AddedBy = CurrentUser.UserName;
                                     PSStatusCheck.AddedDateTime = ServerApplication.GetDateNow();
+                                    PSStatusCheck.ProcessCollectionsRecursively = true;
                                     result = PSStatusCheck.Add();
                                 }
 

@@ -98,9 +98,10 @@ namespace Welririx.CDR.Project
 			return "";
 		}
 
+		/// <summary>Loads the type by its code within its application type; NoDataFound when there is none.</summary>
 		public Result ValidateInspectionType()
 		{
-			return Result.Success;
+			return LoadByID();
 		}
 		#endregion
 	}
@@ -189,9 +190,10 @@ namespace Welririx.CDR.Project
 			return "";
 		}
 
+		/// <summary>Loads the type by its code within its application type; NoDataFound when there is none.</summary>
 		public Result ValidateReviewType()
 		{
-			return Result.Success;
+			return LoadByID();
 		}
 		#endregion
 	}
@@ -266,9 +268,10 @@ namespace Welririx.CDR.Project
 		/// <summary>The event whose handlers are maximum inspection formulas.</summary>
 		public const string Event_MaximumInspection = "MaximumInspection";
 
+		/// <summary>Loads the type by its code within its application type; NoDataFound when there is none.</summary>
 		public Result ValidateConditionType()
 		{
-			return Result.Success;
+			return LoadByID();
 		}
 		#endregion
 	}

@@ -37,12 +37,15 @@ namespace Welririx.CDR.Project
 		IProcessStateStatusCheckCollection ProcessStateStatusChecks { get; }
 		IInspectionTypeCollection InspectionTypes { get; }
 		IReviewTypeCollection ReviewTypes { get; }
+		IConstraintCollection Constraints { get; }
+		IApplicationProcessStateCollection ApplicationTypeProcessStates { get; }
 		Result AddConstraints();
 	}
 
 	public interface IApplicationProcessStateCollection : IComponentCollection
 	{
 		int ApplicationType { get; set; }
+		string Code { get; set; }
 		void SetOrderBy(string property, OrderByDirection direction);
 	}
 	#endregion
@@ -99,22 +102,85 @@ namespace Welririx.CDR.Project
 		{
 			get { return Children<IReviewTypeCollection>(); }
 		}
+		[Children("Milestone")]
+		public IConstraintCollection Constraints
+		{
+			get { return Children<IConstraintCollection>(); }
+		}
+
+		/// <summary>The same milestone (by code) in the other application types it is attached to; read afresh on each use.</summary>
+		[NotStored]
+		public IApplicationProcessStateCollection ApplicationTypeProcessStates
+		{
+			get
+			{
+				ApplicationProcessStateCollection states = new ApplicationProcessStateCollection { UserInfo = UserInfo };
+				if (!string.IsNullOrWhiteSpace(Code))
+				{
+					states.Code = Code;
+					states.Load();
+					states.RemoveByKey(ProcessStateKey);
+				}
+				return states;
+			}
+		}
 		#endregion
 
 		#region Methods
+		/// <summary>
+		/// Gives the milestone its own constraints: a copy of each constraint its application type has
+		/// (milestone 1). Call before Add with ProcessCollectionsRecursively set; Add stores them.
+		/// </summary>
 		public Result AddConstraints()
 		{
-			return Result.Success;
+			ConstraintCollection typeConstraints = new ConstraintCollection { UserInfo = UserInfo };
+			typeConstraints.ApplicationTypeKey = ApplicationType.ApplicationTypeKey;
+			typeConstraints.Milestone = Lookup.PROCESSSTATE_Blank_Key;
+			Result result = typeConstraints.Load();
+			foreach (Constraint typeConstraint in typeConstraints)
+			{
+				Constraint constraint = new Constraint { UserInfo = UserInfo };
+				constraint.ConstraintName = typeConstraint.ConstraintName;
+				constraint.ApplicationTypeKey = typeConstraint.ApplicationTypeKey;
+				constraint.Setting = typeConstraint.Setting;
+				constraint.ConstraintControlType = typeConstraint.ConstraintControlType;
+				result += Constraints.Add(constraint);
+			}
+			return result.IsSuccess ? Result.Success : result;
+		}
+
+		/// <summary>
+		/// Deletes the milestone with its status checks and constraints. A milestone that another
+		/// milestone names as its default next milestone is kept (code 6012).
+		/// </summary>
+		public override Result Delete()
+		{
+			ApplicationProcessStateCollection referring = new ApplicationProcessStateCollection { UserInfo = UserInfo };
+			DBOperativeCollection where = new DBOperativeCollection();
+			where.Add(new IDOperativeByCommonID("CDR.Project", "ApplicationProcessState.DefaultNextState", ComparisonOperator.Equal, ProcessStateKey));
+			referring.Load(where);
+			if (referring.Count > 0)
+			{
+				return new Result(this, 6012, ResultSeverity.Error, "Milestone " + Code + " is the default next milestone of " + referring[0].Code + ".");
+			}
+			Result result = Result.Success;
+			foreach (ProcessStateStatusCheck check in ProcessStateStatusChecks)
+			{
+				result += check.Delete();
+			}
+			result += Constraints.Delete();
+			return result.IsSuccess ? base.Delete() : result;
 		}
 		#endregion
 	}
 
 	/// <summary>
-	/// Milestones; filtered by application type when ApplicationType is set.
+	/// Milestones; filtered by application type and by code when these are set.
 	/// </summary>
 	public class ApplicationProcessStateCollection : ComponentCollection<ApplicationProcessState>, IApplicationProcessStateCollection
 	{
 		public int ApplicationType { get; set; }
+		public string Code { get; set; }
 
 		/// <summary>Orders the milestones Load reads by a property (ascending).</summary>
 		public void SetOrderBy(string property, OrderByDirection direction)

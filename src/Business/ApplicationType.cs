@@ -163,14 +163,35 @@ namespace Welririx.CDR.Project
 			return Result.Success;
 		}
 
+		/// <summary>True when one of the type's milestones is its initial milestone; its code goes to initialCode.</summary>
 		public bool CheckInitialState(ref string initialCode)
 		{
-			return true;
+			foreach (IApplicationProcessState state in ApplicationProcessStates)
+			{
+				if (state.IsInitialProcessState)
+				{
+					initialCode = state.Code;
+					return true;
+				}
+			}
+			return false;
 		}
 
+		/// <summary>
+		/// Checks that a status code (given by its code) is defined for the type, and makes the status
+		/// code object the one defined; fails with a description when the type has no such code.
+		/// </summary>
 		public Result ValidateStatusCode(IProjectStatusCode statusCode)
 		{
-			return Result.Success;
+			foreach (IStatusCodeLink link in StatusCodes)
+			{
+				if (string.Equals(link.StatusCode.Code, statusCode.Code, StringComparison.OrdinalIgnoreCase))
+				{
+					statusCode.ProjectStatusCodeKey = link.StatusCode.ProjectStatusCodeKey;
+					return statusCode.LoadByKey();
+				}
+			}
+			return new Result(this, 2, ResultSeverity.Error, "Status code " + statusCode.Code + " is not defined for this application type.");
 		}
 
 		public Result CloneApplicationType(CloningRule rule, ref IComponent clone)

@@ -128,6 +128,28 @@ namespace Welririx.CDR.Project
 		#endregion
 
 		#region Methods
+		/// <summary>
+		/// Finds the fee type by its application type, milestone and library fee. A milestone known
+		/// only by its code is looked up within the application type; none at all is the blank
+		/// milestone (the application type's own fee types).
+		/// </summary>
+		public override Result LoadByID()
+		{
+			if (AddOnProcessState.ProcessStateKey <= 0)
+			{
+				if (string.IsNullOrWhiteSpace(AddOnProcessState.Code))
+				{
+					AddOnProcessState.ProcessStateKey = Lookup.PROCESSSTATE_Blank_Key;
+				}
+				else
+				{
+					AddOnProcessState.ApplicationType.ApplicationTypeKey = ApplicationType.ApplicationTypeKey;
+					AddOnProcessState.LoadByID();
+				}
+			}
+			return base.LoadByID();
+		}
+
 		/// <summary>The code of the library fee.</summary>
 		[NotStored]
 		public string FeeCode

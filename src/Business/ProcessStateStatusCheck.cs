@@ -40,9 +40,19 @@ namespace Welririx.CDR.Project
 	{
 		#region Properties
 		public int ProcessStateStatusCheckKey { get; set; }
+
+		/// <summary>The milestone the check belongs to; read from the store when only its key has been set.</summary>
 		public IApplicationProcessState ProcessState
 		{
-			get { return Ref<IApplicationProcessState>(); }
+			get
+			{
+				IApplicationProcessState state = Ref<IApplicationProcessState>();
+				if (!state.IsLoaded && state.ProcessStateKey > 0)
+				{
+					state.LoadByKey();
+				}
+				return state;
+			}
 			set { SetRef(value); }
 		}
 		public ProjectProcessStateCheckType CheckType { get; set; }
@@ -77,6 +87,19 @@ namespace Welririx.CDR.Project
 		public IProcessStateCaseStatusCheckCollection ProcessStateCaseStatusCheck
 		{
 			get { return Children<IProcessStateCaseStatusCheckCollection>(); }
+		}
+		#endregion
+
+		#region Methods
+		/// <summary>Deletes the check with the conditions, fees, inspections, reviews and case statuses it requires.</summary>
+		public override Result Delete()
+		{
+			Result result = ProcessStateConditionStatusChecks.Delete();
+			result += ProcessStateFeeStatusChecks.Delete();
+			result += ProcessStateInspStatusChecks.Delete();
+			result += ProcessStateReviewStatusChecks.Delete();
+			result += ProcessStateCaseStatusCheck.Delete();
+			return result.IsSuccess ? base.Delete() : result;
 		}
 		#endregion
 	}

@@ -1,0 +1,16 @@
+using System;
+
+namespace Welririx.CDR.Project
+{
+	/// <summary>
+	/// Popup to pick condition types of an application type (InitView(bool, int), 1 for any type); its
+	/// rows carry the columns ConditionType.ConditionTypeKey (the key) and ConditionType.Code.
+	/// </summary>
+	public class ProjConditionTypePopupApplet : ProjListPopupApplet
+	{
+		public ProjConditionTypePopupApplet()
+			: base("ConditionType", "ConditionTypeKey", "ConditionType.ConditionTypeKey", new string[,] { { "ConditionType.ConditionTypeKey", "ConditionTypeKey", null }, { "ConditionType.Code", "Code", "Condition Type" }, { "ConditionType.Description", "Description", "Description" } })
+		{
+		}
+	}
+}

@@ -1,0 +1,2 @@
+<%@ Control Language="C#" %>
+<p>The application must hold the contractor licences its licence groups require.</p>

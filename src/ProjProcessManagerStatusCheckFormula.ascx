@@ -1,0 +1,2 @@
+<%@ Control Language="C#" %>
+<p>The check formula decides whether the application may leave the milestone.</p>
