@@ -67,28 +67,6 @@ namespace Welririx.CDR.Project
 	}
 
 	/// <summary>
-	/// Picks inspection types (of an application type, or of any when the key is 1).
-	/// </summary>
-	public class ProjInspectionTypePopupApplet : ProjCodeSearchPopupApplet
-	{
-		public Result InitView(bool multiSelect, int applicationTypeKey)
-		{
-			return OpenPopup("ProjInspectionTypePopup.ascx", multiSelect, "InspectionType.ApplicationType", applicationTypeKey, "");
-		}
-	}
-
-	/// <summary>
-	/// Picks review types (of an application type, or of any when the key is 1).
-	/// </summary>
-	public class ProjReviewTypePopupApplet : ProjCodeSearchPopupApplet
-	{
-		public Result InitView(bool multiSelect, int applicationTypeKey)
-		{
-			return OpenPopup("ProjReviewTypePopup.ascx", multiSelect, "ReviewType.ApplicationType", applicationTypeKey, "");
-		}
-	}
-
-	/// <summary>
 	/// Picks an inspection result, starting from the code of the one given.
 	/// </summary>
 	public class ProjInspectionResultCodePopupApplet : ProjCodeSearchPopupApplet

@@ -69,7 +69,7 @@ namespace Welririx.CDR.Project.Tests
 				"PROJOCCTYPEGROUPLINK", "FilterGroup = 3 AND OccupancyType = 'A1'", "XXX", "Invalid occupancy type.", "R3", "Duplicate found.");
 			Members(browser, "Building Inspections¯InspectionTypeIR", "grInspectionTypeGroupLink", "gcInspectionType", Picked("OnInspectionTypePopup", "4"), "4",
 				"PROJINSPTYPEGROUPLINK", "FilterGroup = 4 AND InspectionType = 4");
-			browser.Post("__call", "OnInspectionTypePopup").Post("gdSearch$sel", "2", "__call", "OnSelect");
+			browser.Post("__call", "OnInspectionTypePopup").Post("gdList$sel", "2", "__call", "OnSelect");
 			Assert.Contains("Duplicate found.", browser.Messages);
 			Members(browser, "Building Inspections¯ResultIR", "grInspectionResultGroupLink", "gcInspectionResult", Lookup("NO", "NOACCESS"), "NOACCESS",
 				"PROJINSPRESULTGROUPLINK", "FilterGroup = 4 AND InspectionResult = 'NOACCESS'", "XXX", "Invalid inspection result.", "PASS", "Duplicate found.");
@@ -117,7 +117,7 @@ namespace Welririx.CDR.Project.Tests
 		/// <summary>Picks the member (by key) in the type popup the method opens.</summary>
 		private static Func<string, string, Action<Browser>> Picked(string method, string key)
 		{
-			return (grid, column) => browser => browser.Post("__call", method).Post("gdSearch$sel", key, "__call", "OnSelect");
+			return (grid, column) => browser => browser.Post("__call", method).Post("gdList$sel", key, "__call", "OnSelect");
 		}
 
 		[Fact]

@@ -369,7 +369,10 @@ namespace Welririx.UI.Web
 			string handler = action == "add" ? grid.OnRowAdd : action == "change" ? grid.OnRowChange : action == "delete" ? grid.OnRowDelete : grid.OnRowSelected;
 			if (!string.IsNullOrEmpty(handler))
 			{
-				Report(applet, Invoke(applet, handler, new object[0]));
+				// A handler that takes one argument gets the key of the selected row.
+				object[] none;
+				bool takesKey = Choose(applet.GetType(), handler, new object[0], true, out none) == null && grid.State.SelectedKey != null;
+				Report(applet, Invoke(applet, handler, takesKey ? new object[] { grid.State.SelectedKey } : new object[0]));
 			}
 			else if (action != "select")
 			{
@@ -449,6 +452,18 @@ namespace Welririx.UI.Web
 				Grid grid = control as Grid;
 				NavigationBar bar = control as NavigationBar;
 				object value;
+				List<string> removed;
+				if (control is DropDownBox && control.ID != null && (applet.RemovedItems.TryGetValue(control.ClientID, out removed) || applet.RemovedItems.TryGetValue(control.ID, out removed)))
+				{
+					foreach (string text in removed)
+					{
+						System.Web.UI.WebControls.ListItem item = ((DropDownBox)control).Items.FindByText(text);
+						if (item != null)
+						{
+							((DropDownBox)control).Items.Remove(item);
+						}
+					}
+				}
 				if (bound != null && !string.IsNullOrEmpty(bound.Bind) && TryGetPath(applet, bound.Bind, out value))
 				{
 					bound.Value = value;
@@ -497,6 +512,7 @@ namespace Welririx.UI.Web
 		private static void FillGrid(VisualApplet applet, Grid grid)
 		{
 			GridState state = grid.State;
+			object bound;
 			if (state.HasOwnRows)
 			{
 				return;
@@ -519,9 +535,9 @@ namespace Welririx.UI.Web
 					}));
 				}
 			}
-			else if (!string.IsNullOrEmpty(grid.Bind) && applet.CompList.GetByID(grid.Bind) is IEnumerable)
+			else if (!string.IsNullOrEmpty(grid.Bind) && TryGetPath(applet, grid.Bind, out bound) && bound is IEnumerable)
 			{
-				foreach (object item in (IEnumerable)applet.CompList.GetByID(grid.Bind))
+				foreach (object item in (IEnumerable)bound)
 				{
 					state.Rows.Add(grid.MakeRow(column =>
 					{
@@ -530,7 +546,7 @@ namespace Welririx.UI.Web
 					}));
 				}
 			}
-			state.Rows.AddRange(state.AcceptedRows.FindAll(a => !state.Rows.Exists(r => Grid.FormatCell(r.Key) == Grid.FormatCell(a.Key))));
+			state.Rows.AddRange(state.AcceptedRows.FindAll(a => Grid.FormatCell(a.Key) != "" && !state.Rows.Exists(r => Grid.FormatCell(r.Key) == Grid.FormatCell(a.Key))));
 			state.AcceptedRows.Clear();
 		}
 		#endregion
