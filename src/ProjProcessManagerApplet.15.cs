@@ -1,6 +1,7 @@
 using Welririx.UI.Web.Controls;
 using Welririx.CDR.Project;
 using Welririx.Core;
+using Welririx.Core.Data;
 using Welririx.UI.Web.Events;
 using System;
 using System.Data;
@@ -497,12 +498,19 @@ namespace Welririx.CDR.Project
 		private Result LoadFeeSchedules(string NodeId)
 		{
 			Result r = Result.Success;
+			base.Page.AddCommand (new CmdResetNode (m_PROCESSMANAGER_TREE_ID, NodeId));
+			IFeeGroupCollection feeGroups = (IFeeGroupCollection) this.NewComponent ("Welririx.CDR.Project.FeeGroupCollection");
+			r = feeGroups.Load ();
+			foreach (IFeeGroup feeGroup in feeGroups)
+			{
+				this.AddFeeGroupTreeCommands (String.IsNullOrEmpty (feeGroup.Description) ? feeGroup.Code : feeGroup.Code + " - " + feeGroup.Description, feeGroup.Code);
+			}
 			return r;
 		}
 
 		/// <summary>
-		/// The result depends only on whether any fee type loads at all; sGroupCode is not used in
-		/// the filter. It returns false when the component cannot be created or the load fails.
+		/// True when fee types of the group load; sGroupCode is the group code or its node id
+		/// ("<code>@FS"). It returns false when the component cannot be created or the load fails.
 		/// </summary>
 		private bool CheckFeeNodes(string sGroupCode)
 		{
@@ -517,7 +525,9 @@ namespace Welririx.CDR.Project
 					this.OpenMessageBox("Failed to create FeeTypeCollection component.");
 					return recordFound;
 				}
-				r = feeTypes.Load ();
+				DBOperativeCollection where = new DBOperativeCollection ();
+				where.Add (new IDOperativeByCommonID ("CDR.Project", "FeeType.FeeGroup.Code", ComparisonOperator.Equal, sGroupCode.Replace ("@FS", "")));
+				r = feeTypes.Load (where);
 				if (r.IsSuccess && r != Result.NoDataFound)
 				{
 					recordFound = true;

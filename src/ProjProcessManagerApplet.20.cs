@@ -472,6 +472,10 @@ namespace Welririx.CDR.Project
 				{
 					result = GetFeeScheduleChildNodes(strNodeId);
 				}
+				else if (strNodeId == m_FEESCHEDULES_ID)
+				{
+					result = LoadFeeSchedules(strNodeId);
+				}
 				else if(strNodeId.StartsWith("GRP_"))
 				{
 					result = PopulateCodeViolationGroup(strNodeId);

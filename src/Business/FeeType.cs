@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using Welririx.Core;
 using Welririx.Core.AccessControl;
 using Welririx.Core.Business;
@@ -114,7 +115,6 @@ namespace Welririx.CDR.Project
 		public DateTime EffectiveDate { get; set; }
 		public DateTime ExpireDate { get; set; }
 		public FeeTypeUsedFor UsedFor { get; set; }
-		public ApplicationFeeType FeeClass { get; set; }
 		[Children("FeeType")]
 		public IFeeInspectionTypeLinkCollection InspectionTypes
 		{
@@ -128,6 +128,14 @@ namespace Welririx.CDR.Project
 		#endregion
 
 		#region Methods
+		/// <summary>The class of the library fee (standard, at cost, initial or additional deposit).</summary>
+		[NotStored]
+		public ApplicationFeeType FeeClass
+		{
+			get { return FeeLibraryType.FeeClass; }
+			set { FeeLibraryType.FeeClass = value; }
+		}
+
 		/// <summary>The code of the library fee.</summary>
 		[NotStored]
 		public string FeeCode
@@ -143,6 +151,42 @@ namespace Welririx.CDR.Project
 			get { return FeeLibraryType.FeeDescription; }
 			set { FeeLibraryType.FeeDescription = value; }
 		}
+
+		/// <summary>
+		/// Adds the fee type; a key of 1 or less is the placeholder of a new fee type, so it gets a new key.
+		/// </summary>
+		public override Result Add()
+		{
+			if (FeeTypeKey <= 1)
+			{
+				FeeTypeKey = 0;
+			}
+			return base.Add();
+		}
+
+		/// <summary>
+		/// Loads the fee type of the same application type and library fee whose add-on milestone has the
+		/// code of AddOnProcessState (blank: no milestone); NoDataFound when there is none.
+		/// </summary>
+		public override Result LoadByID()
+		{
+			FeeTypeCollection same = new FeeTypeCollection { UserInfo = UserInfo };
+			DBOperativeCollection where = new DBOperativeCollection();
+			where.Add(new IDOperativeByCommonID("CDR.Project", "FeeType.ApplicationType", ComparisonOperator.Equal, ApplicationType.ApplicationTypeKey));
+			where.Add(new IDOperativeByCommonID("CDR.Project", "FeeType.FeeLibraryType", ComparisonOperator.Equal, FeeLibraryType.FeeTypeKey));
+			Result result = same.Load(where);
+			string code = Converter.CastToString(AddOnProcessState.Code).Trim();
+			foreach (FeeType feeType in same)
+			{
+				if (Converter.CastToString(feeType.AddOnProcessState.Code).Trim() == code)
+				{
+					FeeTypeKey = feeType.FeeTypeKey;
+					return LoadByKey();
+				}
+			}
+			IsLoaded = false;
+			return result.IsSuccess ? Result.NoDataFound : result;
+		}
 		#endregion
 	}
 
@@ -153,6 +197,45 @@ namespace Welririx.CDR.Project
 	{
 		public int ApplicationType { get; set; }
 		public int AddOnProcessState { get; set; }
+
+		#region Fee classes
+		/// <summary>The standard fee types among the items (the standard fee grids show these).</summary>
+		public IList StandardFees
+		{
+			get { return OfClass(ApplicationFeeType.Standard); }
+		}
+
+		/// <summary>The at-cost fee types among the items.</summary>
+		public IList AtCostFees
+		{
+			get { return OfClass(ApplicationFeeType.AtCostTimesMaterial); }
+		}
+
+		/// <summary>The initial deposit fee types among the items.</summary>
+		public IList InitialDepositFees
+		{
+			get { return OfClass(ApplicationFeeType.InitialDeposit); }
+		}
+
+		/// <summary>The additional deposit fee types among the items.</summary>
+		public IList AdditionalDeposits
+		{
+			get { return OfClass(ApplicationFeeType.AdditionalDeposit); }
+		}
+
+		private IList OfClass(ApplicationFeeType feeClass)
+		{
+			ArrayList items = new ArrayList();
+			foreach (FeeType feeType in this)
+			{
+				if (feeType.FeeClass == feeClass)
+				{
+					items.Add(feeType);
+				}
+			}
+			return items;
+		}
+		#endregion
 	}
 	#endregion
 

@@ -48,7 +48,7 @@ namespace Welririx.CDR.Project.Tests
 			return Send("GET", url, null);
 		}
 
-		/// <summary>Posts the current page's form: its inputs as rendered, changed by the given fields.</summary>
+		/// <summary>Posts the current page's form: its enabled inputs as rendered, changed by the given fields.</summary>
 		public Browser Post(params string[] fields)
 		{
 			Dictionary<string, List<string>> form = new Dictionary<string, List<string>>();
@@ -56,7 +56,7 @@ namespace Welririx.CDR.Project.Tests
 			{
 				string type = Attr(m.Value, "type") ?? "text";
 				string name = Attr(m.Value, "name");
-				if (name == null || type == "submit" || ((type == "radio" || type == "checkbox") && !m.Value.Contains("checked")))
+				if (name == null || type == "submit" || m.Value.Contains(" disabled=") || ((type == "radio" || type == "checkbox") && !m.Value.Contains("checked")))
 				{
 					continue;
 				}

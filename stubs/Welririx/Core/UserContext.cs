@@ -130,7 +130,7 @@ namespace Welririx.Core
 			return group;
 		}
 
-		/// <summary>The id of the access item a path names (its group's path, then its name); 0, with a failure, when there is none.</summary>
+		/// <summary>The id of the access item a path names (its group's path, then its name); 0, with a failure, when there is none. The result is this lookup's.</summary>
 		public int GetAccessId(string path, ref Result result)
 		{
 			return GetAccessId(path.Split('/'), ref result);
@@ -145,6 +145,7 @@ namespace Welririx.Core
 			where.Add(new IDOperativeByCommonID("Core.AccessControl", "AccessItem.AccessGroup", ComparisonOperator.Equal, group));
 			if (group > 0 && items.Load(where).IsSuccess && items.Count > 0)
 			{
+				result = Result.Success;
 				return ((AccessItem)items[0]).AccessId;
 			}
 			result = new Result(2934002, ResultSeverity.Error, "Access item " + string.Join("/", path) + " not found.");

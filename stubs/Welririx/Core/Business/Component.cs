@@ -174,6 +174,11 @@ namespace Welririx.Core.Business
 				FieldMap field = Meta.Field(name);
 				T children = (T)Activator.CreateInstance(ComponentMetadata.Concrete(typeof(T)));
 				children.UserInfo = UserInfo;
+				System.Reflection.PropertyInfo filter = children.GetType().GetProperty(field.ChildParent);
+				if (filter != null && filter.CanWrite && PrimaryKey != null && filter.PropertyType == PrimaryKey.GetType())
+				{
+					filter.SetValue(children, PrimaryKey, null);
+				}
 				DBOperativeCollection where = new DBOperativeCollection();
 				where.Add(new IDOperativeByCommonID("", field.ChildParent, ComparisonOperator.Equal, PrimaryKey));
 				children.Load(where);
@@ -211,7 +216,7 @@ namespace Welririx.Core.Business
 				Write(row);
 				table.Rows.Add(row);
 				IsLoaded = true;
-				return Result.Success;
+				return StoreChildren();
 			}
 		}
 
@@ -230,7 +235,7 @@ namespace Welririx.Core.Business
 					return new Result(this, 1, ResultSeverity.Error, "Record already exists.");
 				}
 				Write(row);
-				return Result.Success;
+				return StoreChildren();
 			}
 		}
 
@@ -288,6 +293,7 @@ namespace Welririx.Core.Business
 			return LoadWhere(where);
 		}
 
+		/// <summary>Blanks the stored values (a string becomes empty, as a blank column reads) and drops the references.</summary>
 		public virtual Result Clear()
 		{
 			foreach (FieldMap field in Meta.Columns)
@@ -295,7 +301,7 @@ namespace Welririx.Core.Business
 				if (field.Reference == null)
 				{
 					Type type = field.Property.PropertyType;
-					field.Property.SetValue(this, type.IsValueType ? Activator.CreateInstance(type) : null, null);
+					field.Property.SetValue(this, type.IsValueType ? Activator.CreateInstance(type) : type == typeof(string) ? "" : null, null);
 				}
 			}
 			m_Parts.Clear();
@@ -339,6 +345,27 @@ namespace Welririx.Core.Business
 		#endregion
 
 		#region Rows
+		/// <summary>With ProcessCollectionsRecursively, stores the items of the child collections that were used, each pointing back here.</summary>
+		private Result StoreChildren()
+		{
+			Result result = Result.Success;
+			foreach (KeyValuePair<string, object> part in new List<KeyValuePair<string, object>>(m_Parts))
+			{
+				FieldMap field = ProcessCollectionsRecursively ? Meta.Field(part.Key) : null;
+				if (field == null || field.ChildItem == null)
+				{
+					continue;
+				}
+				FieldMap parent = field.ChildItem.Field(field.ChildParent);
+				foreach (Component item in (IEnumerable)part.Value)
+				{
+					parent.Property.SetValue(item, parent.Reference == null ? PrimaryKey : this, null);
+					result += item.IsLoaded ? item.Update() : item.Add();
+				}
+			}
+			return result;
+		}
+
 		private Result LoadWhere(DBOperativeCollection where)
 		{
 			lock (DataStore.Lock)

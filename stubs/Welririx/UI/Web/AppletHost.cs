@@ -257,11 +257,21 @@ namespace Welririx.UI.Web
 					{
 						string action = post ? request.Form[tree.UniqueID + "$act"] : null;
 						TreeSelectionState selection = new TreeSelectionState();
+						string selected;
 						if (action != null)
 						{
 							selection.ActionNodeId = action.Split('|')[1];
 							selection.SelectedNodeIds.Add(selection.ActionNodeId);
 							treeActions.Add(new KeyValuePair<Tree, string>(tree, action));
+							if (!action.StartsWith("expand|"))
+							{
+								applet.TreeSelections[tree.ID] = selection.ActionNodeId;
+							}
+						}
+						else if (applet.TreeSelections.TryGetValue(tree.ID, out selected))
+						{
+							selection.ActionNodeId = selected;
+							selection.SelectedNodeIds.Add(selected);
 						}
 						context.ControlValues[tree.ClientID] = selection;
 						if (!applet.Trees.ContainsKey(tree.ID))
@@ -290,7 +300,13 @@ namespace Welririx.UI.Web
 					}
 					else if (bound != null && control.ID != null)
 					{
-						if (post)
+						object shown;
+						if (post && request.Form[control.UniqueID] == null && !(control is Welririx.UI.Web.Controls.CheckBox)
+							&& !string.IsNullOrEmpty(bound.Bind) && TryGetPath(applet, bound.Bind, out shown))
+						{
+							bound.Value = shown;
+						}
+						else if (post)
 						{
 							Post(control, request.Form[control.UniqueID]);
 						}
@@ -334,7 +350,8 @@ namespace Welririx.UI.Web
 						Report(applet, Invoke(applet, call, string.IsNullOrEmpty(args) ? new object[0] : args.Split(',')));
 					}
 				}
-				while (applet.PendingCalls.Count > 0)
+				// The calls a closed modal or child left run on the view they return to, once it is served.
+				while (applet.PendingCalls.Count > 0 && RedirectUrl == null)
 				{
 					KeyValuePair<Delegate, object[]> pending = applet.PendingCalls[0];
 					applet.PendingCalls.RemoveAt(0);
@@ -444,6 +461,7 @@ namespace Welririx.UI.Web
 				}
 				if (grid != null)
 				{
+					applet.GridStates[grid.ClientID] = grid.State;
 					FillGrid(applet, grid);
 				}
 				if (control is Tree)
@@ -496,9 +514,10 @@ namespace Welririx.UI.Web
 					}));
 				}
 			}
-			else if (!string.IsNullOrEmpty(grid.Bind) && applet.CompList.GetByID(grid.Bind) is IEnumerable)
+			object bound;
+			if (state.Data == null && !string.IsNullOrEmpty(grid.Bind) && TryGetPath(applet, grid.Bind, out bound) && bound is IEnumerable)
 			{
-				foreach (object item in (IEnumerable)applet.CompList.GetByID(grid.Bind))
+				foreach (object item in (IEnumerable)bound)
 				{
 					state.Rows.Add(grid.MakeRow(column =>
 					{
@@ -516,7 +535,7 @@ namespace Welririx.UI.Web
 		{
 			int dot = bind.IndexOf('.');
 			object component = applet.CompList.GetByID(dot < 0 ? bind : bind.Substring(0, dot));
-			value = null;
+			value = component;
 			return component != null && (dot < 0 || TryGetValue(component, bind.Substring(dot + 1), out value));
 		}
 

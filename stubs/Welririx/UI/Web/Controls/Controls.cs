@@ -94,7 +94,7 @@ namespace Welririx.UI.Web.Controls
 			get { return SelectedValue; }
 			set
 			{
-				string text = value == null ? "" : (value is Enum ? ((int)value).ToString() : Convert.ToString(value));
+				string text = value == null ? "" : (value is Enum && Items.FindByValue(value.ToString()) == null ? ((int)value).ToString() : Convert.ToString(value));
 				if (Items.FindByValue(text) == null)
 				{
 					Items.Add(new System.Web.UI.WebControls.ListItem(text, text));
@@ -120,12 +120,20 @@ namespace Welririx.UI.Web.Controls
 		/// <summary>The applet method the button calls.</summary>
 		public string CallMethod { get; set; }
 
+		/// <summary>The id of the control the button acts for; a click posts its client id in __source.</summary>
+		public string Source { get; set; }
+
 		protected override void Render(HtmlTextWriter writer)
 		{
 			if (string.IsNullOrEmpty(CallMethod))
 			{
 				base.Render(writer);
 				return;
+			}
+			if (!string.IsNullOrEmpty(Source))
+			{
+				Control source = NamingContainer.FindControl(Source);
+				writer.AddAttribute(HtmlTextWriterAttribute.Onclick, "var h=document.createElement('input');h.type='hidden';h.name='__source';h.value='" + (source == null ? Source : source.ClientID) + "';this.form.appendChild(h);");
 			}
 			writer.AddAttribute(HtmlTextWriterAttribute.Id, ClientID);
 			writer.AddAttribute(HtmlTextWriterAttribute.Type, "submit");

@@ -68,6 +68,9 @@ namespace Welririx.UI.Web.Controls
 		/// <summary>Applet method a double click on a row calls, with that row selected.</summary>
 		public string OnDoubleClick { get; set; }
 
+		/// <summary>Passes the double-clicked row's key to the OnDoubleClick method as its argument.</summary>
+		public bool DoubleClickKey { get; set; }
+
 		/// <summary>The grid's state; the applet keeps it between requests.</summary>
 		public GridState State
 		{
@@ -225,7 +228,7 @@ namespace Welririx.UI.Web.Controls
 				GridState.GridRow row = state.Rows[i];
 				string key = HttpUtility.HtmlAttributeEncode(FormatCell(row.Key));
 				bool selected = state.SelectedRows.Exists(r => Equals(FormatCell(r.Key), FormatCell(row.Key)));
-				string dblclick = string.IsNullOrEmpty(OnDoubleClick) ? "" : " ondblclick=\"var r=this.getElementsByTagName('input')[0];r.checked=true;var h=document.createElement('input');h.type='hidden';h.name='__call';h.value='" + OnDoubleClick + "';r.form.appendChild(h);r.form.submit();\"";
+				string dblclick = string.IsNullOrEmpty(OnDoubleClick) ? "" : " ondblclick=\"var r=this.getElementsByTagName('input')[0];r.checked=true;var h=document.createElement('input');h.type='hidden';h.name='__call';h.value='" + OnDoubleClick + "';r.form.appendChild(h);" + (DoubleClickKey ? "h=h.cloneNode();h.name='__args';h.value='" + key + "';r.form.appendChild(h);" : "") + "r.form.submit();\"";
 				writer.Write("<tr" + dblclick + "><td><input type=\"" + (MultiSelect ? "checkbox" : "radio") + "\" name=\"" + UniqueID + "$sel\" value=\"" + key + "\"" + (selected ? " checked" : "") + "/></td>");
 				foreach (GridState.GridCell cell in row.Cells)
 				{

@@ -1,0 +1,3 @@
+<%@ Control Language="C#" %>
+<%@ Register TagPrefix="proj" TagName="FeeTypes" Src="~/ProjFeeTypeGrid.ascx" %>
+<proj:FeeTypes id="FeeTypes" runat="server" FeeTypes="AtCostFees" AddMethod="OnAddAtCostFeeType" Milestone="false" />

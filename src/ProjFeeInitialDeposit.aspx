@@ -1,0 +1,16 @@
+<%@ Page Language="C#" Inherits="Welririx.CDR.Project.ProjFeeInitialDeposit" %>
+<%@ Register TagPrefix="proj" TagName="FeeSetup" Src="~/ProjFeeSetupForm.ascx" %>
+<html>
+<head runat="server"><title>Initial Deposit Fee Type</title></head>
+<body>
+<form id="Form1" runat="server">
+	<proj:FeeSetup id="FeeSetup" runat="server" FeeClass="InitialDeposit" />
+	<wx:NavigationBar id="nbFeeSetup" runat="server">
+		<Items>
+			<wx:NavigationItem ID="Save" Text="Save" Method="OnSaveFeeType" />
+			<wx:NavigationItem ID="Cancel" Text="Cancel" Method="CloseModalView" />
+		</Items>
+	</wx:NavigationBar>
+</form>
+</body>
+</html>
