@@ -65,15 +65,15 @@ namespace Welririx.CDR.Project.Tests
 			browser.Post("gdFeeLibrary$sel", "60", "__call", "OnSelect");
 			Assert.Equal("Reinspection Fee", browser.Value("ebFeeDescription"));
 			browser.Post("ddbFeeValue", "ValCalculationID", "__call", "OnFeeValueSelect");
-			Pick(browser, "ebFeeValueCalcID", "OnFeeValueCalcIDPopup", "gdFormulas", "62");
-			Pick(browser, "ebConditionFormula", "OnFeeConditionFormulaPopup", "gdFormulas", "60");
-			Assert.Equal("Is Commercial", browser.Value("ebConditionFormula"));
+			Pick(browser, "ebFeeValueCalcID", "OnFeeValueCalcIDPopup", "gridFormulas", "62");
+			Pick(browser, "ebConditionFormula", "OnFeeConditionFormulaPopup", "gridFormulas", "901");
+			Assert.Equal("Requires Plans", browser.Value("ebConditionFormula"));
 			browser.Post("ddbFeeQty", "QtyDecimalValue", "__call", "OnFeeQtySelect");
 			browser.Post("ebFeeQty", "2", "__call", "OnSaveFeeType");
 			Assert.Contains("REINSP", browser.Column("gcFeeCode"));
 			string fee = Browser.Data("PROJFEETYPE", "ApplicationType = 2 AND FeeLibraryType = 60")[0];
 			Assert.Contains("Quantity=2;", fee);
-			Assert.Contains("AddOnConditionFormula=60;", fee);
+			Assert.Contains("AddOnConditionFormula=901;", fee);
 			Assert.Contains("ValueFormula=62;", fee);
 			Assert.Single(Browser.Data("ACCESSGROUP", "AccessGroupName = 'REINSP - Reinspection Fee' AND AccessGroupParent = 6151"));
 
@@ -88,7 +88,7 @@ namespace Welririx.CDR.Project.Tests
 			browser.Post("__call", "OnAddRegularFeeType");
 			Assert.Equal("PLANREV", browser.Value("ebProcessState"));
 			browser.Post("ebFeeCode", "TECH", "ddbFeeQty", "QtyCalculationID", "__call", "OnFeeQtySelect");
-			Pick(browser, "ebFeeQtyCalcID", "OnFeeQtyCalcIDPopup", "gdFormulas", "61");
+			Pick(browser, "ebFeeQtyCalcID", "OnFeeQtyCalcIDPopup", "gridFormulas", "61");
 			browser.Post("__call", "OnSaveFeeType");
 			Assert.Equal(new[] { "TECH" }, browser.Column("gcFeeCode"));
 			Assert.Contains("QuantityFormula=61;", Browser.Data("PROJFEETYPE", "ApplicationType = 2 AND FeeLibraryType = 61 AND AddOnProcessState = 3")[0]);
@@ -103,7 +103,7 @@ namespace Welririx.CDR.Project.Tests
 			Assert.Equal(new[] { "STAFFHR" }, browser.Column("gcFeeCode"));
 			browser.Post("gdFeeLibrary$sel", "62", "__call", "OnSelect");
 			browser.Post("ddbTestUsedFor", "Inspection", "__call", "SwapAtCostSetup");
-			Pick(browser, "gridFeeTypeInspection", "OnFeeInspectionTypePopup", "gdTypes", "3");
+			Pick(browser, "gridFeeTypeInspection", "OnFeeInspectionTypePopup", "gdSearch", "3");
 			browser.Post("__call", "OnSaveFeeType");
 			string key = FeeTypeKey("ApplicationType = 2 AND FeeLibraryType = 62 AND AddOnProcessState IS NULL");
 			Assert.Single(Browser.Data("PROJFEEINSPTYPE", "FeeType = " + key + " AND InspectionType = 3"));
@@ -111,7 +111,7 @@ namespace Welririx.CDR.Project.Tests
 			browser.Post("trProcessManagerTree$act", "select|ATCOST_3*2@PROCESSSTATE");
 			browser.Post("__call", "OnAddAtCostFeeType");
 			browser.Post("ebFeeCode", "STAFFHR", "ddbTestUsedFor", "Review", "__call", "SwapAtCostSetup");
-			Pick(browser, "gridFeeTypeReview", "OnFeeReviewTypePopup", "gdTypes", "3");
+			Pick(browser, "gridFeeTypeReview", "OnFeeReviewTypePopup", "gdSearch", "3");
 			browser.Post("__call", "OnSaveFeeType");
 			Assert.Equal(new[] { "STAFFHR" }, browser.Column("gcFeeCode"));
 			key = FeeTypeKey("ApplicationType = 2 AND FeeLibraryType = 62 AND AddOnProcessState = 3");

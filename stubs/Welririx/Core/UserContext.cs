@@ -130,7 +130,7 @@ namespace Welririx.Core
 			return group;
 		}
 
-		/// <summary>The id of the access item a path names (its group's path, then its name); 0, with a failure, when there is none. The result is this lookup's.</summary>
+		/// <summary>The id of the access item a path names (its group's path, then its name), with a success; 0, with a failure, when there is none.</summary>
 		public int GetAccessId(string path, ref Result result)
 		{
 			return GetAccessId(path.Split('/'), ref result);

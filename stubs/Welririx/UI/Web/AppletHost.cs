@@ -1,8 +1,9 @@
 // Stand-in for the framework: the request cycle of the applets. Applet.aspx?open=<type>&args=a,b
 // creates an applet and shows its view; each view request (?inst=<InstanceId>) finds the applet
 // in the session, copies posted values into controls and bound components, runs the posted grid
-// edits, message-box answer and applet method (__call, arguments in __args), then the calls left
-// by a closed modal or child, and renders the components' values and the queued commands.
+// edits, message-box answer and applet method (__call, arguments in __args), then the calls a
+// closed modal or child left for this view, and renders the components' values and the queued
+// commands.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -245,6 +246,8 @@ namespace Welririx.UI.Web
 			context.SourceID = request.Form["__source"];
 			List<KeyValuePair<Grid, string>> gridActions = new List<KeyValuePair<Grid, string>>();
 			List<KeyValuePair<Tree, string>> treeActions = new List<KeyValuePair<Tree, string>>();
+			// Calls queued during this request (CloseModalView) wait for the opener view's request.
+			int queued = applet.PendingCalls.Count;
 			try
 			{
 				Report(applet, applet.RunRetrieveStateSettings());
@@ -256,22 +259,14 @@ namespace Welririx.UI.Web
 					if (tree != null)
 					{
 						string action = post ? request.Form[tree.UniqueID + "$act"] : null;
-						TreeSelectionState selection = new TreeSelectionState();
-						string selected;
+						// The node acted on last stays selected until another is (a question's answer reads it).
+						TreeSelectionState selection = applet.GetStateValue("__Tree." + tree.ClientID) as TreeSelectionState ?? new TreeSelectionState();
+						applet.SaveStateValue("__Tree." + tree.ClientID, selection);
 						if (action != null)
 						{
 							selection.ActionNodeId = action.Split('|')[1];
 							selection.SelectedNodeIds.Add(selection.ActionNodeId);
 							treeActions.Add(new KeyValuePair<Tree, string>(tree, action));
-							if (!action.StartsWith("expand|"))
-							{
-								applet.TreeSelections[tree.ID] = selection.ActionNodeId;
-							}
-						}
-						else if (applet.TreeSelections.TryGetValue(tree.ID, out selected))
-						{
-							selection.ActionNodeId = selected;
-							selection.SelectedNodeIds.Add(selected);
 						}
 						context.ControlValues[tree.ClientID] = selection;
 						if (!applet.Trees.ContainsKey(tree.ID))
@@ -350,8 +345,7 @@ namespace Welririx.UI.Web
 						Report(applet, Invoke(applet, call, string.IsNullOrEmpty(args) ? new object[0] : args.Split(',')));
 					}
 				}
-				// The calls a closed modal or child left run on the view they return to, once it is served.
-				while (applet.PendingCalls.Count > 0 && RedirectUrl == null)
+				for (; queued > 0 && applet.PendingCalls.Count > 0; queued--)
 				{
 					KeyValuePair<Delegate, object[]> pending = applet.PendingCalls[0];
 					applet.PendingCalls.RemoveAt(0);
