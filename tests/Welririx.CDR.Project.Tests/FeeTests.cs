@@ -160,8 +160,9 @@ namespace Welririx.CDR.Project.Tests
 			Assert.Empty(Browser.Data("PROJFEETYPE", "FeeTypeKey = " + key));
 			Assert.Empty(Browser.Data("ACCESSGROUP", "AccessGroupName = 'ENERGY - Energy Code Fee'"));
 
-			browser.Post("trProcessManagerTree$act", "expand|TYPE_4@AT");
-			browser.Post("trProcessManagerTree$act", "select|REGULAR_4@APPLICATIONTYPE");
+			browser.Post("trProcessManagerTree$act", "expand|3@AT");
+			browser.Post("trProcessManagerTree$act", "expand|TYPE_60@AT");
+			browser.Post("trProcessManagerTree$act", "select|REGULAR_60@APPLICATIONTYPE");
 			foreach (string[] inUse in new[] { new[] { "60", "fees" }, new[] { "61", "fee status checks" }, new[] { "62", "inspection types" } })
 			{
 				browser.Post("gridFeeTypes$sel", inUse[0], "gridFeeTypes$act", "delete");
