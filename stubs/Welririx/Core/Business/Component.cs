@@ -176,9 +176,9 @@ namespace Welririx.Core.Business
 				children.UserInfo = UserInfo;
 				// The collection's own filter of the parent is set too, so that a later Load() reads the same children.
 				System.Reflection.PropertyInfo filter = children.GetType().GetProperty(field.ChildParent);
-				if (filter != null && filter.CanWrite && filter.PropertyType == typeof(int))
+				if (filter != null && filter.CanWrite && PrimaryKey != null)
 				{
-					filter.SetValue(children, Converter.CastToInt(PrimaryKey), null);
+					filter.SetValue(children, Converter.ChangeType(PrimaryKey, filter.PropertyType), null);
 				}
 				DBOperativeCollection where = new DBOperativeCollection();
 				where.Add(new IDOperativeByCommonID("", field.ChildParent, ComparisonOperator.Equal, PrimaryKey));
@@ -251,9 +251,10 @@ namespace Welririx.Core.Business
 				{
 					continue;
 				}
+				FieldMap parent = field.ChildItem.Field(field.ChildParent);
 				foreach (Component item in (IEnumerable)part.Value)
 				{
-					field.ChildItem.Field(field.ChildParent).Property.SetValue(item, this, null);
+					parent.Property.SetValue(item, parent.Reference == null ? PrimaryKey : this, null);
 					if (!item.IsLoaded && item.Meta.Key.ColumnType == typeof(int))
 					{
 						item.PrimaryKey = 0;
@@ -319,6 +320,7 @@ namespace Welririx.Core.Business
 			return LoadWhere(where);
 		}
 
+		/// <summary>Blanks the stored values (a string becomes empty, as a blank column reads) and drops the references.</summary>
 		public virtual Result Clear()
 		{
 			foreach (FieldMap field in Meta.Columns)
@@ -326,7 +328,7 @@ namespace Welririx.Core.Business
 				if (field.Reference == null)
 				{
 					Type type = field.Property.PropertyType;
-					field.Property.SetValue(this, type.IsValueType ? Activator.CreateInstance(type) : null, null);
+					field.Property.SetValue(this, type.IsValueType ? Activator.CreateInstance(type) : type == typeof(string) ? "" : null, null);
 				}
 			}
 			m_Parts.Clear();

@@ -296,7 +296,13 @@ namespace Welririx.UI.Web
 					}
 					else if (bound != null && control.ID != null)
 					{
-						if (post)
+						object shown;
+						if (post && request.Form[control.UniqueID] == null && !(control is Welririx.UI.Web.Controls.CheckBox)
+							&& !string.IsNullOrEmpty(bound.Bind) && TryGetPath(applet, bound.Bind, out shown))
+						{
+							bound.Value = shown;
+						}
+						else if (post)
 						{
 							Post(control, request.Form[control.UniqueID]);
 						}

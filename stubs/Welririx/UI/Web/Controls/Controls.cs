@@ -100,7 +100,7 @@ namespace Welririx.UI.Web.Controls
 			get { return SelectedValue; }
 			set
 			{
-				string text = value == null ? "" : (value is Enum ? ((int)value).ToString() : Convert.ToString(value));
+				string text = value == null ? "" : (value is Enum && Items.FindByValue(value.ToString()) == null ? ((int)value).ToString() : Convert.ToString(value));
 				if (Items.FindByValue(text) == null)
 				{
 					Items.Add(new System.Web.UI.WebControls.ListItem(text, text));
@@ -136,10 +136,10 @@ namespace Welririx.UI.Web.Controls
 				base.Render(writer);
 				return;
 			}
-			Control source = string.IsNullOrEmpty(SourceControl) ? null : NamingContainer.FindControl(SourceControl);
-			if (source != null)
+			if (!string.IsNullOrEmpty(SourceControl))
 			{
-				writer.AddAttribute(HtmlTextWriterAttribute.Onclick, "var h=document.createElement('input');h.type='hidden';h.name='__source';h.value='" + source.ClientID + "';this.form.appendChild(h);");
+				Control source = NamingContainer.FindControl(SourceControl);
+				writer.AddAttribute(HtmlTextWriterAttribute.Onclick, "var h=document.createElement('input');h.type='hidden';h.name='__source';h.value='" + (source == null ? SourceControl : source.ClientID) + "';this.form.appendChild(h);");
 			}
 			writer.AddAttribute(HtmlTextWriterAttribute.Id, ClientID);
 			writer.AddAttribute(HtmlTextWriterAttribute.Type, "submit");
