@@ -3,19 +3,25 @@
 <head runat="server"><title>Application Details</title></head>
 <body>
 <form id="Form1" runat="server">
-	<wx:NavigationBar id="nbDetail" runat="server" />
+	<wx:NavigationBar id="nbDetail" runat="server">
+		<Items>
+			<wx:NavigationItem ID="Save" Text="Save" Method="OnSaveDetailType" />
+			<wx:NavigationItem ID="Cancel" Text="Cancel" Method="OnCancelDetailType" />
+		</Items>
+	</wx:NavigationBar>
 	<wx:GroupBox id="Groupbox2" runat="server" Text="Detail Type">
-		<label>Description <wx:EditBox id="ebDescription" runat="server" /></label><br />
-		<label>Add-on Condition <wx:EditBox id="ebConditionFormula" runat="server" /></label>
-		<wx:EditBox id="ebConditionFormulaKey" runat="server" style="display:none" /><br />
-		<label>Page Class <wx:EditBox id="ClassName" runat="server" /></label>
-		<wx:Button id="bSelectPage" runat="server" Text="Select Page" /><br />
+		<label>Description <wx:EditBox id="ebDescription" runat="server" Bind="DetailType.Description" Required="true" /></label><br />
+		<label>Add-on Condition <wx:EditBox id="ebConditionFormula" runat="server" Bind="DetailType.AddOnConditionFormula.HandlerDisplayName" /></label>
+		<wx:Button id="bConditionFormula" runat="server" Text="..." CallMethod="OnConditionFormulaPopup" />
+		<wx:EditBox id="ebConditionFormulaKey" runat="server" Bind="DetailType.AddOnConditionFormula.HandlerKey" style="display:none" /><br />
+		<label>Page Class <wx:EditBox id="ClassName" runat="server" Bind="DetailType.ClassName" /></label>
+		<wx:Button id="bSelectPage" runat="server" Text="Select Page" CallMethod="OnSelectPage" /><br />
 
-		<label>Display Order <wx:EditBox id="ebOrderNo" runat="server" /></label><br />
-		<label>Add-on Milestone <wx:EditBox id="ebProcessState" runat="server" /></label><br />
-		<label>Effective Date <wx:EditBox id="ebEffectiveDate" runat="server" /></label><br />
-		<label>Expire Date <wx:EditBox id="ebExpireDate" runat="server" /></label><br />
-		<label><wx:CheckBox id="cbStartup" runat="server" /> Shown in Start Application</label>
+		<label>Display Order <wx:EditBox id="ebOrderNo" runat="server" Bind="DetailType.DisplayOrder" /></label><br />
+		<label>Add-on Milestone <wx:EditBox id="ebProcessState" runat="server" Bind="DetailType.AddOnProcessState.Code" /></label><br />
+		<label>Effective Date <wx:EditBox id="ebEffectiveDate" runat="server" Bind="DetailType.EffectiveDate" /></label><br />
+		<label>Expire Date <wx:EditBox id="ebExpireDate" runat="server" Bind="DetailType.ExpireDate" /></label><br />
+		<label><wx:CheckBox id="cbStartup" runat="server" Bind="DetailType.IsShownInStartApplication" /> Shown in Start Application</label>
 	</wx:GroupBox>
 </form>
 </body>

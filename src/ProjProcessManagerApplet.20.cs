@@ -419,7 +419,7 @@ namespace Welririx.CDR.Project
 			if (!statusCodeCol.IsLoaded) statusCodeCol.Load();
 			if (statusCodeCol!=null && result.IsSuccess)
 			{
-				result = SystemPopupSearch("Almenia.CDR.Project.ProjectStatusCode", "ProjectStatusCode.Code", new EventDelegate(StatusCodePopupClosed));
+				result = SystemPopupSearch("Welririx.CDR.Project.ProjectStatusCode", "ProjectStatusCode.Code", new EventDelegate(StatusCodePopupClosed));
 			}
 			return result;
 		}

@@ -444,7 +444,7 @@ namespace Welririx.CDR.Project
                 string state = (string)GetStateValue("CurrentMode");
                 if (state == "Update")
                 {
-                    NavigationBar nbLicense = (NavigationBar)FindControl("NBProjContractorLicenseGroup");
+                    NavigationBar nbLicense = (NavigationBar)(FindControl("NBProjContractorLicenseGroup") ?? FindControl("NBProjContractorLicenseGroupAddOn"));
                     if (nbLicense != null)
                     {
                         // Only in Update mode is the first navigation item tied to access id 4075.
@@ -673,11 +673,9 @@ namespace Welririx.CDR.Project
                         // between the 4-character prefix and the last "@", so "PSL_12@345" gives
                         // Substring(4, 6 - 4) = "12".
                         licGroupColl.ApplicationType = int.Parse(nodeID.Substring(4, nodeID.LastIndexOf("@") - 4));
-                        // The add-on key after "@" is parsed only when at least three characters
-                        // follow it; shorter suffixes fall back to 1. For "PSL_12@345" the "@" is
-                        // at 6 and 6 < 10 - 3, so 345 is read, but for "PSL_12@45" the test 6 < 9
-                        // - 3 fails and the key becomes 1.
-                        if (nodeID.LastIndexOf("@") < (nodeID.Length - 3))
+                        // The add-on key after "@" is parsed whenever something follows it; a bare
+                        // "@" falls back to 1.
+                        if (nodeID.LastIndexOf("@") < (nodeID.Length - 1))
                         {
                             licGroupColl.AddOnProcessState = int.Parse(nodeID.Substring(nodeID.LastIndexOf("@") + 1));
                         }

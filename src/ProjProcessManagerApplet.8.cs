@@ -46,7 +46,8 @@ namespace Welririx.CDR.Project
 					ILicenseGroup LicenseGrp= (ILicenseGroup) CompList.GetByID(m_LicGroup);
 					if (LicenseGrp == null)
 					{
-						LicenseGrp =  (ILicenseGroup)NewComponent("Welririx.CDR.Project.ILicenseGroup");
+						LicenseGrp =  (ILicenseGroup)NewComponent("Welririx.CDR.Project.LicenseGroup");
+						CompList.Add(LicenseGrp, m_LicGroup);
 					}
 
 					// Clearing drops values left from an earlier add or change before the new keys
@@ -74,7 +75,8 @@ namespace Welririx.CDR.Project
 					ILicenseGroup LicenseGrp= (ILicenseGroup) CompList.GetByID(m_LicGroup);
 					if (LicenseGrp == null)
 					{
-						LicenseGrp =  (ILicenseGroup)NewComponent("Welririx.CDR.Project.ILicenseGroup");
+						LicenseGrp =  (ILicenseGroup)NewComponent("Welririx.CDR.Project.LicenseGroup");
+						CompList.Add(LicenseGrp, m_LicGroup);
 					}
 
 					LicenseGrp.Clear();

@@ -7,6 +7,19 @@ namespace Welririx.CDR.Project
 {
 	#region Interfaces
 	/// <summary>
+	/// What the application, inspection and review detail types share: a page of details with its
+	/// add-on condition and milestone, and the access item of its access group.
+	/// </summary>
+	public interface IDetailType : IComponent
+	{
+		string Description { get; set; }
+		string ClassName { get; set; }
+		IEventHandler AddOnConditionFormula { get; set; }
+		IApplicationProcessState AddOnProcessState { get; set; }
+		IAccessItem AccessItem { get; set; }
+	}
+
+	/// <summary>
 	/// An application detail type: a page of extra details an application of a type may have.
 	/// </summary>
 	public interface IApplicationDetailType : IComponent
@@ -38,7 +51,7 @@ namespace Welririx.CDR.Project
 	/// An application detail type.
 	/// </summary>
 	[Table("PROJAPPLDETAILTYPE", Key = "ApplicationDetailTypeKey")]
-	public class ApplicationDetailType : Component, IApplicationDetailType
+	public class ApplicationDetailType : Component, IApplicationDetailType, IDetailType
 	{
 		#region Properties
 		[Column("PROJAPPLDETAILTYPEKEY")]

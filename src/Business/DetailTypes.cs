@@ -36,7 +36,7 @@ namespace Welririx.CDR.Project
 	/// An inspection detail type: a page of extra details an inspection of a type may have.
 	/// </summary>
 	[Table("PROJINSPDETAILTYPE", Key = "InspectionDetailTypeKey")]
-	public class InspectionDetailType : Component, IInspectionDetailType
+	public class InspectionDetailType : Component, IInspectionDetailType, IDetailType
 	{
 		#region Properties
 		public int InspectionDetailTypeKey { get; set; }
@@ -109,7 +109,7 @@ namespace Welririx.CDR.Project
 	/// A review detail type: a page of extra details a review of a type may have.
 	/// </summary>
 	[Table("PROJREVDETAILTYPE", Key = "ReviewDetailTypeKey")]
-	public class ReviewDetailType : Component, IReviewDetailType
+	public class ReviewDetailType : Component, IReviewDetailType, IDetailType
 	{
 		#region Properties
 		public int ReviewDetailTypeKey { get; set; }

@@ -64,6 +64,39 @@ namespace Welririx.CDR.Project
 			get { return Children<ILicenseGroupTypeCollection>(); }
 		}
 		#endregion
+
+		#region Methods
+		/// <summary>Adds the group with the licence types put into it; a licence type that is not in the database is refused.</summary>
+		public override Result Add()
+		{
+			foreach (LicenseGroupType type in LicenseGroupTypes)
+			{
+				Result known = type.ContractorLicenseType.CheckInDatabase();
+				if (!known.IsSuccess || known.IsNoDataFound)
+				{
+					return new Result(this, 3770005, ResultSeverity.Error, "Invalid value for Required License Type " + type.ContractorLicenseType.Code + ".");
+				}
+			}
+			Result result = base.Add();
+			foreach (LicenseGroupType type in result.IsSuccess ? LicenseGroupTypes : new LicenseGroupTypeCollection())
+			{
+				type.LicenseGroup = this;
+				result += type.Add();
+			}
+			return result;
+		}
+
+		/// <summary>Deletes the group with its licence types.</summary>
+		public override Result Delete()
+		{
+			Result result = Result.Success;
+			foreach (LicenseGroupType type in LicenseGroupTypes)
+			{
+				result += type.Delete();
+			}
+			return result + base.Delete();
+		}
+		#endregion
 	}
 
 	/// <summary>

@@ -62,7 +62,7 @@ namespace Welririx.CDR.Project.Tests
 				}
 				Add(form, name, Attr(m.Value, "value") ?? (type == "checkbox" ? "on" : ""));
 			}
-			foreach (Match m in Regex.Matches(Html, "<textarea[^>]*name=\"([^\"]*)\"[^>]*>([^<]*)</textarea>"))
+			foreach (Match m in Regex.Matches(Html, "<textarea[^>]*name=\"([^\"]*)\"[^>]*>(?:\r?\n)?([^<]*)</textarea>"))
 			{
 				Add(form, m.Groups[1].Value, HttpUtility.HtmlDecode(m.Groups[2].Value));
 			}

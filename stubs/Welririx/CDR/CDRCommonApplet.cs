@@ -60,11 +60,63 @@ namespace Welririx.CDR.CDRCommonApplet
 		protected virtual Result BindAddedGridRows(GridState grid, out bool bContinue)
 		{
 			bContinue = true;
+			BindEdits(grid, false);
+			return Result.Success;
+		}
+
+		/// <summary>Puts the grid's changed rows into the items of its collection with the same keys.</summary>
+		protected virtual Result BindUpdatedGridRows(GridState grid, out bool bContinue)
+		{
+			bContinue = true;
+			BindEdits(grid, false);
+			return Result.Success;
+		}
+
+		/// <summary>Deletes the items of the grid's deleted rows: from the store and from the collection the grid is bound to.</summary>
+		protected override Result DeleteGridRows(GridState grid)
+		{
+			Result result = Result.Success;
+			IComponentCollection collection = BoundCollection(grid);
+			foreach (object key in collection == null ? new ArrayList() : grid.DeletedKeys)
+			{
+				IComponent item = null;
+				if (collection.FindByKey(key, ref item).IsSuccess && item != null)
+				{
+					result += item.Delete();
+					collection.Remove(item);
+				}
+			}
+			return result;
+		}
+
+		/// <summary>Puts the posted edits of the view's grids into the collections they are bound to (added rows become
+		/// new items, changed rows change their items, deleted rows leave); nothing is stored.</summary>
+		public Result SaveGridData()
+		{
+			foreach (object value in VContext.ControlValues.Values)
+			{
+				GridState grid = value as GridState;
+				if (grid != null)
+				{
+					BindEdits(grid, true);
+				}
+			}
+			return Result.Success;
+		}
+
+		private IComponentCollection BoundCollection(GridState grid)
+		{
 			object target;
-			IComponentCollection collection = AppletHost.TryGetPath(this, grid.Bind, out target) ? target as IComponentCollection : null;
+			return !string.IsNullOrEmpty(grid.Bind) && AppletHost.TryGetPath(this, grid.Bind, out target) ? target as IComponentCollection : null;
+		}
+
+		/// <summary>Binds a grid's added and changed rows (and, when asked, its deleted rows) into its collection, then forgets them.</summary>
+		private void BindEdits(GridState grid, bool deleted)
+		{
+			IComponentCollection collection = BoundCollection(grid);
 			if (collection == null)
 			{
-				return Result.Success;
+				return;
 			}
 			Type itemType = collection.GetType().BaseType.GetGenericArguments()[0];
 			foreach (GridState.GridRow row in grid.AddedRows)
@@ -74,19 +126,6 @@ namespace Welririx.CDR.CDRCommonApplet
 				SetCells(item, row);
 				collection.Add(item);
 			}
-			return Result.Success;
-		}
-
-		/// <summary>Puts the grid's changed rows into the items of its collection with the same keys.</summary>
-		protected virtual Result BindUpdatedGridRows(GridState grid, out bool bContinue)
-		{
-			bContinue = true;
-			object target;
-			IComponentCollection collection = AppletHost.TryGetPath(this, grid.Bind, out target) ? target as IComponentCollection : null;
-			if (collection == null)
-			{
-				return Result.Success;
-			}
 			foreach (GridState.GridRow row in grid.UpdatedRows)
 			{
 				IComponent item = null;
@@ -95,22 +134,11 @@ namespace Welririx.CDR.CDRCommonApplet
 					SetCells(item, row);
 				}
 			}
-			return Result.Success;
-		}
-
-		/// <summary>Stores the collections the page's grids are bound to.</summary>
-		public Result SaveGridData()
-		{
-			Result result = Result.Success;
-			foreach (GridState grid in GridStates.Values)
+			foreach (object key in deleted ? grid.DeletedKeys : new ArrayList())
 			{
-				object target;
-				if (!string.IsNullOrEmpty(grid.Bind) && AppletHost.TryGetPath(this, grid.Bind, out target) && target is IComponentCollection)
-				{
-					result += ((IComponentCollection)target).Update();
-				}
+				collection.RemoveByKey(key);
 			}
-			return result;
+			grid.AcceptEdits();
 		}
 
 		private static void SetCells(IComponent item, GridState.GridRow row)

@@ -78,10 +78,14 @@ namespace Welririx.Core.AccessControl
 			return Update();
 		}
 
-		/// <summary>Deletes a group with its items and sub-groups.</summary>
+		/// <summary>Deletes a group with its items and sub-groups; a key of 1 or less names no group.</summary>
 		public Result DeleteAccessGrp(int groupId)
 		{
 			Result result = Result.Success;
+			if (groupId <= 1)
+			{
+				return result;
+			}
 			AccessItemCollection items = new AccessItemCollection { AccessGroup = groupId };
 			items.Load();
 			foreach (AccessItem item in items)

@@ -288,6 +288,7 @@ namespace Welririx.Core.Business
 			return LoadWhere(where);
 		}
 
+		/// <summary>Resets the values (a text to empty) and drops the references.</summary>
 		public virtual Result Clear()
 		{
 			foreach (FieldMap field in Meta.Columns)
@@ -295,7 +296,7 @@ namespace Welririx.Core.Business
 				if (field.Reference == null)
 				{
 					Type type = field.Property.PropertyType;
-					field.Property.SetValue(this, type.IsValueType ? Activator.CreateInstance(type) : null, null);
+					field.Property.SetValue(this, type.IsValueType ? Activator.CreateInstance(type) : type == typeof(string) ? "" : null, null);
 				}
 			}
 			m_Parts.Clear();

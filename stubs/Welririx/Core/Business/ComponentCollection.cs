@@ -169,9 +169,17 @@ namespace Welririx.Core.Business
 			return Result.NoDataFound;
 		}
 
+		/// <summary>Empties the collection and resets its filters.</summary>
 		public virtual Result Clear()
 		{
 			m_Items.Clear();
+			foreach (PropertyInfo property in GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly))
+			{
+				if (property.CanWrite && property.GetIndexParameters().Length == 0 && (property.PropertyType.IsValueType || property.PropertyType == typeof(string)))
+				{
+					property.SetValue(this, property.PropertyType.IsValueType ? Activator.CreateInstance(property.PropertyType) : null, null);
+				}
+			}
 			IsLoaded = false;
 			return Result.Success;
 		}

@@ -70,6 +70,7 @@ namespace Welririx.UI.Web
 			}
 			if (applet.Parent != null)
 			{
+				applet.Parent.PendingCommands.AddRange(applet.PendingCommands.OfType<CmdShowMessageBox>());
 				applet.Parent.PendingCalls.Add(new KeyValuePair<Delegate, object[]>(applet.Callback, values ?? new object[0]));
 				Show(applet.Parent);
 			}
@@ -234,7 +235,8 @@ namespace Welririx.UI.Web
 			}
 		}
 
-		/// <summary>Runs the applet's part of a view request, after the page has loaded.</summary>
+		/// <summary>Runs the applet's part of a view request, after the page has loaded; the calls a closed modal or
+		/// child left before this request run last (those left during it wait for the view they return to).</summary>
 		public static void Run(Page page, VisualApplet applet)
 		{
 			HttpRequest request = page.Request;
@@ -245,6 +247,7 @@ namespace Welririx.UI.Web
 			context.SourceID = request.Form["__source"];
 			List<KeyValuePair<Grid, string>> gridActions = new List<KeyValuePair<Grid, string>>();
 			List<KeyValuePair<Tree, string>> treeActions = new List<KeyValuePair<Tree, string>>();
+			int ready = applet.PendingCalls.Count;
 			try
 			{
 				Report(applet, applet.RunRetrieveStateSettings());
@@ -256,12 +259,18 @@ namespace Welririx.UI.Web
 					if (tree != null)
 					{
 						string action = post ? request.Form[tree.UniqueID + "$act"] : null;
-						TreeSelectionState selection = new TreeSelectionState();
+						TreeSelectionState selection;
 						if (action != null)
 						{
+							selection = new TreeSelectionState();
 							selection.ActionNodeId = action.Split('|')[1];
 							selection.SelectedNodeIds.Add(selection.ActionNodeId);
 							treeActions.Add(new KeyValuePair<Tree, string>(tree, action));
+							applet.TreeSelections[tree.ID] = selection;
+						}
+						else if (!applet.TreeSelections.TryGetValue(tree.ID, out selection))
+						{
+							selection = new TreeSelectionState();
 						}
 						context.ControlValues[tree.ClientID] = selection;
 						if (!applet.Trees.ContainsKey(tree.ID))
@@ -334,7 +343,7 @@ namespace Welririx.UI.Web
 						Report(applet, Invoke(applet, call, string.IsNullOrEmpty(args) ? new object[0] : args.Split(',')));
 					}
 				}
-				while (applet.PendingCalls.Count > 0)
+				while (ready-- > 0 && applet.PendingCalls.Count > 0)
 				{
 					KeyValuePair<Delegate, object[]> pending = applet.PendingCalls[0];
 					applet.PendingCalls.RemoveAt(0);
@@ -352,13 +361,45 @@ namespace Welririx.UI.Web
 		private static void RunGridAction(VisualApplet applet, Grid grid, string action)
 		{
 			string handler = action == "add" ? grid.OnRowAdd : action == "change" ? grid.OnRowChange : action == "delete" ? grid.OnRowDelete : grid.OnRowSelected;
-			if (!string.IsNullOrEmpty(handler))
+			if (action == "edit")
+			{
+				if (!string.IsNullOrEmpty(grid.OnRowEdit) && grid.State.SelectedKey != null)
+				{
+					Report(applet, Invoke(applet, grid.OnRowEdit, new object[] { grid.State.SelectedKey }));
+				}
+			}
+			else if (!string.IsNullOrEmpty(handler))
 			{
 				Report(applet, Invoke(applet, handler, new object[0]));
 			}
 			else if (action != "select")
 			{
 				Report(applet, applet.RunGridHook(action, grid.State));
+			}
+			if (action == "delete")
+			{
+				DropDeletedRows(applet, grid.State);
+			}
+		}
+
+		/// <summary>Takes the items of the deleted rows that are no longer stored out of the collection the grid shows.</summary>
+		private static void DropDeletedRows(VisualApplet applet, GridState grid)
+		{
+			object target;
+			IComponentCollection collection = !string.IsNullOrEmpty(grid.Bind) && TryGetPath(applet, grid.Bind, out target) ? target as IComponentCollection : null;
+			foreach (object key in collection == null ? new ArrayList() : grid.DeletedKeys)
+			{
+				IComponent item = null;
+				if (collection.FindByKey(key, ref item).IsSuccess && item != null)
+				{
+					IComponent stored = (IComponent)Activator.CreateInstance(item.GetType());
+					stored.PrimaryKey = key;
+					stored.LoadByKey();
+					if (!stored.IsLoaded)
+					{
+						collection.Remove(item);
+					}
+				}
 			}
 		}
 
@@ -444,7 +485,15 @@ namespace Welririx.UI.Web
 				}
 				if (grid != null)
 				{
+					applet.GridStates[grid.ClientID] = grid.State;
 					FillGrid(applet, grid);
+					foreach (GridColumn column in grid.Columns)
+					{
+						if (applet.ControlSets.TryGetValue(grid.UniqueID + "$new$" + column.ID, out value))
+						{
+							grid.State.EditorValues[column.ID] = value;
+						}
+					}
 				}
 				if (control is Tree)
 				{
@@ -474,6 +523,7 @@ namespace Welririx.UI.Web
 		private static void FillGrid(VisualApplet applet, Grid grid)
 		{
 			GridState state = grid.State;
+			object bound;
 			if (state.HasOwnRows)
 			{
 				return;
@@ -496,9 +546,9 @@ namespace Welririx.UI.Web
 					}));
 				}
 			}
-			else if (!string.IsNullOrEmpty(grid.Bind) && applet.CompList.GetByID(grid.Bind) is IEnumerable)
+			else if (!string.IsNullOrEmpty(grid.Bind) && TryGetPath(applet, grid.Bind, out bound) && bound is IEnumerable)
 			{
-				foreach (object item in (IEnumerable)applet.CompList.GetByID(grid.Bind))
+				foreach (object item in (IEnumerable)bound)
 				{
 					state.Rows.Add(grid.MakeRow(column =>
 					{
@@ -516,7 +566,7 @@ namespace Welririx.UI.Web
 		{
 			int dot = bind.IndexOf('.');
 			object component = applet.CompList.GetByID(dot < 0 ? bind : bind.Substring(0, dot));
-			value = null;
+			value = dot < 0 ? component : null;
 			return component != null && (dot < 0 || TryGetValue(component, bind.Substring(dot + 1), out value));
 		}
 

@@ -52,6 +52,15 @@ namespace Welririx.UI.Web.Controls
 		{
 			TextMode = System.Web.UI.WebControls.TextBoxMode.MultiLine;
 		}
+
+		/// <summary>Renders without indenting, so that no white space enters the text.</summary>
+		protected override void Render(HtmlTextWriter writer)
+		{
+			int indent = writer.Indent;
+			writer.Indent = 0;
+			base.Render(writer);
+			writer.Indent = indent;
+		}
 	}
 	#endregion
 
@@ -107,6 +116,30 @@ namespace Welririx.UI.Web.Controls
 		public void AddItem(DropDownItem item)
 		{
 			Items.Add(new System.Web.UI.WebControls.ListItem(item.Text, item.Value));
+		}
+	}
+	#endregion
+
+	#region RadioButtonArray
+	/// <summary>
+	/// A set of radio buttons, declared with &lt;asp:ListItem Value=".." Text=".."/&gt;; its value is the checked button's value.
+	/// </summary>
+	public class RadioButtonArray : System.Web.UI.WebControls.RadioButtonList, IBoundControl
+	{
+		public string Bind { get; set; }
+
+		public object Value
+		{
+			get { return SelectedValue; }
+			set
+			{
+				System.Web.UI.WebControls.ListItem item = Items.FindByValue(Convert.ToString(value));
+				ClearSelection();
+				if (item != null)
+				{
+					item.Selected = true;
+				}
+			}
 		}
 	}
 	#endregion

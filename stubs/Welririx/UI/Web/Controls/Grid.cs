@@ -1,8 +1,8 @@
 // Stand-in for the framework: a grid. It shows the rows of its bound collection (Bind = CompList
-// id) or the data an applet put into its GridState, one selection box a row; where the view
+// id, or a path from one) or the data an applet put into its GridState, one selection box a row; where the view
 // allows it, the cells are editable and buttons post an added row, the changed rows or the
 // selected rows to delete. Posted fields: NAME$sel (selected keys), NAME$act (add, change,
-// delete, select), NAME$new$COLUMN and NAME$rINDEX$COLUMN (cell values).
+// delete, select, edit), NAME$new$COLUMN and NAME$rINDEX$COLUMN (cell values).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -45,7 +45,7 @@ namespace Welririx.UI.Web.Controls
 			get { return m_Columns; }
 		}
 
-		/// <summary>The CompList id of the collection the grid shows.</summary>
+		/// <summary>The CompList id of the collection the grid shows, or a path to it ("Id.Property").</summary>
 		public string Bind { get; set; }
 
 		/// <summary>The id of the column that holds a row's key; the first column when empty.</summary>
@@ -64,6 +64,9 @@ namespace Welririx.UI.Web.Controls
 		public string OnRowChange { get; set; }
 		public string OnRowDelete { get; set; }
 		public string OnRowSelected { get; set; }
+
+		/// <summary>Applet method an Edit button calls with the selected row's key (act = edit).</summary>
+		public string OnRowEdit { get; set; }
 
 		/// <summary>Applet method a double click on a row calls, with that row selected.</summary>
 		public string OnDoubleClick { get; set; }
@@ -152,7 +155,7 @@ namespace Welririx.UI.Web.Controls
 			string action = form[UniqueID + "$act"];
 			if (action == "add")
 			{
-				state.AddedRows.Add(MakeRow(c => form[UniqueID + "$new$" + c.ID] ?? ""));
+				state.AddedRows.Add(MakeRow(c => Typed(c, form[UniqueID + "$new$" + c.ID] ?? "")));
 			}
 			else if (action == "change")
 			{
@@ -169,7 +172,7 @@ namespace Welririx.UI.Web.Controls
 							return before;
 						}
 						changed = true;
-						return posted;
+						return Typed(c, posted);
 					});
 					row.Key = old.Key;
 					if (changed)
@@ -186,6 +189,20 @@ namespace Welririx.UI.Web.Controls
 				}
 			}
 			return state;
+		}
+
+		/// <summary>Posted text as a value of the column's DataType; text that does not convert stays as it is.</summary>
+		private static object Typed(GridColumn column, string text)
+		{
+			Type type = string.IsNullOrEmpty(column.DataType) ? null : Type.GetType("System." + column.DataType);
+			try
+			{
+				return type == null ? text : Welririx.Core.Converter.ChangeType(text, type);
+			}
+			catch (Exception exception) when (exception is FormatException || exception is OverflowException)
+			{
+				return text;
+			}
 		}
 
 		/// <summary>The text a cell shows.</summary>
@@ -275,6 +292,7 @@ namespace Welririx.UI.Web.Controls
 			writer.Write("<tr><td colspan=\"" + (m_Columns.Count + 1) + "\">");
 			RenderAction(writer, AllowAdd, "add", "Add");
 			RenderAction(writer, AllowChange, "change", "Change");
+			RenderAction(writer, !string.IsNullOrEmpty(OnRowEdit), "edit", "Edit");
 			RenderAction(writer, AllowDelete, "delete", "Delete");
 			RenderAction(writer, AllowSelect, "select", "Select");
 			writer.Write("</td></tr>");

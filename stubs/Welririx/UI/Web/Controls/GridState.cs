@@ -23,6 +23,9 @@ namespace Welririx.UI.Web.Controls
 			public string Bind { get; set; }
 
 			public string HeaderText { get; set; }
+
+			/// <summary>The System type of the column's values (Int16, Int32, ...); posted text is converted to it.</summary>
+			public string DataType { get; set; }
 			public bool Hidden { get; set; }
 			public bool ReadOnly { get; set; }
 
