@@ -5,8 +5,8 @@
 		<wx:NavigationItem ID="Add" Text="Add" Method="OnContractorLicensesAdd" />
 	</Items>
 </wx:NavigationBar>
-<wx:Grid id="gContractorLicenseGrid" runat="server" Bind="LicenseGroups" KeyColumn="gcKey" AllowDelete="true"
-	OnRowEdit="OnContractorLicensesChange" OnRowDelete="OnContractorLicensesDelete">
+<wx:Grid id="gContractorLicenseGrid" runat="server" Bind="LicenseGroups" KeyColumn="gcKey" AllowDelete="true" AllowSelect="true"
+	OnRowSelected="OnContractorLicensesChange" OnRowDelete="OnContractorLicensesDelete">
 	<Columns>
 		<wx:GridColumn ID="gcKey" Bind="LicenseGroupKey" Hidden="true" />
 		<wx:GridColumn ID="gcDescription" Bind="Description" HeaderText="Description" />

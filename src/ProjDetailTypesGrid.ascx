@@ -5,7 +5,7 @@
 		<wx:NavigationItem ID="Create" Text="Create" />
 	</Items>
 </wx:NavigationBar>
-<wx:Grid id="gridDetails" runat="server" KeyColumn="gridColumn1" AllowDelete="true">
+<wx:Grid id="gridDetails" runat="server" KeyColumn="gridColumn1" AllowDelete="true" AllowSelect="true">
 	<Columns>
 		<wx:GridColumn ID="gridColumn1" Hidden="true" />
 		<wx:GridColumn ID="gridColumn2" Bind="Description" HeaderText="Description" />

@@ -30,7 +30,7 @@ namespace Welririx.CDR.Project
 			nbDetailTypes.Items[0].Method = "OnCreate" + Kind + "DetailType";
 			gridDetails.ID = "grid" + Kind + "Details";
 			gridDetails.Bind = Kind + "DetailTypes";
-			gridDetails.OnRowEdit = "OnEdit" + Kind + "DetailType";
+			gridDetails.OnRowSelected = "OnEdit" + Kind + "DetailType";
 			gridDetails.OnRowDelete = "OnDelete" + Kind + "DetailType";
 			gridDetails.Columns[0].Bind = Kind + "DetailTypeKey";
 			gridDetails.Columns[2].Bind = Kind + "Type.Code";

@@ -1,16 +1,14 @@
 <%@ Control Language="C#" %>
-<wx:SearchGridLayout id="SearchGridLayout1" runat="server" Application="Core">
-	<label>Formula <wx:EditBox id="ebFormula" runat="server" Bind="EventHandler.HandlerDisplayName" /></label>
-	<wx:Button id="bSearch" runat="server" Text="Search" CallMethod="OnSearch" />
-	<wx:Grid id="gdFormulas" runat="server" KeyColumn="gcKey">
-		<Columns>
-			<wx:GridColumn ID="gcKey" Bind="EventHandler.HandlerKey" Hidden="true" />
-			<wx:GridColumn ID="dispName" Bind="EventHandler.HandlerDisplayName" HeaderText="Formula" />
-		</Columns>
-	</wx:Grid>
-	<wx:NavigationBar id="nbSearch" runat="server">
-		<Items>
-			<wx:NavigationItem ID="Select" Text="Select" Method="OnSelect" />
-		</Items>
-	</wx:NavigationBar>
-</wx:SearchGridLayout>
+<h3>Formulas</h3>
+<wx:Grid id="gridFormulas" runat="server" Bind="EventHandlers" KeyColumn="gcKey" OnDoubleClick="OnSelect">
+	<Columns>
+		<wx:GridColumn ID="gcKey" Bind="HandlerKey" Hidden="true" />
+		<wx:GridColumn ID="dispName" Bind="HandlerDisplayName" HeaderText="Formula" />
+	</Columns>
+</wx:Grid>
+<wx:NavigationBar id="nbFormulas" runat="server">
+	<Items>
+		<wx:NavigationItem ID="Select" Text="Select" Method="OnSelect" />
+		<wx:NavigationItem ID="Cancel" Text="Cancel" Method="OnCancel" />
+	</Items>
+</wx:NavigationBar>

@@ -1,72 +1,71 @@
 using System;
 using Welririx.Core;
-using Welririx.Core.Data;
+using Welririx.Core.Business;
 using Welririx.UI.Web;
+using Welririx.UI.Web.Controls;
 
 namespace Welririx.CDR.Project
 {
 	/// <summary>
-	/// The formula popup: it lists the handlers (formulas) of one event of a business object from the
-	/// event registry and closes with its grid state; the selected key is the handler picked, the
-	/// "dispName" cell its name.
+	/// Popup to pick the formula of an event: it lists the handlers of the named event of a business
+	/// object ("Welririx.CDR.Project.ProjectApplication", "AddOnCondition") and returns its grid's
+	/// state, whose selected row carries the handler's display name in the column "dispName".
 	/// </summary>
-	public class ProjFeeSetupCalcIDPopupApplet : SearchApplet
+	public class ProjFeeSetupCalcIDPopupApplet : ChildVisualApplet
 	{
-		#region Constants
-		private const string m_EventKeyState = "EventKey";
+		#region Fields
+		private const string m_HandlersCompId = "EventHandlers";
+		private const string m_FormulaGridId = "gridFormulas";
 		#endregion
 
 		#region Opening
-		/// <summary>
-		/// Opens the popup on the handlers of an event.
-		/// </summary>
-		/// <param name="objectMoniker">The business object ("Family.Object") the event belongs to.</param>
-		/// <param name="eventName">The name of the event.</param>
+		/// <summary>Opens the list of the handlers of an event of a business object (its moniker).</summary>
+		/// <param name="businessObject">The moniker of the business object, e.g. "Welririx.CDR.Project.ProjectApplication".</param>
+		/// <param name="eventName">The event whose handlers are the formulas offered.</param>
 		/// <param name="title">The popup's title.</param>
-		/// <param name="selectLabel">Message id of the select column's label.</param>
-		/// <param name="descriptionLabel">Message id of the description column's label.</param>
-		/// <param name="formulaLabel">Message id of the formula column's label.</param>
-		/// <returns>Result.Success when the view is opened.</returns>
-		public Result InitView(string objectMoniker, string eventName, string title, int selectLabel, int descriptionLabel, int formulaLabel)
+		public Result InitView(string businessObject, string eventName, string title, int columnMessage, int editorMessage, int titleMessage)
 		{
-			return InitView(true, objectMoniker, eventName, -1, title, selectLabel, descriptionLabel, formulaLabel);
+			return LoadHandlers(businessObject, eventName) + OpenModalWindow(PagePath + "/ProjFeeSetupCalcIDPopup.ascx", 500, 400, title);
 		}
 
-		/// <summary>
-		/// Opens the popup on the handlers of an event (the form the grid editors and dialogs use).
-		/// </summary>
-		/// <param name="modal">True to open over the caller's view.</param>
-		/// <param name="objectMoniker">The business object ("Family.Object") the event belongs to.</param>
-		/// <param name="eventName">The name of the event.</param>
-		/// <param name="selectedKey">The handler the caller holds; -1 for none.</param>
-		/// <param name="title">The popup's title.</param>
-		/// <param name="selectLabel">Message id of the select column's label.</param>
-		/// <param name="descriptionLabel">Message id of the description column's label.</param>
-		/// <param name="formulaLabel">Message id of the formula column's label.</param>
-		/// <returns>Result.Success when the view is opened.</returns>
-		public Result InitView(bool modal, string objectMoniker, string eventName, int selectedKey, string title, int selectLabel, int descriptionLabel, int formulaLabel)
+		/// <summary>The same list, opened with a leading flag and a key (the callers pass true and -1).</summary>
+		public Result InitView(bool modal, string businessObject, string eventName, int key, string title, int columnMessage, int editorMessage, int titleMessage)
 		{
-			IWelririxEvent handlersOf = (IWelririxEvent)NewComponent("Welririx.Core.WelririxEvent");
-			handlersOf.ProductFamilyName = Moniker.GetFamilyName(objectMoniker);
-			handlersOf.BusinessObjectName = Moniker.GetCompName(objectMoniker);
-			handlersOf.Name = eventName;
-			Result result = handlersOf.LoadByID();
-			SaveStateValue(m_EventKeyState, handlersOf.IsLoaded ? handlersOf.PrimaryKey : -1);
-			return result + InitView(modal, true, PagePath + "/ProjFeeSetupCalcIDPopup.ascx", null);
+			return InitView(businessObject, eventName, title, columnMessage, editorMessage, titleMessage);
+		}
+
+		/// <summary>Puts the handlers of the event into the list the view's grid shows.</summary>
+		private Result LoadHandlers(string businessObject, string eventName)
+		{
+			IWelririxEvent welririxEvent = (IWelririxEvent)NewComponent("Welririx.Core.WelririxEvent");
+			welririxEvent.ProductFamilyName = Moniker.GetFamilyName(businessObject);
+			welririxEvent.BusinessObjectName = Moniker.GetCompName(businessObject);
+			welririxEvent.Name = eventName;
+			Result result = welririxEvent.LoadByID();
+			if (result.IsSuccess)
+			{
+				CompList.Add(welririxEvent.AssociatedEvents, m_HandlersCompId);
+			}
+			return result;
 		}
 		#endregion
 
-		#region Search
-		/// <summary>
-		/// Searches the handlers of the popup's event only.
-		/// </summary>
-		/// <param name="wheres">The conditions of the search fields.</param>
-		/// <param name="substitute">Passed on to the base search.</param>
-		/// <returns>Result of the search.</returns>
-		protected override Result PerformSearch(DBOperativeCollection wheres, bool substitute)
+		#region Browser-callable methods
+		/// <summary>Returns the grid's state with the picked formula.</summary>
+		public Result OnSelect()
 		{
-			wheres.Add(new IDOperativeByCommonID("Core", "EventHandler.EventKey", ComparisonOperator.Equal, GetStateValue(m_EventKeyState)));
-			return base.PerformSearch(wheres, substitute);
+			GridState grid = (GridState)GetControlValueContaining(m_FormulaGridId);
+			if (grid == null || grid.SelectedRows.Count == 0)
+			{
+				return OpenMessageBox("Select a formula.");
+			}
+			return CloseModalView(grid);
+		}
+
+		/// <summary>Closes the popup without a formula.</summary>
+		public Result OnCancel()
+		{
+			return CloseModalView();
 		}
 		#endregion
 	}

@@ -10,7 +10,7 @@ namespace Welririx.CDR.Project
 	{
 		/// <summary>Makes the applet; an inspection detail type belongs to its inspection type.</summary>
 		public ProjInspectionDetailApplet()
-			: base("InspectionType", "Inspection Details", 1958, "/ProjActivityEditDetails.aspx", "/ProjActivityEditDetails.aspx")
+			: base("InspectionType", "Inspection", 1958, "/ProjActivityEditDetails.aspx", "/ProjActivityEditDetails.aspx")
 		{
 		}
 

@@ -10,7 +10,7 @@ namespace Welririx.CDR.Project
 	{
 		/// <summary>Makes the applet; a review detail type belongs to its review type.</summary>
 		public ProjReviewDetailApplet()
-			: base("ReviewType", "Review Details", 1959, "/ProjActivityEditDetails.aspx", "/ProjActivityEditDetails.aspx")
+			: base("ReviewType", "Review", 1959, "/ProjActivityEditDetails.aspx", "/ProjActivityEditDetails.aspx")
 		{
 		}
 

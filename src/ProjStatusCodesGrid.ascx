@@ -3,8 +3,7 @@
 <wx:Grid id="gStatusCodes" runat="server" Bind="ApplType.StatusCodes" KeyColumn="gcCode" AllowAdd="true" AllowDelete="true"
 	OnRowAdd="OnAddStatusCode" OnRowDelete="OnDeleteStatusCode">
 	<Columns>
-		<wx:GridColumn ID="gcCode" Bind="StatusCode.Code" HeaderText="Status" />
+		<wx:GridColumn ID="gcCode" Bind="StatusCode.Code" HeaderText="Status" OnLookup="OnStatusCodePopup" />
 		<wx:GridColumn ID="gcDescription" Bind="StatusCode.Description" HeaderText="Description" ReadOnly="true" />
 	</Columns>
 </wx:Grid>
-<wx:Button id="bStatusCodeSearch" runat="server" Text="Search Status Codes" CallMethod="OnStatusCodePopup" />

@@ -62,9 +62,9 @@ namespace Welririx.CDR.Project.Tests
 				}
 				Add(form, name, Attr(m.Value, "value") ?? (type == "checkbox" ? "on" : ""));
 			}
-			foreach (Match m in Regex.Matches(Html, "<textarea[^>]*name=\"([^\"]*)\"[^>]*>(?:\r?\n)?([^<]*)</textarea>"))
+			foreach (Match m in Regex.Matches(Html, "<textarea[^>]*name=\"([^\"]*)\"[^>]*>([^<]*)</textarea>"))
 			{
-				Add(form, m.Groups[1].Value, HttpUtility.HtmlDecode(m.Groups[2].Value));
+				Add(form, m.Groups[1].Value, Regex.Replace(HttpUtility.HtmlDecode(m.Groups[2].Value), "^\r?\n", ""));
 			}
 			foreach (Match m in Regex.Matches(Html, "<select[^>]*name=\"([^\"]*)\"[^>]*>(.*?)</select>", RegexOptions.Singleline))
 			{

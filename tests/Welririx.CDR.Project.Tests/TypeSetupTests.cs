@@ -49,7 +49,7 @@ namespace Welririx.CDR.Project.Tests
 			Assert.Contains("License Group " + name + " with Application type", browser.Messages);
 			browser.Post("__call", "OnLicenseGroupClose");
 
-			browser.Post("gContractorLicenseGrid$sel", group, "gContractorLicenseGrid$act", "edit");
+			browser.Post("gContractorLicenseGrid$sel", group, "gContractorLicenseGrid$act", "select");
 			Assert.Equal(name, browser.Value("EBDescription"));
 			AddLicenseType(browser, "BOGUS", "1");
 			Assert.Contains("Invalid value for Required License Type", browser.Messages);
@@ -85,10 +85,10 @@ namespace Welririx.CDR.Project.Tests
 		{
 			Browser browser = ProcessManagerTests.Open("treeNodeApplicationTypes", "TYPE_4@AT");
 			browser.Post("trProcessManagerTree$act", "select|SCAT_4@AT");
-			browser.Post("__call", "OnStatusCodePopup", "__source", browser.Name("gStatusCodes$new$gcCode"));
-			Assert.Contains("OKWIRE", browser.Column("gcValue"));
+			browser.Post("gStatusCodes$act", "lookup|gcCode");
+			Assert.Contains("OKWIRE", browser.Column("gcField"));
 			browser.Post("ebSearch", "OP", "__call", "OnSearch");
-			Assert.Equal(new[] { "OPEN" }, browser.Column("gcValue"));
+			Assert.Equal(new[] { "OPEN" }, browser.Column("gcField"));
 			browser.Post("gdSearch$sel", "OPEN", "__call", "OnSelect");
 			Assert.Equal("OPEN", browser.Value("gStatusCodes$new$gcCode"));
 			browser.Post("gStatusCodes$act", "add");
@@ -116,20 +116,20 @@ namespace Welririx.CDR.Project.Tests
 			Assert.Contains("Plans", browser.Column("gridColumn2"));
 			browser.Post("__call", "OnCreateApplicationDetailType");
 			browser.Post("ebDescription", name, "ebOrderNo", "5", "__call", "OnConditionFormulaPopup");
-			browser.Post("gdFormulas$sel", "11001", "__call", "OnSelect");
-			Assert.Equal("Has Engineer Stamp", browser.Value("ebConditionFormula"));
+			browser.Post("gridFormulas$sel", "901", "__call", "OnSelect");
+			Assert.Equal("Requires Plans", browser.Value("ebConditionFormula"));
 			browser.Post("ebProcessState", "NOSUCH", "__call", "OnSaveDetailType");
 			Assert.Contains("No milestone of this code in the application type: NOSUCH", browser.Messages);
 			browser.Post("ebProcessState", "PLANREV", "__call", "OnSaveDetailType");
 			Assert.Contains(name, browser.Column("gridColumn2"));
 			string row = Browser.Data("PROJAPPLDETAILTYPE", "Description = '" + name + "'").Single();
-			Assert.Equal(new[] { "2", "3", "11001", "5" }, new[] { "ApplicationType", "AddOnProcessState", "AddOnConditionFormula", "DisplayOrder" }.Select(c => Cell(row, c)));
+			Assert.Equal(new[] { "2", "3", "901", "5" }, new[] { "ApplicationType", "AddOnProcessState", "AddOnConditionFormula", "DisplayOrder" }.Select(c => Cell(row, c)));
 			string key = Cell(row, "PROJAPPLDETAILTYPEKEY");
-			string group = Cell(Browser.Data("ACCESSGROUP", "AccessGroupName = '" + name + "' AND AccessGroupParent = 11002").Single(), "ACCESSGROUPKEY");
+			string group = Cell(Browser.Data("ACCESSGROUP", "AccessGroupName = '" + name + "' AND AccessGroupParent = 11001").Single(), "ACCESSGROUPKEY");
 			Assert.Equal(new[] { "Add", name, "View" }, Browser.Data("ACCESSITEM", "AccessGroup = " + group).Select(i => Cell(i, "AccessName")).OrderBy(n => n));
 			Assert.Equal(Cell(row, "ACCESSID"), Cell(Browser.Data("ACCESSITEM", "AccessGroup = " + group + " AND AccessName = '" + name + "'").Single(), "ACCESSID"));
 
-			browser.Post("gridApplicationDetails$sel", key, "gridApplicationDetails$act", "edit");
+			browser.Post("gridApplicationDetails$sel", key, "gridApplicationDetails$act", "select");
 			Assert.Equal("PLANREV", browser.Value("ebProcessState"));
 			browser.Post("ebProcessState", "", "ebConditionFormula", "", "ebOrderNo", "7", "__call", "OnSaveDetailType");
 			row = Browser.Data("PROJAPPLDETAILTYPE", "PROJAPPLDETAILTYPEKEY = " + key).Single();
@@ -155,7 +155,7 @@ namespace Welririx.CDR.Project.Tests
 			Assert.Equal(new[] { name }, browser.Column("gridColumn2"));
 			Assert.Equal(new[] { "ZONING" }, browser.Column("gridColumn3"));
 			key = Cell(Browser.Data("PROJREVDETAILTYPE", "Description = '" + name + "' AND ReviewType = 3").Single(), "ReviewDetailTypeKey");
-			Assert.Single(Browser.Data("ACCESSGROUP", "AccessGroupName = '" + name + "' AND AccessGroupParent = 11004"));
+			Assert.Single(Browser.Data("ACCESSGROUP", "AccessGroupName = '" + name + "' AND AccessGroupParent = 903"));
 			browser.Post("gridReviewDetails$sel", key, "gridReviewDetails$act", "delete");
 			Assert.Empty(Browser.Data("PROJREVDETAILTYPE", "ReviewDetailTypeKey = " + key));
 
@@ -166,7 +166,7 @@ namespace Welririx.CDR.Project.Tests
 			browser.Post("ebActivityType", "FINAL", "__call", "OnSaveDetailType");
 			Assert.Equal(new[] { "FINAL" }, browser.Column("gridColumn3"));
 			key = Cell(Browser.Data("PROJINSPDETAILTYPE", "Description = '" + name + "' AND InspectionType = 3").Single(), "InspectionDetailTypeKey");
-			browser.Post("gridInspectionDetails$sel", key, "gridInspectionDetails$act", "edit");
+			browser.Post("gridInspectionDetails$sel", key, "gridInspectionDetails$act", "select");
 			browser.Post("ebDescription", name + " Edited", "__call", "OnSaveDetailType");
 			Assert.Equal(new[] { name + " Edited" }, browser.Column("gridColumn2"));
 			browser.Post("gridInspectionDetails$sel", key, "gridInspectionDetails$act", "delete");
@@ -199,7 +199,7 @@ namespace Welririx.CDR.Project.Tests
 
 			browser.Post("__call", "OnSelectPage");
 			browser.Post("rbaProjDetail1", "2", "__call", "OnNext");
-			Assert.Equal("CDR.ProjectApplication." + name + "Page", browser.Value("ebClassName"));
+			Assert.Contains("<p id=\"editedPage\">CDR.ProjectApplication." + name + "Page</p>", browser.Html);
 			browser.Post("__call", "OnClose");
 			browser.Post("rbaProjDetail1", "4", "__call", "OnNext");
 			Assert.Equal("CDR.ProjectApplication." + name + "Page", browser.Value("ClassName"));

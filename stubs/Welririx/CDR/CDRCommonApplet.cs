@@ -138,7 +138,7 @@ namespace Welririx.CDR.CDRCommonApplet
 			{
 				collection.RemoveByKey(key);
 			}
-			grid.AcceptEdits();
+			grid.ClearEdits();
 		}
 
 		private static void SetCells(IComponent item, GridState.GridRow row)

@@ -1,16 +1,26 @@
 // Stand-in for the framework: the host's page editor (content editor). It shows the page class it is
 // given; Close ends it and answers nothing.
+using System;
+using System.Web;
+using System.Web.UI;
 using Welririx.Core;
 using Welririx.UI.Web;
+using Welririx.UI.Web.Controls;
 
 namespace Welririx.Content.Editor
 {
+	#region PageEditorApplet
 	/// <summary>
 	/// The editor of a page.
 	/// </summary>
 	public class PageEditorApplet : ChildVisualApplet
 	{
-		#region Opening
+		/// <summary>The page being edited ("Namespace.Class").</summary>
+		public string ClassName
+		{
+			get { return (string)GetStateValue("ClassName"); }
+		}
+
 		/// <summary>Opens the editor on a page class.</summary>
 		/// <param name="modal">True to open over the caller's view.</param>
 		/// <param name="className">The page's class ("Namespace.Class").</param>
@@ -20,25 +30,30 @@ namespace Welririx.Content.Editor
 		public Result InitView(bool modal, string className, string title, string description)
 		{
 			SaveStateValue("ClassName", className);
-			SaveStateValue("Description", description);
-			return OpenModalWindow("/PageEditor.ascx", 600, 400, title);
+			return OpenModalWindow("/" + typeof(PageEditorView).FullName + ".ascx", 600, 400, title);
 		}
 
-		/// <summary>Shows the page being edited.</summary>
-		protected override Result InitialLoad()
-		{
-			SetControlValue("ebClassName", GetStateValue("ClassName"));
-			SetControlValue("ebDescription", GetStateValue("Description"));
-			return base.InitialLoad();
-		}
-		#endregion
-
-		#region Browser-callable methods
 		/// <summary>Closes the editor.</summary>
 		public Result OnClose()
 		{
 			return CloseModalView(new object[0]);
 		}
-		#endregion
 	}
+	#endregion
+
+	#region PageEditorView
+	/// <summary>
+	/// The view of the editor: the page and a Close button.
+	/// </summary>
+	public class PageEditorView : UserControl
+	{
+		protected override void OnInit(EventArgs e)
+		{
+			PageEditorApplet applet = ((Welririx.UI.Web.Controls.Page)Page).Owner as PageEditorApplet;
+			Controls.Add(new LiteralControl("<p id=\"editedPage\">" + HttpUtility.HtmlEncode(applet == null ? "" : applet.ClassName) + "</p>"));
+			Controls.Add(new Welririx.UI.Web.Controls.Button { ID = "bClose", Text = "Close", CallMethod = "OnClose" });
+			base.OnInit(e);
+		}
+	}
+	#endregion
 }

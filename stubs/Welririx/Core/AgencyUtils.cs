@@ -3,10 +3,13 @@
 // ("CDR/ProjectApplication/" gives "CDR.ProjectApplication"); Cancel answers nothing.
 using System;
 using System.Text.RegularExpressions;
+using System.Web.UI;
 using Welririx.UI.Web;
+using Welririx.UI.Web.Controls;
 
 namespace Welririx.Core.AgencyUtils
 {
+	#region CreateDetailPageWizard
 	/// <summary>
 	/// The wizard that creates a detail page.
 	/// </summary>
@@ -22,7 +25,7 @@ namespace Welririx.Core.AgencyUtils
 		public Result InitView(string title, string component, string popupApplet, string path)
 		{
 			SaveStateValue("Path", path);
-			return OpenModalWindow("/CreateDetailPageWizard.ascx", 400, 200, title);
+			return OpenModalWindow("/" + typeof(CreateDetailPageView).FullName + ".ascx", 400, 200, title);
 		}
 		#endregion
 
@@ -45,4 +48,25 @@ namespace Welririx.Core.AgencyUtils
 		}
 		#endregion
 	}
+	#endregion
+
+	#region CreateDetailPageView
+	/// <summary>
+	/// The view of the wizard: the page name and the Create and Cancel buttons.
+	/// </summary>
+	public class CreateDetailPageView : UserControl
+	{
+		protected override void OnInit(EventArgs e)
+		{
+			NavigationBar bar = new NavigationBar { ID = "nbCreatePage" };
+			bar.Items.Add(new NavigationItem { ID = "Create", Text = "Create", Method = "OnCreatePage" });
+			bar.Items.Add(new NavigationItem { ID = "Cancel", Text = "Cancel", Method = "OnCancel" });
+			Controls.Add(new LiteralControl("<label>Page Name "));
+			Controls.Add(new EditBox { ID = "ebPageName" });
+			Controls.Add(new LiteralControl("</label>"));
+			Controls.Add(bar);
+			base.OnInit(e);
+		}
+	}
+	#endregion
 }

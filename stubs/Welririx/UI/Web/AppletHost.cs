@@ -1,8 +1,9 @@
 // Stand-in for the framework: the request cycle of the applets. Applet.aspx?open=<type>&args=a,b
 // creates an applet and shows its view; each view request (?inst=<InstanceId>) finds the applet
 // in the session, copies posted values into controls and bound components, runs the posted grid
-// edits, message-box answer and applet method (__call, arguments in __args), then the calls left
-// by a closed modal or child, and renders the components' values and the queued commands.
+// edits, message-box answer and applet method (__call, arguments in __args), then the calls a
+// closed modal or child left for this view, and renders the components' values and the queued
+// commands.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -235,8 +236,7 @@ namespace Welririx.UI.Web
 			}
 		}
 
-		/// <summary>Runs the applet's part of a view request, after the page has loaded; the calls a closed modal or
-		/// child left before this request run last (those left during it wait for the view they return to).</summary>
+		/// <summary>Runs the applet's part of a view request, after the page has loaded.</summary>
 		public static void Run(Page page, VisualApplet applet)
 		{
 			HttpRequest request = page.Request;
@@ -247,7 +247,8 @@ namespace Welririx.UI.Web
 			context.SourceID = request.Form["__source"];
 			List<KeyValuePair<Grid, string>> gridActions = new List<KeyValuePair<Grid, string>>();
 			List<KeyValuePair<Tree, string>> treeActions = new List<KeyValuePair<Tree, string>>();
-			int ready = applet.PendingCalls.Count;
+			// Calls queued during this request (CloseModalView) wait for the opener view's request.
+			int queued = applet.PendingCalls.Count;
 			try
 			{
 				Report(applet, applet.RunRetrieveStateSettings());
@@ -259,18 +260,14 @@ namespace Welririx.UI.Web
 					if (tree != null)
 					{
 						string action = post ? request.Form[tree.UniqueID + "$act"] : null;
-						TreeSelectionState selection;
+						// The node acted on last stays selected until another is (a question's answer reads it).
+						TreeSelectionState selection = applet.GetStateValue("__Tree." + tree.ClientID) as TreeSelectionState ?? new TreeSelectionState();
+						applet.SaveStateValue("__Tree." + tree.ClientID, selection);
 						if (action != null)
 						{
-							selection = new TreeSelectionState();
 							selection.ActionNodeId = action.Split('|')[1];
 							selection.SelectedNodeIds.Add(selection.ActionNodeId);
 							treeActions.Add(new KeyValuePair<Tree, string>(tree, action));
-							applet.TreeSelections[tree.ID] = selection;
-						}
-						else if (!applet.TreeSelections.TryGetValue(tree.ID, out selection))
-						{
-							selection = new TreeSelectionState();
 						}
 						context.ControlValues[tree.ClientID] = selection;
 						if (!applet.Trees.ContainsKey(tree.ID))
@@ -343,7 +340,7 @@ namespace Welririx.UI.Web
 						Report(applet, Invoke(applet, call, string.IsNullOrEmpty(args) ? new object[0] : args.Split(',')));
 					}
 				}
-				while (ready-- > 0 && applet.PendingCalls.Count > 0)
+				for (; queued > 0 && applet.PendingCalls.Count > 0; queued--)
 				{
 					KeyValuePair<Delegate, object[]> pending = applet.PendingCalls[0];
 					applet.PendingCalls.RemoveAt(0);
@@ -360,17 +357,22 @@ namespace Welririx.UI.Web
 
 		private static void RunGridAction(VisualApplet applet, Grid grid, string action)
 		{
-			string handler = action == "add" ? grid.OnRowAdd : action == "change" ? grid.OnRowChange : action == "delete" ? grid.OnRowDelete : grid.OnRowSelected;
-			if (action == "edit")
+			if (action.StartsWith("lookup|"))
 			{
-				if (!string.IsNullOrEmpty(grid.OnRowEdit) && grid.State.SelectedKey != null)
-				{
-					Report(applet, Invoke(applet, grid.OnRowEdit, new object[] { grid.State.SelectedKey }));
-				}
+				// A column's lookup: the new row's cell is the source the applet's popup answers into.
+				GridColumn column = grid.Columns.Find(c => c.ID == action.Substring(7));
+				applet.VContext.SourceID = grid.UniqueID + "$new$" + column.ID;
+				applet.VContext.ControlValues[applet.VContext.SourceID] = HttpContext.Current.Request.Form[applet.VContext.SourceID];
+				Report(applet, Invoke(applet, column.OnLookup, new object[0]));
+				return;
 			}
-			else if (!string.IsNullOrEmpty(handler))
+			string handler = action == "add" ? grid.OnRowAdd : action == "change" ? grid.OnRowChange : action == "delete" ? grid.OnRowDelete : grid.OnRowSelected;
+			if (!string.IsNullOrEmpty(handler))
 			{
-				Report(applet, Invoke(applet, handler, new object[0]));
+				// A handler that takes one argument gets the key of the selected row.
+				object[] none;
+				bool takesKey = Choose(applet.GetType(), handler, new object[0], true, out none) == null && grid.State.SelectedKey != null;
+				Report(applet, Invoke(applet, handler, takesKey ? new object[] { grid.State.SelectedKey } : new object[0]));
 			}
 			else if (action != "select")
 			{
@@ -486,7 +488,6 @@ namespace Welririx.UI.Web
 				if (grid != null)
 				{
 					applet.GridStates[grid.ClientID] = grid.State;
-					FillGrid(applet, grid);
 					foreach (GridColumn column in grid.Columns)
 					{
 						if (applet.ControlSets.TryGetValue(grid.UniqueID + "$new$" + column.ID, out value))
@@ -494,6 +495,7 @@ namespace Welririx.UI.Web
 							grid.State.EditorValues[column.ID] = value;
 						}
 					}
+					FillGrid(applet, grid);
 				}
 				if (control is Tree)
 				{
@@ -566,7 +568,7 @@ namespace Welririx.UI.Web
 		{
 			int dot = bind.IndexOf('.');
 			object component = applet.CompList.GetByID(dot < 0 ? bind : bind.Substring(0, dot));
-			value = dot < 0 ? component : null;
+			value = component;
 			return component != null && (dot < 0 || TryGetValue(component, bind.Substring(dot + 1), out value));
 		}
 

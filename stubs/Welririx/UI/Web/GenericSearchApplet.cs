@@ -1,51 +1,80 @@
-// Stand-in for the framework: the host's generic search popup. It lists the rows of the component a
-// moniker names ("Welririx.CDR.Project.ProjectStatusCode") by one field ("ProjectStatusCode.Code"),
-// searches that field, and closes with the grid state of the picked row, whose key is the field.
-using System.Linq;
+// Stand-in for the framework: the host's generic search (OpenGenericSearchWindow, SystemPopupSearch).
+// It lists the rows of the component a moniker names ("Welririx.CDR.Project.ProjectStatusCode"),
+// showing one field ("ProjectStatusCode.Code"), searches them by the text typed for that field and
+// closes with the result grid's state; the picked row's key is the field's value.
+using System;
+using System.Web.UI;
 using Welririx.Core;
+using Welririx.Core.Data;
 using Welririx.UI.Web.Controls;
 
 namespace Welririx.UI.Web
 {
+	#region GenericSearchApplet
 	/// <summary>
-	/// The generic search of the system (SystemPopupSearch, OpenGenericSearchWindow).
+	/// A search over the rows of any component.
 	/// </summary>
 	public class GenericSearchApplet : SearchApplet
 	{
-		#region Opening
-		/// <summary>Opens the search over the rows of a component, by one of its fields, and lists them all.</summary>
-		/// <param name="moniker">The component ("Welririx.CDR.Project.ProjectStatusCode").</param>
-		/// <param name="field">The field shown and searched ("ProjectStatusCode.Code").</param>
-		/// <returns>Result.Success when the view is opened.</returns>
-		public Result InitView(string moniker, string field)
+		#region Properties
+		/// <summary>The field the search shows and returns ("Object.Property").</summary>
+		public string Field
 		{
-			SaveStateValue("Moniker", moniker);
-			SaveStateValue("Field", field);
-			return InitView(true, true, "/GenericSearch.ascx", null);
+			get { return (string)GetStateValue("Field"); }
+		}
+
+		/// <summary>The application the component belongs to: its moniker less "Welririx." and the class name.</summary>
+		public string Application
+		{
+			get
+			{
+				string family = Moniker.GetFamilyName((string)GetStateValue("Moniker"));
+				return family.StartsWith("Welririx.") ? family.Substring("Welririx.".Length) : family;
+			}
 		}
 		#endregion
 
-		#region Request cycle
-		/// <summary>Points the view's layout, search field and result column at the component's field.</summary>
-		protected override Result RetrieveStateSettings()
+		#region Opening
+		/// <summary>Opens the search of the component a moniker names, showing one of its fields.</summary>
+		public Result InitView(string moniker, string field)
 		{
-			string family = Moniker.GetFamilyName((string)GetStateValue("Moniker"));
-			string field = (string)GetStateValue("Field");
-			foreach (SearchGridLayout layout in AppletHost.AllControls(VContext.Page).OfType<SearchGridLayout>())
+			if (ServerApplication.FindType(moniker) == null)
 			{
-				layout.Application = family.StartsWith("Welririx.") ? family.Substring("Welririx.".Length) : family;
+				return new Result(1, ResultSeverity.Error, "Unknown component " + moniker);
 			}
-			foreach (EditBox box in AppletHost.AllControls(VContext.Page).OfType<EditBox>())
-			{
-				box.Bind = field;
-			}
-			foreach (Grid grid in AppletHost.AllControls(VContext.Page).OfType<Grid>())
-			{
-				grid.Columns[0].Bind = field;
-				grid.Columns[0].HeaderText = field.Substring(field.LastIndexOf('.') + 1);
-			}
-			return base.RetrieveStateSettings();
+			SaveStateValue("Moniker", moniker);
+			SaveStateValue("Field", field);
+			return InitView(true, true, "/" + typeof(GenericSearchView).FullName + ".ascx", new DBOperativeCollection());
 		}
 		#endregion
 	}
+	#endregion
+
+	#region GenericSearchView
+	/// <summary>
+	/// The view of the generic search: the search field, the result grid and the Select button.
+	/// </summary>
+	public class GenericSearchView : UserControl
+	{
+		protected override void OnInit(EventArgs e)
+		{
+			Welririx.UI.Web.Controls.Page page = Page as Welririx.UI.Web.Controls.Page;
+			GenericSearchApplet applet = page == null ? null : page.Owner as GenericSearchApplet;
+			if (applet != null)
+			{
+				SearchGridLayout layout = new SearchGridLayout { ID = "SearchGridLayout1", Application = applet.Application };
+				Grid grid = new Grid { ID = "gdSearch", KeyColumn = "gcField" };
+				grid.Columns.Add(new GridColumn { ID = "gcField", Bind = applet.Field, HeaderText = applet.Field });
+				NavigationBar bar = new NavigationBar { ID = "nbSearch" };
+				bar.Items.Add(new NavigationItem { ID = "Select", Text = "Select", Method = "OnSelect" });
+				layout.Controls.Add(new EditBox { ID = "ebSearch", Bind = applet.Field });
+				layout.Controls.Add(new Welririx.UI.Web.Controls.Button { ID = "bSearch", Text = "Search", CallMethod = "OnSearch" });
+				layout.Controls.Add(grid);
+				layout.Controls.Add(bar);
+				Controls.Add(layout);
+			}
+			base.OnInit(e);
+		}
+	}
+	#endregion
 }

@@ -40,7 +40,6 @@ namespace Welririx.UI.Web
 			ControlSets = new Dictionary<string, object>();
 			GridStates = new Dictionary<string, GridState>();
 			Trees = new Dictionary<string, List<TreeNodeWeb>>();
-			TreeSelections = new Dictionary<string, TreeSelectionState>();
 		}
 
 		#region Host state
@@ -68,9 +67,6 @@ namespace Welririx.UI.Web
 
 		/// <summary>The nodes of each tree, by tree id.</summary>
 		public Dictionary<string, List<TreeNodeWeb>> Trees { get; private set; }
-
-		/// <summary>The last node acted on in each tree, by tree id; a request without a tree action keeps it.</summary>
-		public Dictionary<string, TreeSelectionState> TreeSelections { get; private set; }
 
 		/// <summary>The delegate the answer of an open question goes to.</summary>
 		public EventDelegate QuestionDelegate { get; set; }

@@ -1,6 +1,7 @@
 // Stand-in for the framework: the host's applet opener (Applet.aspx). ?open=<type>&args=a,b opens
 // an applet; ?inst=<id> shows an applet view that is a user control; ?returned=1 shows what a
-// popup opened without a parent returned; ?view=X.ascx shows a user control on its own.
+// popup opened without a parent returned; ?view=X.ascx shows a user control on its own. A view
+// that no file in the web root holds is a control class of the host (its full name + .ascx).
 using System;
 using System.Collections;
 using System.Web;
@@ -53,7 +54,9 @@ namespace Welririx.UI.Web.Controls
 			string url = Owner.Views.Count > 0 ? Owner.Views[Owner.Views.Count - 1] : null;
 			if (url != null && url.EndsWith(".ascx"))
 			{
-				Control view = LoadControl("~" + url);
+				// A view that no file holds is the host's own: the control class the file name names.
+				Type type = System.IO.File.Exists(MapPath("~" + url)) ? null : ServerApplication.FindType(System.IO.Path.GetFileNameWithoutExtension(url));
+				Control view = type != null ? LoadControl(type, null) : LoadControl("~" + url);
 				view.ID = "view";
 				phView.Controls.Add(view);
 			}

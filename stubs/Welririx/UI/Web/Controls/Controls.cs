@@ -53,13 +53,10 @@ namespace Welririx.UI.Web.Controls
 			TextMode = System.Web.UI.WebControls.TextBoxMode.MultiLine;
 		}
 
-		/// <summary>Renders without indenting, so that no white space enters the text.</summary>
+		/// <summary>Renders without indentation, which would become part of the text.</summary>
 		protected override void Render(HtmlTextWriter writer)
 		{
-			int indent = writer.Indent;
-			writer.Indent = 0;
-			base.Render(writer);
-			writer.Indent = indent;
+			base.Render(new HtmlTextWriter(writer.InnerWriter));
 		}
 	}
 	#endregion

@@ -2,7 +2,8 @@
 // id, or a path from one) or the data an applet put into its GridState, one selection box a row; where the view
 // allows it, the cells are editable and buttons post an added row, the changed rows or the
 // selected rows to delete. Posted fields: NAME$sel (selected keys), NAME$act (add, change,
-// delete, select, edit), NAME$new$COLUMN and NAME$rINDEX$COLUMN (cell values).
+// delete, select, or lookup|COLUMN for a column's lookup button), NAME$new$COLUMN and
+// NAME$rINDEX$COLUMN (cell values).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -19,6 +20,8 @@ namespace Welririx.UI.Web.Controls
 	/// </summary>
 	public class GridColumn : GridState.GridColumn
 	{
+		/// <summary>Applet method a lookup button beside the column's new-row cell calls (act = lookup|column).</summary>
+		public string OnLookup { get; set; }
 	}
 	#endregion
 
@@ -64,9 +67,6 @@ namespace Welririx.UI.Web.Controls
 		public string OnRowChange { get; set; }
 		public string OnRowDelete { get; set; }
 		public string OnRowSelected { get; set; }
-
-		/// <summary>Applet method an Edit button calls with the selected row's key (act = edit).</summary>
-		public string OnRowEdit { get; set; }
 
 		/// <summary>Applet method a double click on a row calls, with that row selected.</summary>
 		public string OnDoubleClick { get; set; }
@@ -156,6 +156,7 @@ namespace Welririx.UI.Web.Controls
 			if (action == "add")
 			{
 				state.AddedRows.Add(MakeRow(c => Typed(c, form[UniqueID + "$new$" + c.ID] ?? "")));
+				state.EditorValues.Clear();
 			}
 			else if (action == "change")
 			{
@@ -277,14 +278,28 @@ namespace Welririx.UI.Web.Controls
 			}
 			if (AllowAdd)
 			{
-				writer.Write("<tr><td>+</td>");
+				writer.Write("<tr><td>+");
+				foreach (GridColumn column in m_Columns)
+				{
+					// A hidden cell of the new row keeps the value the applet put in it (a lookup's key).
+					object hidden;
+					if (column.Hidden && state.EditorValues.TryGetValue(column.ID, out hidden))
+					{
+						writer.Write("<input type=\"hidden\" name=\"" + UniqueID + "$new$" + column.ID + "\" value=\"" + HttpUtility.HtmlAttributeEncode(FormatCell(hidden)) + "\"/>");
+					}
+				}
+				writer.Write("</td>");
 				foreach (GridColumn column in m_Columns)
 				{
 					if (!column.Hidden)
 					{
 						object value;
-						state.EditorValues.TryGetValue(column.ID, out value);
-						writer.Write("<td><input name=\"" + UniqueID + "$new$" + column.ID + "\" value=\"" + HttpUtility.HtmlAttributeEncode(FormatCell(value)) + "\"/></td>");
+						writer.Write("<td><input name=\"" + UniqueID + "$new$" + column.ID + "\" value=\"" + HttpUtility.HtmlAttributeEncode(state.EditorValues.TryGetValue(column.ID, out value) ? FormatCell(value) : "") + "\"/>");
+						if (!string.IsNullOrEmpty(column.OnLookup))
+						{
+							writer.Write("<button type=\"submit\" name=\"" + UniqueID + "$act\" value=\"lookup|" + column.ID + "\">...</button>");
+						}
+						writer.Write("</td>");
 					}
 				}
 				writer.Write("</tr>");
@@ -292,7 +307,6 @@ namespace Welririx.UI.Web.Controls
 			writer.Write("<tr><td colspan=\"" + (m_Columns.Count + 1) + "\">");
 			RenderAction(writer, AllowAdd, "add", "Add");
 			RenderAction(writer, AllowChange, "change", "Change");
-			RenderAction(writer, !string.IsNullOrEmpty(OnRowEdit), "edit", "Edit");
 			RenderAction(writer, AllowDelete, "delete", "Delete");
 			RenderAction(writer, AllowSelect, "select", "Select");
 			writer.Write("</td></tr>");
