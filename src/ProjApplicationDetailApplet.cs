@@ -1,59 +1,58 @@
 using System;
 using Welririx.Core;
-using Welririx.Core.AccessControl;
-using Welririx.Core.Business;
-using Welririx.UI.Web;
+using Welririx.UI.Web.Events;
 
 namespace Welririx.CDR.Project
 {
 	/// <summary>
-	/// The applet of the application detail types; the process manager calls it to give the
-	/// detail types of a cloned application type their access groups.
+	/// Adds or changes an application detail type for the process manager (ProjApplicationEditDetails
+	/// at a milestone, ProjApplicationEditDetailsAddOn at an application type); its page is chosen in
+	/// ProjApplicationDetailWiz.
 	/// </summary>
-	public class ProjApplicationDetailApplet : ChildVisualApplet
+	public class ProjApplicationDetailApplet : ProjDetailTypeAppletBase
 	{
-		#region Constants
-		/// <summary>The template group a detail type's access group copies.</summary>
-		private const int m_ApplicationDetailTypeSourceAccessGroupKey = 1957;
+		/// <summary>Makes the applet; an application detail type belongs to its application type.</summary>
+		public ProjApplicationDetailApplet()
+			: base("ApplicationType", "Application Details", 1957, "/ProjApplicationEditDetailsAddOn.aspx", "/ProjApplicationEditDetails.aspx")
+		{
+		}
+
+		#region Browser-callable methods
+		/// <summary>Opens the page wizard on the detail type (bSelectPage).</summary>
+		public Result OnSelectPage()
+		{
+			IApplicationDetailType detailType = (IApplicationDetailType)CompList.GetByID(m_DetailTypeId);
+			detailType.ClassName = detailType.ClassName ?? "";
+			return CallChildApplet("Welririx.CDR.Project.ProjApplicationDetailWiz", new EventDelegate(SelectPageClosed), detailType);
+		}
+
+		/// <summary>
+		/// Takes the page the wizard chose: { class, 1 } a new page, { class, 3 } a page picked from the
+		/// detail types, { "", 4, class } the same page. { class, 1, "" } is the same page used by another
+		/// detail type, which the wizard reported: the detail type does not take it.
+		/// </summary>
+		/// <param name="val">The wizard's answer.</param>
+		public Result SelectPageClosed(params object[] val)
+		{
+			IApplicationDetailType detailType = (IApplicationDetailType)CompList.GetByID(m_DetailTypeId);
+			if (val.Length == 2)
+			{
+				detailType.ClassName = Convert.ToString(val[0]);
+			}
+			else if (val.Length == 3)
+			{
+				detailType.ClassName = Converter.CastToInt(val[1]) == 4 ? Convert.ToString(val[2]) : "";
+			}
+			return Result.Success;
+		}
 		#endregion
 
 		#region Access control
-		/// <summary>
-		/// Gives a detail type its access group "CDR/Project/Application Types/&lt;type&gt;/Application
-		/// Details/&lt;description&gt;" (a copy of the template group), unless the group exists, and
-		/// points the detail type's access item at the group's own item. Without the type's
-		/// "Application Details" group nothing changes.
-		/// </summary>
+		/// <summary>Gives an application detail type its access group (the process manager's clone calls it).</summary>
 		/// <param name="detailType">The detail type; the caller stores it.</param>
-		/// <returns>Result.Success when the group is there.</returns>
 		public Result CreateApplicationDetailTypeAccessGroup(IApplicationDetailType detailType)
 		{
-			Result result = detailType.ApplicationType.LoadByKey();
-			string parentPath = "CDR/Project/Application Types/" + detailType.ApplicationType.ApplicationType + "/Application Details";
-			Result found = Result.Success;
-			int parentKey = CurrentUser.GetGroupId(parentPath, ref found);
-			if (!result.IsSuccess || !found.IsSuccess)
-			{
-				return result;
-			}
-			string groupPath = parentPath + "/" + detailType.Description;
-			int groupKey = CurrentUser.GetGroupId(groupPath, ref found);
-			if (groupKey == 0)
-			{
-				IAccessGroup group = (IAccessGroup)NewComponent("Welririx.Core.AccessControl.AccessGroup");
-				group.AccessGroupParent.AccessGroupKey = parentKey;
-				group.AccessGroupName = detailType.Description;
-				group.SourceGroupKey = m_ApplicationDetailTypeSourceAccessGroupKey;
-				group.Display = true;
-				result = group.addAccessGrp(ref groupKey);
-				int count = 0;
-				result += result.IsSuccess ? ((IAccessGroupCollection)NewComponent("Welririx.Core.AccessControl.AccessGroupCollection")).CopyGroups(m_ApplicationDetailTypeSourceAccessGroupKey, groupKey, ref count) : Result.Success;
-			}
-			if (result.IsSuccess)
-			{
-				detailType.AccessItem.AccessId = CurrentUser.GetAccessId(groupPath + "/" + detailType.Description, ref result);
-			}
-			return result;
+			return CreateDetailTypeAccessGroup((IDetailType)detailType, detailType.ApplicationType);
 		}
 		#endregion
 	}

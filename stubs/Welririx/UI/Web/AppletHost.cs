@@ -71,6 +71,7 @@ namespace Welririx.UI.Web
 			}
 			if (applet.Parent != null)
 			{
+				applet.Parent.PendingCommands.AddRange(applet.PendingCommands.OfType<CmdShowMessageBox>());
 				applet.Parent.PendingCalls.Add(new KeyValuePair<Delegate, object[]>(applet.Callback, values ?? new object[0]));
 				Show(applet.Parent);
 			}
@@ -383,6 +384,31 @@ namespace Welririx.UI.Web
 			else if (action != "select")
 			{
 				Report(applet, applet.RunGridHook(action, grid.State));
+			}
+			if (action == "delete")
+			{
+				DropDeletedRows(applet, grid.State);
+			}
+		}
+
+		/// <summary>Takes the items of the deleted rows that are no longer stored out of the collection the grid shows.</summary>
+		private static void DropDeletedRows(VisualApplet applet, GridState grid)
+		{
+			object target;
+			IComponentCollection collection = !string.IsNullOrEmpty(grid.Bind) && TryGetPath(applet, grid.Bind, out target) ? target as IComponentCollection : null;
+			foreach (object key in collection == null ? new ArrayList() : grid.DeletedKeys)
+			{
+				IComponent item = null;
+				if (collection.FindByKey(key, ref item).IsSuccess && item != null)
+				{
+					IComponent stored = (IComponent)Activator.CreateInstance(item.GetType());
+					stored.PrimaryKey = key;
+					stored.LoadByKey();
+					if (!stored.IsLoaded)
+					{
+						collection.Remove(item);
+					}
+				}
 			}
 		}
 

@@ -117,6 +117,30 @@ namespace Welririx.UI.Web.Controls
 	}
 	#endregion
 
+	#region RadioButtonArray
+	/// <summary>
+	/// A set of radio buttons, declared with &lt;asp:ListItem Value=".." Text=".."/&gt;; its value is the checked button's value.
+	/// </summary>
+	public class RadioButtonArray : System.Web.UI.WebControls.RadioButtonList, IBoundControl
+	{
+		public string Bind { get; set; }
+
+		public object Value
+		{
+			get { return SelectedValue; }
+			set
+			{
+				System.Web.UI.WebControls.ListItem item = Items.FindByValue(Convert.ToString(value));
+				ClearSelection();
+				if (item != null)
+				{
+					item.Selected = true;
+				}
+			}
+		}
+	}
+	#endregion
+
 	#region Button, GroupBox, SearchGridLayout
 	/// <summary>
 	/// A push button; clicking it posts the name of the applet method in CallMethod.

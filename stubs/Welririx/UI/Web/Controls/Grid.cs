@@ -1,5 +1,5 @@
 // Stand-in for the framework: a grid. It shows the rows of its bound collection (Bind = CompList
-// id) or the data an applet put into its GridState, one selection box a row; where the view
+// id, or a path from one) or the data an applet put into its GridState, one selection box a row; where the view
 // allows it, the cells are editable and buttons post an added row, the changed rows or the
 // selected rows to delete. Posted fields: NAME$sel (selected keys), NAME$act (add, change,
 // delete, select, or lookup|COLUMN for a column's lookup button), NAME$new$COLUMN and
@@ -48,7 +48,7 @@ namespace Welririx.UI.Web.Controls
 			get { return m_Columns; }
 		}
 
-		/// <summary>The CompList id of the collection the grid shows.</summary>
+		/// <summary>The CompList id of the collection the grid shows, or a path to it ("Id.Property").</summary>
 		public string Bind { get; set; }
 
 		/// <summary>The id of the column that holds a row's key; the first column when empty.</summary>
@@ -158,7 +158,7 @@ namespace Welririx.UI.Web.Controls
 			string action = form[UniqueID + "$act"];
 			if (action == "add")
 			{
-				state.AddedRows.Add(MakeRow(c => form[UniqueID + "$new$" + c.ID] ?? ""));
+				state.AddedRows.Add(MakeRow(c => Typed(c, form[UniqueID + "$new$" + c.ID] ?? "")));
 				state.EditorValues.Clear();
 			}
 			else if (action == "change")
@@ -176,7 +176,7 @@ namespace Welririx.UI.Web.Controls
 							return before ?? "";
 						}
 						changed = true;
-						return posted;
+						return Typed(c, posted);
 					});
 					row.Key = old.Key;
 					if (changed)
@@ -193,6 +193,20 @@ namespace Welririx.UI.Web.Controls
 				}
 			}
 			return state;
+		}
+
+		/// <summary>Posted text as a value of the column's DataType; text that does not convert stays as it is.</summary>
+		private static object Typed(GridColumn column, string text)
+		{
+			Type type = string.IsNullOrEmpty(column.DataType) ? null : Type.GetType("System." + column.DataType);
+			try
+			{
+				return type == null ? text : Welririx.Core.Converter.ChangeType(text, type);
+			}
+			catch (Exception exception) when (exception is FormatException || exception is OverflowException)
+			{
+				return text;
+			}
 		}
 
 		/// <summary>The text a cell shows.</summary>
