@@ -13,20 +13,6 @@ namespace Welririx.CDR.Project
 	public interface IDetailType : IComponent
 	{
 		string Description { get; set; }
-		string ClassName { get; set; }
-		IEventHandler AddOnConditionFormula { get; set; }
-		IApplicationProcessState AddOnProcessState { get; set; }
-		IAccessItem AccessItem { get; set; }
-	}
-
-	/// <summary>
-	/// An application detail type: a page of extra details an application of a type may have.
-	/// </summary>
-	public interface IApplicationDetailType : IComponent
-	{
-		int ApplicationDetailTypeKey { get; set; }
-		IApplicationType ApplicationType { get; set; }
-		string Description { get; set; }
 
 		/// <summary>The full type name of the detail page ("Namespace.Class"); null when it has none.</summary>
 		string ClassName { get; set; }
@@ -39,6 +25,15 @@ namespace Welririx.CDR.Project
 		IAccessItem AccessItem { get; set; }
 	}
 
+	/// <summary>
+	/// An application detail type: a page of extra details an application of a type may have.
+	/// </summary>
+	public interface IApplicationDetailType : IDetailType
+	{
+		int ApplicationDetailTypeKey { get; set; }
+		IApplicationType ApplicationType { get; set; }
+	}
+
 	public interface IApplicationDetailTypeCollection : IComponentCollection
 	{
 		int ApplicationType { get; set; }
@@ -46,23 +41,13 @@ namespace Welririx.CDR.Project
 	}
 	#endregion
 
-	#region ApplicationDetailType
+	#region DetailType
 	/// <summary>
-	/// An application detail type.
+	/// The base of the detail types: the properties they share.
 	/// </summary>
-	[Table("PROJAPPLDETAILTYPE", Key = "ApplicationDetailTypeKey")]
-	public class ApplicationDetailType : Component, IApplicationDetailType, IDetailType
+	public abstract class DetailType : Component, IDetailType
 	{
 		#region Properties
-		[Column("PROJAPPLDETAILTYPEKEY")]
-		public int ApplicationDetailTypeKey { get; set; }
-
-		public IApplicationType ApplicationType
-		{
-			get { return Ref<IApplicationType>(); }
-			set { SetRef(value); }
-		}
-
 		public string Description { get; set; }
 		public string ClassName { get; set; }
 		public DateTime EffectiveDate { get; set; }
@@ -87,6 +72,26 @@ namespace Welririx.CDR.Project
 		public IAccessItem AccessItem
 		{
 			get { return Ref<IAccessItem>(); }
+			set { SetRef(value); }
+		}
+		#endregion
+	}
+	#endregion
+
+	#region ApplicationDetailType
+	/// <summary>
+	/// An application detail type.
+	/// </summary>
+	[Table("PROJAPPLDETAILTYPE", Key = "ApplicationDetailTypeKey")]
+	public class ApplicationDetailType : DetailType, IApplicationDetailType
+	{
+		#region Properties
+		[Column("PROJAPPLDETAILTYPEKEY")]
+		public int ApplicationDetailTypeKey { get; set; }
+
+		public IApplicationType ApplicationType
+		{
+			get { return Ref<IApplicationType>(); }
 			set { SetRef(value); }
 		}
 		#endregion
