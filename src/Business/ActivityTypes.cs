@@ -7,13 +7,13 @@ using Welririx.Core.Data;
 
 namespace Welririx.CDR.Project
 {
-	#region Interfaces
+	#region ActivityType
 	/// <summary>
-	/// An inspection type of an application type.
+	/// What inspection, review and condition types share: a code within an application type, its
+	/// dates, and the milestone and condition that add it on.
 	/// </summary>
-	public interface IInspectionType : IComponent
+	public interface IActivityType : IComponent
 	{
-		int InspectionTypeKey { get; set; }
 		string Code { get; set; }
 		string Description { get; set; }
 		DateTime EffectiveDate { get; set; }
@@ -21,6 +21,44 @@ namespace Welririx.CDR.Project
 		IApplicationType ApplicationType { get; set; }
 		IApplicationProcessState AddOnProcessState { get; set; }
 		IEventHandler AddOnConditionFormula { get; set; }
+	}
+
+	/// <summary>
+	/// The base of the activity types: the properties they share.
+	/// </summary>
+	public abstract class ActivityType : Component, IActivityType
+	{
+		#region Properties
+		public string Code { get; set; }
+		public string Description { get; set; }
+		public DateTime EffectiveDate { get; set; }
+		public DateTime ExpireDate { get; set; }
+		public IApplicationType ApplicationType
+		{
+			get { return Ref<IApplicationType>(); }
+			set { SetRef(value); }
+		}
+		public IApplicationProcessState AddOnProcessState
+		{
+			get { return Ref<IApplicationProcessState>(); }
+			set { SetRef(value); }
+		}
+		public IEventHandler AddOnConditionFormula
+		{
+			get { return Ref<IEventHandler>(); }
+			set { SetRef(value); }
+		}
+		#endregion
+	}
+	#endregion
+
+	#region Interfaces
+	/// <summary>
+	/// An inspection type of an application type.
+	/// </summary>
+	public interface IInspectionType : IActivityType
+	{
+		int InspectionTypeKey { get; set; }
 		IEventHandler MaximumInspectionFormula { get; set; }
 		IEventHandler AssignmentGroupFormula { get; set; }
 		IEventHandler ScheduleConditionFormula { get; set; }
@@ -43,29 +81,10 @@ namespace Welririx.CDR.Project
 	/// An inspection type of an application type; its natural key is its code within its type.
 	/// </summary>
 	[Table("PROJINSPECTIONTYPE", Key = "InspectionTypeKey", Id = "Code,ApplicationType")]
-	public class InspectionType : Component, IInspectionType
+	public class InspectionType : ActivityType, IInspectionType
 	{
 		#region Properties
 		public int InspectionTypeKey { get; set; }
-		public string Code { get; set; }
-		public string Description { get; set; }
-		public DateTime EffectiveDate { get; set; }
-		public DateTime ExpireDate { get; set; }
-		public IApplicationType ApplicationType
-		{
-			get { return Ref<IApplicationType>(); }
-			set { SetRef(value); }
-		}
-		public IApplicationProcessState AddOnProcessState
-		{
-			get { return Ref<IApplicationProcessState>(); }
-			set { SetRef(value); }
-		}
-		public IEventHandler AddOnConditionFormula
-		{
-			get { return Ref<IEventHandler>(); }
-			set { SetRef(value); }
-		}
 		public IEventHandler MaximumInspectionFormula
 		{
 			get { return Ref<IEventHandler>(); }
@@ -139,16 +158,9 @@ namespace Welririx.CDR.Project
 	/// <summary>
 	/// A review type of an application type.
 	/// </summary>
-	public interface IReviewType : IComponent
+	public interface IReviewType : IActivityType
 	{
 		int ReviewTypeKey { get; set; }
-		string Code { get; set; }
-		string Description { get; set; }
-		DateTime EffectiveDate { get; set; }
-		DateTime ExpireDate { get; set; }
-		IApplicationType ApplicationType { get; set; }
-		IApplicationProcessState AddOnProcessState { get; set; }
-		IEventHandler AddOnConditionFormula { get; set; }
 		IEventHandler AssignmentGroupFormula { get; set; }
 		IReviewDetailTypeCollection ReviewDetailTypes { get; }
 		string CheckCollectionConstraints();
@@ -167,29 +179,10 @@ namespace Welririx.CDR.Project
 	/// A review type of an application type; its natural key is its code within its type.
 	/// </summary>
 	[Table("PROJREVIEWTYPE", Key = "ReviewTypeKey", Id = "Code,ApplicationType")]
-	public class ReviewType : Component, IReviewType
+	public class ReviewType : ActivityType, IReviewType
 	{
 		#region Properties
 		public int ReviewTypeKey { get; set; }
-		public string Code { get; set; }
-		public string Description { get; set; }
-		public DateTime EffectiveDate { get; set; }
-		public DateTime ExpireDate { get; set; }
-		public IApplicationType ApplicationType
-		{
-			get { return Ref<IApplicationType>(); }
-			set { SetRef(value); }
-		}
-		public IApplicationProcessState AddOnProcessState
-		{
-			get { return Ref<IApplicationProcessState>(); }
-			set { SetRef(value); }
-		}
-		public IEventHandler AddOnConditionFormula
-		{
-			get { return Ref<IEventHandler>(); }
-			set { SetRef(value); }
-		}
 		public IEventHandler AssignmentGroupFormula
 		{
 			get { return Ref<IEventHandler>(); }
@@ -247,16 +240,9 @@ namespace Welririx.CDR.Project
 	/// <summary>
 	/// A condition type of an application type.
 	/// </summary>
-	public interface IConditionType : IComponent
+	public interface IConditionType : IActivityType
 	{
 		int ConditionTypeKey { get; set; }
-		string Code { get; set; }
-		string Description { get; set; }
-		DateTime EffectiveDate { get; set; }
-		DateTime ExpireDate { get; set; }
-		IApplicationType ApplicationType { get; set; }
-		IApplicationProcessState AddOnProcessState { get; set; }
-		IEventHandler AddOnConditionFormula { get; set; }
 		Result ValidateConditionType();
 	}
 
@@ -272,29 +258,10 @@ namespace Welririx.CDR.Project
 	/// A condition type of an application type; its natural key is its code within its type.
 	/// </summary>
 	[Table("PROJCONDITIONTYPE", Key = "ConditionTypeKey", Id = "Code,ApplicationType")]
-	public class ConditionType : Component, IConditionType
+	public class ConditionType : ActivityType, IConditionType
 	{
 		#region Properties
 		public int ConditionTypeKey { get; set; }
-		public string Code { get; set; }
-		public string Description { get; set; }
-		public DateTime EffectiveDate { get; set; }
-		public DateTime ExpireDate { get; set; }
-		public IApplicationType ApplicationType
-		{
-			get { return Ref<IApplicationType>(); }
-			set { SetRef(value); }
-		}
-		public IApplicationProcessState AddOnProcessState
-		{
-			get { return Ref<IApplicationProcessState>(); }
-			set { SetRef(value); }
-		}
-		public IEventHandler AddOnConditionFormula
-		{
-			get { return Ref<IEventHandler>(); }
-			set { SetRef(value); }
-		}
 		#endregion
 
 		#region Methods
