@@ -6,69 +6,57 @@ using Welririx.Core.Data;
 
 namespace Welririx.CDR.Project
 {
-	#region Interfaces
+	#region Code tables
 	/// <summary>
-	/// A condition approval code.
+	/// A code of a table of codes (its code is its key).
 	/// </summary>
-	public interface IApprovalCode : IComponent
+	public interface ICodeTable : IComponent
 	{
 		string Code { get; set; }
 		string Description { get; set; }
+
+		/// <summary>Succeeds when the code is stored (NoDataFound when it is not).</summary>
 		Result CheckInDatabase();
 	}
-	#endregion
 
-	#region ApprovalCode
+	/// <summary>A condition approval code.</summary>
+	public interface IApprovalCode : ICodeTable
+	{
+	}
+
+	/// <summary>A contractor licence type.</summary>
+	public interface IContractorLicenseType : ICodeTable
+	{
+	}
+
 	/// <summary>
-	/// A condition approval code.
+	/// The base of the code tables.
 	/// </summary>
+	public abstract class CodeTable : Component, ICodeTable
+	{
+		#region Properties
+		public string Code { get; set; }
+		public string Description { get; set; }
+		#endregion
+
+		#region Methods
+		public Result CheckInDatabase()
+		{
+			return LoadByKey();
+		}
+		#endregion
+	}
+
+	/// <summary>A condition approval code.</summary>
 	[Table("PROJAPPROVALCODE", Key = "Code")]
-	public class ApprovalCode : Component, IApprovalCode
+	public class ApprovalCode : CodeTable, IApprovalCode
 	{
-		#region Properties
-		public string Code { get; set; }
-		public string Description { get; set; }
-		#endregion
-
-		#region Methods
-		public Result CheckInDatabase()
-		{
-			return LoadByKey();
-		}
-		#endregion
 	}
-	#endregion
 
-	#region Interfaces
-	/// <summary>
-	/// A contractor licence type.
-	/// </summary>
-	public interface IContractorLicenseType : IComponent
-	{
-		string Code { get; set; }
-		string Description { get; set; }
-		Result CheckInDatabase();
-	}
-	#endregion
-
-	#region ContractorLicenseType
-	/// <summary>
-	/// A contractor licence type.
-	/// </summary>
+	/// <summary>A contractor licence type.</summary>
 	[Table("PROJCONTRLICTYPE", Key = "Code")]
-	public class ContractorLicenseType : Component, IContractorLicenseType
+	public class ContractorLicenseType : CodeTable, IContractorLicenseType
 	{
-		#region Properties
-		public string Code { get; set; }
-		public string Description { get; set; }
-		#endregion
-
-		#region Methods
-		public Result CheckInDatabase()
-		{
-			return LoadByKey();
-		}
-		#endregion
 	}
 	#endregion
 
