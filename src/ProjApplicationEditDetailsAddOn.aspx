@@ -6,7 +6,7 @@
 	<wx:NavigationBar id="nbDetail" runat="server">
 		<Items>
 			<wx:NavigationItem ID="Save" Text="Save" Method="OnSaveDetailType" />
-			<wx:NavigationItem ID="Cancel" Text="Cancel" Method="OnCancelDetailType" />
+			<wx:NavigationItem ID="Cancel" Text="Cancel" Method="OnCancelDetailType" CausesValidation="false" />
 		</Items>
 	</wx:NavigationBar>
 	<wx:GroupBox id="Groupbox2" runat="server" Text="Detail Type">

@@ -6,7 +6,7 @@
 	<wx:NavigationBar id="NBProjContractorLicenseGroup" runat="server">
 		<Items>
 			<wx:NavigationItem ID="Save" Text="Save" Method="OnSaveLicenseGroup" />
-			<wx:NavigationItem ID="Close" Text="Close" Method="OnLicenseGroupClose" />
+			<wx:NavigationItem ID="Close" Text="Close" Method="OnLicenseGroupClose" CausesValidation="false" />
 		</Items>
 	</wx:NavigationBar>
 	<wx:GroupBox id="GroupBox1" runat="server" Text="Required Licenses">

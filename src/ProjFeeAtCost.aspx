@@ -8,7 +8,7 @@
 	<wx:NavigationBar id="nbFeeSetup" runat="server">
 		<Items>
 			<wx:NavigationItem ID="Save" Text="Save" Method="OnSaveFeeType" />
-			<wx:NavigationItem ID="Cancel" Text="Cancel" Method="CloseModalView" />
+			<wx:NavigationItem ID="Cancel" Text="Cancel" Method="CloseModalView" CausesValidation="false" />
 		</Items>
 	</wx:NavigationBar>
 </form>

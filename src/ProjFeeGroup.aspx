@@ -10,7 +10,7 @@
 	<wx:NavigationBar id="nbFeeGroup" runat="server">
 		<Items>
 			<wx:NavigationItem ID="Save" Text="Save" Method="OnSaveFeeGroup" />
-			<wx:NavigationItem ID="Cancel" Text="Cancel" Method="CloseModalView" />
+			<wx:NavigationItem ID="Cancel" Text="Cancel" Method="CloseModalView" CausesValidation="false" />
 		</Items>
 	</wx:NavigationBar>
 </form>

@@ -8,7 +8,7 @@
 	<wx:NavigationBar id="nbFilterGroup" runat="server">
 		<Items>
 			<wx:NavigationItem ID="Save" Text="Save" Method="OnCreateGroupSave" />
-			<wx:NavigationItem ID="Cancel" Text="Cancel" Method="CloseModalView" />
+			<wx:NavigationItem ID="Cancel" Text="Cancel" Method="CloseModalView" CausesValidation="false" />
 		</Items>
 	</wx:NavigationBar>
 </form>

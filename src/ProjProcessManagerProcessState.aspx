@@ -7,7 +7,7 @@
 	<wx:NavigationBar id="nbProjProcessManagerProcessState" runat="server">
 		<Items>
 			<wx:NavigationItem ID="Save" Text="Save" Method="OnProcessStateSave" />
-			<wx:NavigationItem ID="Cancel" Text="Cancel" Method="OnProcessStateCancel" />
+			<wx:NavigationItem ID="Cancel" Text="Cancel" Method="OnProcessStateCancel" CausesValidation="false" />
 		</Items>
 	</wx:NavigationBar>
 	<wx:GroupBox id="gbProcessState" runat="server" Text="Milestone">

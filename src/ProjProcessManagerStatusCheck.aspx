@@ -6,7 +6,7 @@
 	<wx:NavigationBar id="nbProjProcessStateStatusCheck" runat="server">
 		<Items>
 			<wx:NavigationItem ID="Save" Text="Save" Method="OnProcessStateStatusCheckSave" />
-			<wx:NavigationItem ID="Close" Text="Close" Method="OnStatusCheckClose" />
+			<wx:NavigationItem ID="Close" Text="Close" Method="OnStatusCheckClose" CausesValidation="false" />
 		</Items>
 	</wx:NavigationBar>
 	<wx:GroupBox id="gbStatusCheck" runat="server" Text="Status Check">

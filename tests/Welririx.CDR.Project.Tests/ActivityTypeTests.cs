@@ -87,6 +87,10 @@ namespace Welririx.CDR.Project.Tests
 			Assert.Empty(Browser.Data("ACCESSGROUP", "AccessGroupName = 'ROOF9'"));
 
 			string key = Stored("PROJINSPECTIONTYPE", "Code = 'ROOFING9'", "InspectionTypeKey");
+			string row = browser.RowOf("gcType", "ROOFING9");
+			browser.Press(grid + "$act", "lookup|gcMaxInspFormula|" + row.Substring(row.LastIndexOf("$r") + 2)).Press("__call", "OnSelect", "gridFormulas$sel", "903");
+			browser.Press(grid + "$act", "change");
+			Assert.Equal("903", Stored("PROJINSPECTIONTYPE", "Code = 'ROOFING9'", "MaximumInspectionFormula"));
 			browser.Post(grid + "$sel", key, grid + "$act", "delete");
 			Assert.DoesNotContain("ROOFING9", browser.Column("gcType"));
 			Assert.Empty(Browser.Data("ACCESSGROUP", "AccessGroupName = 'ROOFING9'"));

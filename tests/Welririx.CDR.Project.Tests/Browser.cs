@@ -92,6 +92,18 @@ namespace Welririx.CDR.Project.Tests
 			return Send("POST", action, body);
 		}
 
+		/// <summary>Presses a button the page renders (by the end of its name, and its value) with the given fields changed: posts
+		/// its name and value, and the __source its click adds. Fails when the page has no such button.</summary>
+		public Browser Press(string name, string value, params string[] fields)
+		{
+			Match button = Regex.Matches(Html, "<button[^>]*>").Cast<Match>().FirstOrDefault(m => !m.Value.Contains(" disabled=")
+				&& (Attr(m.Value, "name") ?? "").EndsWith(name) && HttpUtility.HtmlDecode(Attr(m.Value, "value") ?? "") == value);
+			Assert.True(button != null, "The page has no button " + name + " = " + value + ".");
+			Match source = Regex.Match(HttpUtility.HtmlDecode(button.Value), "h.name='__source';h.value='([^']*)'");
+			return Post(fields.Concat(new[] { HttpUtility.HtmlDecode(Attr(button.Value, "name")), value })
+				.Concat(source.Success ? new[] { "__source", source.Groups[1].Value } : new string[0]).ToArray());
+		}
+
 		/// <summary>The full form name of a control whose name ends with the given id (or the name itself).</summary>
 		public string Name(string id)
 		{

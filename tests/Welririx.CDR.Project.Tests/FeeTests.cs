@@ -69,6 +69,8 @@ namespace Welririx.CDR.Project.Tests
 			Pick(browser, "ebConditionFormula", "OnFeeConditionFormulaPopup", "gridFormulas", "901");
 			Assert.Equal("Requires Plans", browser.Value("ebConditionFormula"));
 			browser.Post("ddbFeeQty", "QtyDecimalValue", "__call", "OnFeeQtySelect");
+			browser.Press("__call", "OnSaveFeeType", "ebFeeQty", "abc");
+			Assert.Contains("The value is not valid.", browser.Messages);
 			browser.Post("ebFeeQty", "2", "__call", "OnSaveFeeType");
 			Assert.Contains("REINSP", browser.Column("gcFeeCode"));
 			string fee = Browser.Data("PROJFEETYPE", "ApplicationType = 2 AND FeeLibraryType = 60")[0];
@@ -89,6 +91,8 @@ namespace Welririx.CDR.Project.Tests
 			Assert.Equal("PLANREV", browser.Value("ebProcessState"));
 			browser.Post("ebFeeCode", "TECH", "ddbFeeQty", "QtyCalculationID", "__call", "OnFeeQtySelect");
 			Pick(browser, "ebFeeQtyCalcID", "OnFeeQtyCalcIDPopup", "gridFormulas", "61");
+			Assert.Contains("<option selected=\"selected\" value=\"QtyCalculationID\"", browser.Html);
+			Assert.Matches("ebProcessState\" disabled=", browser.Html);
 			browser.Post("__call", "OnSaveFeeType");
 			Assert.Equal(new[] { "TECH" }, browser.Column("gcFeeCode"));
 			Assert.Contains("QuantityFormula=61;", Browser.Data("PROJFEETYPE", "ApplicationType = 2 AND FeeLibraryType = 61 AND AddOnProcessState = 3")[0]);
@@ -159,6 +163,8 @@ namespace Welririx.CDR.Project.Tests
 			Assert.DoesNotContain("ENERGY", browser.Column("gcFeeCode"));
 			Assert.Empty(Browser.Data("PROJFEETYPE", "FeeTypeKey = " + key));
 			Assert.Empty(Browser.Data("ACCESSGROUP", "AccessGroupName = 'ENERGY - Energy Code Fee'"));
+			browser.Post("__call", "OnAddRegularFeeType").Post("ebFeeCode", "PLANCHK", "__call", "OnSaveFeeType");
+			Assert.NotEqual(key, FeeTypeKey("ApplicationType = 2 AND FeeLibraryType = 3"));
 
 			browser.Post("trProcessManagerTree$act", "expand|3@AT");
 			browser.Post("trProcessManagerTree$act", "expand|TYPE_60@AT");

@@ -31,6 +31,8 @@ namespace Welririx.CDR.Project.Tests
 				Assert.Contains("id=\"node_GROUP_" + part[1] + "¯" + part[0] + "\"", browser.Html);
 			}
 
+			browser.Post(Tree, "menu|CAT_AWRoot|OnCreateGroup").Press("__call", "CloseModalView");
+			Assert.Contains("id=\"node_GROUP_Plan Review¯RR\"", browser.Html);
 			browser.Post(Tree, "menu|CAT_AWRoot|OnCreateGroup").Post("ebGroupName", "Shop Work", "__call", "OnCreateGroupSave");
 			Assert.Contains("id=\"node_GROUP_Shop Work¯AW\"", browser.Html);
 			Assert.Single(Browser.Data("PROJFILTERGROUP", "Name = 'Shop Work' AND GroupType = 1"));

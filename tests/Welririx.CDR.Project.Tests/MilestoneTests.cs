@@ -126,6 +126,8 @@ namespace Welririx.CDR.Project.Tests
 			string condition = AddCheck(browser, "1", () =>
 			{
 				Assert.DoesNotContain("Code Enforcement Case Status", browser.Html);
+				browser.Press("__call", "OnStatusCheckOptionSelect", "ddbStatusChecks", "7");
+				Assert.Contains("<option selected=\"selected\" value=\"1\"", browser.Html);
 				browser.Post("gCheckTypeCond$new$gcConditionType", "NOPE", "gCheckTypeCond$act", "add");
 				Assert.Contains("Invalid value for Condition Type", browser.Messages);
 				browser.Post("gCheckTypeCond$new$gcConditionType", "SETBACK", "gCheckTypeCond$new$gcApproval", "NOPE", "gCheckTypeCond$act", "add");

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Welririx.CDR.Project.Tests
@@ -38,8 +39,16 @@ namespace Welririx.CDR.Project.Tests
 			AddLicenseType(browser, "GENERAL", "2");
 			AddLicenseType(browser, "ELECTRIC", "1");
 			Assert.Contains("ELECTRIC already present for group 1.", browser.Messages);
+			AddLicenseType(browser, "PLUMB", "3");
+			browser.Press("gLicenseGroupTypes$act", "change", browser.RowOf("GDColGroupNumber", "3") + "$GDColGroupNumber", "x");
+			Assert.Contains("Group Number: the value is not valid.", browser.Messages);
+			browser.Press("gLicenseGroupTypes$act", "change", browser.RowOf("GDColGroupNumber", "3") + "$GDColGroupNumber", "5");
+			Assert.Equal(new[] { "1", "2", "5" }, browser.Column("GDColGroupNumber"));
+			browser.Press("gLicenseGroupTypes$act", "delete", "gLicenseGroupTypes$sel", Regex.Matches(browser.Html, "\\$sel\" value=\"([^\"]*)\"").Cast<Match>().Last().Groups[1].Value);
 			Assert.Equal(new[] { "ELECTRIC", "GENERAL" }, browser.Column("GDColContractorLicenseType"));
-			browser.Post("__call", "OnSaveLicenseGroup");
+			browser.Press("__call", "OnSaveLicenseGroup", "EBDescription", "");
+			Assert.Contains("A value is required.", browser.Messages);
+			browser.Press("__call", "OnSaveLicenseGroup", "EBDescription", name);
 			Assert.Contains(name, browser.Column("gcDescription"));
 			string group = Cell(Browser.Data("PROJLICGROUP", "Description = '" + name + "'").Single(), "LicenseGroupKey");
 			Assert.Equal(2, Browser.Data("PROJLICGROUPTYPE", "LicenseGroup = " + group).Length);

@@ -124,6 +124,16 @@ namespace Welririx.CDR.CDRCommonApplet
 				IComponent item = (IComponent)Activator.CreateInstance(itemType);
 				item.UserInfo = CurrentUser.UserInfo;
 				SetCells(item, row);
+				if (item.PrimaryKey is int && (int)item.PrimaryKey <= 0)
+				{
+					// Until it is stored, a new item keeps a key of its own below zero, so that its row is told from the others.
+					int below = 0;
+					foreach (IComponent other in collection)
+					{
+						below = Math.Min(below, Converter.CastToInt(other.PrimaryKey));
+					}
+					item.PrimaryKey = below - 1;
+				}
 				collection.Add(item);
 			}
 			foreach (GridState.GridRow row in grid.UpdatedRows)

@@ -116,7 +116,8 @@ namespace Welririx.Core
 		/// <summary>True when the access item exists.</summary>
 		public bool HasAccess(int accessId)
 		{
-			return new AccessItem { AccessId = accessId }.LoadByKey().IsSuccess && accessId > 1;
+			AccessItem item = new AccessItem { AccessId = accessId };
+			return item.LoadByKey().IsSuccess && item.IsLoaded && accessId > 1;
 		}
 
 		/// <summary>The key of the access group a path ("CDR/Project/...") names; 0, with a failure, when there is none.</summary>
@@ -130,7 +131,8 @@ namespace Welririx.Core
 			return group;
 		}
 
-		/// <summary>The id of the access item a path names (its group's path, then its name), with a success; 0, with a failure, when there is none.</summary>
+		/// <summary>The id of the access item a path names (its group's path, then its name), with a success; 0, with a failure
+		/// (2934001 when a group of the path is missing, 2934002 when only the item is), when there is none.</summary>
 		public int GetAccessId(string path, ref Result result)
 		{
 			return GetAccessId(path.Split('/'), ref result);
@@ -148,7 +150,8 @@ namespace Welririx.Core
 				result = Result.Success;
 				return ((AccessItem)items[0]).AccessId;
 			}
-			result = new Result(2934002, ResultSeverity.Error, "Access item " + string.Join("/", path) + " not found.");
+			result = group == 0 ? new Result(2934001, ResultSeverity.Error, "Access group of " + string.Join("/", path) + " not found.")
+				: new Result(2934002, ResultSeverity.Error, "Access item " + string.Join("/", path) + " not found.");
 			return 0;
 		}
 

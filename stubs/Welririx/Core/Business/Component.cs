@@ -118,6 +118,18 @@ namespace Welririx.Core.Business
 		private readonly Dictionary<string, object> m_Parts = new Dictionary<string, object>();
 		#endregion
 
+		/// <summary>A new component's strings start empty, as after Clear.</summary>
+		protected Component()
+		{
+			foreach (FieldMap field in Meta == null ? new List<FieldMap>() : Meta.Columns)
+			{
+				if (field.Reference == null && field.Property.PropertyType == typeof(string))
+				{
+					field.Property.SetValue(this, "", null);
+				}
+			}
+		}
+
 		#region Properties
 		public bool IsLoaded { get; protected set; }
 
@@ -202,12 +214,7 @@ namespace Welririx.Core.Business
 				FieldMap key = Meta.Key;
 				if (key.ColumnType == typeof(int) && Converter.CastToInt(PrimaryKey) <= 0)
 				{
-					int next = 1;
-					foreach (DataRow existing in table.Rows)
-					{
-						next = Math.Max(next, Converter.CastToInt(existing[key.Column]) + 1);
-					}
-					key.Property.SetValue(this, next, null);
+					key.Property.SetValue(this, DataStore.NextKey(table, key.Column), null);
 				}
 				else if (DataStore.Find(Meta, PrimaryKey) != null)
 				{

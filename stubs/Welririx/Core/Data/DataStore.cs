@@ -20,6 +20,7 @@ namespace Welririx.Core.Data
 		private static readonly object s_Lock = new object();
 		private static DataSet s_Data;
 		private static readonly List<KeyValuePair<string, DataSet>> s_Transactions = new List<KeyValuePair<string, DataSet>>();
+		private static readonly Dictionary<string, int> s_LastKeys = new Dictionary<string, int>();
 		#endregion
 
 		#region Data
@@ -94,6 +95,22 @@ namespace Welririx.Core.Data
 				}
 			}
 			return table;
+		}
+
+		/// <summary>A key the table has never held nor given: above its rows' keys and every key given before.</summary>
+		public static int NextKey(DataTable table, string column)
+		{
+			lock (s_Lock)
+			{
+				int next;
+				s_LastKeys.TryGetValue(table.TableName, out next);
+				foreach (DataRow existing in table.Rows)
+				{
+					next = Math.Max(next, Converter.CastToInt(existing[column]));
+				}
+				s_LastKeys[table.TableName] = ++next;
+				return next;
+			}
 		}
 
 		/// <summary>The row of a component class with the given key; null if none.</summary>

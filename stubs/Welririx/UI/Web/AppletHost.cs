@@ -60,7 +60,7 @@ namespace Welririx.UI.Web
 			return result + (Result)initView.Invoke(applet, converted);
 		}
 
-		/// <summary>Closes an applet: its values go to its parent's delegate, or to the opener page when it has no parent.</summary>
+		/// <summary>Closes an applet: its values (none when null) go to its parent's delegate, or to the opener page when it has no parent.</summary>
 		public static Result Close(VisualApplet applet, object[] values)
 		{
 			applet.RunCleanUpStateSettings();
@@ -72,7 +72,10 @@ namespace Welririx.UI.Web
 			if (applet.Parent != null)
 			{
 				applet.Parent.PendingCommands.AddRange(applet.PendingCommands.OfType<CmdShowMessageBox>());
-				applet.Parent.PendingCalls.Add(new KeyValuePair<Delegate, object[]>(applet.Callback, values ?? new object[0]));
+				if (values != null)
+				{
+					applet.Parent.PendingCalls.Add(new KeyValuePair<Delegate, object[]>(applet.Callback, values));
+				}
 				Show(applet.Parent);
 			}
 			else if (context != null)
@@ -84,6 +87,20 @@ namespace Welririx.UI.Web
 				context.Items[RedirectKey] = values != null ? "/Applet.aspx?returned=1" : "/Default.aspx";
 			}
 			return Result.Success;
+		}
+
+		/// <summary>Closes the applet's modal view or popup as its window's close box does: back to the opener, nothing picked.</summary>
+		public static void Dismiss(VisualApplet applet)
+		{
+			if (applet.Views.Count > 1)
+			{
+				applet.Views.RemoveAt(applet.Views.Count - 1);
+				Show(applet);
+			}
+			else
+			{
+				Close(applet, null);
+			}
 		}
 
 		/// <summary>Makes the applet's current view the page the browser goes to after this request.</summary>
@@ -243,6 +260,12 @@ namespace Welririx.UI.Web
 			HttpRequest request = page.Request;
 			bool post = request.HttpMethod == "POST";
 			VContext context = applet.VContext;
+			if (post && request.Form["__close"] != null)
+			{
+				Dismiss(applet);
+				return;
+			}
+			RestoreControls(page, applet);
 			context.ControlValues.Clear();
 			applet.ValidationMessages.Clear();
 			context.SourceID = request.Form["__source"];
@@ -341,7 +364,7 @@ namespace Welririx.UI.Web
 						Report(applet, question(answer));
 					}
 					string call = request.Form["__call"];
-					if (!string.IsNullOrEmpty(call))
+					if (!string.IsNullOrEmpty(call) && (!Validates(page, call) || applet.ValidatePageControls()))
 					{
 						string args = request.Form["__args"];
 						Report(applet, Invoke(applet, call, string.IsNullOrEmpty(args) ? new object[0] : args.Split(',')));
@@ -366,11 +389,27 @@ namespace Welririx.UI.Web
 		{
 			if (action.StartsWith("lookup|"))
 			{
-				// A column's lookup: the new row's cell is the source the applet's popup answers into.
-				GridColumn column = grid.Columns.Find(c => c.ID == action.Substring(7));
-				applet.VContext.SourceID = grid.UniqueID + "$new$" + column.ID;
+				// A column's lookup (lookup|COLUMN for the new row, lookup|COLUMN|INDEX for a row): the row becomes the
+				// editor's row, and its cell the source the applet's popup answers into.
+				string[] parts = action.Split('|');
+				GridColumn column = grid.Columns.Find(c => c.ID == parts[1]);
+				grid.OpenEditor(parts.Length > 2 ? int.Parse(parts[2]) : -1, HttpContext.Current.Request.Form);
+				applet.VContext.SourceID = grid.UniqueID + (parts.Length > 2 ? "$r" + parts[2] + "$" : "$new$") + column.ID;
 				applet.VContext.ControlValues[applet.VContext.SourceID] = HttpContext.Current.Request.Form[applet.VContext.SourceID];
 				Report(applet, Invoke(applet, column.OnLookup, new object[0]));
+				return;
+			}
+			bool refused = false;
+			foreach (GridState.GridRow row in action == "add" ? grid.State.AddedRows : action == "change" ? grid.State.UpdatedRows : new List<GridState.GridRow>())
+			{
+				foreach (GridState.GridCell cell in row.Cells.FindAll(c => !Grid.IsValid(c)))
+				{
+					applet.SetValidationMessage(grid.ClientID + "!" + cell.Column.ID, (cell.Column.HeaderText ?? cell.Column.ID) + ": the value is not valid.");
+					refused = true;
+				}
+			}
+			if (refused)
+			{
 				return;
 			}
 			string handler = action == "add" ? grid.OnRowAdd : action == "change" ? grid.OnRowChange : action == "delete" ? grid.OnRowDelete : grid.OnRowSelected;
@@ -387,26 +426,30 @@ namespace Welririx.UI.Web
 			}
 			if (action == "delete")
 			{
-				DropDeletedRows(applet, grid.State);
+				DropDeletedRows(applet, grid);
 			}
 		}
 
-		/// <summary>Takes the items of the deleted rows that are no longer stored out of the collection the grid shows.</summary>
-		private static void DropDeletedRows(VisualApplet applet, GridState grid)
+		/// <summary>Takes the items of the deleted rows (found by the grid's key column) that are no longer stored out of the collection the grid shows.</summary>
+		private static void DropDeletedRows(VisualApplet applet, Grid grid)
 		{
 			object target;
 			IComponentCollection collection = !string.IsNullOrEmpty(grid.Bind) && TryGetPath(applet, grid.Bind, out target) ? target as IComponentCollection : null;
-			foreach (object key in collection == null ? new ArrayList() : grid.DeletedKeys)
+			string keyBind = grid.Columns.Find(c => c.ID == (string.IsNullOrEmpty(grid.KeyColumn) ? grid.Columns[0].ID : grid.KeyColumn)).Bind;
+			foreach (object key in collection == null ? new ArrayList() : grid.State.DeletedKeys)
 			{
-				IComponent item = null;
-				if (collection.FindByKey(key, ref item).IsSuccess && item != null)
+				foreach (IComponent item in collection.Cast<IComponent>().ToList())
 				{
-					IComponent stored = (IComponent)Activator.CreateInstance(item.GetType());
-					stored.PrimaryKey = key;
-					stored.LoadByKey();
-					if (!stored.IsLoaded)
+					object value;
+					if (TryGetValue(item, keyBind, out value) && Grid.FormatCell(value) == Grid.FormatCell(key))
 					{
-						collection.Remove(item);
+						IComponent stored = (IComponent)Activator.CreateInstance(item.GetType());
+						stored.PrimaryKey = item.PrimaryKey;
+						stored.LoadByKey();
+						if (!stored.IsLoaded)
+						{
+							collection.Remove(item);
+						}
 					}
 				}
 			}
@@ -463,10 +506,26 @@ namespace Welririx.UI.Web
 			{
 				((Welririx.UI.Web.Controls.CheckBox)control).Checked = value != null;
 			}
-			else if (value != null)
+			else if (value != null && !(control is DropDownBox && ((DropDownBox)control).Items.FindByValue(value) == null))
 			{
+				// A drop-down takes only a value it offers, as ASP.NET's event validation does.
 				((IBoundControl)control).Value = value;
 			}
+		}
+
+		/// <summary>True when the navigation item or button that posts the call validates the page first.</summary>
+		private static bool Validates(Page page, string call)
+		{
+			foreach (Control control in AllControls(page))
+			{
+				NavigationBar bar = control as NavigationBar;
+				Button button = control as Button;
+				if ((bar != null && bar.Items.Exists(i => i.Method == call && i.CausesValidation)) || (button != null && button.CallMethod == call && button.CausesValidation))
+				{
+					return true;
+				}
+			}
+			return false;
 		}
 
 		/// <summary>Puts the components' values and the queued commands into the view before it renders.</summary>
@@ -509,7 +568,8 @@ namespace Welririx.UI.Web
 					applet.GridStates[grid.ClientID] = grid.State;
 					foreach (GridColumn column in grid.Columns)
 					{
-						if (applet.ControlSets.TryGetValue(grid.UniqueID + "$new$" + column.ID, out value))
+						string rowCell = applet.ControlSets.Keys.FirstOrDefault(k => k.StartsWith(grid.UniqueID + "$r") && k.EndsWith("$" + column.ID));
+						if (applet.ControlSets.TryGetValue(rowCell ?? grid.UniqueID + "$new$" + column.ID, out value))
 						{
 							grid.State.EditorValues[column.ID] = value;
 						}
@@ -531,13 +591,15 @@ namespace Welririx.UI.Web
 				}
 			}
 			applet.ControlSets.Clear();
+			SaveControls(page, applet);
 			foreach (KeyValuePair<string, string> message in applet.ValidationMessages)
 			{
 				html += "<div class=\"validation\" data-for=\"" + HttpUtility.HtmlAttributeEncode(message.Key) + "\">" + HttpUtility.HtmlEncode(message.Value) + "</div>";
 			}
 			if (page.Form != null)
 			{
-				page.Form.Controls.AddAt(0, new LiteralControl("<div id=\"__messages\">" + html + "</div><!--/messages-->"));
+				page.Form.Controls.AddAt(0, new LiteralControl((applet.IsModal ? "<button type=\"submit\" name=\"__close\" value=\"1\" title=\"Close\">&#215;</button>" : "")
+					+ "<div id=\"__messages\">" + html + "</div><!--/messages-->"));
 			}
 		}
 
@@ -560,7 +622,7 @@ namespace Welririx.UI.Web
 						{
 							if (data.ColumnName == column.Bind || (string)data.ExtendedProperties["Bind"] == column.Bind)
 							{
-								return row[data] == DBNull.Value ? null : row[data];
+								return row[data];
 							}
 						}
 						return null;
@@ -580,6 +642,68 @@ namespace Welririx.UI.Web
 			}
 			state.Rows.AddRange(state.AcceptedRows.FindAll(a => Grid.FormatCell(a.Key) != "" && !state.Rows.Exists(r => Grid.FormatCell(r.Key) == Grid.FormatCell(a.Key))));
 			state.AcceptedRows.Clear();
+		}
+		#endregion
+
+		#region Control states
+		/// <summary>Keeps what the applet made of the view's input controls (shown, enabled, read-only, their value and
+		/// choices), as the browser's window keeps them: the view shows them so when it is served again, after a post or
+		/// when a popup over it closes.</summary>
+		private static void SaveControls(Page page, VisualApplet applet)
+		{
+			Dictionary<string, object[]> states = new Dictionary<string, object[]>();
+			foreach (Control control in AllControls(page))
+			{
+				System.Web.UI.WebControls.WebControl web = control as System.Web.UI.WebControls.WebControl;
+				System.Web.UI.WebControls.ListControl list = control as System.Web.UI.WebControls.ListControl;
+				if (web != null && control is IBoundControl && control.ID != null && (control.Parent == null || control.Parent.Visible))
+				{
+					states[control.ClientID] = new object[] { web.Visible, web.Enabled, control is EditBox && ((EditBox)control).ReadOnly, ((IBoundControl)control).Value,
+						list == null ? null : list.Items.Cast<System.Web.UI.WebControls.ListItem>().Select(i => new[] { i.Text, i.Value }).ToList() };
+				}
+			}
+			if (applet.Views.Count > 0)
+			{
+				applet.ControlStates[applet.Views[applet.Views.Count - 1]] = states;
+			}
+		}
+
+		/// <summary>Gives the view's input controls the state they were served with last; a view that has just opened
+		/// starts as its markup has it.</summary>
+		private static void RestoreControls(Page page, VisualApplet applet)
+		{
+			Dictionary<string, object[]> states;
+			if (applet.NeedsInitialLoad || applet.Views.Count == 0 || !applet.ControlStates.TryGetValue(applet.Views[applet.Views.Count - 1], out states))
+			{
+				return;
+			}
+			foreach (Control control in AllControls(page))
+			{
+				object[] state;
+				System.Web.UI.WebControls.ListControl list = control as System.Web.UI.WebControls.ListControl;
+				if (control.ID == null || !states.TryGetValue(control.ClientID, out state))
+				{
+					continue;
+				}
+				((System.Web.UI.WebControls.WebControl)control).Visible = (bool)state[0];
+				((System.Web.UI.WebControls.WebControl)control).Enabled = (bool)state[1];
+				if (control is EditBox)
+				{
+					((EditBox)control).ReadOnly = (bool)state[2];
+				}
+				if (list != null)
+				{
+					list.Items.Clear();
+					foreach (string[] item in (List<string[]>)state[4])
+					{
+						list.Items.Add(new System.Web.UI.WebControls.ListItem(item[0], item[1]));
+					}
+				}
+				if (list == null || list.Items.FindByValue(Convert.ToString(state[3])) != null)
+				{
+					((IBoundControl)control).Value = state[3];
+				}
+			}
 		}
 		#endregion
 
@@ -630,7 +754,7 @@ namespace Welririx.UI.Web
 				{
 					property.SetValue(target, Converter.ChangeType(value, property.PropertyType), null);
 				}
-				catch (FormatException)
+				catch (Exception exception) when (exception is FormatException || exception is OverflowException || exception is ArgumentException || exception is InvalidCastException)
 				{
 					applet.SetValidationMessage(bind, "The value is not valid.");
 				}

@@ -39,6 +39,7 @@ namespace Welririx.UI.Web
 			DisabledButtons = new Dictionary<string, bool>();
 			RemovedItems = new Dictionary<string, List<string>>();
 			ControlSets = new Dictionary<string, object>();
+			ControlStates = new Dictionary<string, Dictionary<string, object[]>>();
 			GridStates = new Dictionary<string, GridState>();
 			Trees = new Dictionary<string, List<TreeNodeWeb>>();
 		}
@@ -67,6 +68,18 @@ namespace Welririx.UI.Web
 		/// <summary>The items taken out of drop-down boxes (texts by control id); they stay out.</summary>
 		public Dictionary<string, List<string>> RemovedItems { get; private set; }
 		public Dictionary<string, object> ControlSets { get; private set; }
+
+		/// <summary>What the applet made of each view's input controls when it was last served, by view (see AppletHost).</summary>
+		public Dictionary<string, Dictionary<string, object[]>> ControlStates { get; private set; }
+
+		/// <summary>True when SetViewPage showed the applet's view as a window of its own.</summary>
+		public bool HasWindow { get; private set; }
+
+		/// <summary>True when the current view is a modal view or popup, which its window's close box closes.</summary>
+		public bool IsModal
+		{
+			get { return Views.Count > 1 || Parent != null || !HasWindow; }
+		}
 		public Dictionary<string, GridState> GridStates { get; private set; }
 
 		/// <summary>The nodes of each tree, by tree id.</summary>
@@ -197,13 +210,18 @@ namespace Welririx.UI.Web
 		public Result SetViewPage(string url)
 		{
 			Views.Clear();
-			return OpenModalWindow(url, 0, 0, null);
+			ControlStates.Clear();
+			Result result = OpenModalWindow(url, 0, 0, null);
+			HasWindow = true;
+			return result;
 		}
 
 		/// <summary>Opens another view of the applet over the current one.</summary>
 		public Result OpenModalWindow(string url, int width, int height, string title)
 		{
+			HasWindow = HasWindow && Views.Count > 0;
 			Views.Add(url);
+			ControlStates.Remove(url);
 			NeedsInitialLoad = true;
 			AppletHost.Show(this);
 			return Result.Success;
@@ -305,10 +323,11 @@ namespace Welririx.UI.Web
 			return Result.Success;
 		}
 
-		/// <summary>Checks the required edit boxes of the view; each empty one gets a message.</summary>
+		/// <summary>Checks the required edit boxes of the view; each empty one gets a message. False also when a posted
+		/// value did not convert to its property (it has its message already).</summary>
 		public bool ValidatePageControls()
 		{
-			bool valid = true;
+			bool valid = ValidationMessages.Count == 0;
 			foreach (Control control in AppletHost.AllControls(VContext.Page))
 			{
 				EditBox box = control as EditBox;

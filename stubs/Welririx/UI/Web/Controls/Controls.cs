@@ -143,10 +143,16 @@ namespace Welririx.UI.Web.Controls
 
 	#region Button, GroupBox, SearchGridLayout
 	/// <summary>
-	/// A push button; clicking it posts the name of the applet method in CallMethod.
+	/// A push button; clicking it posts the name of the applet method in CallMethod. A button of a form (a lookup, a
+	/// Show) posts without validating the page unless CausesValidation is set.
 	/// </summary>
 	public class Button : System.Web.UI.WebControls.Button
 	{
+		public Button()
+		{
+			CausesValidation = false;
+		}
+
 		/// <summary>The applet method the button calls.</summary>
 		public string CallMethod { get; set; }
 

@@ -140,11 +140,36 @@ namespace Welririx.UI.Web.Controls
 			return row;
 		}
 
+		/// <summary>Puts the editor on a shown row (by index; -1 for the row being added), with the values posted for its cells.</summary>
+		public void OpenEditor(int index, System.Collections.Specialized.NameValueCollection form)
+		{
+			GridState state = State;
+			state.EditorRowKey = index < 0 ? null : state.Rows[index].Key;
+			if (index >= 0)
+			{
+				state.EditorValues.Clear();
+				foreach (GridColumn column in m_Columns)
+				{
+					if (form[UniqueID + "$r" + index + "$" + column.ID] != null)
+					{
+						state.EditorValues[column.ID] = form[UniqueID + "$r" + index + "$" + column.ID];
+					}
+				}
+			}
+		}
+
 		/// <summary>Reads the posted selection and edits into the state (the rows of the last render stay).</summary>
 		public GridState ReadPost(System.Collections.Specialized.NameValueCollection form)
 		{
 			GridState state = State;
 			state.ClearEdits();
+			string pressed = form[UniqueID + "$act"];
+			if (state.EditorRowKey != null && (pressed == null || !pressed.StartsWith("lookup|")))
+			{
+				// The editor leaves a shown row when anything but a lookup is pressed.
+				state.EditorRowKey = null;
+				state.EditorValues.Clear();
+			}
 			state.SelectedRows.Clear();
 			string[] selected = form.GetValues(UniqueID + "$sel") ?? new string[0];
 			for (int i = 0; i < state.Rows.Count; i++)
@@ -195,7 +220,13 @@ namespace Welririx.UI.Web.Controls
 			return state;
 		}
 
-		/// <summary>Posted text as a value of the column's DataType; text that does not convert stays as it is.</summary>
+		/// <summary>False when the cell holds posted text that did not convert to its column's DataType.</summary>
+		public static bool IsValid(GridState.GridCell cell)
+		{
+			return string.IsNullOrEmpty(cell.Column.DataType) || cell.Column.DataType == "String" || !(cell.Value is string) || (string)cell.Value == "";
+		}
+
+		/// <summary>Posted text as a value of the column's DataType; text that does not convert stays as it is (see IsValid).</summary>
 		private static object Typed(GridColumn column, string text)
 		{
 			Type type = string.IsNullOrEmpty(column.DataType) ? null : Type.GetType("System." + column.DataType);
@@ -247,14 +278,24 @@ namespace Welririx.UI.Web.Controls
 				string key = HttpUtility.HtmlAttributeEncode(FormatCell(row.Key));
 				bool selected = state.SelectedRows.Exists(r => Equals(FormatCell(r.Key), FormatCell(row.Key)));
 				string dblclick = string.IsNullOrEmpty(OnDoubleClick) ? "" : " ondblclick=\"var r=this.getElementsByTagName('input')[0];r.checked=true;var h=document.createElement('input');h.type='hidden';h.name='__call';h.value='" + OnDoubleClick + "';r.form.appendChild(h);" + (DoubleClickKey ? "h=h.cloneNode();h.name='__args';h.value='" + key + "';r.form.appendChild(h);" : "") + "r.form.submit();\"";
-				writer.Write("<tr" + dblclick + "><td><input type=\"" + (MultiSelect ? "checkbox" : "radio") + "\" name=\"" + UniqueID + "$sel\" value=\"" + key + "\"" + (selected ? " checked" : "") + "/></td>");
+				writer.Write("<tr" + dblclick + "><td><input type=\"" + (MultiSelect ? "checkbox" : "radio") + "\" name=\"" + UniqueID + "$sel\" value=\"" + key + "\"" + (selected ? " checked" : "") + "/>");
+				// The editor's row shows the values put into it (a lookup's answer), its hidden cells included.
+				bool editing = state.EditorRowKey != null && FormatCell(state.EditorRowKey) == FormatCell(row.Key);
+				foreach (GridState.GridCell cell in row.Cells)
+				{
+					if (cell.Column.Hidden && AllowChange)
+					{
+						writer.Write("<input type=\"hidden\" name=\"" + UniqueID + "$r" + i + "$" + cell.Column.ID + "\" value=\"" + HttpUtility.HtmlAttributeEncode(Shown(cell, editing)) + "\"/>");
+					}
+				}
+				writer.Write("</td>");
 				foreach (GridState.GridCell cell in row.Cells)
 				{
 					if (cell.Column.Hidden)
 					{
 						continue;
 					}
-					string text = FormatCell(cell.Value);
+					string text = Shown(cell, editing);
 					writer.Write("<td class=\"" + cell.Column.ID + "\">");
 					System.Collections.Specialized.ListDictionary options;
 					if (state.CellOptions.TryGetValue(Convert.ToString(row.Key) + "|" + cell.Column.ID, out options))
@@ -270,6 +311,7 @@ namespace Welririx.UI.Web.Controls
 					else if (AllowChange && !cell.Column.ReadOnly)
 					{
 						writer.Write("<input name=\"" + UniqueID + "$r" + i + "$" + cell.Column.ID + "\" value=\"" + HttpUtility.HtmlAttributeEncode(text) + "\"/>");
+						RenderLookup(writer, cell.Column as GridColumn, "|" + i);
 					}
 					else
 					{
@@ -286,7 +328,7 @@ namespace Welririx.UI.Web.Controls
 				{
 					// A hidden cell of the new row keeps the value the applet put in it (a lookup's key).
 					object hidden;
-					if (column.Hidden && state.EditorValues.TryGetValue(column.ID, out hidden))
+					if (column.Hidden && state.EditorRowKey == null && state.EditorValues.TryGetValue(column.ID, out hidden))
 					{
 						writer.Write("<input type=\"hidden\" name=\"" + UniqueID + "$new$" + column.ID + "\" value=\"" + HttpUtility.HtmlAttributeEncode(FormatCell(hidden)) + "\"/>");
 					}
@@ -297,11 +339,8 @@ namespace Welririx.UI.Web.Controls
 					if (!column.Hidden)
 					{
 						object value;
-						writer.Write("<td><input name=\"" + UniqueID + "$new$" + column.ID + "\" value=\"" + HttpUtility.HtmlAttributeEncode(state.EditorValues.TryGetValue(column.ID, out value) ? FormatCell(value) : "") + "\"/>");
-						if (!string.IsNullOrEmpty(column.OnLookup))
-						{
-							writer.Write("<button type=\"submit\" name=\"" + UniqueID + "$act\" value=\"lookup|" + column.ID + "\">...</button>");
-						}
+						writer.Write("<td><input name=\"" + UniqueID + "$new$" + column.ID + "\" value=\"" + HttpUtility.HtmlAttributeEncode(state.EditorRowKey == null && state.EditorValues.TryGetValue(column.ID, out value) ? FormatCell(value) : "") + "\"/>");
+						RenderLookup(writer, column, "");
 						writer.Write("</td>");
 					}
 				}
@@ -313,6 +352,21 @@ namespace Welririx.UI.Web.Controls
 			RenderAction(writer, AllowDelete, "delete", "Delete");
 			RenderAction(writer, AllowSelect, "select", "Select");
 			writer.Write("</td></tr>");
+		}
+
+		/// <summary>The text a row's cell shows: in the editor's row, the value put into it, if any.</summary>
+		private string Shown(GridState.GridCell cell, bool editing)
+		{
+			object edited;
+			return FormatCell(editing && State.EditorValues.TryGetValue(cell.Column.ID, out edited) ? edited : cell.Value);
+		}
+
+		private void RenderLookup(HtmlTextWriter writer, GridColumn column, string row)
+		{
+			if (column != null && !string.IsNullOrEmpty(column.OnLookup))
+			{
+				writer.Write("<button type=\"submit\" name=\"" + UniqueID + "$act\" value=\"lookup|" + column.ID + row + "\">...</button>");
+			}
 		}
 
 		private void RenderAction(HtmlTextWriter writer, bool allowed, string action, string text)

@@ -118,8 +118,11 @@ namespace Welririx.UI.Web.Controls
 			get { return Columns; }
 		}
 
-		/// <summary>Values put into the row being added (EditorRecordKey), by column id.</summary>
+		/// <summary>Values put into the editor's row (EditorRecordKey), by column id.</summary>
 		public Dictionary<string, object> EditorValues { get; private set; }
+
+		/// <summary>The key of the shown row the editor is on (a lookup of that row was pressed); null for the row being added.</summary>
+		public object EditorRowKey { get; set; }
 
 		/// <summary>True when the applet fills the rows itself (AddRow); the grid then keeps them.</summary>
 		public bool HasOwnRows { get; private set; }
@@ -173,7 +176,7 @@ namespace Welririx.UI.Web.Controls
 			return Result.Success;
 		}
 
-		/// <summary>Sets a cell of a row by key; EditorRecordKey names the row being added.</summary>
+		/// <summary>Sets a cell of a row by key; EditorRecordKey names the editor's row.</summary>
 		public Result SetCellValue(string rowKey, GridColumn column, object value)
 		{
 			if (column == null)

@@ -13,6 +13,11 @@ namespace Welririx.UI.Web.Controls
 	/// </summary>
 	public class NavigationItem
 	{
+		public NavigationItem()
+		{
+			CausesValidation = true;
+		}
+
 		public string ID { get; set; }
 		public string Text { get; set; }
 
@@ -23,6 +28,9 @@ namespace Welririx.UI.Web.Controls
 		public int ViewAccessId { get; set; }
 
 		public bool Disabled { get; set; }
+
+		/// <summary>True (the default) when the page's controls are validated before the method runs; false for Cancel and Close.</summary>
+		public bool CausesValidation { get; set; }
 	}
 	#endregion
 

@@ -4,6 +4,7 @@
 // request cycle puts into the tree's TreeSelectionState before calling the tree's handler.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Web;
 using System.Web.UI;
 
@@ -112,9 +113,14 @@ namespace Welririx.UI.Web.Controls
 		public string TreeId { get; private set; }
 		public string NodeId { get; private set; }
 
+		/// <summary>Changes the tree's nodes; a page without the tree ignores the command, as a window without it would.</summary>
 		public override string Apply(Page page, VisualApplet applet)
 		{
 			List<TreeNodeWeb> roots;
+			if (!AppletHost.AllControls(page).Any(c => c is Tree && c.ID == TreeId))
+			{
+				return "";
+			}
 			if (!applet.Trees.TryGetValue(TreeId, out roots))
 			{
 				applet.Trees[TreeId] = roots = new List<TreeNodeWeb>();
