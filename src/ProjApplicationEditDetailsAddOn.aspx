@@ -18,7 +18,8 @@
 		<wx:Button id="bSelectPage" runat="server" Text="Select Page" CallMethod="OnSelectPage" /><br />
 
 		<label>Display Order <wx:EditBox id="ebOrderNo" runat="server" Bind="DetailType.DisplayOrder" /></label><br />
-		<label>Add-on Milestone <wx:EditBox id="ebProcessState" runat="server" Bind="DetailType.AddOnProcessState.Code" /></label><br />
+		<label>Add-on Milestone <wx:EditBox id="ebProcessState" runat="server" Bind="DetailType.AddOnProcessState.Code" /></label>
+		<wx:Button id="bProcessState" runat="server" Text="..." CallMethod="OnProcessStatePopup" /><br />
 		<label>Effective Date <wx:EditBox id="ebEffectiveDate" runat="server" Bind="DetailType.EffectiveDate" /></label><br />
 		<label>Expire Date <wx:EditBox id="ebExpireDate" runat="server" Bind="DetailType.ExpireDate" /></label><br />
 		<label><wx:CheckBox id="cbStartup" runat="server" Bind="DetailType.IsShownInStartApplication" /> Shown in Start Application</label>

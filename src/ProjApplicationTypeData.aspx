@@ -17,7 +17,7 @@
 		<label>Effective Date <wx:EditBox id="ebEffectiveDate" runat="server" Bind="ApplType.EffectiveDate" /></label><br />
 		<label>Expire Date <wx:EditBox id="ebExpireDate" runat="server" Bind="ApplType.ExpireDate" /></label><br />
 		<label>Expire Date Formula <wx:EditBox id="ebExpireDateFormula" runat="server" Bind="ApplType.ExpirationDateFormula.HandlerDisplayName" /></label>
-		<wx:Button id="bExpireDateFormula" runat="server" Text="..." CallMethod="OnExpireDateFormulaPopup" />
+		<wx:Button id="bExpireDateFormula" runat="server" Text="..." CallMethod="OnExpireDateFormulaPopup" SourceControl="ebExpireDateFormula" />
 		<wx:EditBox id="ebExpDateFormulaHidden" runat="server" style="display:none" Bind="ApplType.ExpirationDateFormula.HandlerKey" /><br />
 		<label>Display Level <wx:DropDownBox id="ddbDPDisplayLevel" runat="server" Bind="ApplType.DynamicPORTALDisplayLevel">
 			<asp:ListItem Value="0" Text="Hidden" />

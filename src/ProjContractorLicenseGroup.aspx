@@ -12,7 +12,7 @@
 	<wx:GroupBox id="GroupBox1" runat="server" Text="Required Licenses">
 		<label>Description <wx:EditBox id="EBDescription" runat="server" Bind="LicenseGroup.Description" Required="true" /></label><br />
 		<label>Add-on Condition <wx:EditBox id="EBAddOnConditionFormula" runat="server" Bind="LicenseGroup.AddOnConditionFormula.HandlerDisplayName" /></label>
-		<wx:Button id="bAddOnConditionFormula" runat="server" Text="..." CallMethod="OnContractorLicenseConditionFormulaPopup" />
+		<wx:Button id="bAddOnConditionFormula" runat="server" Text="..." CallMethod="OnContractorLicenseConditionFormulaPopup" SourceControl="EBAddOnConditionFormula" />
 		<wx:EditBox id="ebAddOnCondHidden" runat="server" style="display:none" /><br />
 		<label>Add-on Milestone <wx:EditBox id="EBAddOnProcessState" runat="server" Bind="LicenseGroup.AddOnProcessState.Code" ReadOnly="true" /></label><br />
 		<label>Effective Date <wx:EditBox id="EBEffectiveDate" runat="server" Bind="LicenseGroup.EffectiveDate" /></label><br />

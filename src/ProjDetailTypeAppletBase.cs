@@ -143,6 +143,26 @@ namespace Welririx.CDR.Project
 			}
 			return Result.Success;
 		}
+
+		/// <summary>Opens the milestone popup on the milestones of the detail type's application type.</summary>
+		public Result OnProcessStatePopup()
+		{
+			IComponent owner = CompList.GetByID(m_OwnerId);
+			int typeKey = Key(owner, owner is IApplicationType ? "ApplicationTypeKey" : "ApplicationType.ApplicationTypeKey");
+			return CallChildApplet("Welririx.CDR.Project.ProjProcessStatePopupApplet", new EventDelegate(ProcessStatePopupClosed), true, typeKey);
+		}
+
+		/// <summary>Puts the code of the milestone picked in the popup into the detail type.</summary>
+		/// <param name="val">The popup's grid state: its selected key is the milestone's code.</param>
+		public Result ProcessStatePopupClosed(params object[] val)
+		{
+			GridState milestones = val.Length > 0 ? val[0] as GridState : null;
+			if (milestones != null && milestones.SelectedKey != null)
+			{
+				((IDetailType)CompList.GetByID(m_DetailTypeId)).AddOnProcessState.Code = Converter.CastToString(milestones.SelectedKey);
+			}
+			return Result.Success;
+		}
 		#endregion
 
 		#region Access control

@@ -3,7 +3,8 @@
 	<label>Fee Code <wx:EditBox id="ebFeeCode" runat="server" Bind="FeeType.FeeLibraryType.FeeCode" Required="true" /></label>
 	<wx:Button id="bFeeLibrary" runat="server" Text="..." CallMethod="OnFeeLibraryPopup" /><br />
 	<label>Description <wx:EditBox id="ebFeeDescription" runat="server" Bind="FeeType.FeeLibraryType.FeeDescription" /></label><br />
-	<label>Add-on Milestone <wx:EditBox id="ebProcessState" runat="server" Bind="FeeType.AddOnProcessState.Code" /></label><br />
+	<label>Add-on Milestone <wx:EditBox id="ebProcessState" runat="server" Bind="FeeType.AddOnProcessState.Code" /></label>
+	<wx:Button id="bProcessState" runat="server" Text="..." CallMethod="OnApTypePopup" SourceControl="ebProcessState" /><br />
 	<label>Add-on Condition <wx:EditBox id="ebConditionFormula" runat="server" Bind="FeeType.AddOnConditionFormula.HandlerDisplayName" /></label>
 	<wx:Button id="bConditionFormula" runat="server" Text="..." CallMethod="OnFeeConditionFormulaPopup" SourceControl="ebConditionFormula" /><br />
 	<label>Effective Date <wx:EditBox id="ebEffectiveDate" runat="server" Bind="FeeType.EffectiveDate" /></label><br />

@@ -22,7 +22,7 @@
 			<asp:ListItem Value="8" Text="Formula" />
 		</wx:DropDownBox></label>
 		<wx:Button id="bStatusCheckOption" runat="server" Text="Show" CallMethod="OnStatusCheckOptionSelect" /><br />
-		<label>Check Formula <wx:EditBox id="ebProjCheckFormula" runat="server" Bind="ProcessStateStatusCheck.CheckFormula.HandlerDisplayName" /></label>
+		<label>Check Formula <wx:EditBox id="ebProjCheckFormula" runat="server" Bind="ProcessStateStatusCheck.CheckFormula.HandlerDisplayName" ChangeMethod="OnFormulaTextChange" /></label>
 		<wx:Button id="bProjCheckFormula" runat="server" Text="..." CallMethod="OnNextStateFormulaPopup" SourceControl="ebProjCheckFormula" />
 	</wx:GroupBox>
 	<asp:PlaceHolder id="uccCheckTypeGridSwap" runat="server" />

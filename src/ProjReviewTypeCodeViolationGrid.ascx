@@ -3,7 +3,7 @@
 <wx:Grid id="grReviewTypeCVGrps" runat="server" Bind="ReviewTypeCodeViolationGroup" KeyColumn="gcKey" AllowAdd="true" AllowChange="true" OnRowAdd="ReviewCVGrpAdd" OnRowChange="ReviewCVGrpUpdate">
 	<Columns>
 		<wx:GridColumn ID="gcKey" Bind="ReviewTypeCodeViolationGroupKey" Hidden="true" />
-		<wx:GridColumn ID="gcReviewType" Bind="ReviewType.Code" HeaderText="Review Type" />
+		<wx:GridColumn ID="gcReviewType" Bind="ReviewType.Code" HeaderText="Review Type" OnLookup="CVReviewTypePopup" />
 		<wx:GridColumn ID="gcCVGrp" Bind="CodeViolationGroup.Code" HeaderText="Code Violation Group" />
 		<wx:GridColumn ID="gcEffDate" Bind="EffectiveDate" HeaderText="Effective Date" />
 		<wx:GridColumn ID="gcExpDate" Bind="ExpireDate" HeaderText="Expire Date" />

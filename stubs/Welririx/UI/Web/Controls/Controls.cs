@@ -34,6 +34,18 @@ namespace Welririx.UI.Web.Controls
 		/// <summary>The component a lookup of the box searches.</summary>
 		public string Moniker { get; set; }
 
+		/// <summary>The applet method a change of the box's text calls (its change posts the form with it as __call).</summary>
+		public string ChangeMethod { get; set; }
+
+		protected override void AddAttributesToRender(HtmlTextWriter writer)
+		{
+			if (!string.IsNullOrEmpty(ChangeMethod))
+			{
+				writer.AddAttribute(HtmlTextWriterAttribute.Onchange, "var h=document.createElement('input');h.type='hidden';h.name='__call';h.value='" + ChangeMethod + "';this.form.appendChild(h);this.form.submit();");
+			}
+			base.AddAttributesToRender(writer);
+		}
+
 		public object Value
 		{
 			get { return Text; }
