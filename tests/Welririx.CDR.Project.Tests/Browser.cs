@@ -114,7 +114,7 @@ namespace Welririx.CDR.Project.Tests
 		/// <summary>The texts of the grid cells of a column (by its class, the column id), in order.</summary>
 		public List<string> Column(string columnId)
 		{
-			return Regex.Matches(Html, "<td class=\"" + columnId + "\">(?:<input[^>]*value=\"([^\"]*)\"/>|([^<]*))</td>").Cast<Match>()
+			return Regex.Matches(Html, "<td class=\"" + columnId + "\">(?:<input[^>]*value=\"([^\"]*)\"/>(?:<button[^>]*>...</button>)?|([^<]*))</td>").Cast<Match>()
 				.Select(m => HttpUtility.HtmlDecode(m.Groups[1].Success ? m.Groups[1].Value : m.Groups[2].Value)).ToList();
 		}
 
