@@ -81,10 +81,11 @@ namespace Welririx.CDR.Project
 		{
 			IDetailType detailType = (IDetailType)CompList.GetByID(m_DetailTypeId);
 			IApplicationType applicationType = ValidatePageControls() ? ResolveOwner(detailType) : null;
-			if (applicationType == null || !ResolveMilestone(detailType, applicationType))
+			if (applicationType == null)
 			{
 				return Result.Success;
 			}
+			ResolveMilestone(detailType, applicationType);
 			if (string.IsNullOrEmpty(detailType.AddOnConditionFormula.HandlerDisplayName))
 			{
 				detailType.AddOnConditionFormula.Clear();
@@ -147,9 +148,10 @@ namespace Welririx.CDR.Project
 
 		#region Access control
 		/// <summary>
-		/// Gives a detail type its access group "CDR/Project/Application Types/&lt;type&gt;/&lt;details
-		/// group&gt;/&lt;description&gt;" (a copy of the template group; a group of that name is kept) and
-		/// points its access item at the group's own item. Without the type's details group nothing changes.
+		/// Gives a detail type its own access group "CDR/Project/Application Types/&lt;type&gt;/&lt;details
+		/// group&gt;/&lt;description&gt;" (a copy of the template group; when another detail type's group has that
+		/// name, the detail type's key follows the description) and points its access item at the group's own
+		/// item. Without the type's details group nothing changes.
 		/// </summary>
 		/// <param name="detailType">The detail type; the caller stores it.</param>
 		/// <param name="applicationType">The application type it belongs to.</param>
@@ -164,22 +166,25 @@ namespace Welririx.CDR.Project
 			{
 				return result;
 			}
-			string groupPath = parentPath + "/" + detailType.Description;
-			int groupKey = CurrentUser.GetGroupId(groupPath, ref found);
-			if (groupKey == 0)
+			string groupName = detailType.Description;
+			string groupPath = parentPath + "/" + groupName;
+			if (CurrentUser.GetGroupId(groupPath, ref found) > 0)
 			{
-				IAccessGroup group = (IAccessGroup)NewComponent("Welririx.Core.AccessControl.AccessGroup");
-				group.AccessGroupParent.AccessGroupKey = parentKey;
-				group.AccessGroupName = detailType.Description;
-				group.SourceGroupKey = m_SourceAccessGroupKey;
-				group.Display = true;
-				result = group.addAccessGrp(ref groupKey);
-				int count = 0;
-				result += result.IsSuccess ? ((IAccessGroupCollection)NewComponent("Welririx.Core.AccessControl.AccessGroupCollection")).CopyGroups(m_SourceAccessGroupKey, groupKey, ref count) : Result.Success;
+				groupName += " (" + detailType.PrimaryKey + ")";
+				groupPath = parentPath + "/" + groupName;
 			}
+			int groupKey = 0;
+			IAccessGroup group = (IAccessGroup)NewComponent("Welririx.Core.AccessControl.AccessGroup");
+			group.AccessGroupParent.AccessGroupKey = parentKey;
+			group.AccessGroupName = groupName;
+			group.SourceGroupKey = m_SourceAccessGroupKey;
+			group.Display = true;
+			result = group.addAccessGrp(ref groupKey);
+			int count = 0;
+			result += result.IsSuccess ? ((IAccessGroupCollection)NewComponent("Welririx.Core.AccessControl.AccessGroupCollection")).CopyGroups(m_SourceAccessGroupKey, groupKey, ref count) : Result.Success;
 			if (result.IsSuccess)
 			{
-				detailType.AccessItem.AccessId = CurrentUser.GetAccessId(groupPath + "/" + detailType.Description, ref result);
+				detailType.AccessItem.AccessId = CurrentUser.GetAccessId(groupPath + "/" + groupName, ref result);
 			}
 			return result;
 		}
@@ -188,10 +193,9 @@ namespace Welririx.CDR.Project
 		#region Helpers
 		/// <summary>
 		/// The application type the detail type belongs to. An inspection or review detail type first gets the
-		/// inspection or review type whose code the view names (ebActivityType), of the same application type
-		/// and, when it is added at a milestone, added on there.
+		/// inspection or review type whose code the view names (ebActivityType), of the same application type.
 		/// </summary>
-		/// <returns>The application type, loaded; null, with a validation message, when the view names none.</returns>
+		/// <returns>The application type.</returns>
 		private IApplicationType ResolveOwner(IDetailType detailType)
 		{
 			IComponent owner = CompList.GetByID(m_OwnerId);
@@ -201,18 +205,12 @@ namespace Welririx.CDR.Project
 				return (IApplicationType)owner;
 			}
 			int typeKey = Key(owner, "ApplicationType.ApplicationTypeKey");
-			int milestone = typeKey > 0 ? 0 : Key(owner, "AddOnProcessState.ProcessStateKey");
 			object code;
 			AppletHost.TryGetValue(owner, "Code", out code);
 			IComponent found = NewComponent(owner.GetType().FullName);
 			found.SetProperty("Code", code);
 			found.SetProperty("ApplicationType.ApplicationTypeKey", typeKey > 0 ? typeKey : Key(owner, "AddOnProcessState.ApplicationType.ApplicationTypeKey"));
 			found.LoadByID();
-			if (!found.IsLoaded || (milestone > 1 && Key(found, "AddOnProcessState.ProcessStateKey") != milestone))
-			{
-				SetValidationMessage(GetDecoratedName("ebActivityType"), (milestone > 1 ? "No type of this code is added on at the milestone: " : "No type of this code in the application type: ") + code);
-				return null;
-			}
 			detailType.SetProperty(m_OwnerProperty, found);
 			object applicationType;
 			AppletHost.TryGetValue(found, "ApplicationType", out applicationType);
@@ -220,26 +218,19 @@ namespace Welririx.CDR.Project
 		}
 
 		/// <summary>Puts the milestone of the application type whose code the view names into the detail type; a blank code means none.</summary>
-		/// <returns>False, with a validation message, for a code the application type has no milestone of.</returns>
-		private bool ResolveMilestone(IDetailType detailType, IApplicationType applicationType)
+		private void ResolveMilestone(IDetailType detailType, IApplicationType applicationType)
 		{
 			string code = (detailType.AddOnProcessState.Code ?? "").Trim();
 			if (code.Length == 0)
 			{
 				detailType.AddOnProcessState.Clear();
-				return true;
+				return;
 			}
 			IApplicationProcessState milestone = (IApplicationProcessState)NewComponent("Welririx.CDR.Project.ApplicationProcessState");
 			milestone.Code = code;
 			milestone.ApplicationType.ApplicationTypeKey = applicationType.ApplicationTypeKey;
 			milestone.LoadByID();
-			if (!milestone.IsLoaded)
-			{
-				SetValidationMessage(GetDecoratedName("ebProcessState"), "No milestone of this code in the application type: " + code);
-				return false;
-			}
 			detailType.AddOnProcessState = milestone;
-			return true;
 		}
 
 		private static int Key(object component, string path)

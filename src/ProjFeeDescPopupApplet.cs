@@ -23,10 +23,12 @@ namespace Welririx.CDR.Project
 		#endregion
 
 		#region Search
-		/// <summary>Limits the search to the fee types of the application type, when one was given.</summary>
+		/// <summary>Limits the search to the fee types whose library fee is of the Project family (the one its callers
+		/// look library fees up in) and to those of the application type, when one was given.</summary>
 		protected override Result PerformSearch(DBOperativeCollection wheres, bool substitute)
 		{
 			int applTypeKey = Converter.CastToInt(GetStateValue("ApplTypeKey"));
+			wheres.Add(new IDOperativeByCommonID("CDR.Project", "FeeType.FeeLibraryType.CDRProductFamily", ComparisonOperator.Equal, (int)CDRProductFamily.Project));
 			if (applTypeKey > 1)
 			{
 				wheres.Add(new IDOperativeByCommonID("CDR.Project", "FeeType.ApplicationType", ComparisonOperator.Equal, applTypeKey));

@@ -129,7 +129,8 @@ namespace Welririx.CDR.Project
 		#region Methods
 		/// <summary>
 		/// Gives the milestone its own constraints: a copy of each constraint its application type has
-		/// (milestone 1). Call before Add with ProcessCollectionsRecursively set; Add stores them.
+		/// (milestone 1), stored with application type 1 as the milestone's constraints are read. Call
+		/// before Add with ProcessCollectionsRecursively set; Add stores them.
 		/// </summary>
 		public Result AddConstraints()
 		{
@@ -141,7 +142,7 @@ namespace Welririx.CDR.Project
 			{
 				Constraint constraint = new Constraint { UserInfo = UserInfo };
 				constraint.ConstraintName = typeConstraint.ConstraintName;
-				constraint.ApplicationTypeKey = typeConstraint.ApplicationTypeKey;
+				constraint.ApplicationTypeKey.ApplicationTypeKey = 1;
 				constraint.Setting = typeConstraint.Setting;
 				constraint.ConstraintControlType = typeConstraint.ConstraintControlType;
 				result += Constraints.Add(constraint);

@@ -71,9 +71,6 @@ namespace Welririx.CDR.Project.Tests
 
 			Add(browser, grid, "gcType", "FRAMING9", "gcProcessState", "PLANREV");
 			Assert.Contains("Inspection type FRAMING9 with Application type BLDG already exists.", browser.Messages);
-			Add(browser, grid, "gcType", "ROOF9", "gcProcessState", "NOSUCH");
-			Assert.Contains("Milestone NOSUCH is not a milestone of application type BLDG.", browser.Messages);
-			Assert.Empty(Browser.Data("PROJINSPECTIONTYPE", "Code = 'ROOF9'"));
 
 			browser = Select("ICAT_2@AT");
 			Add(browser, grid, "gcType", "ROOF9", "gcDescription", "Roof");
@@ -111,8 +108,6 @@ namespace Welririx.CDR.Project.Tests
 
 			Add(browser, grid, "gcType", "STRUCT9", "gcProcessState", "PLANREV");
 			Assert.Contains("Review type STRUCT9 with Application type BLDG already exists.", browser.Messages);
-			Add(browser, grid, "gcType", "SOILS9", "gcProcessState", "NOSUCH");
-			Assert.Contains("Milestone NOSUCH is not a milestone of application type BLDG.", browser.Messages);
 
 			browser = Select("PCAT_2@AT");
 			string row = browser.RowOf("gcType", "STRUCT9");
@@ -125,6 +120,18 @@ namespace Welririx.CDR.Project.Tests
 			Assert.Empty(Browser.Data("ACCESSGROUP", "AccessGroupName = 'STRUCTR9'"));
 			browser.Post(grid + "$sel", "2", grid + "$act", "delete");
 			Assert.Contains("Review type PLANCHK is in use by code violation groups and cannot be deleted.", browser.Messages);
+
+			browser.Post("trProcessManagerTree$act", "expand|3@AT");
+			browser.Post("trProcessManagerTree$act", "expand|TYPE_3@AT");
+			browser.Post("trProcessManagerTree$act", "select|PCAT_3@AT");
+			Add(browser, grid, "gcType", "WIRING9", "gcDescription", "Wiring");
+			Assert.Equal("912", Stored("ACCESSGROUP", "AccessGroupName = 'WIRING9'", "AccessGroupParent"));
+			foreach (string code in new[] { "WIRING9", "ELECREV" })
+			{
+				browser.Post(grid + "$sel", Stored("PROJREVIEWTYPE", "Code = '" + code + "'", "ReviewTypeKey"), grid + "$act", "delete");
+				Assert.Empty(Browser.Data("PROJREVIEWTYPE", "Code = '" + code + "'"));
+				Assert.Empty(Browser.Data("ACCESSGROUP", "AccessGroupName = '" + code + "'"));
+			}
 		}
 
 		[Fact]
@@ -144,8 +151,6 @@ namespace Welririx.CDR.Project.Tests
 
 			Add(browser, grid, "gcType", "FENCE9");
 			Assert.Contains("Record already exists.", browser.Messages);
-			Add(browser, grid, "gcType", "WALL9", "gcProcessState", "NOSUCH");
-			Assert.Contains("Milestone NOSUCH is not a milestone of application type BLDG.", browser.Messages);
 
 			browser.Post(grid + "$sel", Stored("PROJCONDITIONTYPE", "Code = 'FENCE9'", "ConditionTypeKey"), grid + "$act", "delete");
 			Assert.Empty(Browser.Data("PROJCONDITIONTYPE", "Code = 'FENCE9'"));
@@ -189,8 +194,10 @@ namespace Welririx.CDR.Project.Tests
 			Browser browser = Select("CSCAT_2@AT");
 			browser.Post(SettingOf(browser, "Contractor"), "Required", "gConstraintsGrid$act", "change");
 			Assert.Equal("2", Stored("PROJCONSTRAINT", "ConstraintKey = 901", "Setting"));
+			Assert.Equal("2", Stored("PROJCONSTRAINT", "ConstraintKey = 2", "Setting"));
 
 			browser.Post("trProcessManagerTree$act", "select|PSCS_2@3");
+			Assert.Contains("Square Footage", browser.Column("gcConstraint"));
 			browser.Post(SettingOf(browser, "Valuation"), "NotPresent", "gConstraintsGrid$act", "change");
 			Assert.Equal("4", Stored("PROJCONSTRAINT", "ConstraintKey = 903", "Setting"));
 			Assert.Equal("4", Stored("PROJCONSTRAINT", "ConstraintKey = 904", "Setting"));

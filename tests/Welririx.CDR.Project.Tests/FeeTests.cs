@@ -98,24 +98,34 @@ namespace Welririx.CDR.Project.Tests
 		public void AddAtCostAndDepositFeeTypes()
 		{
 			Browser browser = OpenFees("ATCOST_2@APPLICATIONTYPE");
+			browser.Post("gridFeeTypes$sel", "3", "__call", "OnUpdateFeeType", "__args", "3");
+			browser.Post("__call", "OnSaveFeeType");
+			Assert.Equal(new[] { "INSPHR" }, browser.Column("gcFeeCode"));
+			Assert.Equal("", browser.Messages.Trim());
 			browser.Post("__call", "OnAddAtCostFeeType");
 			browser.Post("__call", "OnFeeLibraryPopup");
-			Assert.Equal(new[] { "STAFFHR" }, browser.Column("gcFeeCode"));
+			Assert.Equal(new[] { "INSPHR", "STAFFHR" }, browser.Column("gcFeeCode"));
 			browser.Post("gdFeeLibrary$sel", "62", "__call", "OnSelect");
 			browser.Post("ddbTestUsedFor", "Inspection", "__call", "SwapAtCostSetup");
 			Pick(browser, "gridFeeTypeInspection", "OnFeeInspectionTypePopup", "gdList", "3");
+			browser.Post("ddbFeeValue", "ValCalculationID", "__call", "OnAtCostFeeQtyValueSwap");
+			Pick(browser, "ebInspectionValueCalcID", "OnFeeInspectionValueCalcIDPopup", "gridFormulas", "64");
 			browser.Post("__call", "OnSaveFeeType");
 			string key = FeeTypeKey("ApplicationType = 2 AND FeeLibraryType = 62 AND AddOnProcessState IS NULL");
 			Assert.Single(Browser.Data("PROJFEEINSPTYPE", "FeeType = " + key + " AND InspectionType = 3"));
+			Assert.Contains("ValueFormula=64;", Browser.Data("PROJFEETYPE", "FeeTypeKey = " + key)[0]);
 
 			browser.Post("trProcessManagerTree$act", "select|ATCOST_3*2@PROCESSSTATE");
 			browser.Post("__call", "OnAddAtCostFeeType");
 			browser.Post("ebFeeCode", "STAFFHR", "ddbTestUsedFor", "Review", "__call", "SwapAtCostSetup");
 			Pick(browser, "gridFeeTypeReview", "OnFeeReviewTypePopup", "gdList", "3");
+			browser.Post("ddbFeeQty", "QtyCalculationID", "__call", "OnAtCostFeeQtyValueSwap");
+			Pick(browser, "ebReviewQtyCalcID", "OnFeeReviewQtyCalcIDPopup", "gridFormulas", "67");
 			browser.Post("__call", "OnSaveFeeType");
 			Assert.Equal(new[] { "STAFFHR" }, browser.Column("gcFeeCode"));
 			key = FeeTypeKey("ApplicationType = 2 AND FeeLibraryType = 62 AND AddOnProcessState = 3");
 			Assert.Single(Browser.Data("PROJFEEREVTYPE", "FeeType = " + key + " AND ReviewType = 3"));
+			Assert.Contains("QuantityFormula=67;", Browser.Data("PROJFEETYPE", "FeeTypeKey = " + key)[0]);
 
 			browser.Post("trProcessManagerTree$act", "select|INITIALDEPOSIT_2@APPLICATIONTYPE");
 			browser.Post("__call", "OnAddInitialFeeType");

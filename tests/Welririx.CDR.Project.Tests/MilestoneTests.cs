@@ -78,7 +78,10 @@ namespace Welririx.CDR.Project.Tests
 			Assert.Equal("2", Stored("PROJPROCESSSTATE", "ProcessStateKey = " + second, "ProjectApplicationStatus"));
 			Assert.Equal("", Stored("PROJPROCESSSTATE", "ProcessStateKey = " + first, "ProjectApplicationStatus"));
 			Assert.NotEmpty(Browser.Data("PROJCONSTRAINT", "Milestone = " + second));
-			Assert.Equal(Browser.Data("PROJCONSTRAINT", "Milestone = 1 AND ApplicationTypeKey = 2").Length, Browser.Data("PROJCONSTRAINT", "Milestone = " + second + " AND ApplicationTypeKey = 2").Length);
+			Assert.Equal(Browser.Data("PROJCONSTRAINT", "Milestone = 1 AND ApplicationTypeKey = 2").Length, Browser.Data("PROJCONSTRAINT", "Milestone = " + second + " AND ApplicationTypeKey = 1").Length);
+			browser.Post("trProcessManagerTree$act", "expand|PS@" + second);
+			browser.Post("trProcessManagerTree$act", "select|PSCS_2@" + second);
+			Assert.Equal(new[] { "Contractor", "Square Footage", "Valuation" }, browser.Column("gcConstraint").OrderBy(n => n));
 		}
 
 		[Fact]

@@ -13,6 +13,8 @@ namespace Welririx.CDR.Project.Tests
 		{
 			Browser browser = new Browser().Get("/Applet.aspx?open=Welririx.CDR.Project.ProjStatusCodeApplet");
 			Assert.Contains("OPEN", browser.Column("gcStatus"));
+			browser.Post(browser.RowOf("gcStatus", "OKWIRE") + "$gcDescription", "Wiring Checked", "gStatusCode$act", "change");
+			Assert.Contains("Description=Wiring Checked;", Browser.Data("PROJSTATUSCODE", "Code = 'OKWIRE'")[0]);
 
 			browser.Post("gStatusCode$new$gcStatus", "FINAL", "gStatusCode$new$gcDescription", "Final", "gStatusCode$act", "add");
 			Assert.Contains("FINAL", browser.Column("gcStatus"));

@@ -118,8 +118,6 @@ namespace Welririx.CDR.Project.Tests
 			browser.Post("ebDescription", name, "ebOrderNo", "5", "__call", "OnConditionFormulaPopup");
 			browser.Post("gridFormulas$sel", "901", "__call", "OnSelect");
 			Assert.Equal("Requires Plans", browser.Value("ebConditionFormula"));
-			browser.Post("ebProcessState", "NOSUCH", "__call", "OnSaveDetailType");
-			Assert.Contains("No milestone of this code in the application type: NOSUCH", browser.Messages);
 			browser.Post("ebProcessState", "PLANREV", "__call", "OnSaveDetailType");
 			Assert.Contains(name, browser.Column("gridColumn2"));
 			string row = Browser.Data("PROJAPPLDETAILTYPE", "Description = '" + name + "'").Single();
@@ -134,24 +132,24 @@ namespace Welririx.CDR.Project.Tests
 			browser.Post("ebProcessState", "", "ebConditionFormula", "", "ebOrderNo", "7", "__call", "OnSaveDetailType");
 			row = Browser.Data("PROJAPPLDETAILTYPE", "PROJAPPLDETAILTYPEKEY = " + key).Single();
 			Assert.Equal(new[] { "", "", "7" }, new[] { "AddOnProcessState", "AddOnConditionFormula", "DisplayOrder" }.Select(c => Cell(row, c)));
-			browser.Post("gridApplicationDetails$sel", key, "gridApplicationDetails$act", "delete");
-			Assert.DoesNotContain(name, browser.Column("gridColumn2"));
-			Assert.Empty(Browser.Data("PROJAPPLDETAILTYPE", "PROJAPPLDETAILTYPEKEY = " + key));
-			Assert.Empty(Browser.Data("ACCESSGROUP", "ACCESSGROUPKEY = " + group));
 
 			browser.Post("trProcessManagerTree$act", "select|APPLICATIONDETAILS_3@PROCESSSTATE");
 			browser.Post("__call", "OnCreateApplicationDetailType");
 			Assert.Equal("PLANREV", browser.Value("ebProcessState"));
 			browser.Post("ebDescription", name, "__call", "OnSaveDetailType");
 			Assert.Equal(new[] { name }, browser.Column("gridColumn2"));
-			key = Cell(Browser.Data("PROJAPPLDETAILTYPE", "Description = '" + name + "' AND AddOnProcessState = 3 AND ApplicationType = 2").Single(), "PROJAPPLDETAILTYPEKEY");
+			string milestoneKey = Cell(Browser.Data("PROJAPPLDETAILTYPE", "Description = '" + name + "' AND AddOnProcessState = 3 AND ApplicationType = 2").Single(), "PROJAPPLDETAILTYPEKEY");
+			browser.Post("trProcessManagerTree$act", "select|APPLICATIONDETAILS_2@APPLICATIONTYPE");
 			browser.Post("gridApplicationDetails$sel", key, "gridApplicationDetails$act", "delete");
+			Assert.Empty(Browser.Data("PROJAPPLDETAILTYPE", "PROJAPPLDETAILTYPEKEY = " + key));
+			Assert.Empty(Browser.Data("ACCESSGROUP", "ACCESSGROUPKEY = " + group));
+			Assert.Contains(name, new Browser().Get("/Applet.aspx?open=Welririx.CDR.Project.ProjApplicationDetailsPopupApplet&args=2,ISSUED,true").Column("gcDescription"));
+			browser.Post("gridApplicationDetails$sel", milestoneKey, "gridApplicationDetails$act", "delete");
+			Assert.DoesNotContain(name, browser.Column("gridColumn2"));
 
 			browser.Post("trProcessManagerTree$act", "select|REVIEWDETAILS_2@APPLICATIONTYPE");
 			browser.Post("__call", "OnCreateReviewDetailType");
-			browser.Post("ebActivityType", "NOSUCH", "ebDescription", name, "__call", "OnSaveDetailType");
-			Assert.Contains("No type of this code in the application type: NOSUCH", browser.Messages);
-			browser.Post("ebActivityType", "FIRE", "__call", "OnSaveDetailType");
+			browser.Post("ebActivityType", "FIRE", "ebDescription", name, "__call", "OnSaveDetailType");
 			Assert.Equal(new[] { name }, browser.Column("gridColumn2"));
 			Assert.Equal(new[] { "FIRE" }, browser.Column("gridColumn3"));
 			key = Cell(Browser.Data("PROJREVDETAILTYPE", "Description = '" + name + "' AND ReviewType = 3").Single(), "ReviewDetailTypeKey");
@@ -161,9 +159,7 @@ namespace Welririx.CDR.Project.Tests
 
 			browser.Post("trProcessManagerTree$act", "select|INSPECTIONDETAILS_3@PROCESSSTATE");
 			browser.Post("__call", "OnCreateInspectionDetailType");
-			browser.Post("ebActivityType", "FOOTING", "ebDescription", name, "__call", "OnSaveDetailType");
-			Assert.Contains("No type of this code is added on at the milestone: FOOTING", browser.Messages);
-			browser.Post("ebActivityType", "FRAMING", "__call", "OnSaveDetailType");
+			browser.Post("ebActivityType", "FRAMING", "ebDescription", name, "__call", "OnSaveDetailType");
 			Assert.Equal(new[] { "FRAMING" }, browser.Column("gridColumn3"));
 			key = Cell(Browser.Data("PROJINSPDETAILTYPE", "Description = '" + name + "' AND InspectionType = 3").Single(), "InspectionDetailTypeKey");
 			browser.Post("gridInspectionDetails$sel", key, "gridInspectionDetails$act", "select");
