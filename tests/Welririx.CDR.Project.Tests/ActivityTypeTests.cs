@@ -85,8 +85,8 @@ namespace Welririx.CDR.Project.Tests
 
 			string key = Stored("PROJINSPECTIONTYPE", "Code = 'ROOFING9'", "InspectionTypeKey");
 			string row = browser.RowOf("gcType", "ROOFING9");
-			browser.Press(grid + "$act", "lookup|gcMaxInspFormula|" + row.Substring(row.LastIndexOf("$r") + 2)).Press("__call", "OnSelect", "gridFormulas$sel", "903");
-			browser.Press(grid + "$act", "change");
+			browser.Post(grid + "$act", "lookup|gcMaxInspFormula|" + row.Substring(row.LastIndexOf("$r") + 2)).Post("gridFormulas$sel", "903", "__call", "OnSelect");
+			browser.Post(grid + "$act", "change");
 			Assert.Equal("903", Stored("PROJINSPECTIONTYPE", "Code = 'ROOFING9'", "MaximumInspectionFormula"));
 			browser.Post(grid + "$sel", key, grid + "$act", "delete");
 			Assert.DoesNotContain("ROOFING9", browser.Column("gcType"));

@@ -64,7 +64,7 @@ namespace Welririx.CDR.Project.Tests
 			browser.Post("trProcessManagerTree$act", "menu|TYPE_" + key + "@AT|OnOpenApplicationType");
 			Assert.Equal("T7OPEN", browser.Value("ebApplicationType"));
 
-			browser.Post("__source", "ebExpireDateFormula", "__call", "OnExpireDateFormulaPopup");
+			browser.Post("__call", "OnExpireDateFormulaPopup");
 			Assert.Equal(new[] { "One Year After Issue", "Six Months After Submit" }, browser.Column("dispName"));
 			browser.Post("gridFormulas$sel", "7002", "__call", "OnSelect");
 			Assert.Equal("Six Months After Submit", browser.Value("ebExpireDateFormula"));

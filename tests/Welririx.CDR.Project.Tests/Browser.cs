@@ -48,9 +48,26 @@ namespace Welririx.CDR.Project.Tests
 			return Send("GET", url, null);
 		}
 
-		/// <summary>Posts the current page's form: its enabled inputs as rendered, changed by the given fields.</summary>
+		/// <summary>Posts the current page's form: its enabled inputs as rendered, changed by the given fields. A field that
+		/// presses something (__call, __answer, __close, a tree's or grid's NAME$act) must be what a button the page renders
+		/// posts, with the __source its click adds, or the call a row's double click or a box's change posts; it fails otherwise.</summary>
 		public Browser Post(params string[] fields)
 		{
+			List<string> pressed = new List<string>(fields);
+			for (int i = 0; i + 1 < fields.Length; i += 2)
+			{
+				Assert.True(fields[i] != "__source", "A test does not post __source by hand.");
+				if (fields[i] == "__call" || fields[i] == "__answer" || fields[i] == "__close" || fields[i].EndsWith("$act"))
+				{
+					Match button = Regex.Matches(Html, "<button[^>]*>").Cast<Match>().FirstOrDefault(m => !m.Value.Contains(" disabled=")
+						&& (Attr(m.Value, "name") ?? "").EndsWith(fields[i]) && HttpUtility.HtmlDecode(Attr(m.Value, "value") ?? "") == fields[i + 1]);
+					Assert.True(button != null || (fields[i] == "__call" && Regex.IsMatch(HttpUtility.HtmlDecode(Html), " on(dblclick|change)=\"[^\"]*h.name='__call';h.value='" + Regex.Escape(fields[i + 1]) + "'")),
+						"The page has no button " + fields[i] + " = " + fields[i + 1] + ".");
+					Match source = Regex.Match(HttpUtility.HtmlDecode(button == null ? "" : button.Value), "h.name='__source';h.value='([^']*)'");
+					pressed.AddRange(source.Success ? new[] { "__source", source.Groups[1].Value } : new string[0]);
+				}
+			}
+			fields = pressed.ToArray();
 			Dictionary<string, List<string>> form = new Dictionary<string, List<string>>();
 			foreach (Match m in Regex.Matches(Html, "<input[^>]*>"))
 			{
@@ -90,18 +107,6 @@ namespace Welririx.CDR.Project.Tests
 				action = Url.Substring(0, Url.LastIndexOf('/') + 1) + action.TrimStart('.', '/');
 			}
 			return Send("POST", action, body);
-		}
-
-		/// <summary>Presses a button the page renders (by the end of its name, and its value) with the given fields changed: posts
-		/// its name and value, and the __source its click adds. Fails when the page has no such button.</summary>
-		public Browser Press(string name, string value, params string[] fields)
-		{
-			Match button = Regex.Matches(Html, "<button[^>]*>").Cast<Match>().FirstOrDefault(m => !m.Value.Contains(" disabled=")
-				&& (Attr(m.Value, "name") ?? "").EndsWith(name) && HttpUtility.HtmlDecode(Attr(m.Value, "value") ?? "") == value);
-			Assert.True(button != null, "The page has no button " + name + " = " + value + ".");
-			Match source = Regex.Match(HttpUtility.HtmlDecode(button.Value), "h.name='__source';h.value='([^']*)'");
-			return Post(fields.Concat(new[] { HttpUtility.HtmlDecode(Attr(button.Value, "name")), value })
-				.Concat(source.Success ? new[] { "__source", source.Groups[1].Value } : new string[0]).ToArray());
 		}
 
 		/// <summary>The full form name of a control whose name ends with the given id (or the name itself).</summary>

@@ -16,12 +16,10 @@ namespace Welririx.CDR.Project.Tests
 			return browser.Post("trProcessManagerTree$act", "select|" + feeNode);
 		}
 
-		/// <summary>Clicks a button that acts for a control (posting its client id as the source) and picks a row in the popup it opens.</summary>
-		private static void Pick(Browser browser, string sourceId, string method, string grid, string key)
+		/// <summary>Clicks the button that calls the method and picks a row in the popup it opens.</summary>
+		private static void Pick(Browser browser, string method, string grid, string key)
 		{
-			string source = Regex.Match(browser.Html, "__source&#39;;h.value=&#39;([^&]*" + sourceId + ")&#39;").Groups[1].Value;
-			browser.Post("__source", source, "__call", method);
-			browser.Post(grid + "$sel", key, "__call", "OnSelect");
+			browser.Post("__call", method).Post(grid + "$sel", key, "__call", "OnSelect");
 		}
 
 		/// <summary>The key of the one fee type that meets the filter.</summary>
@@ -65,11 +63,11 @@ namespace Welririx.CDR.Project.Tests
 			browser.Post("gdFeeLibrary$sel", "60", "__call", "OnSelect");
 			Assert.Equal("Reinspection Fee", browser.Value("ebFeeDescription"));
 			browser.Post("ddbFeeValue", "ValCalculationID", "__call", "OnFeeValueSelect");
-			Pick(browser, "ebFeeValueCalcID", "OnFeeValueCalcIDPopup", "gridFormulas", "62");
-			Pick(browser, "ebConditionFormula", "OnFeeConditionFormulaPopup", "gridFormulas", "901");
+			Pick(browser, "OnFeeValueCalcIDPopup", "gridFormulas", "62");
+			Pick(browser, "OnFeeConditionFormulaPopup", "gridFormulas", "901");
 			Assert.Equal("Requires Plans", browser.Value("ebConditionFormula"));
 			browser.Post("ddbFeeQty", "QtyDecimalValue", "__call", "OnFeeQtySelect");
-			browser.Press("__call", "OnSaveFeeType", "ebFeeQty", "abc");
+			browser.Post("ebFeeQty", "abc", "__call", "OnSaveFeeType");
 			Assert.Contains("The value is not valid.", browser.Messages);
 			browser.Post("ebFeeQty", "2", "__call", "OnSaveFeeType");
 			Assert.Contains("REINSP", browser.Column("gcFeeCode"));
@@ -90,7 +88,7 @@ namespace Welririx.CDR.Project.Tests
 			browser.Post("__call", "OnAddRegularFeeType");
 			Assert.Equal("PLANREV", browser.Value("ebProcessState"));
 			browser.Post("ebFeeCode", "TECH", "ddbFeeQty", "QtyCalculationID", "__call", "OnFeeQtySelect");
-			Pick(browser, "ebFeeQtyCalcID", "OnFeeQtyCalcIDPopup", "gridFormulas", "61");
+			Pick(browser, "OnFeeQtyCalcIDPopup", "gridFormulas", "61");
 			Assert.Contains("<option selected=\"selected\" value=\"QtyCalculationID\"", browser.Html);
 			Assert.Matches("ebProcessState\" disabled=", browser.Html);
 			browser.Post("__call", "OnSaveFeeType");
@@ -111,9 +109,9 @@ namespace Welririx.CDR.Project.Tests
 			Assert.Equal(new[] { "INSPHR", "STAFFHR" }, browser.Column("gcFeeCode"));
 			browser.Post("gdFeeLibrary$sel", "62", "__call", "OnSelect");
 			browser.Post("ddbTestUsedFor", "Inspection", "__call", "SwapAtCostSetup");
-			Pick(browser, "gridFeeTypeInspection", "OnFeeInspectionTypePopup", "gdList", "3");
+			Pick(browser, "OnFeeInspectionTypePopup", "gdList", "3");
 			browser.Post("ddbFeeValue", "ValCalculationID", "__call", "OnAtCostFeeQtyValueSwap");
-			Pick(browser, "ebInspectionValueCalcID", "OnFeeInspectionValueCalcIDPopup", "gridFormulas", "64");
+			Pick(browser, "OnFeeInspectionValueCalcIDPopup", "gridFormulas", "64");
 			browser.Post("__call", "OnSaveFeeType");
 			string key = FeeTypeKey("ApplicationType = 2 AND FeeLibraryType = 62 AND AddOnProcessState IS NULL");
 			Assert.Single(Browser.Data("PROJFEEINSPTYPE", "FeeType = " + key + " AND InspectionType = 3"));
@@ -122,9 +120,9 @@ namespace Welririx.CDR.Project.Tests
 			browser.Post("trProcessManagerTree$act", "select|ATCOST_3*2@PROCESSSTATE");
 			browser.Post("__call", "OnAddAtCostFeeType");
 			browser.Post("ebFeeCode", "STAFFHR", "ddbTestUsedFor", "Review", "__call", "SwapAtCostSetup");
-			Pick(browser, "gridFeeTypeReview", "OnFeeReviewTypePopup", "gdList", "3");
+			Pick(browser, "OnFeeReviewTypePopup", "gdList", "3");
 			browser.Post("ddbFeeQty", "QtyCalculationID", "__call", "OnAtCostFeeQtyValueSwap");
-			Pick(browser, "ebReviewQtyCalcID", "OnFeeReviewQtyCalcIDPopup", "gridFormulas", "67");
+			Pick(browser, "OnFeeReviewQtyCalcIDPopup", "gridFormulas", "67");
 			browser.Post("__call", "OnSaveFeeType");
 			Assert.Equal(new[] { "STAFFHR" }, browser.Column("gcFeeCode"));
 			key = FeeTypeKey("ApplicationType = 2 AND FeeLibraryType = 62 AND AddOnProcessState = 3");

@@ -31,7 +31,7 @@ namespace Welririx.CDR.Project.Tests
 				Assert.Contains("id=\"node_GROUP_" + part[1] + "¯" + part[0] + "\"", browser.Html);
 			}
 
-			browser.Post(Tree, "menu|CAT_AWRoot|OnCreateGroup").Press("__call", "CloseModalView");
+			browser.Post(Tree, "menu|CAT_AWRoot|OnCreateGroup").Post("__call", "CloseModalView");
 			Assert.Contains("id=\"node_GROUP_Plan Review¯RR\"", browser.Html);
 			browser.Post(Tree, "menu|CAT_AWRoot|OnCreateGroup").Post("ebGroupName", "Shop Work", "__call", "OnCreateGroupSave");
 			Assert.Contains("id=\"node_GROUP_Shop Work¯AW\"", browser.Html);
@@ -85,6 +85,11 @@ namespace Welririx.CDR.Project.Tests
 		private static void Members(Browser browser, string leaf, string grid, string column, Func<string, string, Action<Browser>> add, string key,
 			string table, string filter, params string[] refused)
 		{
+			string category = leaf.Substring(leaf.Length - 2);
+			if (!browser.Html.Contains("select|CODE_" + leaf + "\""))
+			{
+				browser.Post(Tree, "expand|CAT_" + category + "Root").Post(Tree, "expand|GROUP_" + leaf.Split('¯')[0] + "¯" + category);
+			}
 			browser.Post(Tree, "select|CODE_" + leaf);
 			for (int i = 0; i < refused.Length; i += 2)
 			{

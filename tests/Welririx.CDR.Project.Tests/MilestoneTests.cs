@@ -17,7 +17,7 @@ namespace Welririx.CDR.Project.Tests
 		/// <summary>Opens the manager with the milestones of BLDG (2) and of SIGN (4) expanded.</summary>
 		private static Browser OpenMilestones()
 		{
-			return ProcessManagerTests.Open("treeNodeApplicationTypes", "2@AT", "TYPE_2@AT", Bldg, "TYPE_4@AT", "IPS_4@PS");
+			return ProcessManagerTests.Open("treeNodeApplicationTypes", "2@AT", "TYPE_2@AT", Bldg, "TYPE_4@AT");
 		}
 
 		/// <summary>A column's value in the first stored row that meets the filter.</summary>
@@ -92,7 +92,7 @@ namespace Welririx.CDR.Project.Tests
 			browser.Post("trProcessManagerTree$act", "menu|PS@" + key + "|OnEditProcessState");
 			Assert.Equal("OKWIRE", browser.Value("ebApplicationStatus"));
 
-			browser.Post("__call", "OnNextStateFormulaPopup", "__source", "ebNextStateFormula");
+			browser.Post("__call", "OnNextStateFormulaPopup");
 			Assert.Equal(new[] { "Plans Approved", "Fees Paid" }, browser.Column("dispName"));
 			Select(browser, "802");
 			Assert.Equal("Fees Paid", browser.Value("ebNextStateFormula"));
@@ -129,7 +129,7 @@ namespace Welririx.CDR.Project.Tests
 			string condition = AddCheck(browser, "1", () =>
 			{
 				Assert.DoesNotContain("Code Enforcement Case Status", browser.Html);
-				browser.Press("__call", "OnStatusCheckOptionSelect", "ddbStatusChecks", "7");
+				browser.Post("ddbStatusChecks", "7", "__call", "OnStatusCheckOptionSelect");
 				Assert.Contains("<option selected=\"selected\" value=\"1\"", browser.Html);
 				browser.Post("gCheckTypeCond$new$gcConditionType", "NOPE", "gCheckTypeCond$act", "add");
 				Assert.Contains("Invalid value for Condition Type", browser.Messages);
@@ -162,7 +162,7 @@ namespace Welririx.CDR.Project.Tests
 			});
 			string formula = AddCheck(browser, "8", () =>
 			{
-				browser.Post("__call", "OnNextStateFormulaPopup", "__source", "ebProjCheckFormula");
+				browser.Post("__call", "OnNextStateFormulaPopup");
 				Select(browser, "803");
 			});
 			string licence = AddCheck(browser, "6", () => Assert.Contains("contractor licences", browser.Html));
@@ -180,7 +180,7 @@ namespace Welririx.CDR.Project.Tests
 			Assert.Equal(new[] { "PASS" }, browser.Column("gcInspectionResult"));
 			browser.Post("__call", "OnProcessStateStatusCheckSave");
 			browser.Post("gProjStatusChecks$sel", formula, "gProjStatusChecks$act", "change");
-			browser.Post("__call", "OnNextStateFormulaPopup", "__source", "ebProjCheckFormula");
+			browser.Post("__call", "OnNextStateFormulaPopup");
 			Select(browser, "804");
 			browser.Post("__call", "OnProcessStateStatusCheckSave");
 			browser.Post("gProjStatusChecks$sel", fee, "gProjStatusChecks$act", "change");
@@ -230,7 +230,7 @@ namespace Welririx.CDR.Project.Tests
 		{
 			Browser browser = OpenMilestones();
 			browser.Post("trProcessManagerTree$act", "menu|" + Bldg + "|OnCreateProcessState");
-			browser.Post("ebProcessState", "MS6", "__call", "OnProcessDefultMileStone", "__source", "ebDefaultNextState");
+			browser.Post("ebProcessState", "MS6", "__call", "OnProcessDefultMileStone");
 			Assert.Equal(new[] { "SUBMIT", "PLANREV", "ISSUE" }, browser.Column("gcCode").Take(3));
 			Select(browser, "ISSUE");
 			Assert.Equal("ISSUE", browser.Value("ebDefaultNextState"));

@@ -29,9 +29,9 @@ namespace Welririx.CDR.Project.Tests
 
 			browser.Get("/Applet.aspx?open=Welririx.CDR.Project.ProjApplicationDetailsPopupApplet&args=2");
 			Assert.Equal(new[] { "Notes", "Photos", "Plans" }, browser.Column("gcDescription"));
-			browser.Press("DetailTypeGrid$act", "select", "DetailTypeGrid$sel", "4").Press("__call", "OnSelect", "DetailTypeGrid$sel", "4");
+			browser.Post("DetailTypeGrid$sel", "4", "DetailTypeGrid$act", "select").Post("DetailTypeGrid$sel", "4", "__call", "OnSelect");
 			Assert.Contains("Returned: 4<", browser.Html);
-			browser.Get("/Applet.aspx?open=Welririx.CDR.Project.ProjApplicationDetailsPopupApplet&args=2").Press("__close", "1");
+			browser.Get("/Applet.aspx?open=Welririx.CDR.Project.ProjApplicationDetailsPopupApplet&args=2").Post("__close", "1");
 			Assert.Equal("/Default.aspx", browser.Url);
 
 			browser.Get("/Applet.aspx?open=Welririx.CDR.Project.ProjApplicationDetailsPopupApplet&args=2,ISSUED,true");

@@ -40,15 +40,15 @@ namespace Welririx.CDR.Project.Tests
 			AddLicenseType(browser, "ELECTRIC", "1");
 			Assert.Contains("ELECTRIC already present for group 1.", browser.Messages);
 			AddLicenseType(browser, "PLUMB", "3");
-			browser.Press("gLicenseGroupTypes$act", "change", browser.RowOf("GDColGroupNumber", "3") + "$GDColGroupNumber", "x");
+			browser.Post(browser.RowOf("GDColGroupNumber", "3") + "$GDColGroupNumber", "x", "gLicenseGroupTypes$act", "change");
 			Assert.Contains("Group Number: the value is not valid.", browser.Messages);
-			browser.Press("gLicenseGroupTypes$act", "change", browser.RowOf("GDColGroupNumber", "3") + "$GDColGroupNumber", "5");
+			browser.Post(browser.RowOf("GDColGroupNumber", "3") + "$GDColGroupNumber", "5", "gLicenseGroupTypes$act", "change");
 			Assert.Equal(new[] { "1", "2", "5" }, browser.Column("GDColGroupNumber"));
-			browser.Press("gLicenseGroupTypes$act", "delete", "gLicenseGroupTypes$sel", Regex.Matches(browser.Html, "\\$sel\" value=\"([^\"]*)\"").Cast<Match>().Last().Groups[1].Value);
+			browser.Post("gLicenseGroupTypes$sel", Regex.Matches(browser.Html, "\\$sel\" value=\"([^\"]*)\"").Cast<Match>().Last().Groups[1].Value, "gLicenseGroupTypes$act", "delete");
 			Assert.Equal(new[] { "ELECTRIC", "GENERAL" }, browser.Column("GDColContractorLicenseType"));
-			browser.Press("__call", "OnSaveLicenseGroup", "EBDescription", "");
+			browser.Post("EBDescription", "", "__call", "OnSaveLicenseGroup");
 			Assert.Contains("A value is required.", browser.Messages);
-			browser.Press("__call", "OnSaveLicenseGroup", "EBDescription", name);
+			browser.Post("EBDescription", name, "__call", "OnSaveLicenseGroup");
 			Assert.Contains(name, browser.Column("gcDescription"));
 			string group = Cell(Browser.Data("PROJLICGROUP", "Description = '" + name + "'").Single(), "LicenseGroupKey");
 			Assert.Equal(2, Browser.Data("PROJLICGROUPTYPE", "LicenseGroup = " + group).Length);
@@ -188,7 +188,7 @@ namespace Welririx.CDR.Project.Tests
 			browser.Post("__call", "OnCreateApplicationDetailType");
 			browser.Post("ebDescription", name, "__call", "OnSelectPage");
 			browser.Post("rbaProjDetail1", "3", "__call", "OnNext");
-			browser.Post("DetailTypeGrid$sel", "2", "__call", "OnSelect");
+			browser.Post("DetailTypeGrid$sel", "2", "DetailTypeGrid$act", "select").Post("__call", "OnSelect");
 			Assert.Equal("Welririx.CDR.Project.Details.PlansDetail", browser.Value("ClassName"));
 
 			browser.Post("__call", "OnSelectPage");
