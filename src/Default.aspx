@@ -27,6 +27,7 @@
 	<li><a href="Applet.aspx?open=Welririx.CDR.Project.ProjFilterCodePopupApplet&amp;args=WorkType,BLDG,">Work types of application type BLDG</a></li>
 	<li><a href="Applet.aspx?open=Welririx.CDR.Project.ProjFilterCodePopupApplet&amp;args=WorkType,ELEC,">Work types of application type ELEC (a group shows all)</a></li>
 	<li><a href="Applet.aspx?open=Welririx.CDR.Project.ProjFilterCodePopupApplet&amp;args=BLDG,NEW,R">Occupancy types of BLDG work type NEW, from code R</a></li>
+	<li><a href="Applet.aspx?open=Welririx.CDR.Project.ProjFilterCodePopupApplet&amp;args=OccupantLoadType,BLDG,">Occupancy types for the occupant load of application type BLDG</a></li>
 	<li><a href="Applet.aspx?open=Welririx.CDR.Project.ProjFilterCodePopupApplet&amp;args=InspectionResult,2,">Inspection results of inspection type FOOTING</a></li>
 	<li><a href="Applet.aspx?open=Welririx.CDR.Project.ProjFilterCodePopupApplet&amp;args=ReviewResult,2,">Review results of review type PLANCHK</a></li>
 </ul>

@@ -454,12 +454,12 @@ namespace Welririx.CDR.Project
 
 							if (filterGroupCollection != null)
 							{
-								// The cleared collection is not emptied at the start of this
-								// branch. Duplicates are avoided further down with FindByKey.
+								// Duplicates within this opening are avoided further down with FindByKey.
+								clearedFilterGroupCollections.Clear();
 								filterGroupCollection.Clear();
 
 								// Only select filters that contain the specified worktype AND with the appl-type
-								codeInfo.Add(new IDOperativeByCommonID("CDR.Project", "FilterGroup.GroupType", ComparisonOperator.Equal, CDRFilterCodeGroupType.OccupancyType));
+								codeInfo.Add(new IDOperativeByCommonID("CDR.Project", "FilterGroup.GroupType", ComparisonOperator.Equal, CDRFilterCodeGroupType.WorkType));
 								codeInfo.Add(new IDOperativeByCommonID("CDR.Project", "FilterGroup.ApplicationTypeLinks.ApplicationType", ComparisonOperator.Equal, applicationType.ApplicationTypeKey));
 
 								result = filterGroupCollection.Load(codeInfo);
@@ -1080,24 +1080,32 @@ namespace Welririx.CDR.Project
 				IWorkType updateCode = (IWorkType) this.NewComponent("Welririx.CDR.Project.WorkType", this.CurrentUser.UserInfo);
 				if (this.ValidateWorkType(updateCode))
 					result = updateCode.Update();
+				else
+					result = new Result(1, ResultSeverity.Error, "");
 			}
 			else if (this.FilterCodeGroupType == CDRFilterCodeGroupType.OccupancyType || this.FilterCodeGroupType == CDRFilterCodeGroupType.OccupantLoadType)
 			{
 				IOccupancyType updateCode = (IOccupancyType) this.NewComponent("Welririx.CDR.Project.OccupancyType", this.CurrentUser.UserInfo);
 				if (this.ValidateOccupancyType(updateCode))
 					result = updateCode.Update();
+				else
+					result = new Result(1, ResultSeverity.Error, "");
 			}
 			else if (this.FilterCodeGroupType == CDRFilterCodeGroupType.ReviewResult)
 			{
 				IReviewResult updateCode = (IReviewResult) this.NewComponent("Welririx.CDR.Project.ReviewResult", this.CurrentUser.UserInfo);
 				if (this.ValidateReviewResult(updateCode))
 					result = updateCode.Update();
+				else
+					result = new Result(1, ResultSeverity.Error, "");
 			}
 			else if (this.FilterCodeGroupType == CDRFilterCodeGroupType.InspectionResult)
 			{
 				IInspectionResult updateCode = (IInspectionResult) this.NewComponent("Welririx.CDR.Project.InspectionResult", this.CurrentUser.UserInfo);
 				if (this.ValidateInspectionResult(updateCode))
 					result = updateCode.Update();
+				else
+					result = new Result(1, ResultSeverity.Error, "");
 			}
 
 			if (result.IsSuccess)

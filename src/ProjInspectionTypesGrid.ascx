@@ -5,7 +5,7 @@
 		<wx:GridColumn ID="gcKey" Bind="InspectionTypeKey" Hidden="true" />
 		<wx:GridColumn ID="gcType" Bind="Code" HeaderText="Inspection Type" />
 		<wx:GridColumn ID="gcDescription" Bind="Description" HeaderText="Description" />
-		<wx:GridColumn ID="gcProcessState" Bind="AddOnProcessState.Code" HeaderText="Add-on Milestone" />
+		<wx:GridColumn ID="gcProcessState" Bind="AddOnProcessState.Code" HeaderText="Add-on Milestone" OnLookup="OnApTypePopup" />
 		<wx:GridColumn ID="gcProcessStateKey" Bind="AddOnProcessState.ProcessStateKey" Hidden="true" />
 		<wx:GridColumn ID="gcConditionFormula" Bind="AddOnConditionFormula.HandlerDisplayName" HeaderText="Add-on Condition" OnLookup="OnInspectionConditionRule" />
 		<wx:GridColumn ID="gcConditionKey" Bind="AddOnConditionFormula.HandlerKey" Hidden="true" />

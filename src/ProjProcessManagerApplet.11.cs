@@ -856,6 +856,7 @@ namespace Welririx.CDR.Project
                                                     else
                                                     {
                                                         oReviewType.RollBackTransaction("OnEditReviewType");
+                                                        this.OpenMessageBox(result.Description);
                                                     }
                                                 }
                                                 else

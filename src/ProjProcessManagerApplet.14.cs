@@ -291,7 +291,7 @@ namespace Welririx.CDR.Project
                         }
                         // applType must already be in the component list under m_AppTypeCompId. If
                         // it is not, this line throws and the error box is shown.
-                        applType.ApplicationTypeKey = inspTypeColl.AddOnProcessState;
+                        applType.ApplicationTypeKey = inspTypeColl.ApplicationType;
                         inspTypeColl.Load();
                         CmdSwapView command;
                         SwapView("uccTypes", PagePath + "/ProjInspectionTypesGrid.ascx", out command);
@@ -352,7 +352,7 @@ namespace Welririx.CDR.Project
                         {
                             reviewTypeColl.AddOnProcessState = 1;
                         }
-                        applType.ApplicationTypeKey = reviewTypeColl.AddOnProcessState;
+                        applType.ApplicationTypeKey = reviewTypeColl.ApplicationType;
                         reviewTypeColl.Load();
                         CmdSwapView command;
                         SwapView("uccTypes", PagePath + "/ProjReviewTypesGrid.ascx", out command);
@@ -412,7 +412,7 @@ namespace Welririx.CDR.Project
                         {
                             conditionTypeColl.AddOnProcessState = 1;
                         }
-                        applType.ApplicationTypeKey = conditionTypeColl.AddOnProcessState;
+                        applType.ApplicationTypeKey = conditionTypeColl.ApplicationType;
                         conditionTypeColl.Load();
                         CmdSwapView command;
                         SwapView("uccTypes", PagePath + "/ProjConditionTypesGrid.ascx", out command);

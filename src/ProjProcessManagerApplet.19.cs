@@ -602,7 +602,7 @@ namespace Welririx.CDR.Project {
 		}
 
 		/// <summary>
-		/// Writes the fee code of the first selected row into the control whose ID was saved as the
+		/// Writes the fee description of the first selected row into the control whose ID was saved as the
 		/// popup source. If nothing was selected, or no source was saved, it returns Success
 		/// without changing anything.
 		/// </summary>
@@ -614,7 +614,7 @@ namespace Welririx.CDR.Project {
 				String sourceId = (string)VContext.Session[this.SessionPopupSource];
 
 				if (gridState.SelectedKey != null) {
-					return SetControlValue(sourceId, gridState.SelectedRows[0].Cells["gcFeeCode"].Value.ToString());
+					return SetControlValue(sourceId, gridState.SelectedRows[0].Cells["gcFeeDescription"].Value.ToString());
 				}
 			}
 			

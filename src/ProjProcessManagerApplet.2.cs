@@ -649,6 +649,7 @@ namespace Welririx.CDR.Project
                 oPS.ApplicationType.ApplicationTypeKey = (Int32.Parse((sNode.Substring(4, sNode.IndexOf("@") - 4))));
                 this.SaveStateValue("CurrentPage", "ProjProcessManagerProcessState.aspx");
                 this.SaveStateValue("CurrentMode", "Add");
+                this.ClearStateValue("PROCESSSTATE");
                 result = OpenModalWindow(PagePath + "/ProjProcessManagerProcessState.aspx", 800, 616, "Milestone");
             }
             catch (Exception e)
@@ -692,6 +693,7 @@ namespace Welririx.CDR.Project
                         {
                             this.SaveStateValue("CurrentPage", "ProjProcessManagerProcessState.aspx");
                             this.SaveStateValue("CurrentMode", "Update");
+                            this.ClearStateValue("PROCESSSTATE");
                             result = OpenModalWindow(PagePath + "/ProjProcessManagerProcessState.aspx",
             800, 616, "Milestone");
                         }

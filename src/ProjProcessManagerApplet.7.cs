@@ -134,9 +134,11 @@ namespace Welririx.CDR.Project
                 {
                     GridState.GridRow rw = (GridState.GridRow)enumerator.Current;
 
-                    // One cached component is reused for every row. Clear() wipes it, so Code must
-                    // be copied from the parent afterwards on each pass.
-                    IApplicationProcessState m_ApProcState = (IApplicationProcessState)CompList.GetByID(m_ApProcessState);
+                    // Each row gets a new component under the same id, since an added one stays in
+                    // the parent's collection. Code is copied from the parent on each pass.
+                    IApplicationProcessState m_ApProcState = (IApplicationProcessState)NewComponent(ProcessStateMoniker, CurrentUser);
+                    CompList.RemoveByID(m_ApProcessState);
+                    CompList.Add(m_ApProcState, m_ApProcessState);
                     if (m_ApProcState != null)
                     {
                         m_ApProcState.Clear();
@@ -195,7 +197,7 @@ namespace Welririx.CDR.Project
                                             }
                                             else
                                             {
-                                                result = m_ApProcState.RollBackTransaction();
+                                                m_ApProcState.RollBackTransaction();
                                             }
                                         }
                                     }

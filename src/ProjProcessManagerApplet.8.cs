@@ -483,6 +483,7 @@ namespace Welririx.CDR.Project
 						result = checkGrp.LoadByID();
 						if (result.IsSuccess && !result.IsNoDataFound)
 						{
+							licGroup.ApplicationType.LoadByKey();
 							this.OpenMessageBox("License Group " + licGroup.Description + 
 								" with Application type " + licGroup.ApplicationType.ApplicationType + 
 								" already exists.");	            

@@ -753,10 +753,10 @@ namespace Welririx.CDR.Project
                 if (AppTypeCat != null)
                 {
                     AppTypeCat.CategoryName = inputName;
-                    // The lookup is by CategoryName. Any category already stored under the trimmed
-                    // name blocks the save and returns before the modal is closed.
+                    // The lookup is by CategoryName. Any other category already stored under the
+                    // trimmed name blocks the save and returns before the modal is closed.
                     r = AppTypeCat.Load();
-                    if (r.IsSuccess && r != Result.NoDataFound)
+                    if (r.IsSuccess && r != Result.NoDataFound && AppTypeCat.ApplicationTypeCategoryKey != ((IApplicationTypeCategory)CompList.GetByID(m_CatTypeCompId)).ApplicationTypeCategoryKey)
                     {
                         OpenMessageBox("Category " + inputName + " already exists.");
                         return r;

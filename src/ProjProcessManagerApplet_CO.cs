@@ -666,7 +666,7 @@ namespace Welririx.CDR.Project
             // callback reads it back. One session key serves every caller, so opening a second
             // popup before the first closes sends the selection to the second source.
             VContext.Session[SessionPopupSource] = VContext.SourceID;
-            result = SystemPopupSearch("Almenia.CDR.CodeEnforcement.StatusCode",
+            result = SystemPopupSearch("Welririx.CDR.CodeEnforcement.StatusCode",
                 "StatusCode.Code", new EventDelegate(CaseStatusCodePopupClosed));
             return result;
         }

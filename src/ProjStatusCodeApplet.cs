@@ -726,8 +726,8 @@ namespace Welririx.CDR.Project
 		}
 		
 		/// <summary>
-		/// Adds a copy for the current code to the group when no item there has that name. Items
-		/// under the old name are left in place, and bUpdate is not read.
+		/// Adds a copy for the current code to the group when no item there has that name. On an
+		/// update (bUpdate) the status code's copy under the old name takes the new one.
 		/// </summary>
 		private Result UpdateVirtualItem(IAccessGroup oGroup, IProjectStatusCode oStatus, bool bUpdate)
 		{
@@ -748,6 +748,11 @@ namespace Welririx.CDR.Project
 					//	determine if there is a match...
 					foreach(IAccessItem oAccItem in oAccItems)
 					{
+						if(bUpdate && oAccItem.SourceId == oStatus.AccessItem.AccessId && oAccItem.AccessName != oStatus.Code)
+						{
+							oAccItem.AccessName	= oStatus.Code;
+							oResult	= oAccItem.Update();
+						}
 						if(oAccItem.AccessName == oStatus.Code)
 						{
 							bAdd	= false;

@@ -54,6 +54,8 @@ namespace Welririx.CDR.Project.Tests
 			Pick(browser, grid, "gcAssignGroupFormula", "gridFormulas", "904");
 			Pick(browser, grid, "gcSchedCondFormula", "gridFormulas", "905");
 			Pick(browser, grid, "gcFeeCode", "gdFeeTypes", "2");
+			Pick(browser, grid, "gcProcessState", "gdList", "PLANREV");
+			Assert.Equal("PLANREV", browser.Value(grid + "$new$gcProcessState"));
 			Assert.Equal("Requires Plans", browser.Value(grid + "$new$gcConditionFormula"));
 			Assert.Equal("Permit Fee", browser.Value(grid + "$new$gcMaxInspFee"));
 
@@ -116,7 +118,9 @@ namespace Welririx.CDR.Project.Tests
 
 			browser = Select("PCAT_2@AT");
 			string row = browser.RowOf("gcType", "STRUCT9");
-			browser.Post(row + "$gcType", "STRUCTR9", row + "$gcConditionFormula", "", grid + "$act", "change");
+			browser.Post(row + "$gcProcessState", "NOSUCH", grid + "$act", "change");
+			Assert.Contains("Milestone NOSUCH is not a milestone of application type BLDG.", browser.Messages);
+			browser.Post(row + "$gcType", "STRUCTR9", row + "$gcProcessState", "PLANREV", row + "$gcConditionFormula", "", grid + "$act", "change");
 			Assert.Equal("1", Stored("PROJREVIEWTYPE", "Code = 'STRUCTR9'", "AddOnConditionFormula"));
 			Assert.Single(Browser.Data("ACCESSGROUP", "AccessGroupName = 'STRUCTR9'"));
 

@@ -165,6 +165,8 @@ namespace Welririx.CDR.Project.Tests
 			Assert.Equal("T7 Cat A", browser.Value("ebCatName"));
 			browser.Post("ebCatName", "T7 Cat A2", "__call", "OnSaveCategory");
 			Assert.Contains("select|" + first + "@AT\">T7 Cat A2<", browser.Html);
+			browser.Post("trProcessManagerTree$act", "menu|" + first + "@AT|OnUpdateCategory").Post("__call", "OnSaveCategory");
+			Assert.Equal("", browser.Messages.Trim());
 
 			browser.Post("trProcessManagerTree$act", "menu|treeNodeApplicationTypes|OnAddCategory");
 			browser.Post("ebCatName", "T7 Cat A2", "__call", "OnSaveCategory");

@@ -128,7 +128,10 @@ namespace Welririx.CDR.Project.Tests
 
 			browser.Post("trProcessManagerTree$act", "select|ADDITIONALDEPOSIT_2@APPLICATIONTYPE");
 			browser.Post("__call", "OnAddAdditionalFeeType");
-			browser.Post("ebFeeCode", "TOPUP", "ebAdditionalDepositMilestone", "ISSUE", "ebInitialDepositFee", "Initial Deposit", "__call", "OnSaveFeeType");
+			browser.Post("ebFeeCode", "TOPUP", "ebAdditionalDepositMilestone", "ISSUE");
+			Pick(browser, "ebInitialDepositFee", "OnInitialDepositFeeTypePopup", "gdFeeTypes", "4");
+			Assert.Equal("Initial Deposit", browser.Value("ebInitialDepositFee"));
+			browser.Post("__call", "OnSaveFeeType");
 			Assert.Contains("TOPUP", browser.Column("gcFeeCode"));
 			fee = Browser.Data("PROJFEETYPE", "ApplicationType = 2 AND FeeLibraryType = 64")[0];
 			Assert.Contains("AdditionalDepositMilestone=4;", fee);

@@ -134,6 +134,7 @@ namespace Welririx.CDR.Project.Tests
 
 			Assert.Equal(new[] { "NEW", "ADD", "ALTER", "REPAIR" }, Popup("WorkType,ELEC,").Column("gcCode"));
 			Assert.Equal(new[] { "R3", "B" }, Popup("BLDG,NEW,").Column("gcCode"));
+			Assert.Equal(new[] { "R3", "B" }, Popup("OccupantLoadType,BLDG,").Column("gcCode"));
 			Assert.Equal(new[] { "PASS", "FAIL" }, Popup("InspectionResult,2,").Column("gcCode"));
 			Assert.Equal(new[] { "APPROVED", "CORRECT" }, Popup("ReviewResult,2,").Column("gcCode"));
 		}

@@ -208,22 +208,28 @@ namespace Welririx.CDR.Project.Tests
 			Assert.Empty(browser.Column("gcType"));
 
 			browser.Post("gApplicationTypes$new$gcType", "ELEC", "gApplicationTypes$new$gcDescription", "Plan Review", "gApplicationTypes$act", "add");
-			Assert.Equal(new[] { "ELEC" }, browser.Column("gcType"));
+			browser.Post("gApplicationTypes$new$gcType", "SIGN", "gApplicationTypes$act", "add");
+			Assert.Equal(new[] { "ELEC", "SIGN" }, browser.Column("gcType"));
 			string key = Stored("PROJPROCESSSTATE", "Code = 'PLANREV' AND ApplicationType = 3", "ProcessStateKey");
 			browser.Post(browser.RowOf("gcDescription", "Plan Review") + "$gcDescription", "Electrical plan review", "gApplicationTypes$act", "change");
 			Assert.Equal("Electrical plan review", Stored("PROJPROCESSSTATE", "ProcessStateKey = " + key, "Description"));
 
 			browser.Post("gApplicationTypes$sel", key, "gApplicationTypes$act", "delete");
+			browser.Post("gApplicationTypes$sel", Stored("PROJPROCESSSTATE", "Code = 'PLANREV' AND ApplicationType = 4", "ProcessStateKey"), "gApplicationTypes$act", "delete");
 			Assert.Empty(browser.Column("gcType"));
 			Assert.Empty(Browser.Data("PROJPROCESSSTATE", "ProcessStateKey = " + key));
 			browser.Post("__call", "OnProcessStateCancel");
 			Assert.Contains("value=\"menu|PS@3|OnEditProcessState\"", browser.Html);
+			browser.Post("trProcessManagerTree$act", "menu|PS@2|OnEditProcessState");
+			browser.Post("gApplicationTypes$new$gcType", "ELEC", "gApplicationTypes$act", "add");
+			Assert.Contains("Record already exists.", browser.Messages);
 		}
 
 		[Fact]
 		public void PickTheDefaultNextMilestone()
 		{
 			Browser browser = OpenMilestones();
+			browser.Post("trProcessManagerTree$act", "expand|GRP_2@AT").Post("trProcessManagerTree$act", "select|VCAT_2@AT");
 			browser.Post("trProcessManagerTree$act", "menu|" + Bldg + "|OnCreateProcessState");
 			browser.Post("ebProcessState", "MS6", "__call", "OnProcessDefultMileStone", "__source", "ebDefaultNextState");
 			Assert.Equal(new[] { "SUBMIT", "PLANREV", "ISSUE" }, browser.Column("gcCode").Take(3));

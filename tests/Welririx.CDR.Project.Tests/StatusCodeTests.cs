@@ -31,6 +31,8 @@ namespace Welririx.CDR.Project.Tests
 			browser.Post(row + "$gcStatus", "CLOSED", "gStatusCode$act", "change");
 			Assert.Contains("CLOSED", browser.Column("gcStatus"));
 			Assert.Single(Browser.Data("ACCESSITEM", "AccessName = 'CLOSED' AND AccessGroup = 4805"));
+			Assert.Equal(3, Browser.Data("ACCESSITEM", "AccessName = 'CLOSED'").Length);
+			Assert.Empty(Browser.Data("ACCESSITEM", "AccessName = 'FINAL'"));
 
 			browser.Post("gStatusCode$new$gcStatus", "TOOLONGCODE", "gStatusCode$act", "add");
 			Assert.Contains("Status code length exceeds maximum length of 10.", browser.Messages);

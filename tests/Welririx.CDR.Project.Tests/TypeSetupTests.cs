@@ -46,7 +46,7 @@ namespace Welririx.CDR.Project.Tests
 
 			browser.Post("__call", "OnContractorLicensesAdd");
 			browser.Post("EBDescription", name, "__call", "OnSaveLicenseGroup");
-			Assert.Contains("License Group " + name + " with Application type", browser.Messages);
+			Assert.Contains("License Group " + name + " with Application type ELEC already exists.", browser.Messages);
 			browser.Post("__call", "OnLicenseGroupClose");
 
 			browser.Post("gContractorLicenseGrid$sel", group, "gContractorLicenseGrid$act", "select");
