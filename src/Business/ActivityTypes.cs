@@ -129,16 +129,16 @@ namespace Welririx.CDR.Project
 			return ActivityTypeRules.Validate(this);
 		}
 
-		/// <summary>Adds the type (a blank milestone or formula as the blank row).</summary>
+		/// <summary>Adds the type (a blank milestone or formula as the blank row); refused when its add-on milestone code names no milestone of its application type.</summary>
 		public override Result Add()
 		{
-			return ActivityTypeRules.Save(base.Add, AddOnProcessState, AddOnConditionFormula, MaximumInspectionFormula, AssignmentGroupFormula, ScheduleConditionFormula);
+			return ActivityTypeRules.Save(base.Add, AddOnProcessState, ApplicationType, AddOnConditionFormula, MaximumInspectionFormula, AssignmentGroupFormula, ScheduleConditionFormula);
 		}
 
-		/// <summary>Updates the type (a blank milestone or formula as the blank row).</summary>
+		/// <summary>Updates the type; refused as Add is.</summary>
 		public override Result Update()
 		{
-			return ActivityTypeRules.Save(base.Update, AddOnProcessState, AddOnConditionFormula, MaximumInspectionFormula, AssignmentGroupFormula, ScheduleConditionFormula);
+			return ActivityTypeRules.Save(base.Update, AddOnProcessState, ApplicationType, AddOnConditionFormula, MaximumInspectionFormula, AssignmentGroupFormula, ScheduleConditionFormula);
 		}
 		#endregion
 	}
@@ -212,16 +212,16 @@ namespace Welririx.CDR.Project
 			return ActivityTypeRules.Validate(this);
 		}
 
-		/// <summary>Adds the type (a blank milestone or formula as the blank row).</summary>
+		/// <summary>Adds the type (a blank milestone or formula as the blank row); refused when its add-on milestone code names no milestone of its application type.</summary>
 		public override Result Add()
 		{
-			return ActivityTypeRules.Save(base.Add, AddOnProcessState, AddOnConditionFormula, AssignmentGroupFormula);
+			return ActivityTypeRules.Save(base.Add, AddOnProcessState, ApplicationType, AddOnConditionFormula, AssignmentGroupFormula);
 		}
 
-		/// <summary>Updates the type (a blank milestone or formula as the blank row).</summary>
+		/// <summary>Updates the type; refused as Add is.</summary>
 		public override Result Update()
 		{
-			return ActivityTypeRules.Save(base.Update, AddOnProcessState, AddOnConditionFormula, AssignmentGroupFormula);
+			return ActivityTypeRules.Save(base.Update, AddOnProcessState, ApplicationType, AddOnConditionFormula, AssignmentGroupFormula);
 		}
 		#endregion
 	}
@@ -276,16 +276,16 @@ namespace Welririx.CDR.Project
 			return ActivityTypeRules.Validate(this);
 		}
 
-		/// <summary>Adds the type (a blank milestone or formula as the blank row).</summary>
+		/// <summary>Adds the type (a blank milestone or formula as the blank row); refused when its add-on milestone code names no milestone of its application type.</summary>
 		public override Result Add()
 		{
-			return ActivityTypeRules.Save(base.Add, AddOnProcessState, AddOnConditionFormula);
+			return ActivityTypeRules.Save(base.Add, AddOnProcessState, ApplicationType, AddOnConditionFormula);
 		}
 
-		/// <summary>Updates the type (a blank milestone or formula as the blank row).</summary>
+		/// <summary>Updates the type; refused as Add is.</summary>
 		public override Result Update()
 		{
-			return ActivityTypeRules.Save(base.Update, AddOnProcessState, AddOnConditionFormula);
+			return ActivityTypeRules.Save(base.Update, AddOnProcessState, ApplicationType, AddOnConditionFormula);
 		}
 		#endregion
 	}
@@ -392,10 +392,15 @@ namespace Welririx.CDR.Project
 	/// </summary>
 	internal static class ActivityTypeRules
 	{
-		/// <summary>Saves a type (save is its base Add or Update); a blank milestone or formula is stored as the blank
-		/// row (key 1).</summary>
-		public static Result Save(Func<Result> save, IApplicationProcessState milestone, params IEventHandler[] formulas)
+		/// <summary>Saves a type (save is its base Add or Update): refused when its add-on milestone code names no
+		/// milestone of its application type; a blank milestone or formula is stored as the blank row (key 1).</summary>
+		public static Result Save(Func<Result> save, IApplicationProcessState milestone, IApplicationType applicationType, params IEventHandler[] formulas)
 		{
+			string code = (milestone.Code ?? "").Trim();
+			if (code.Length > 0 && !milestone.IsLoaded)
+			{
+				return new Result(1, ResultSeverity.Error, "Milestone " + code + " is not a milestone of application type " + applicationType.ApplicationType + ".");
+			}
 			if (milestone.ProcessStateKey <= 0)
 			{
 				milestone.ProcessStateKey = Lookup.PROCESSSTATE_Blank_Key;

@@ -141,7 +141,7 @@ namespace Welririx.CDR.Project.Tests
 			browser.Post("trProcessManagerTree$act", "select|ADDITIONALDEPOSIT_2@APPLICATIONTYPE");
 			browser.Post("__call", "OnAddAdditionalFeeType");
 			browser.Post("ebFeeCode", "TOPUP", "ebAdditionalDepositMilestone", "ISSUE");
-			Pick(browser, "ebInitialDepositFee", "OnInitialDepositFeeTypePopup", "gdFeeTypes", "4");
+			Pick(browser, "OnInitialDepositFeeTypePopup", "gdFeeTypes", "4");
 			Assert.Equal("Initial Deposit", browser.Value("ebInitialDepositFee"));
 			browser.Post("__call", "OnSaveFeeType");
 			Assert.Contains("TOPUP", browser.Column("gcFeeCode"));
