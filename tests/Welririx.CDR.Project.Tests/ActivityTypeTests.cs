@@ -177,7 +177,8 @@ namespace Welririx.CDR.Project.Tests
 			const string inspections = "grInspTypeCVGrps", reviews = "grReviewTypeCVGrps";
 			Browser browser = Select("VCAT_2@AT");
 			Assert.Contains("FOOTING", browser.Column("gcInspType"));
-			Add(browser, inspections, "gcInspType", "FRAMING", "gcCVGrp", "FIRE");
+			Pick(browser, inspections, "gcInspType", "gdList", "3");
+			Add(browser, inspections, "gcCVGrp", "FIRE");
 			const string link = "InspectionType = 3 AND CodeViolationGroup = 3";
 			string key = Stored("PROJINSPTYPECVGROUP", link, "InspectionTypeCodeViolationGroupKey");
 			Add(browser, inspections, "gcInspType", "FRAMING", "gcCVGrp", "FIRE");

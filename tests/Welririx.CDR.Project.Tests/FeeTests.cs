@@ -162,11 +162,13 @@ namespace Welririx.CDR.Project.Tests
 			browser.Post("gridFeeTypes$sel", key, "__call", "OnUpdateFeeType", "__args", key);
 			Assert.Equal("PLANCHK", browser.Value("ebFeeCode"));
 			browser.Post("ddbFeeQty", "QtyDecimalValue", "__call", "OnFeeQtySelect");
+			Pick(browser, "OnApTypePopup", "gdList", "PLANREV");
 			browser.Post("ebFeeCode", "ENERGY", "ebFeeQty", "3", "__call", "OnSaveFeeType");
 			Assert.Contains("ENERGY", browser.Column("gcFeeCode"));
 			string fee = Browser.Data("PROJFEETYPE", "FeeTypeKey = " + key)[0];
 			Assert.Contains("FeeLibraryType=65;", fee);
 			Assert.Contains("Quantity=3;", fee);
+			Assert.Contains("AddOnProcessState=3;", fee);
 			Assert.Empty(Browser.Data("ACCESSGROUP", "AccessGroupName = 'PLANCHK - Plan Check Fee'"));
 			Assert.Single(Browser.Data("ACCESSGROUP", "AccessGroupName = 'ENERGY - Energy Code Fee'"));
 

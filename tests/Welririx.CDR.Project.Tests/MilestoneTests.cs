@@ -180,8 +180,7 @@ namespace Welririx.CDR.Project.Tests
 			Assert.Equal(new[] { "PASS" }, browser.Column("gcInspectionResult"));
 			browser.Post("__call", "OnProcessStateStatusCheckSave");
 			browser.Post("gProjStatusChecks$sel", formula, "gProjStatusChecks$act", "change");
-			browser.Post("__call", "OnNextStateFormulaPopup");
-			Select(browser, "804");
+			browser.Post("ebProjCheckFormula", "Bond Released", "__call", "OnFormulaTextChange");
 			browser.Post("__call", "OnProcessStateStatusCheckSave");
 			browser.Post("gProjStatusChecks$sel", fee, "gProjStatusChecks$act", "change");
 			browser.Post("gCheckTypeFee$sel", Stored("PROJPSFEECHECK", "ProcessStateStatusCheck = " + fee, "ProcessStateFeeStatusCheckKey"), "gCheckTypeFee$act", "delete");

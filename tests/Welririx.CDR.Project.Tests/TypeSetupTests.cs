@@ -34,7 +34,7 @@ namespace Welririx.CDR.Project.Tests
 			Browser browser = ProcessManagerTests.Open("treeNodeApplicationTypes", "2@AT", "3@AT", "TYPE_3@AT", "IPS_3@PS", "PS@5");
 			browser.Post("trProcessManagerTree$act", "select|LCAT_3@AT");
 			browser.Post("__call", "OnContractorLicensesAdd");
-			browser.Post("EBDescription", name);
+			browser.Post("EBDescription", name, "__call", "OnApTypePopup").Post("gdList$sel", "SUBMIT", "__call", "OnSelect");
 			AddLicenseType(browser, "ELECTRIC", "1");
 			AddLicenseType(browser, "GENERAL", "2");
 			AddLicenseType(browser, "ELECTRIC", "1");
@@ -50,7 +50,7 @@ namespace Welririx.CDR.Project.Tests
 			Assert.Contains("A value is required.", browser.Messages);
 			browser.Post("EBDescription", name, "__call", "OnSaveLicenseGroup");
 			Assert.Contains(name, browser.Column("gcDescription"));
-			string group = Cell(Browser.Data("PROJLICGROUP", "Description = '" + name + "'").Single(), "LicenseGroupKey");
+			string group = Cell(Browser.Data("PROJLICGROUP", "Description = '" + name + "' AND AddOnProcessState = 5").Single(), "LicenseGroupKey");
 			Assert.Equal(2, Browser.Data("PROJLICGROUPTYPE", "LicenseGroup = " + group).Length);
 
 			browser.Post("__call", "OnContractorLicensesAdd");
@@ -79,10 +79,11 @@ namespace Welririx.CDR.Project.Tests
 			browser.Post("__call", "OnContractorLicensesAdd");
 			Assert.Equal("SUBMIT", browser.Value("EBAddOnProcessState"));
 			browser.Post("EBDescription", name);
+			browser.Post("__call", "OnContractorLicenseConditionFormulaPopup").Post("gridFormulas$sel", "901", "__call", "OnSelect");
 			AddLicenseType(browser, "ELECTRIC", "1");
 			browser.Post("__call", "OnSaveLicenseGroup");
 			Assert.Equal(new[] { name }, browser.Column("gcDescription"));
-			group = Cell(Browser.Data("PROJLICGROUP", "Description = '" + name + "' AND AddOnProcessState = 5").Single(), "LicenseGroupKey");
+			group = Cell(Browser.Data("PROJLICGROUP", "Description = '" + name + "' AND AddOnProcessState = 5 AND AddOnConditionFormula = 901").Single(), "LicenseGroupKey");
 			browser.Post("trProcessManagerTree$act", "select|LCAT_3@AT");
 			Assert.Contains("SUBMIT", browser.Column("gcProcessState"));
 			browser.Post("gContractorLicenseGrid$sel", group, "gContractorLicenseGrid$act", "delete");
@@ -127,7 +128,8 @@ namespace Welririx.CDR.Project.Tests
 			browser.Post("ebDescription", name, "ebOrderNo", "5", "__call", "OnConditionFormulaPopup");
 			browser.Post("gridFormulas$sel", "901", "__call", "OnSelect");
 			Assert.Equal("Requires Plans", browser.Value("ebConditionFormula"));
-			browser.Post("ebProcessState", "PLANREV", "__call", "OnSaveDetailType");
+			browser.Post("__call", "OnProcessStatePopup").Post("gdList$sel", "PLANREV", "__call", "OnSelect");
+			browser.Post("__call", "OnSaveDetailType");
 			Assert.Contains(name, browser.Column("gridColumn2"));
 			string row = Browser.Data("PROJAPPLDETAILTYPE", "Description = '" + name + "'").Single();
 			Assert.Equal(new[] { "2", "3", "901", "5" }, new[] { "ApplicationType", "AddOnProcessState", "AddOnConditionFormula", "DisplayOrder" }.Select(c => Cell(row, c)));
