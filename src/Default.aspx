@@ -9,15 +9,6 @@
 	<li><a href="Applet.aspx?open=Welririx.CDR.Project.ProjStatusCodeApplet">Project Status Codes</a></li>
 	<li><a href="Applet.aspx?open=Welririx.CDR.Project.ProjFilterCodeTypeManagerApplet">Filter Code Type Manager</a></li>
 </ul>
-<h2>Views</h2>
-<ul>
-	<li><a href="ProjApplicationTypeData.aspx">Application Type</a></li>
-	<li><a href="ProjContractorLicenseGroup.aspx">Required Licenses</a></li>
-	<li><a href="ProjContractorLicenseGroupAddOn.aspx">Required Licenses (add-on)</a></li>
-	<li><a href="ProjApplicationEditDetails.aspx">Application Details</a></li>
-	<li><a href="ProjApplicationEditDetailsAddOn.aspx">Application Details (add-on)</a></li>
-	<li><a href="Applet.aspx?view=ProjStatusCodePopup.ascx">Status Code Search</a></li>
-</ul>
 <h2>Popups other modules open</h2>
 <ul>
 	<li><a href="Applet.aspx?open=Welririx.CDR.Project.ProjStatusCodePopupApplet&amp;args=true,2">Status codes of application type BLDG</a></li>

@@ -1,4 +1,5 @@
 <%@ Control Language="C#" %>
+<%-- The view of the host's fee library popup (stand-in: Welririx.CDR.FeeLibraryPopupApplet). --%>
 <wx:SearchGridLayout id="SearchGridLayout1" runat="server" Application="CDR">
 	<label>Fee Code <wx:EditBox id="ebFeeCode" runat="server" Bind="FeeType.FeeCode" /></label><br />
 	<label>Description <wx:EditBox id="ebFeeDescription" runat="server" Bind="FeeType.FeeDescription" /></label>

@@ -8,9 +8,12 @@ namespace Welririx.CDR.Project
 	/// </summary>
 	public class ProjConditionTypePopupApplet : ProjListPopupApplet
 	{
+		#region Constructor
+		/// <summary>Makes the list of the condition types, with its columns.</summary>
 		public ProjConditionTypePopupApplet()
 			: base("ConditionType", "ConditionTypeKey", "ConditionType.ConditionTypeKey", new string[,] { { "ConditionType.ConditionTypeKey", "ConditionTypeKey", null }, { "ConditionType.Code", "Code", "Condition Type" }, { "ConditionType.Description", "Description", "Description" } })
 		{
 		}
+		#endregion
 	}
 }

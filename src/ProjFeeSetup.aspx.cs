@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using Welririx.UI.Web;
 using Welririx.UI.Web.Controls;
 
@@ -14,7 +13,17 @@ namespace Welririx.CDR.Project
 		/// <summary>The fee description box of the page's fee setup form.</summary>
 		protected internal Welririx.UI.Web.Controls.EditBox FeeDescription
 		{
-			get { return AppletHost.AllControls(this).OfType<EditBox>().FirstOrDefault(c => c.ID == "ebFeeDescription"); }
+			get
+			{
+				foreach (System.Web.UI.Control control in AppletHost.AllControls(this))
+				{
+					if (control is EditBox && control.ID == "ebFeeDescription")
+					{
+						return (EditBox)control;
+					}
+				}
+				return null;
+			}
 		}
 	}
 }

@@ -33,7 +33,7 @@ namespace Welririx.CDR.Project
 		{
 			base.OnInit(e);
 			gridFeeTypes.Bind = "ApplType.FeeTypes" + (string.IsNullOrEmpty(FeeTypes) ? "" : "." + FeeTypes);
-			gridFeeTypes.Columns.Find(c => c.ID == "gcProcess1").Hidden = Milestone;
+			gridFeeTypes.Columns.Find(delegate(GridColumn c) { return c.ID == "gcProcess1"; }).Hidden = Milestone;
 			bAddFeeType.CallMethod = AddMethod;
 			bAddFeeType.Visible = gridFeeTypes.AllowDelete = !string.IsNullOrEmpty(AddMethod);
 			if (!bAddFeeType.Visible)

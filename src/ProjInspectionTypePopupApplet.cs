@@ -8,9 +8,12 @@ namespace Welririx.CDR.Project
 	/// </summary>
 	public class ProjInspectionTypePopupApplet : ProjListPopupApplet
 	{
+		#region Constructor
+		/// <summary>Makes the list of the inspection types, with its columns.</summary>
 		public ProjInspectionTypePopupApplet()
 			: base("InspectionType", "InspectionTypeKey", "InspectionType.InspectionTypeKey", new string[,] { { "InspectionType.InspectionTypeKey", "InspectionTypeKey", null }, { "InspectionType.Code", "Code", "Inspection Type" }, { "InspectionType.Description", "Description", "Description" } })
 		{
 		}
+		#endregion
 	}
 }

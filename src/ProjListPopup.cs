@@ -10,9 +10,13 @@ namespace Welririx.CDR.Project
 	/// </summary>
 	public abstract class ProjListPopup : System.Web.UI.UserControl
 	{
+		#region Controls
 		protected SearchGridLayout SearchGridLayout1;
 		protected Grid gdList;
+		#endregion
 
+		#region Events
+		/// <summary>Has the popup that shows the view give its grid the columns.</summary>
 		protected override void OnInit(EventArgs e)
 		{
 			Welririx.UI.Web.Controls.Page page = Page as Welririx.UI.Web.Controls.Page;
@@ -23,5 +27,6 @@ namespace Welririx.CDR.Project
 			}
 			base.OnInit(e);
 		}
+		#endregion
 	}
 }

@@ -8,9 +8,12 @@ namespace Welririx.CDR.Project
 	/// </summary>
 	public class ProjProcessStatePopupApplet : ProjListPopupApplet
 	{
+		#region Constructor
+		/// <summary>Makes the list of the milestones, with its columns.</summary>
 		public ProjProcessStatePopupApplet()
 			: base("ApplicationProcessState", "ProcessStateKey", "gcCode", new string[,] { { "gcKey", "ProcessStateKey", null }, { "gcCode", "Code", "Milestone" }, { "gcDescription", "Description", "Description" } })
 		{
 		}
+		#endregion
 	}
 }

@@ -8,9 +8,12 @@ namespace Welririx.CDR.Project
 	/// </summary>
 	public class ProjReviewTypePopupApplet : ProjListPopupApplet
 	{
+		#region Constructor
+		/// <summary>Makes the list of the review types, with its columns.</summary>
 		public ProjReviewTypePopupApplet()
 			: base("ReviewType", "ReviewTypeKey", "ReviewType.ReviewTypeKey", new string[,] { { "ReviewType.ReviewTypeKey", "ReviewTypeKey", null }, { "ReviewType.Code", "Code", "Review Type" }, { "ReviewType.Description", "Description", "Description" } })
 		{
 		}
+		#endregion
 	}
 }

@@ -307,7 +307,6 @@ namespace Welririx.CDR.Project
 	public interface IProjectApplication : IComponent
 	{
 		int ProjectApplicationKey { get; set; }
-		string ApplicationNumber { get; set; }
 		IApplicationType ApplicationType { get; set; }
 	}
 
@@ -326,7 +325,6 @@ namespace Welririx.CDR.Project
 	{
 		#region Properties
 		public int ProjectApplicationKey { get; set; }
-		public string ApplicationNumber { get; set; }
 		public IApplicationType ApplicationType
 		{
 			get { return Ref<IApplicationType>(); }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Linq;
 using System.Reflection;
 using Welririx.Core;
 using Welririx.Core.AccessControl;
@@ -251,9 +250,15 @@ namespace Welririx.CDR.Project
 			// Every copy is added before any is updated, so that the update writes the keys of
 			// copies added after the ones that refer to them. The type and its milestones go first:
 			// the other copies check their add-on milestone when they are added.
-			foreach (KeyValuePair<Component, List<string>> copy in copies.OrderBy(c => c.Key == root ? 0 : c.Key is ApplicationProcessState ? 1 : 2))
+			for (int pass = 0; pass < 3; pass++)
 			{
-				result += result.IsSuccess ? copy.Key.Add() : Result.Success;
+				foreach (KeyValuePair<Component, List<string>> copy in copies)
+				{
+					if ((copy.Key == root ? 0 : copy.Key is ApplicationProcessState ? 1 : 2) == pass)
+					{
+						result += result.IsSuccess ? copy.Key.Add() : Result.Success;
+					}
+				}
 			}
 			foreach (KeyValuePair<Component, List<string>> copy in copies)
 			{

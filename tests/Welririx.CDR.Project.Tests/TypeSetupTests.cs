@@ -34,6 +34,7 @@ namespace Welririx.CDR.Project.Tests
 			Browser browser = ProcessManagerTests.Open("treeNodeApplicationTypes", "2@AT", "3@AT", "TYPE_3@AT", "IPS_3@PS", "PS@5");
 			browser.Post("trProcessManagerTree$act", "select|LCAT_3@AT");
 			browser.Post("__call", "OnContractorLicensesAdd");
+			Assert.Matches("<title>\\s*ProjectApplicationWorkflowApplet\\s*</title>", browser.Html);
 			browser.Post("EBDescription", name, "__call", "OnApTypePopup").Post("gdList$sel", "SUBMIT", "__call", "OnSelect");
 			AddLicenseType(browser, "ELECTRIC", "1");
 			AddLicenseType(browser, "GENERAL", "2");
@@ -78,6 +79,7 @@ namespace Welririx.CDR.Project.Tests
 			browser.Post("trProcessManagerTree$act", "select|PSL_3@5");
 			browser.Post("__call", "OnContractorLicensesAdd");
 			Assert.Equal("SUBMIT", browser.Value("EBAddOnProcessState"));
+			Assert.Matches("<title>\\s*ProjectApplicationWorkflowApplet\\s*</title>", browser.Html);
 			browser.Post("EBDescription", name);
 			browser.Post("__call", "OnContractorLicenseConditionFormulaPopup").Post("gridFormulas$sel", "901", "__call", "OnSelect");
 			AddLicenseType(browser, "ELECTRIC", "1");

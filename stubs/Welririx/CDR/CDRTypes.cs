@@ -1,4 +1,5 @@
-// Stand-in for the framework's common CDR layer: its enums, messages and fee library.
+// Stand-in for the framework's common CDR layer: its enums (product families, fee types and their uses, portal
+// display levels, responsible account holders, constraints and their controls, account type configuration).
 using System;
 using Welririx.Core;
 using Welririx.Core.Business;

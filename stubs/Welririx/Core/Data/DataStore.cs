@@ -30,9 +30,6 @@ namespace Welririx.Core.Data
 			get { return s_Lock; }
 		}
 
-		/// <summary>The seed file; App_Data/ProjectData.xml of the web root unless set.</summary>
-		public static string SeedFile { get; set; }
-
 		/// <summary>The table of a component class, read from the seed file on first use.</summary>
 		public static DataTable Table(ComponentMetadata meta)
 		{
@@ -72,7 +69,7 @@ namespace Welririx.Core.Data
 							}
 						}
 					}
-					string file = SeedFile ?? Path.Combine(System.Web.HttpRuntime.AppDomainAppPath ?? ".", "App_Data", "ProjectData.xml");
+					string file = Path.Combine(System.Web.HttpRuntime.AppDomainAppPath ?? ".", "App_Data", "ProjectData.xml");
 					if (File.Exists(file))
 					{
 						s_Data.ReadXml(file, XmlReadMode.IgnoreSchema);

@@ -273,7 +273,7 @@ namespace Welririx.UI.Web
 		/// <summary>Makes a container of the view show a user control, and gives the command that did it.</summary>
 		public Result SwapView(string containerId, string url, out CmdSwapView command)
 		{
-			command = new CmdSwapView(containerId, url);
+			command = new CmdSwapView();
 			return SwapView(containerId, url);
 		}
 

@@ -1,7 +1,7 @@
 // Stand-in for the framework: the host's applet opener (Applet.aspx). ?open=<type>&args=a,b opens
 // an applet; ?inst=<id> shows an applet view that is a user control; ?returned=1 shows what a
-// popup opened without a parent returned; ?view=X.ascx shows a user control on its own. A view
-// that no file in the web root holds is a control class of the host (its full name + .ascx).
+// popup opened without a parent returned. A view that no file in the web root holds is a control
+// class of the host (its full name + .ascx).
 using System;
 using System.Collections;
 using System.Web;
@@ -36,11 +36,6 @@ namespace Welririx.UI.Web.Controls
 					html += command.Apply(this, opened);
 				}
 				phView.Controls.Add(new LiteralControl(html));
-			}
-			string view = Request.QueryString["view"];
-			if (!string.IsNullOrEmpty(view) && view.EndsWith(".ascx"))
-			{
-				phView.Controls.Add(LoadControl("~/" + view.TrimStart('/')));
 			}
 			if (Request.QueryString["returned"] != null)
 			{

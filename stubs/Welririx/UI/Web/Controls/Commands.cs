@@ -108,15 +108,6 @@ namespace Welririx.UI.Web.Controls
 	/// </summary>
 	public class CmdSwapView : Command
 	{
-		public CmdSwapView(string containerId, string url)
-		{
-			ContainerId = containerId;
-			Url = url;
-		}
-
-		public string ContainerId { get; private set; }
-		public string Url { get; private set; }
-
 		public override string Apply(Page page, VisualApplet applet)
 		{
 			return "";
