@@ -120,7 +120,7 @@ namespace Welririx.CDR.Project.Tests
 		}
 
 		[Fact]
-		public void DetailTypesOfAnApplicationTypeAndOfAMilestone()
+		public void ApplicationDetailTypesOfAnApplicationTypeAndOfAMilestone()
 		{
 			string name = Unique("Crane ");
 			Browser browser = ProcessManagerTests.Open("treeNodeApplicationTypes", "2@AT", "TYPE_2@AT", "IPS_2@PS", "PS@3");
@@ -159,13 +159,19 @@ namespace Welririx.CDR.Project.Tests
 			Assert.Contains(name, new Browser().Get("/Applet.aspx?open=Welririx.CDR.Project.ProjApplicationDetailsPopupApplet&args=2,ISSUED,true").Column("gcDescription"));
 			browser.Post("gridApplicationDetails$sel", milestoneKey, "gridApplicationDetails$act", "delete");
 			Assert.DoesNotContain(name, browser.Column("gridColumn2"));
+		}
 
+		[Fact]
+		public void InspectionAndReviewDetailTypes()
+		{
+			string name = Unique("Crane ");
+			Browser browser = ProcessManagerTests.Open("treeNodeApplicationTypes", "2@AT", "TYPE_2@AT", "IPS_2@PS", "PS@3");
 			browser.Post("trProcessManagerTree$act", "select|REVIEWDETAILS_2@APPLICATIONTYPE");
 			browser.Post("__call", "OnCreateReviewDetailType");
 			browser.Post("ebActivityType", "FIRE", "ebDescription", name, "__call", "OnSaveDetailType");
 			Assert.Equal(new[] { name }, browser.Column("gridColumn2"));
 			Assert.Equal(new[] { "FIRE" }, browser.Column("gridColumn3"));
-			key = Cell(Browser.Data("PROJREVDETAILTYPE", "Description = '" + name + "' AND ReviewType = 3").Single(), "ReviewDetailTypeKey");
+			string key = Cell(Browser.Data("PROJREVDETAILTYPE", "Description = '" + name + "' AND ReviewType = 3").Single(), "ReviewDetailTypeKey");
 			Assert.Single(Browser.Data("ACCESSGROUP", "AccessGroupName = '" + name + "' AND AccessGroupParent = 903"));
 			browser.Post("gridReviewDetails$sel", key, "gridReviewDetails$act", "delete");
 			Assert.Empty(Browser.Data("PROJREVDETAILTYPE", "ReviewDetailTypeKey = " + key));
