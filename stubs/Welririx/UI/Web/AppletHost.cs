@@ -430,7 +430,10 @@ namespace Welririx.UI.Web
 			}
 			if (!string.IsNullOrEmpty(method))
 			{
-				Report(applet, Invoke(applet, method, new object[0]));
+				// A context-menu method that takes one argument gets the node's id.
+				object[] none;
+				bool takesId = action[0] == "menu" && Choose(applet.GetType(), method, new object[0], true, out none) == null;
+				Report(applet, Invoke(applet, method, takesId ? new object[] { action[1] } : new object[0]));
 			}
 		}
 

@@ -38,11 +38,14 @@ namespace Welririx.UI.Web
 		/// <summary>Opens the search of the component a moniker names, showing one of its fields.</summary>
 		public Result InitView(string moniker, string field)
 		{
-			if (ServerApplication.FindType(moniker) == null)
+			// A CDR moniker the framework has no component for names the Project module's
+			// ("Welririx.CDR.FeeGroup").
+			Type type = ServerApplication.FindType(moniker) ?? ServerApplication.FindType(Moniker.GetFamilyName(moniker) + ".Project." + Moniker.GetCompName(moniker));
+			if (type == null)
 			{
 				return new Result(1, ResultSeverity.Error, "Unknown component " + moniker);
 			}
-			SaveStateValue("Moniker", moniker);
+			SaveStateValue("Moniker", type.FullName);
 			SaveStateValue("Field", field);
 			return InitView(true, true, "/" + typeof(GenericSearchView).FullName + ".ascx", new DBOperativeCollection());
 		}
