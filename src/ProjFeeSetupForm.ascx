@@ -6,6 +6,8 @@
 	<label>Add-on Milestone <wx:EditBox id="ebProcessState" runat="server" Bind="FeeType.AddOnProcessState.Code" /></label><br />
 	<label>Add-on Condition <wx:EditBox id="ebConditionFormula" runat="server" Bind="FeeType.AddOnConditionFormula.HandlerDisplayName" /></label>
 	<wx:Button id="bConditionFormula" runat="server" Text="..." CallMethod="OnFeeConditionFormulaPopup" SourceControl="ebConditionFormula" /><br />
+	<label>Fee Group <wx:EditBox id="ebFeeGroup" runat="server" Bind="FeeType.FeeGroup.Code" /></label>
+	<wx:Button id="bFeeGroup" runat="server" Text="..." CallMethod="OnFeeGroupPopup" SourceControl="ebFeeGroup" /><br />
 	<label>Effective Date <wx:EditBox id="ebEffectiveDate" runat="server" Bind="FeeType.EffectiveDate" /></label><br />
 	<label>Expire Date <wx:EditBox id="ebExpireDate" runat="server" Bind="FeeType.ExpireDate" /></label>
 	<wx:EditBox id="ebPenaltyAssessmentCode" runat="server" Visible="false" />

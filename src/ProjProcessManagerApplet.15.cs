@@ -620,6 +620,37 @@ namespace Welririx.CDR.Project
 			base.Page.AddCommand (new CmdNoMoreTreeNodes (m_PROCESSMANAGER_TREE_ID, strFeeTypeKey));
 		}
 
+		/// <summary>
+		/// Lists the fee types of a fee group ("&lt;code&gt;@FS") under its node.
+		/// </summary>
+		private Result LoadFeeGroupFeeTypes(string NodeId)
+		{
+			base.Page.AddCommand (new CmdResetNode (m_PROCESSMANAGER_TREE_ID, NodeId));
+			IFeeTypeCollection feeTypes = (IFeeTypeCollection) this.NewComponent ("Welririx.CDR.Project.FeeTypeCollection");
+			DBOperativeCollection where = new DBOperativeCollection ();
+			where.Add (new IDOperativeByCommonID ("CDR.Project", "FeeType.FeeGroup.Code", ComparisonOperator.Equal, NodeId.Replace ("@FS", "")));
+			Result r = feeTypes.Load (where);
+			foreach (IFeeType feeType in feeTypes)
+			{
+				this.AddFeeTypeTreeCommands (NodeId, feeType.FeeCode + " - " + feeType.FeeDescription, feeType.FeeTypeKey);
+			}
+			return r;
+		}
+
+		/// <summary>
+		/// The id of the fee node of a fee type's class under its application type
+		/// ("REGULAR_2@APPLICATIONTYPE"), which a fee type node of a fee group opens as.
+		/// </summary>
+		private string GetFeeTypeClassNodeId(int FeeTypeKey)
+		{
+			IFeeType feeType = (IFeeType) this.NewComponent ("Welririx.CDR.Project.FeeType");
+			feeType.FeeTypeKey = FeeTypeKey;
+			feeType.LoadByKey ();
+			// The node prefixes in the order of ApplicationFeeType.
+			string[] prefixes = new string[] { m_REGULARPREFIX, m_ATCOSTPREFIX, m_INITIALDEPOSITPREFIX, m_ADDITIONALDEPOSITPREFIX };
+			return prefixes[(int) feeType.FeeClass] + feeType.ApplicationType.ApplicationTypeKey + m_ApplicationTypeNodeSuffix;
+		}
+
 		private Result GetFeeScheduleChildNodes (string strNodeId)
 		{
 			Result r = Result.Success;
@@ -743,14 +774,18 @@ namespace Welririx.CDR.Project
 			try
 			{
 				GridState sc = (GridState) GetControlValueContaining ("gridFeeTypes");
+				TreeSelectionState state = GetControlValue (m_PROCESSMANAGER_TREE_ID) as TreeSelectionState;
+				int nodeFeeTypeKey = 0;
 				// Only the first deleted key is handled, even if the grid reports several
-				// deletions.
-				if (sc != null && sc.DeletedKeys.Count > 0)
+				// deletions; with no deleted row, a fee type node of a fee group (its id is the fee
+				// type key) is deleted.
+				bool fromGrid = sc != null && sc.DeletedKeys.Count > 0;
+				if (fromGrid || (state != null && int.TryParse (state.ActionNodeId, out nodeFeeTypeKey)))
 				{
 					IFeeType feeType = (IFeeType) NewComponent ("Welririx.CDR.Project.FeeType");
 					if (feeType != null)
 					{
-						feeType.FeeTypeKey = (int) sc.DeletedKeys[0];
+						feeType.FeeTypeKey = fromGrid ? (int) sc.DeletedKeys[0] : nodeFeeTypeKey;
 						r = feeType.LoadByKey ();
 						if (r.IsSuccess && r != Result.NoDataFound)
 						{
@@ -778,6 +813,7 @@ namespace Welririx.CDR.Project
 									if (r.IsSuccess)
 									{
 										feeType.CommitTransaction ();
+										base.Page.AddCommand (new CmdTreeDeleteNode (m_PROCESSMANAGER_TREE_ID, feeTypeKeyForDelete.ToString ()));
 
 										IApplicationType applType = (IApplicationType) this.CompList.GetByID (m_AppTypeCompId);
 										if (applType != null)
@@ -835,7 +871,8 @@ namespace Welririx.CDR.Project
 									else
 									{
 										feeType.RollBackTransaction ();
-										sc.Refresh (true);
+										if (fromGrid)
+											sc.Refresh (true);
 									}
 								}
 								else
@@ -843,7 +880,8 @@ namespace Welririx.CDR.Project
 									this.OpenMessageBox (strMessage);
 									// The grid refreshes so the row the user tried to delete
 									// appears again when the fee type is still in use.
-									sc.Refresh (true);
+									if (fromGrid)
+										sc.Refresh (true);
 								}
 							}
 						}

@@ -25,14 +25,19 @@ namespace Welririx.CDR.Project
 
 			string treeNodeId = "";
 			GridState gridFeeTypes = (GridState)GetControlValueContaining("gridFeeTypes");
-			if (null == gridFeeTypes)
+			// A fee type node of a fee group has the fee type key for its id and no grid: the fee
+			// type opens as from the fee node of its class under its application type.
+			bool feeGroupNode = state.ActionNodeId == FeeTypeKey.ToString();
+			if (null == gridFeeTypes && !feeGroupNode)
 				return result;
 			string nodePrefix = "";
 
 			// The grid's binding name picks the node prefix; IndexOf > 0 means a match at position
 			// 0 is not counted, and any binding without these names falls back to the regular
 			// prefix.
-			if (gridFeeTypes.Bind.IndexOf("DepositFee") > 0)
+			if (feeGroupNode)
+				treeNodeId = GetFeeTypeClassNodeId(FeeTypeKey);
+			else if (gridFeeTypes.Bind.IndexOf("DepositFee") > 0)
 				nodePrefix = m_INITIALDEPOSITPREFIX;
 			else if (gridFeeTypes.Bind.IndexOf("AtCost") > 0)
 				nodePrefix = m_ATCOSTPREFIX;
@@ -46,12 +51,13 @@ namespace Welririx.CDR.Project
 			// Fails when the selected node's type does not match the grid; a milestone node
 			// supplies its own id, while for other nodes the id saved under "FeeTypeNode" is used
 			// instead.
-			result = NodeTypeMatch(state, "gridFeeTypes", "gcProcess1", nodePrefix, out isMilestoneNode);
+			if (!feeGroupNode)
+				result = NodeTypeMatch(state, "gridFeeTypes", "gcProcess1", nodePrefix, out isMilestoneNode);
 			if (!result.IsSuccess)
 				return result;
 			if (isMilestoneNode)
 				treeNodeId = state.ActionNodeId;
-			else if (GetStateValue("FeeTypeNode") != null)
+			else if (!feeGroupNode && GetStateValue("FeeTypeNode") != null)
 				treeNodeId = GetStateValue("FeeTypeNode").ToString();
 
 			// Neither source gave an id, so there is no application type key to parse below.
@@ -215,6 +221,13 @@ namespace Welririx.CDR.Project
 
 					if (feeType.InitialDepositFeeLibraryType.FeeDescription.Trim() != "")
 						feeType.InitialDepositFeeLibraryType.Load();
+
+					// The fee group box holds the group's code; an empty box takes the fee type out
+					// of its group.
+					if (feeType.FeeGroup.Code.Trim() != "")
+						feeType.FeeGroup.LoadByID();
+					else
+						feeType.FeeGroup.Clear();
 				}
 
 				if (bFlag == true && ValidatePageControls ())
@@ -419,19 +432,25 @@ namespace Welririx.CDR.Project
 					CompList.Add(applicationType, m_AppTypeCompId);
 				}
 
-				if (state.ActionNodeId.StartsWith("AF_"))
+				// A fee group node ("<code>@FS") names no application type: the new fee type keeps the
+				// one the manager holds and goes into that group.
+				bool feeGroupNode = state.ActionNodeId.EndsWith("@FS");
+				if (state.ActionNodeId.StartsWith("AF_") || feeGroupNode)
 				{
 					// "AF_" node ids carry the application type key from index 3 up to the first
 					// "@", so "AF_42@..." gives 42; a non-numeric span makes int.Parse throw into
 					// the catch.
-					applicationType.ApplicationTypeKey = int.Parse(state.ActionNodeId.Substring(3, state.ActionNodeId.IndexOf("@") - 3));
+					if (!feeGroupNode)
+						applicationType.ApplicationTypeKey = int.Parse(state.ActionNodeId.Substring(3, state.ActionNodeId.IndexOf("@") - 3));
 
 					IFeeType feeType = (IFeeType)base.NewComponent("Welririx.CDR.Project.FeeType");
 
 					CompList.RemoveByID(m_FeeType);
 					CompList.Add(feeType, m_FeeType);
 
-					feeType.ApplicationType.ApplicationTypeKey = int.Parse(state.ActionNodeId.Substring(3, state.ActionNodeId.IndexOf("@") - 3));
+					feeType.ApplicationType.ApplicationTypeKey = applicationType.ApplicationTypeKey;
+					if (feeGroupNode)
+						feeType.FeeGroup.Code = state.ActionNodeId.Substring(0, state.ActionNodeId.LastIndexOf("@FS"));
 					this.SaveStateValue("PROCESSSTATE", "Fees");
 					IsMileStone = false;
 					this.SaveStateValue("CurrentPage", "ProjFeeStandard.aspx");

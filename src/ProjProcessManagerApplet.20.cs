@@ -476,6 +476,10 @@ namespace Welririx.CDR.Project
 				{
 					result = LoadFeeSchedules(strNodeId);
 				}
+				else if (strNodeId.EndsWith("@FS"))
+				{
+					result = LoadFeeGroupFeeTypes(strNodeId);
+				}
 				else if(strNodeId.StartsWith("GRP_"))
 				{
 					result = PopulateCodeViolationGroup(strNodeId);

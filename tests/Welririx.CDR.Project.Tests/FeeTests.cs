@@ -170,5 +170,34 @@ namespace Welririx.CDR.Project.Tests
 				Assert.Single(Browser.Data("PROJFEETYPE", "FeeTypeKey = " + inUse[0]));
 			}
 		}
+
+		[Fact]
+		public void FeeTypesOfAFeeGroup()
+		{
+			Browser browser = OpenFees("REGULAR_2@APPLICATIONTYPE");
+			browser.Post("__call", "OnAddRegularFeeType");
+			Pick(browser, "ebFeeGroup", "OnFeeGroupPopup", "gdSearch", "BLDGFEES");
+			Assert.Equal("BLDGFEES", browser.Value("ebFeeGroup"));
+			browser.Post("ebFeeCode", "TECH", "__call", "OnSaveFeeType");
+			string key = FeeTypeKey("ApplicationType = 2 AND FeeLibraryType = 61 AND AddOnProcessState IS NULL");
+			Assert.Contains("FeeGroup=2;", Browser.Data("PROJFEETYPE", "FeeTypeKey = " + key)[0]);
+
+			browser.Post("trProcessManagerTree$act", "expand|treeNodeFeeSchedules");
+			browser.Post("trProcessManagerTree$act", "expand|BLDGFEES@FS");
+			Assert.Contains("value=\"select|" + key + "\">TECH - Technology Fee<", browser.Html);
+			Assert.Contains("value=\"select|2\">PERMIT - Permit Fee<", browser.Html);
+			browser.Post("trProcessManagerTree$act", "menu|" + key + "|OnUpdateFeeType");
+			Assert.Equal("TECH", browser.Value("ebFeeCode"));
+			Assert.Equal("BLDGFEES", browser.Value("ebFeeGroup"));
+			browser.Post("__call", "CloseModalView");
+			browser.Post("trProcessManagerTree$act", "menu|" + key + "|OnDeleteFeeType");
+			Assert.DoesNotContain("select|" + key + "\"", browser.Html);
+			Assert.Empty(Browser.Data("PROJFEETYPE", "FeeTypeKey = " + key));
+
+			browser.Post("trProcessManagerTree$act", "menu|BLDGFEES@FS|OnAddFeeType");
+			Assert.Equal("BLDGFEES", browser.Value("ebFeeGroup"));
+			browser.Post("ebFeeCode", "TECH", "__call", "OnSaveFeeType");
+			Assert.Contains("FeeGroup=2;", Browser.Data("PROJFEETYPE", "ApplicationType = 2 AND FeeLibraryType = 61 AND AddOnProcessState IS NULL")[0]);
+		}
 	}
 }
