@@ -195,7 +195,7 @@ namespace Welririx.CDR.Project.Tests
 		{
 			Browser browser = OpenFees("REGULAR_2@APPLICATIONTYPE");
 			browser.Post("__call", "OnAddRegularFeeType");
-			Pick(browser, "ebFeeGroup", "OnFeeGroupPopup", "gdSearch", "BLDGFEES");
+			Pick(browser, "OnFeeGroupPopup", "gdSearch", "BLDGFEES");
 			Assert.Equal("BLDGFEES", browser.Value("ebFeeGroup"));
 			browser.Post("ebFeeCode", "TECH", "__call", "OnSaveFeeType");
 			string key = FeeTypeKey("ApplicationType = 2 AND FeeLibraryType = 61 AND AddOnProcessState IS NULL");
