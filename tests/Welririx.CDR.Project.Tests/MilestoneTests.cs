@@ -121,7 +121,7 @@ namespace Welririx.CDR.Project.Tests
 		}
 
 		[Fact]
-		public void MaintainTheStatusChecksOfAMilestone()
+		public void AddAndDeleteAStatusCheckOfEachKind()
 		{
 			Browser browser = ProcessManagerTests.Open("treeNodeApplicationTypes", "2@AT", "TYPE_2@AT", Bldg, "PS@3");
 			browser.Post("trProcessManagerTree$act", "select|PSSTACHK_3");
@@ -175,6 +175,29 @@ namespace Welririx.CDR.Project.Tests
 			Assert.Equal("CORRECT", Stored("PROJPSREVCHECK", "ProcessStateStatusCheck = " + review + " AND ReviewType = 3", "ReviewResult"));
 			Assert.Equal("803", Stored("PROJPSSTATUSCHECK", "ProcessStateStatusCheckKey = " + formula, "CheckFormula"));
 
+			foreach (string check in new[] { condition, unapproved, fee, inspection, review, formula, licence })
+			{
+				browser.Post("gProjStatusChecks$sel", check, "gProjStatusChecks$act", "delete");
+			}
+			Assert.Equal(before, browser.Column("gcCheckType").Count);
+			Assert.Empty(Browser.Data("PROJPSSTATUSCHECK", "ProcessStateStatusCheckKey >= " + condition));
+			Assert.Empty(Browser.Data("PROJPSCONDCHECK", "ProcessStateStatusCheck IN (" + condition + ", " + unapproved + ")"));
+			Assert.Empty(Browser.Data("PROJPSREVCHECK", "ProcessStateStatusCheck = " + review));
+		}
+
+		[Fact]
+		public void ChangeTheStatusChecksOfAMilestone()
+		{
+			Browser browser = ProcessManagerTests.Open("treeNodeApplicationTypes", "2@AT", "TYPE_2@AT", Bldg, "PS@3");
+			browser.Post("trProcessManagerTree$act", "select|PSSTACHK_3");
+			string fee = AddCheck(browser, "3", () =>
+			{
+				Pick(browser, "gCheckTypeFee|gcFeeCode", "2");
+				browser.Post("gCheckTypeFee$new$gcFeeStatus", "Paid", "gCheckTypeFee$act", "add");
+			});
+			string inspection = AddCheck(browser, "4", () => browser.Post("gCheckTypeInspection$new$gcInspectionType", "FOOTING", "gCheckTypeInspection$new$gcInspectionResult", "FAIL", "gCheckTypeInspection$act", "add"));
+			string formula = AddCheck(browser, "8", () => browser.Post("__call", "OnNextStateFormulaPopup").Post("gridFormulas$sel", "803", "__call", "OnSelect"));
+
 			browser.Post("gProjStatusChecks$sel", inspection, "gProjStatusChecks$act", "change");
 			browser.Post(browser.RowOf("gcInspectionResult", "FAIL") + "$gcInspectionResult", "PASS", "gCheckTypeInspection$act", "change");
 			Assert.Equal(new[] { "PASS" }, browser.Column("gcInspectionResult"));
@@ -190,14 +213,10 @@ namespace Welririx.CDR.Project.Tests
 			Assert.Equal("804", Stored("PROJPSSTATUSCHECK", "ProcessStateStatusCheckKey = " + formula, "CheckFormula"));
 			Assert.Empty(Browser.Data("PROJPSFEECHECK", "ProcessStateStatusCheck = " + fee));
 
-			foreach (string check in new[] { condition, unapproved, fee, inspection, review, formula, licence })
+			foreach (string check in new[] { fee, inspection, formula })
 			{
 				browser.Post("gProjStatusChecks$sel", check, "gProjStatusChecks$act", "delete");
 			}
-			Assert.Equal(before, browser.Column("gcCheckType").Count);
-			Assert.Empty(Browser.Data("PROJPSSTATUSCHECK", "ProcessStateStatusCheckKey >= " + condition));
-			Assert.Empty(Browser.Data("PROJPSCONDCHECK", "ProcessStateStatusCheck IN (" + condition + ", " + unapproved + ")"));
-			Assert.Empty(Browser.Data("PROJPSREVCHECK", "ProcessStateStatusCheck = " + review));
 		}
 
 		[Fact]
