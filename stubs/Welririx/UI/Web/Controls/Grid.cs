@@ -150,9 +150,10 @@ namespace Welririx.UI.Web.Controls
 				state.EditorValues.Clear();
 				foreach (GridColumn column in m_Columns)
 				{
-					if (form[UniqueID + "$r" + index + "$" + column.ID] != null)
+					string posted = form[UniqueID + "$r" + index + "$" + column.ID];
+					if (posted != null)
 					{
-						state.EditorValues[column.ID] = form[UniqueID + "$r" + index + "$" + column.ID];
+						state.EditorValues[column.ID] = posted;
 					}
 				}
 			}
