@@ -49,7 +49,9 @@ namespace Welririx.CDR.Project.Tests
 		{
 			const string grid = "gridInspectionTypes";
 			Browser browser = Select("PSI_2@PS3");
-			Pick(browser, grid, "gcConditionFormula", "gridFormulas", "901");
+			browser.Post(grid + "$new$gcType", "FRAMING9", grid + "$new$gcDescription", "Framing", browser.RowOf("gcType", "FRAMING") + "$gcDescription", "Framing typed",
+				grid + "$act", "lookup|gcConditionFormula").Post("gridFormulas$sel", "901", "__call", "OnSelect");
+			Assert.Equal(new[] { "FRAMING9", "Framing", "Framing typed" }, new[] { browser.Value(grid + "$new$gcType"), browser.Value(grid + "$new$gcDescription"), browser.Column("gcDescription")[0] });
 			Pick(browser, grid, "gcMaxInspFormula", "gridFormulas", "903");
 			Pick(browser, grid, "gcAssignGroupFormula", "gridFormulas", "904");
 			Pick(browser, grid, "gcSchedCondFormula", "gridFormulas", "905");
@@ -59,7 +61,7 @@ namespace Welririx.CDR.Project.Tests
 			Assert.Equal("Requires Plans", browser.Value(grid + "$new$gcConditionFormula"));
 			Assert.Equal("Permit Fee", browser.Value(grid + "$new$gcMaxInspFee"));
 
-			Add(browser, grid, "gcType", "FRAMING9", "gcDescription", "Framing", "gcProcessState", "PLANREV");
+			browser.Post(grid + "$act", "add");
 			Assert.Contains("FRAMING9", browser.Column("gcType"));
 			const string framing = "Code = 'FRAMING9'";
 			Assert.Equal("3", Stored("PROJINSPECTIONTYPE", framing, "AddOnProcessState"));

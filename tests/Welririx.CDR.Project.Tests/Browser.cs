@@ -67,7 +67,13 @@ namespace Welririx.CDR.Project.Tests
 					pressed.AddRange(source.Success ? new[] { "__source", source.Groups[1].Value } : new string[0]);
 				}
 			}
-			fields = pressed.ToArray();
+			return Submit(pressed.ToArray());
+		}
+
+		/// <summary>Posts the current page's form changed by the given fields, as a request made by hand does: nothing
+		/// checks that the page offers them.</summary>
+		public Browser Submit(params string[] fields)
+		{
 			Dictionary<string, List<string>> form = new Dictionary<string, List<string>>();
 			foreach (Match m in Regex.Matches(Html, "<input[^>]*>"))
 			{

@@ -57,6 +57,8 @@ namespace Welririx.CDR.Project.Tests
 		{
 			Browser browser = OpenFees("REGULAR_2@APPLICATIONTYPE");
 			browser.Post("__call", "OnAddRegularFeeType");
+			browser.Submit("__call", "OnBillTypePopup");
+			Assert.DoesNotContain("BillTypePopup", browser.Html + browser.Messages);
 			browser.Post("__call", "OnFeeLibraryPopup");
 			Assert.Equal(new[] { "ENERGY", "PERMIT", "PLANCHK", "REINSP", "TECH" }, browser.Column("gcFeeCode"));
 			browser.Post("gdFeeLibrary$sel", "60", "__call", "OnSelect");

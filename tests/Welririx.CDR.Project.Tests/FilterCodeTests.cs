@@ -154,16 +154,17 @@ namespace Welririx.CDR.Project.Tests
 			browser.Post("gFilterCodePopup$new$gcCode", "M", "gFilterCodePopup$new$gcDescription", "Mercantile", "gFilterCodePopup$act", "add");
 			Assert.Contains("M", browser.Column("gcCode"));
 			Assert.Single(Browser.Data("PROJOCCUPANCYTYPE", "Code = 'M' AND Description = 'Mercantile'"));
+			browser.Post("gFilterCodePopup$new$gcCode", "U", "gFilterCodePopup$act", "add");
+			browser.Post("gFilterCodePopup$new$gcCode", " ", "gFilterCodePopup$act", "add");
+			Assert.Contains("Enter a code.", browser.Messages);
+			Assert.Equal(new[] { "M", "U" }, browser.Column("gcCode").GetRange(count, 2));
 
 			string row = browser.RowOf("gcCode", "M");
 			browser.Post(row + "$gcDescription", "Mercantile Store", row + "$gcExpireDate", "12/31/2030", "gFilterCodePopup$act", "change");
 			Assert.Contains("Mercantile Store", browser.Column("gcDescription"));
 			Assert.Contains("ExpireDate=12/31/2030", Browser.Data("PROJOCCUPANCYTYPE", "Code = 'M'")[0]);
 
-			browser.Post("gFilterCodePopup$new$gcCode", " ", "gFilterCodePopup$act", "add");
-			Assert.Contains("Enter a code.", browser.Messages);
-			Assert.Equal(count + 1, browser.Column("gcCode").Count);
-
+			browser.Post("gFilterCodePopup$sel", "U", "gFilterCodePopup$act", "delete");
 			browser.Post("gFilterCodePopup$sel", "M", "gFilterCodePopup$act", "delete");
 			Assert.DoesNotContain("M", browser.Column("gcCode"));
 			Assert.Empty(Browser.Data("PROJOCCUPANCYTYPE", "Code = 'M'"));

@@ -56,6 +56,7 @@ namespace Welririx.Core.Business
 	public interface IComponentCollection : IComponent, IEnumerable
 	{
 		int Count { get; }
+		int Loads { get; }
 		Result Load(DBOperativeCollection where);
 		Result Load(object options, DBOperativeCollection where, DBOperativeCollection sort);
 		Result Add(IComponent component);

@@ -22,6 +22,10 @@ namespace Welririx.Core.Business
 		#region Properties
 		public bool IsLoaded { get; private set; }
 
+		/// <summary>How many times the collection was loaded or emptied; a grid that shows it keeps the rows it
+		/// accepted until this changes.</summary>
+		public int Loads { get; private set; }
+
 		public object PrimaryKey
 		{
 			get { return null; }
@@ -102,6 +106,7 @@ namespace Welririx.Core.Business
 				}
 			}
 			IsLoaded = true;
+			Loads++;
 			return m_Items.Count == 0 ? Result.NoDataFound : Result.Success;
 		}
 
@@ -181,6 +186,7 @@ namespace Welririx.Core.Business
 				}
 			}
 			IsLoaded = false;
+			Loads++;
 			return Result.Success;
 		}
 

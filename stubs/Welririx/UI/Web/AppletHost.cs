@@ -1,14 +1,17 @@
 // Stand-in for the framework: the request cycle of the applets. Applet.aspx?open=<type>&args=a,b
 // creates an applet and shows its view; each view request (?inst=<InstanceId>) finds the applet
 // in the session, copies posted values into controls and bound components, runs the posted grid
-// edits, message-box answer and applet method (__call, arguments in __args), then the calls a
+// edits, message-box answer and applet method (__call, arguments in __args), each only where the
+// view rendered its control, button, row or menu item shown and enabled, then the calls a
 // closed modal or child left for this view, and renders the components' values and the queued
 // commands.
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Web;
 using System.Web.UI;
 using Welririx.Core;
@@ -257,10 +260,11 @@ namespace Welririx.UI.Web
 		/// <summary>Runs the applet's part of a view request, after the page has loaded.</summary>
 		public static void Run(Page page, VisualApplet applet)
 		{
-			HttpRequest request = page.Request;
-			bool post = request.HttpMethod == "POST";
+			bool post = page.Request.HttpMethod == "POST";
+			// Only what the view rendered is taken from the post, as Web Forms raises events only for its own controls.
+			NameValueCollection form = Offered(applet, post ? page.Request.Form : new NameValueCollection());
 			VContext context = applet.VContext;
-			if (post && request.Form["__close"] != null)
+			if (form["__close"] != null)
 			{
 				Dismiss(applet);
 				return;
@@ -268,7 +272,7 @@ namespace Welririx.UI.Web
 			RestoreControls(page, applet);
 			context.ControlValues.Clear();
 			applet.ValidationMessages.Clear();
-			context.SourceID = request.Form["__source"];
+			context.SourceID = form["__source"];
 			List<KeyValuePair<Grid, string>> gridActions = new List<KeyValuePair<Grid, string>>();
 			List<KeyValuePair<Tree, string>> treeActions = new List<KeyValuePair<Tree, string>>();
 			// Calls queued during this request (CloseModalView) wait for the opener view's request.
@@ -283,7 +287,7 @@ namespace Welririx.UI.Web
 					Tree tree = control as Tree;
 					if (tree != null)
 					{
-						string action = post ? request.Form[tree.UniqueID + "$act"] : null;
+						string action = form[tree.UniqueID + "$act"];
 						// The node acted on last stays selected until another is (a question's answer reads it).
 						TreeSelectionState selection = applet.GetStateValue("__Tree." + tree.ClientID) as TreeSelectionState ?? new TreeSelectionState();
 						applet.SaveStateValue("__Tree." + tree.ClientID, selection);
@@ -309,8 +313,8 @@ namespace Welririx.UI.Web
 						grid.State = state;
 						if (post)
 						{
-							grid.ReadPost(request.Form);
-							string action = request.Form[grid.UniqueID + "$act"];
+							grid.ReadPost(form);
+							string action = form[grid.UniqueID + "$act"];
 							if (action != null)
 							{
 								gridActions.Add(new KeyValuePair<Grid, string>(grid, action));
@@ -321,14 +325,15 @@ namespace Welririx.UI.Web
 					else if (bound != null && control.ID != null)
 					{
 						object shown;
-						if (post && request.Form[control.UniqueID] == null && !(control is Welririx.UI.Web.Controls.CheckBox)
+						bool rendered = post && Rendered(applet, control.UniqueID);
+						if (post && form[control.UniqueID] == null && (!rendered || !(control is Welririx.UI.Web.Controls.CheckBox))
 							&& !string.IsNullOrEmpty(bound.Bind) && TryGetPath(applet, bound.Bind, out shown))
 						{
 							bound.Value = shown;
 						}
-						else if (post)
+						else if (rendered)
 						{
-							Post(control, request.Form[control.UniqueID]);
+							Post(control, form[control.UniqueID]);
 						}
 						context.ControlValues[control.ClientID] = bound.Value;
 					}
@@ -350,23 +355,23 @@ namespace Welririx.UI.Web
 					}
 					foreach (KeyValuePair<Grid, string> action in gridActions)
 					{
-						RunGridAction(applet, action.Key, action.Value);
+						RunGridAction(applet, action.Key, action.Value, form);
 					}
 					foreach (KeyValuePair<Tree, string> action in treeActions)
 					{
 						RunTreeAction(applet, action.Key, action.Value.Split('|'));
 					}
-					string answer = request.Form["__answer"];
+					string answer = form["__answer"];
 					if (answer != null && applet.QuestionDelegate != null)
 					{
 						EventDelegate question = applet.QuestionDelegate;
 						applet.QuestionDelegate = null;
 						Report(applet, question(answer));
 					}
-					string call = request.Form["__call"];
+					string call = form["__call"];
 					if (!string.IsNullOrEmpty(call) && (!Validates(page, call) || applet.ValidatePageControls()))
 					{
-						string args = request.Form["__args"];
+						string args = form["__args"];
 						Report(applet, Invoke(applet, call, string.IsNullOrEmpty(args) ? new object[0] : args.Split(',')));
 					}
 				}
@@ -385,7 +390,7 @@ namespace Welririx.UI.Web
 			applet.RunSaveStateSettings();
 		}
 
-		private static void RunGridAction(VisualApplet applet, Grid grid, string action)
+		private static void RunGridAction(VisualApplet applet, Grid grid, string action, NameValueCollection form)
 		{
 			if (action.StartsWith("lookup|"))
 			{
@@ -393,9 +398,9 @@ namespace Welririx.UI.Web
 				// editor's row, and its cell the source the applet's popup answers into.
 				string[] parts = action.Split('|');
 				GridColumn column = grid.Columns.Find(c => c.ID == parts[1]);
-				grid.OpenEditor(parts.Length > 2 ? int.Parse(parts[2]) : -1, HttpContext.Current.Request.Form);
+				grid.OpenEditor(parts.Length > 2 ? int.Parse(parts[2]) : -1);
 				applet.VContext.SourceID = grid.UniqueID + (parts.Length > 2 ? "$r" + parts[2] + "$" : "$new$") + column.ID;
-				applet.VContext.ControlValues[applet.VContext.SourceID] = HttpContext.Current.Request.Form[applet.VContext.SourceID];
+				applet.VContext.ControlValues[applet.VContext.SourceID] = form[applet.VContext.SourceID];
 				Report(applet, Invoke(applet, column.OnLookup, new object[0]));
 				return;
 			}
@@ -615,6 +620,7 @@ namespace Welririx.UI.Web
 				return;
 			}
 			state.Rows.Clear();
+			object load = state.Data;
 			if (state.Data != null)
 			{
 				foreach (System.Data.DataRow row in state.Data.Rows)
@@ -634,6 +640,7 @@ namespace Welririx.UI.Web
 			}
 			else if (!string.IsNullOrEmpty(grid.Bind) && TryGetPath(applet, grid.Bind, out bound) && bound is IEnumerable)
 			{
+				load = bound is IComponentCollection ? (object)((IComponentCollection)bound).Loads : bound;
 				foreach (object item in (IEnumerable)bound)
 				{
 					state.Rows.Add(grid.MakeRow(column =>
@@ -643,8 +650,12 @@ namespace Welririx.UI.Web
 					}));
 				}
 			}
+			if (!Equals(load, state.ShownLoad))
+			{
+				state.AcceptedRows.Clear();
+				state.ShownLoad = load;
+			}
 			state.Rows.AddRange(state.AcceptedRows.FindAll(a => Grid.FormatCell(a.Key) != "" && !state.Rows.Exists(r => Grid.FormatCell(r.Key) == Grid.FormatCell(a.Key))));
-			state.AcceptedRows.Clear();
 		}
 		#endregion
 
@@ -707,6 +718,92 @@ namespace Welririx.UI.Web
 					((IBoundControl)control).Value = state[3];
 				}
 			}
+		}
+		#endregion
+
+		#region Offered fields
+		/// <summary>Notes what a rendered view lets the browser post: the names of its enabled input controls, and the
+		/// values its enabled buttons, rows' double clicks and boxes' changes post (__call, __answer, __close, a grid's or
+		/// tree's NAME$act; __source and __args only with the __call that posts them).</summary>
+		public static void Offer(VisualApplet applet, string html)
+		{
+			Dictionary<string, List<string>> offered = new Dictionary<string, List<string>>();
+			foreach (Match tag in Regex.Matches(html, "<(input|select|textarea|button|tr)\\b[^>]*>"))
+			{
+				string name = Attribute(tag.Value, "name"), value = Attribute(tag.Value, "value");
+				string script = Attribute(tag.Value, "onclick") ?? Attribute(tag.Value, "ondblclick") ?? Attribute(tag.Value, "onchange") ?? "";
+				if (tag.Value.Contains(" disabled="))
+				{
+					continue;
+				}
+				string call = name == "__call" && tag.Value.StartsWith("<button") ? value : null;
+				foreach (Match field in Regex.Matches(script, "h.name='(\\w+)';h.value='([^']*)'"))
+				{
+					call = field.Groups[1].Value == "__call" ? field.Groups[2].Value : call;
+					OfferValue(offered, field.Groups[1].Value, field.Groups[1].Value == "__call" ? call : call + "|" + field.Groups[2].Value);
+				}
+				if (name != null && tag.Value.StartsWith("<button"))
+				{
+					OfferValue(offered, name, value ?? "");
+				}
+				else if (name != null)
+				{
+					offered[name] = null;
+				}
+			}
+			if (applet.Views.Count > 0)
+			{
+				applet.Offers[applet.Views[applet.Views.Count - 1]] = offered;
+			}
+		}
+
+		private static void OfferValue(Dictionary<string, List<string>> offered, string name, string value)
+		{
+			List<string> values;
+			if (!offered.TryGetValue(name, out values))
+			{
+				offered[name] = values = new List<string>();
+			}
+			if (values != null)
+			{
+				values.Add(value);
+			}
+		}
+
+		private static string Attribute(string tag, string name)
+		{
+			Match match = Regex.Match(tag, "\\s" + name + "=\"([^\"]*)\"");
+			return match.Success ? HttpUtility.HtmlDecode(match.Groups[1].Value) : null;
+		}
+
+		/// <summary>The posted fields the applet's current view offered when it was last rendered (see Offer).</summary>
+		private static NameValueCollection Offered(VisualApplet applet, NameValueCollection posted)
+		{
+			NameValueCollection form = new NameValueCollection();
+			Dictionary<string, List<string>> offered;
+			if (applet.Views.Count == 0 || !applet.Offers.TryGetValue(applet.Views[applet.Views.Count - 1], out offered))
+			{
+				return form;
+			}
+			foreach (string name in posted.AllKeys)
+			{
+				List<string> values = null;
+				foreach (string value in name != null && offered.TryGetValue(name, out values) ? posted.GetValues(name) : new string[0])
+				{
+					if (values == null || values.Contains(name == "__source" || name == "__args" ? posted["__call"] + "|" + value : value))
+					{
+						form.Add(name, value);
+					}
+				}
+			}
+			return form;
+		}
+
+		/// <summary>True when the applet's current view rendered an enabled input control of the name.</summary>
+		private static bool Rendered(VisualApplet applet, string name)
+		{
+			Dictionary<string, List<string>> offered;
+			return applet.Views.Count > 0 && applet.Offers.TryGetValue(applet.Views[applet.Views.Count - 1], out offered) && offered.ContainsKey(name);
 		}
 		#endregion
 

@@ -40,6 +40,7 @@ namespace Welririx.UI.Web
 			RemovedItems = new Dictionary<string, List<string>>();
 			ControlSets = new Dictionary<string, object>();
 			ControlStates = new Dictionary<string, Dictionary<string, object[]>>();
+			Offers = new Dictionary<string, Dictionary<string, List<string>>>();
 			GridStates = new Dictionary<string, GridState>();
 			Trees = new Dictionary<string, List<TreeNodeWeb>>();
 		}
@@ -71,6 +72,9 @@ namespace Welririx.UI.Web
 
 		/// <summary>What the applet made of each view's input controls when it was last served, by view (see AppletHost).</summary>
 		public Dictionary<string, Dictionary<string, object[]>> ControlStates { get; private set; }
+
+		/// <summary>What each view let the browser post when it was last rendered, by view (see AppletHost.Offer).</summary>
+		public Dictionary<string, Dictionary<string, List<string>>> Offers { get; private set; }
 
 		/// <summary>True when SetViewPage showed the applet's view as a window of its own.</summary>
 		public bool HasWindow { get; private set; }

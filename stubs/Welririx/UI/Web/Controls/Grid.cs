@@ -140,23 +140,11 @@ namespace Welririx.UI.Web.Controls
 			return row;
 		}
 
-		/// <summary>Puts the editor on a shown row (by index; -1 for the row being added), with the values posted for its cells.</summary>
-		public void OpenEditor(int index, System.Collections.Specialized.NameValueCollection form)
+		/// <summary>Puts the editor on a shown row (by index; -1 for the row being added); its cells keep what was typed in them (TypedCells).</summary>
+		public void OpenEditor(int index)
 		{
-			GridState state = State;
-			state.EditorRowKey = index < 0 ? null : state.Rows[index].Key;
-			if (index >= 0)
-			{
-				state.EditorValues.Clear();
-				foreach (GridColumn column in m_Columns)
-				{
-					string posted = form[UniqueID + "$r" + index + "$" + column.ID];
-					if (posted != null)
-					{
-						state.EditorValues[column.ID] = posted;
-					}
-				}
-			}
+			State.EditorRowKey = index < 0 ? null : State.Rows[index].Key;
+			State.EditorValues.Clear();
 		}
 
 		/// <summary>Reads the posted selection and edits into the state (the rows of the last render stay).</summary>
@@ -165,6 +153,15 @@ namespace Welririx.UI.Web.Controls
 			GridState state = State;
 			state.ClearEdits();
 			string pressed = form[UniqueID + "$act"];
+			state.TypedCells.Clear();
+			foreach (string name in pressed != null && pressed.StartsWith("lookup|") ? form.AllKeys : new string[0])
+			{
+				// A lookup keeps what was typed in every row, as the browser's window does.
+				if (name != null && (name.StartsWith(UniqueID + "$new$") || name.StartsWith(UniqueID + "$r")))
+				{
+					state.TypedCells[name] = form[name];
+				}
+			}
 			if (state.EditorRowKey != null && (pressed == null || !pressed.StartsWith("lookup|")))
 			{
 				// The editor leaves a shown row when anything but a lookup is pressed.
@@ -286,7 +283,7 @@ namespace Welririx.UI.Web.Controls
 				{
 					if (cell.Column.Hidden && AllowChange)
 					{
-						writer.Write("<input type=\"hidden\" name=\"" + UniqueID + "$r" + i + "$" + cell.Column.ID + "\" value=\"" + HttpUtility.HtmlAttributeEncode(Shown(cell, editing)) + "\"/>");
+						writer.Write("<input type=\"hidden\" name=\"" + UniqueID + "$r" + i + "$" + cell.Column.ID + "\" value=\"" + HttpUtility.HtmlAttributeEncode(Shown("$r" + i + "$", cell.Column, editing, cell.Value)) + "\"/>");
 					}
 				}
 				writer.Write("</td>");
@@ -296,7 +293,7 @@ namespace Welririx.UI.Web.Controls
 					{
 						continue;
 					}
-					string text = Shown(cell, editing);
+					string text = Shown("$r" + i + "$", cell.Column, editing, cell.Value);
 					writer.Write("<td class=\"" + cell.Column.ID + "\">");
 					System.Collections.Specialized.ListDictionary options;
 					if (state.CellOptions.TryGetValue(Convert.ToString(row.Key) + "|" + cell.Column.ID, out options))
@@ -328,10 +325,9 @@ namespace Welririx.UI.Web.Controls
 				foreach (GridColumn column in m_Columns)
 				{
 					// A hidden cell of the new row keeps the value the applet put in it (a lookup's key).
-					object hidden;
-					if (column.Hidden && state.EditorRowKey == null && state.EditorValues.TryGetValue(column.ID, out hidden))
+					if (column.Hidden)
 					{
-						writer.Write("<input type=\"hidden\" name=\"" + UniqueID + "$new$" + column.ID + "\" value=\"" + HttpUtility.HtmlAttributeEncode(FormatCell(hidden)) + "\"/>");
+						writer.Write("<input type=\"hidden\" name=\"" + UniqueID + "$new$" + column.ID + "\" value=\"" + HttpUtility.HtmlAttributeEncode(Shown("$new$", column, state.EditorRowKey == null, null)) + "\"/>");
 					}
 				}
 				writer.Write("</td>");
@@ -339,8 +335,7 @@ namespace Welririx.UI.Web.Controls
 				{
 					if (!column.Hidden)
 					{
-						object value;
-						writer.Write("<td><input name=\"" + UniqueID + "$new$" + column.ID + "\" value=\"" + HttpUtility.HtmlAttributeEncode(state.EditorRowKey == null && state.EditorValues.TryGetValue(column.ID, out value) ? FormatCell(value) : "") + "\"/>");
+						writer.Write("<td><input name=\"" + UniqueID + "$new$" + column.ID + "\" value=\"" + HttpUtility.HtmlAttributeEncode(Shown("$new$", column, state.EditorRowKey == null, null)) + "\"/>");
 						RenderLookup(writer, column, "");
 						writer.Write("</td>");
 					}
@@ -355,11 +350,13 @@ namespace Welririx.UI.Web.Controls
 			writer.Write("</td></tr>");
 		}
 
-		/// <summary>The text a row's cell shows: in the editor's row, the value put into it, if any.</summary>
-		private string Shown(GridState.GridCell cell, bool editing)
+		/// <summary>The text a cell (of the row whose fields the prefix names) shows: in the editor's row, the value put
+		/// into it, if any; else what was typed in it before a lookup; else its value.</summary>
+		private string Shown(string row, GridState.GridColumn column, bool editing, object value)
 		{
 			object edited;
-			return FormatCell(editing && State.EditorValues.TryGetValue(cell.Column.ID, out edited) ? edited : cell.Value);
+			string typed;
+			return editing && State.EditorValues.TryGetValue(column.ID, out edited) ? FormatCell(edited) : State.TypedCells.TryGetValue(UniqueID + row + column.ID, out typed) ? typed : FormatCell(value);
 		}
 
 		private void RenderLookup(HtmlTextWriter writer, GridColumn column, string row)

@@ -95,6 +95,7 @@ namespace Welririx.UI.Web.Controls
 		{
 			Columns = new GridColumnCollection();
 			EditorValues = new Dictionary<string, object>();
+			TypedCells = new Dictionary<string, string>();
 			CellOptions = new Dictionary<string, System.Collections.Specialized.ListDictionary>();
 			AddedRows = new List<GridRow>();
 			UpdatedRows = new List<GridRow>();
@@ -121,6 +122,10 @@ namespace Welririx.UI.Web.Controls
 		/// <summary>Values put into the editor's row (EditorRecordKey), by column id.</summary>
 		public Dictionary<string, object> EditorValues { get; private set; }
 
+		/// <summary>What was typed in the cells when a lookup was pressed, by posted field name; the grid shows it until its
+		/// next post.</summary>
+		public Dictionary<string, string> TypedCells { get; private set; }
+
 		/// <summary>The key of the shown row the editor is on (a lookup of that row was pressed); null for the row being added.</summary>
 		public object EditorRowKey { get; set; }
 
@@ -141,8 +146,13 @@ namespace Welririx.UI.Web.Controls
 		public List<GridRow> SelectedRows { get; private set; }
 		public ArrayList DeletedKeys { get; private set; }
 
-		/// <summary>Added rows the applet accepted; the next render shows them even where its data lacks them.</summary>
+		/// <summary>Added rows the applet accepted; the grid shows them, even where its data lacks them, until the applet
+		/// loads its data again.</summary>
 		public List<GridRow> AcceptedRows { get; private set; }
+
+		/// <summary>The load of the data the rows were last built from (the data put in, or the bound collection's
+		/// Loads); when it changes, the accepted rows go.</summary>
+		public object ShownLoad { get; set; }
 
 		/// <summary>The key of the first selected row; null when none is selected.</summary>
 		public object SelectedKey
@@ -167,8 +177,9 @@ namespace Welririx.UI.Web.Controls
 			return Result.Success;
 		}
 
-		/// <summary>Takes the posted edits as the grid's rows; the next render shows them (and an empty new row). The
-		/// edit lists stay as they are until the next post, since the applet may still be going through them.</summary>
+		/// <summary>Takes the posted edits as the grid's rows; the grid shows them (and an empty new row) until the applet
+		/// loads its data again. The edit lists stay as they are until the next post, since the applet may still be
+		/// going through them.</summary>
 		public Result AcceptEdits()
 		{
 			AcceptedRows.AddRange(AddedRows.FindAll(r => !AcceptedRows.Contains(r)));

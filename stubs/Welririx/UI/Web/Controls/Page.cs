@@ -95,6 +95,20 @@ namespace Welririx.UI.Web.Controls
 			}
 		}
 
+		/// <summary>Renders the view and notes what it lets the browser post.</summary>
+		protected override void Render(HtmlTextWriter writer)
+		{
+			if (Owner == null)
+			{
+				base.Render(writer);
+				return;
+			}
+			System.IO.StringWriter html = new System.IO.StringWriter();
+			base.Render(new HtmlTextWriter(html));
+			AppletHost.Offer(Owner, html.ToString());
+			writer.Write(html.ToString());
+		}
+
 		protected override void OnPreRender(EventArgs e)
 		{
 			base.OnPreRender(e);
