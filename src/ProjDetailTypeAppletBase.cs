@@ -81,11 +81,10 @@ namespace Welririx.CDR.Project
 		{
 			IDetailType detailType = (IDetailType)CompList.GetByID(m_DetailTypeId);
 			IApplicationType applicationType = ValidatePageControls() ? ResolveOwner(detailType) : null;
-			if (applicationType == null)
+			if (applicationType == null || !ResolveMilestone(detailType, applicationType))
 			{
 				return Result.Success;
 			}
-			ResolveMilestone(detailType, applicationType);
 			if (string.IsNullOrEmpty(detailType.AddOnConditionFormula.HandlerDisplayName))
 			{
 				detailType.AddOnConditionFormula.Clear();
@@ -215,7 +214,8 @@ namespace Welririx.CDR.Project
 		/// The application type the detail type belongs to. An inspection or review detail type first gets the
 		/// inspection or review type whose code the view names (ebActivityType), of the same application type.
 		/// </summary>
-		/// <returns>The application type.</returns>
+		/// <returns>The application type; null, with a message, when the code names no such type of it (at a
+		/// milestone's node: none added on at that milestone).</returns>
 		private IApplicationType ResolveOwner(IDetailType detailType)
 		{
 			IComponent owner = CompList.GetByID(m_OwnerId);
@@ -231,6 +231,13 @@ namespace Welririx.CDR.Project
 			found.SetProperty("Code", code);
 			found.SetProperty("ApplicationType.ApplicationTypeKey", typeKey > 0 ? typeKey : Key(owner, "AddOnProcessState.ApplicationType.ApplicationTypeKey"));
 			found.LoadByID();
+			if (!found.IsLoaded || typeKey == 0 && Key(found, "AddOnProcessState.ProcessStateKey") != Key(owner, "AddOnProcessState.ProcessStateKey"))
+			{
+				object place;
+				AppletHost.TryGetValue(owner, typeKey > 0 ? "ApplicationType.ApplicationType" : "AddOnProcessState.Code", out place);
+				OpenMessageBox(m_OwnerProperty.Replace("Type", " type ") + code + " is not " + (typeKey > 0 ? "a type of application type " : "added on at milestone ") + place + ".");
+				return null;
+			}
 			detailType.SetProperty(m_OwnerProperty, found);
 			object applicationType;
 			AppletHost.TryGetValue(found, "ApplicationType", out applicationType);
@@ -238,19 +245,26 @@ namespace Welririx.CDR.Project
 		}
 
 		/// <summary>Puts the milestone of the application type whose code the view names into the detail type; a blank code means none.</summary>
-		private void ResolveMilestone(IDetailType detailType, IApplicationType applicationType)
+		/// <returns>False, with a message, when the code names no milestone of the application type.</returns>
+		private bool ResolveMilestone(IDetailType detailType, IApplicationType applicationType)
 		{
 			string code = (detailType.AddOnProcessState.Code ?? "").Trim();
 			if (code.Length == 0)
 			{
 				detailType.AddOnProcessState.Clear();
-				return;
+				return true;
 			}
 			IApplicationProcessState milestone = (IApplicationProcessState)NewComponent("Welririx.CDR.Project.ApplicationProcessState");
 			milestone.Code = code;
 			milestone.ApplicationType.ApplicationTypeKey = applicationType.ApplicationTypeKey;
 			milestone.LoadByID();
+			if (!milestone.IsLoaded)
+			{
+				OpenMessageBox("Milestone " + code + " is not a milestone of application type " + applicationType.ApplicationType + ".");
+				return false;
+			}
 			detailType.AddOnProcessState = milestone;
+			return true;
 		}
 
 		private static int Key(object component, string path)

@@ -433,8 +433,10 @@ namespace Welririx.CDR.Project
 				}
 
 				// A fee group node ("<code>@FS") names no application type: the new fee type keeps the
-				// one the manager holds and goes into that group.
+				// one the manager holds and goes into that group; with none held, no form opens.
 				bool feeGroupNode = state.ActionNodeId.EndsWith("@FS");
+				if (feeGroupNode && applicationType.ApplicationTypeKey == 0)
+					return OpenMessageBox("Open an application type before creating a fee type in a fee group.");
 				if (state.ActionNodeId.StartsWith("AF_") || feeGroupNode)
 				{
 					// "AF_" node ids carry the application type key from index 3 up to the first

@@ -221,6 +221,8 @@ namespace Welririx.CDR.Project
 									else
 									{
 										oResult	+= oStatus.RollBackTransaction("UpdateStatus");
+										// The rollback undoes the store only: read the code back.
+										oStatus.LoadByKey();
 									}
 								}
 								else

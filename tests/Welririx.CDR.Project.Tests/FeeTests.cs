@@ -33,6 +33,9 @@ namespace Welririx.CDR.Project.Tests
 		{
 			Browser browser = ProcessManagerTests.Open("treeNodeFeeSchedules");
 			Assert.Contains("value=\"select|BLDGFEES@FS\">BLDGFEES - Building Fees<", browser.Html);
+			browser.Post("trProcessManagerTree$act", "menu|BLDGFEES@FS|OnAddFeeType");
+			Assert.Contains("Open an application type before creating a fee type in a fee group.", browser.Messages);
+			Assert.Null(browser.Value("ebFeeCode"));
 
 			browser.Post("trProcessManagerTree$act", "menu|treeNodeFeeSchedules|OnAddFeeGroup");
 			browser.Post("ebFeeGroup", "SIGNFEES", "ebDescription", "Sign Fees", "__call", "OnSaveFeeGroup");

@@ -41,6 +41,13 @@ namespace Welririx.CDR.Project.Tests
 			browser.Post("gStatusCode$new$gcStatus", "OPEN", "gStatusCode$act", "add");
 			Assert.Contains("Status Code already exists", browser.Messages);
 
+			browser.Post(browser.RowOf("gcStatus", "ONLINE") + "$gcStatus", "OPEN", "gStatusCode$act", "change");
+			Assert.Contains("Record already exists.", browser.Messages);
+			Assert.Single(browser.Column("gcStatus"), "OPEN");
+			browser.Post(browser.RowOf("gcStatus", "ONLINE") + "$gcDescription", "Online (edited)", "gStatusCode$act", "change");
+			Assert.Contains("Description=Online (edited);", Browser.Data("PROJSTATUSCODE", "Code = 'ONLINE'")[0]);
+			Assert.Contains("Description=Open;", Browser.Data("PROJSTATUSCODE", "Code = 'OPEN'")[0]);
+
 			browser.Post("gStatusCode$sel", "OPEN", "gStatusCode$act", "delete");
 			Assert.Contains("cannot be deleted", browser.Messages);
 			Assert.Contains("OPEN", browser.Column("gcStatus"));

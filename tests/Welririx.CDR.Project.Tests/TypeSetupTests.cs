@@ -127,6 +127,9 @@ namespace Welririx.CDR.Project.Tests
 			browser.Post("trProcessManagerTree$act", "select|APPLICATIONDETAILS_2@APPLICATIONTYPE");
 			Assert.Contains("Plans", browser.Column("gridColumn2"));
 			browser.Post("__call", "OnCreateApplicationDetailType");
+			browser.Post("ebDescription", name, "ebProcessState", "NOPE", "__call", "OnSaveDetailType");
+			Assert.Contains("Milestone NOPE is not a milestone of application type BLDG.", browser.Messages);
+			Assert.Empty(Browser.Data("PROJAPPLDETAILTYPE", "Description = '" + name + "'"));
 			browser.Post("ebDescription", name, "ebOrderNo", "5", "__call", "OnConditionFormulaPopup");
 			browser.Post("gridFormulas$sel", "901", "__call", "OnSelect");
 			Assert.Equal("Requires Plans", browser.Value("ebConditionFormula"));
@@ -168,6 +171,8 @@ namespace Welririx.CDR.Project.Tests
 			Browser browser = ProcessManagerTests.Open("treeNodeApplicationTypes", "2@AT", "TYPE_2@AT", "IPS_2@PS", "PS@3");
 			browser.Post("trProcessManagerTree$act", "select|REVIEWDETAILS_2@APPLICATIONTYPE");
 			browser.Post("__call", "OnCreateReviewDetailType");
+			browser.Post("ebActivityType", "ELECREV", "ebDescription", name, "__call", "OnSaveDetailType");
+			Assert.Contains("Review type ELECREV is not a type of application type BLDG.", browser.Messages);
 			browser.Post("ebActivityType", "FIRE", "ebDescription", name, "__call", "OnSaveDetailType");
 			Assert.Equal(new[] { name }, browser.Column("gridColumn2"));
 			Assert.Equal(new[] { "FIRE" }, browser.Column("gridColumn3"));
@@ -178,6 +183,8 @@ namespace Welririx.CDR.Project.Tests
 
 			browser.Post("trProcessManagerTree$act", "select|INSPECTIONDETAILS_3@PROCESSSTATE");
 			browser.Post("__call", "OnCreateInspectionDetailType");
+			browser.Post("ebActivityType", "FOOTING", "ebDescription", name, "__call", "OnSaveDetailType");
+			Assert.Contains("Inspection type FOOTING is not added on at milestone PLANREV.", browser.Messages);
 			browser.Post("ebActivityType", "FRAMING", "ebDescription", name, "__call", "OnSaveDetailType");
 			Assert.Equal(new[] { "FRAMING" }, browser.Column("gridColumn3"));
 			key = Cell(Browser.Data("PROJINSPDETAILTYPE", "Description = '" + name + "' AND InspectionType = 3").Single(), "InspectionDetailTypeKey");
