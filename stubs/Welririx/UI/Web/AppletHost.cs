@@ -262,7 +262,8 @@ namespace Welririx.UI.Web
 		{
 			bool post = page.Request.HttpMethod == "POST";
 			// Only what the view rendered is taken from the post, as Web Forms raises events only for its own controls.
-			NameValueCollection form = Offered(applet, post ? page.Request.Form : new NameValueCollection());
+			Dictionary<string, List<string>> offered = Offers(applet);
+			NameValueCollection form = Offered(offered, post ? page.Request.Form : new NameValueCollection());
 			VContext context = applet.VContext;
 			if (form["__close"] != null)
 			{
@@ -325,7 +326,7 @@ namespace Welririx.UI.Web
 					else if (bound != null && control.ID != null)
 					{
 						object shown;
-						bool rendered = post && Rendered(applet, control.UniqueID);
+						bool rendered = post && offered.ContainsKey(control.UniqueID);
 						if (post && form[control.UniqueID] == null && (!rendered || !(control is Welririx.UI.Web.Controls.CheckBox))
 							&& !string.IsNullOrEmpty(bound.Bind) && TryGetPath(applet, bound.Bind, out shown))
 						{
@@ -730,19 +731,20 @@ namespace Welririx.UI.Web
 			Dictionary<string, List<string>> offered = new Dictionary<string, List<string>>();
 			foreach (Match tag in Regex.Matches(html, "<(input|select|textarea|button|tr)\\b[^>]*>"))
 			{
-				string name = Attribute(tag.Value, "name"), value = Attribute(tag.Value, "value");
-				string script = Attribute(tag.Value, "onclick") ?? Attribute(tag.Value, "ondblclick") ?? Attribute(tag.Value, "onchange") ?? "";
 				if (tag.Value.Contains(" disabled="))
 				{
 					continue;
 				}
-				string call = name == "__call" && tag.Value.StartsWith("<button") ? value : null;
+				string name = Attribute(tag.Value, "name"), value = Attribute(tag.Value, "value");
+				string script = Attribute(tag.Value, "onclick") ?? Attribute(tag.Value, "ondblclick") ?? Attribute(tag.Value, "onchange") ?? "";
+				bool button = tag.Value.StartsWith("<button");
+				string call = name == "__call" && button ? value : null;
 				foreach (Match field in Regex.Matches(script, "h.name='(\\w+)';h.value='([^']*)'"))
 				{
 					call = field.Groups[1].Value == "__call" ? field.Groups[2].Value : call;
 					OfferValue(offered, field.Groups[1].Value, field.Groups[1].Value == "__call" ? call : call + "|" + field.Groups[2].Value);
 				}
-				if (name != null && tag.Value.StartsWith("<button"))
+				if (name != null && button)
 				{
 					OfferValue(offered, name, value ?? "");
 				}
@@ -776,15 +778,17 @@ namespace Welririx.UI.Web
 			return match.Success ? HttpUtility.HtmlDecode(match.Groups[1].Value) : null;
 		}
 
-		/// <summary>The posted fields the applet's current view offered when it was last rendered (see Offer).</summary>
-		private static NameValueCollection Offered(VisualApplet applet, NameValueCollection posted)
+		/// <summary>What the applet's current view offered when it was last rendered (see Offer); nothing when it has not rendered.</summary>
+		private static Dictionary<string, List<string>> Offers(VisualApplet applet)
+		{
+			Dictionary<string, List<string>> offered;
+			return applet.Views.Count > 0 && applet.Offers.TryGetValue(applet.Views[applet.Views.Count - 1], out offered) ? offered : new Dictionary<string, List<string>>();
+		}
+
+		/// <summary>The posted fields that were offered.</summary>
+		private static NameValueCollection Offered(Dictionary<string, List<string>> offered, NameValueCollection posted)
 		{
 			NameValueCollection form = new NameValueCollection();
-			Dictionary<string, List<string>> offered;
-			if (applet.Views.Count == 0 || !applet.Offers.TryGetValue(applet.Views[applet.Views.Count - 1], out offered))
-			{
-				return form;
-			}
 			foreach (string name in posted.AllKeys)
 			{
 				List<string> values = null;
@@ -797,13 +801,6 @@ namespace Welririx.UI.Web
 				}
 			}
 			return form;
-		}
-
-		/// <summary>True when the applet's current view rendered an enabled input control of the name.</summary>
-		private static bool Rendered(VisualApplet applet, string name)
-		{
-			Dictionary<string, List<string>> offered;
-			return applet.Views.Count > 0 && applet.Offers.TryGetValue(applet.Views[applet.Views.Count - 1], out offered) && offered.ContainsKey(name);
 		}
 		#endregion
 

@@ -152,9 +152,10 @@ namespace Welririx.UI.Web.Controls
 		{
 			GridState state = State;
 			state.ClearEdits();
-			string pressed = form[UniqueID + "$act"];
+			string action = form[UniqueID + "$act"];
+			bool lookup = action != null && action.StartsWith("lookup|");
 			state.TypedCells.Clear();
-			foreach (string name in pressed != null && pressed.StartsWith("lookup|") ? form.AllKeys : new string[0])
+			foreach (string name in lookup ? form.AllKeys : new string[0])
 			{
 				// A lookup keeps what was typed in every row, as the browser's window does.
 				if (name != null && (name.StartsWith(UniqueID + "$new$") || name.StartsWith(UniqueID + "$r")))
@@ -162,7 +163,7 @@ namespace Welririx.UI.Web.Controls
 					state.TypedCells[name] = form[name];
 				}
 			}
-			if (state.EditorRowKey != null && (pressed == null || !pressed.StartsWith("lookup|")))
+			if (state.EditorRowKey != null && !lookup)
 			{
 				// The editor leaves a shown row when anything but a lookup is pressed.
 				state.EditorRowKey = null;
@@ -178,7 +179,6 @@ namespace Welririx.UI.Web.Controls
 					state.SelectedRows.Add(row);
 				}
 			}
-			string action = form[UniqueID + "$act"];
 			if (action == "add")
 			{
 				state.AddedRows.Add(MakeRow(c => Typed(c, form[UniqueID + "$new$" + c.ID] ?? "")));
