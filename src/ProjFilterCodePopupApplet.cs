@@ -878,11 +878,10 @@ namespace Welririx.CDR.Project
 								IWorkType resultWorkType = (IWorkType)this.NewComponent("Welririx.CDR.Project.WorkType", this.CurrentUser);
 
 								resultWorkType.Code = workTypeGroupLink.WorkType.Code;
-								// result accumulates across rows. After one failed or empty load,
-								// the IsSuccess and IsNoDataFound check may skip later rows as
-								// well.
-								result += resultWorkType.LoadByKey();
-								if (result.IsSuccess && !result.IsNoDataFound)
+								// result accumulates across rows; each row is added on its own load.
+								Result loadResult = resultWorkType.LoadByKey();
+								result += loadResult;
+								if (loadResult.IsSuccess && !loadResult.IsNoDataFound)
 								{
 									IComponent foundComponent = null;
 
@@ -903,8 +902,9 @@ namespace Welririx.CDR.Project
 								IOccupancyType resultOccupancyType = (IOccupancyType)this.NewComponent("Welririx.CDR.Project.OccupancyType", this.CurrentUser);
 
 								resultOccupancyType.Code = occupancyTypeGroupLink.OccupancyType.Code;
-								result += resultOccupancyType.LoadByKey();
-								if (result.IsSuccess && !result.IsNoDataFound)
+								Result loadResult = resultOccupancyType.LoadByKey();
+								result += loadResult;
+								if (loadResult.IsSuccess && !loadResult.IsNoDataFound)
 								{
 									IComponent foundComponent = null;
 
@@ -925,8 +925,9 @@ namespace Welririx.CDR.Project
 								IInspectionResult resultInspectionResult = (IInspectionResult)this.NewComponent("Welririx.CDR.Project.InspectionResult", this.CurrentUser);
 
 								resultInspectionResult.Code = inspectionResultGroupLink.InspectionResult.Code;
-								result += resultInspectionResult.LoadByKey();
-								if (result.IsSuccess && !result.IsNoDataFound)
+								Result loadResult = resultInspectionResult.LoadByKey();
+								result += loadResult;
+								if (loadResult.IsSuccess && !loadResult.IsNoDataFound)
 								{
 									IComponent foundComponent = null;
 
@@ -947,8 +948,9 @@ namespace Welririx.CDR.Project
 								IReviewResult resultReviewResult = (IReviewResult)this.NewComponent("Welririx.CDR.Project.ReviewResult", this.CurrentUser);
 
 								resultReviewResult.Code = reviewResultGroupLink.ReviewResult.Code;
-								result += resultReviewResult.LoadByKey();
-								if (result.IsSuccess && !result.IsNoDataFound)
+								Result loadResult = resultReviewResult.LoadByKey();
+								result += loadResult;
+								if (loadResult.IsSuccess && !loadResult.IsNoDataFound)
 								{
 									IComponent foundComponent = null;
 

@@ -717,7 +717,10 @@ namespace Welririx.CDR.Project
 				GridState grid = (GridState) info[0];
 				// The selected key is written into the control that opened the popup, and focus is
 				// moved back to it.
-				SetControlValue(instance, grid.SelectedKey.ToString());
+				if (grid.SelectedKey != null)
+				{
+					SetControlValue(instance, grid.SelectedKey.ToString());
+				}
 				result = Page.AddCommand(new Welririx.UI.Web.Controls.CmdSetFocus(instance));
 			}
 			return result;

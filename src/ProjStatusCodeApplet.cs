@@ -217,6 +217,11 @@ namespace Welririx.CDR.Project
 												oResult	+= oStatus.RollBackTransaction("UpdateStatus");
 											}
 										}
+										else
+										{
+											oResult	+= oStatus.RollBackTransaction("UpdateStatus");
+											oStatus.LoadByKey();
+										}
 									}
 									else
 									{
@@ -332,8 +337,10 @@ namespace Welririx.CDR.Project
 					grid.Refresh(true);
 				}
 			}
-			catch(Exception)
-			{}
+			catch(Exception e)
+			{
+				oResult	= new Result(1, ResultSeverity.Error, e.Message, e);
+			}
 			return oResult;
 		}
 
@@ -416,10 +423,9 @@ namespace Welririx.CDR.Project
 										else
 										{
 											oResult	+= oStatus.RollBackTransaction("AddStatus");
-											// IndexOf > 0 matches the text only when it is not at
-											// position 0. A matching error becomes a validation
+											// A matching error becomes a validation
 											// message, and oReturn stays Success.
-											if(oResult.Description.IndexOf("Record already exists.") > 0)
+											if(oResult.Description.IndexOf("Record already exists.") >= 0)
 											{
 												sMessage	= "Status Code already exists";
 												SetValidationMessage(sGrid + "!gcStatus", sMessage);
@@ -433,7 +439,7 @@ namespace Welririx.CDR.Project
 									else
 									{
 										oResult	+= oStatus.RollBackTransaction("AddStatus");
-										if(oResult.Description.IndexOf("Record already exists.") > 0)
+										if(oResult.Description.IndexOf("Record already exists.") >= 0)
 										{
 											sMessage	= "Status Code already exists";
 											SetValidationMessage(sGrid + "!gcStatus", sMessage);
@@ -447,7 +453,7 @@ namespace Welririx.CDR.Project
 								else
 								{
 									oResult	+= oStatus.RollBackTransaction("AddStatus");
-									if(oResult.Description.IndexOf("Record already exists.") > 0)
+									if(oResult.Description.IndexOf("Record already exists.") >= 0)
 									{
 										sMessage	= "Status Code already exists";
 										SetValidationMessage(sGrid + "!gcStatus", sMessage);
@@ -744,8 +750,8 @@ namespace Welririx.CDR.Project
 				dbOps.Add(new IDOperativeByCommonID("Core.AccessControl", "AccessItem.AccessGroup.AccessGroupKey", ComparisonOperator.Equals, oGroup.AccessGroupKey));
 
 				oResult	= oAccItems.Load(dbOps);
-				// When the group holds no items at all, this check is false and no copy is added.
-				if(oResult.IsSuccess && !oResult.IsNoDataFound)
+				// A group that holds no items at all gets its copy too.
+				if(oResult.IsSuccess)
 				{
 					//	determine if there is a match...
 					foreach(IAccessItem oAccItem in oAccItems)
