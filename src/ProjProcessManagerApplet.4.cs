@@ -260,7 +260,7 @@ namespace Welririx.CDR.Project
                             }
                             else
                             {
-                                result = pCheck.RollBackTransaction();
+                                result += pCheck.RollBackTransaction();
                             }
                         }
                     }
@@ -320,7 +320,7 @@ namespace Welririx.CDR.Project
                             }
                             else
                             {
-                                result = pCheck.RollBackTransaction();
+                                result += pCheck.RollBackTransaction();
                             }
                         }
                     }
@@ -378,7 +378,7 @@ namespace Welririx.CDR.Project
                             }
                             else
                             {
-                                result = pCheck.RollBackTransaction();
+                                result += pCheck.RollBackTransaction();
                             }
                         }
                     }
@@ -436,7 +436,7 @@ namespace Welririx.CDR.Project
                             }
                             else
                             {
-                                result = pCheck.RollBackTransaction();
+                                result += pCheck.RollBackTransaction();
                             }
                         }
                     }
@@ -495,7 +495,7 @@ namespace Welririx.CDR.Project
                             }
                             else
                             {
-                                result = pCheck.RollBackTransaction();
+                                result += pCheck.RollBackTransaction();
                             }
                         }
                     }
@@ -682,7 +682,7 @@ namespace Welririx.CDR.Project
                                                 }
                                                 else
                                                 {
-                                                    result = pCheck.RollBackTransaction();
+                                                    result += pCheck.RollBackTransaction();
                                                 }
                                             }
                                         }
@@ -709,7 +709,7 @@ namespace Welririx.CDR.Project
                                                 }
                                                 else
                                                 {
-                                                    result = pCheck.RollBackTransaction();
+                                                    result += pCheck.RollBackTransaction();
                                                 }
                                             }
                                         }
@@ -874,7 +874,7 @@ namespace Welririx.CDR.Project
                                                 }
                                                 else
                                                 {
-                                                    result = pCheck.RollBackTransaction();
+                                                    result += pCheck.RollBackTransaction();
                                                 }
                                             }
                                         }
@@ -897,7 +897,7 @@ namespace Welririx.CDR.Project
                                                 }
                                                 else
                                                 {
-                                                    result = pCheck.RollBackTransaction();
+                                                    result += pCheck.RollBackTransaction();
                                                 }
                                             }
                                          

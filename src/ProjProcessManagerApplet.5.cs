@@ -95,9 +95,8 @@ namespace Welririx.CDR.Project
                             }
                             else
                             {
-                                // The status is always taken from the first added row, even while
-                                // a later added row is being processed.
-                                ocasecheck.CaseInfoStatus = (string)grid.AddedRows[0].Cells["gcStatus"].Value;
+                                // The status is taken from the added row being processed.
+                                ocasecheck.CaseInfoStatus = (string)gridRow.Cells["gcStatus"].Value;
                             }
 
                             // Every cell is copied onto the component by its column binding. A
@@ -159,7 +158,7 @@ namespace Welririx.CDR.Project
 												}
 												else
 												{
-													res = ocasecheck.RollBackTransaction();
+													res += ocasecheck.RollBackTransaction();
 												}
 											}
 										} 
@@ -184,7 +183,7 @@ namespace Welririx.CDR.Project
 												}
 												else
 												{
-													res = ocasecheck.RollBackTransaction();
+													res += ocasecheck.RollBackTransaction();
 												}
 											}
 										}
@@ -323,7 +322,7 @@ namespace Welririx.CDR.Project
 												}
 												else
 												{
-													res = objApi.RollBackTransaction();
+													res += objApi.RollBackTransaction();
 												}
 											}
 										} 
@@ -345,7 +344,7 @@ namespace Welririx.CDR.Project
 												}
 												else
 												{
-													res = objApi.RollBackTransaction();
+													res += objApi.RollBackTransaction();
 												}
 											}
 										}
@@ -482,7 +481,7 @@ namespace Welririx.CDR.Project
 												}
 												else
 												{
-													res = objApi.RollBackTransaction();
+													res += objApi.RollBackTransaction();
 												}
 											}
 										} 
@@ -504,7 +503,7 @@ namespace Welririx.CDR.Project
 												}
 												else
 												{
-													res = objApi.RollBackTransaction();
+													res += objApi.RollBackTransaction();
 												}
 											}
 										}

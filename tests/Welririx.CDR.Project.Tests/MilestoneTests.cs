@@ -220,6 +220,31 @@ namespace Welririx.CDR.Project.Tests
 		}
 
 		[Fact]
+		public void AChangeToARowOfACheckDeletedMeanwhileIsReported()
+		{
+			Browser browser = ProcessManagerTests.Open("treeNodeApplicationTypes", "2@AT", "TYPE_2@AT", Bldg, "PS@3");
+			browser.Post("trProcessManagerTree$act", "select|PSSTACHK_3");
+			string[][] checks =
+			{
+				new[] { "2", "gCheckTypeCond", "gcConditionType", "BOND", "SETBACK" },
+				new[] { "3", "gCheckTypeFee", "gcFeeStatus", "Paid", "Waived", "gcFeeCode", "PERMIT", "gcFeeType", "Permit Fee" },
+				new[] { "4", "gCheckTypeInspection", "gcInspectionResult", "FAIL", "PASS", "gcInspectionType", "FOOTING" },
+				new[] { "5", "gCheckTypeReview", "gcReviewResult", "CORRECT", "APPROVED", "gcReviewType", "FIRE" },
+			};
+			foreach (string[] c in checks)
+			{
+				string check = AddCheck(browser, c[0], () => browser.Post(c.Skip(5).Select((f, i) => i % 2 == 0 ? c[1] + "$new$" + f : f)
+					.Concat(new[] { c[1] + "$new$" + c[2], c[3], c[1] + "$act", "add" }).ToArray()));
+				browser.Post("gProjStatusChecks$sel", check, "gProjStatusChecks$act", "change");
+				Browser other = ProcessManagerTests.Open("treeNodeApplicationTypes", "2@AT", "TYPE_2@AT", Bldg, "PS@3");
+				other.Post("trProcessManagerTree$act", "select|PSSTACHK_3").Post("gProjStatusChecks$sel", check, "gProjStatusChecks$act", "delete");
+				browser.Post(browser.RowOf(c[2], c[3]) + "$" + c[2], c[4], c[1] + "$act", "change");
+				Assert.Contains("Record not found.", browser.Messages);
+				browser.Post("__call", "OnStatusCheckClose");
+			}
+		}
+
+		[Fact]
 		public void AttachApplicationTypesToAMilestone()
 		{
 			Browser browser = OpenMilestones();
