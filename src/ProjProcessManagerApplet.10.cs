@@ -84,7 +84,7 @@ namespace Welririx.CDR.Project
                     }
                     else
                     {
-                      actionResult = (Result)conditionType.SetProperty(bindString, cell.Value);
+                      actionResult += (Result)conditionType.SetProperty(bindString, cell.Value);
                     }
                   }
                   // A process state key of 1 or below on the collection is not pushed onto the new
@@ -98,7 +98,7 @@ namespace Welririx.CDR.Project
                   // scoped to this application type.
                   conditionType.ApplicationType.ApplicationTypeKey = appTypeKey;
                   conditionType.ApplicationType.LoadByKey();
-                  actionResult = (Result)conditionType.LoadByID();
+                  actionResult += (Result)conditionType.LoadByID();
                   // A blank process state code detaches the add-on state; otherwise it is loaded
                   // by code within the same application type.
                   if (conditionType.AddOnProcessState.Code.Length > 0)
@@ -112,24 +112,31 @@ namespace Welririx.CDR.Project
                     conditionType.AddOnProcessState.Clear();
                   }
 
-                  conditionType.BeginTransaction();
-                  actionResult = (Result)conditionType.Add();
-
+                  // A cell that could not be set fails the row, so it is not added.
                   if (actionResult.IsSuccess)
                   {
-                    // Add to the Collection
-                    actionResult = (Result)conditionType.CommitTransaction();
-                    // The component joins the in-memory collection only after a successful commit,
-                    // so the collection never lists rows the database lacks.
+                    actionResult = (Result)conditionType.BeginTransaction();
+                  }
+                  if (actionResult.IsSuccess)
+                  {
+                    actionResult = (Result)conditionType.Add();
+
                     if (actionResult.IsSuccess)
                     {
-                      this.IsClean = true;
-                      conditionTypeColl.Add(conditionType);
+                      // Add to the Collection
+                      actionResult = (Result)conditionType.CommitTransaction();
+                      // The component joins the in-memory collection only after a successful commit,
+                      // so the collection never lists rows the database lacks.
+                      if (actionResult.IsSuccess)
+                      {
+                        this.IsClean = true;
+                        conditionTypeColl.Add(conditionType);
+                      }
                     }
-                  }
-                  else
-                  {
-                    conditionType.RollBackTransaction();
+                    else
+                    {
+                      conditionType.RollBackTransaction();
+                    }
                   }
                 }
               }
@@ -139,6 +146,7 @@ namespace Welririx.CDR.Project
           catch (Exception ex)
           {
             OpenErrorBox(ex);
+            conditionType.RollBackTransaction();
           }
         }
       }
@@ -237,7 +245,7 @@ namespace Welririx.CDR.Project
 
                       // iterate inspection types collection and delete the record from collection
                       IInspectionTypeCollection inspTypeColl = (IInspectionTypeCollection)CompList.GetByID(m_InspTypeCollCompId);
-                      if (inspTypeColl != null)
+                      if (actionResult.IsSuccess && inspTypeColl != null)
                       {
                         this.IsClean = true;
                         actionResult = inspTypeColl.RemoveByKey(inspTypeKey);
@@ -527,7 +535,10 @@ namespace Welririx.CDR.Project
                   // these values.
                   inspectionType.Code = row.Cells["gcType"].Value.ToString();
                   inspectionType.Description = row.Cells["gcDescription"].Value.ToString();
-                  inspectionType.AddOnProcessState.ProcessStateKey = int.Parse(row.Cells["gcProcessStateKey"].Value.ToString());
+                  if (row.Cells["gcProcessStateKey"].Value.ToString().Length > 0)
+                  {
+                    inspectionType.AddOnProcessState.ProcessStateKey = int.Parse(row.Cells["gcProcessStateKey"].Value.ToString());
+                  }
                   inspectionType.ApplicationType.ApplicationTypeKey = appTypeKey;
                   inspectionType.ApplicationType.LoadByKey();
                   actionResult = (Result)inspectionType.LoadByID();
@@ -572,9 +583,10 @@ namespace Welririx.CDR.Project
                         {
                           if ((string)cell.Value == "")
                           {
-                            // A key of 1 marks an emptied process state code; the ProcessStateKey
+                            // A key of 1 and no code mark an emptied process state code; the ProcessStateKey
                             // cell below leaves it alone only if that column comes after this one.
                             inspectionType.AddOnProcessState.ProcessStateKey = 1;
+                            inspectionType.AddOnProcessState.Code = "";
                           }
                           else
                           {
@@ -772,6 +784,7 @@ namespace Welririx.CDR.Project
           catch (Exception ex)
           {
             OpenErrorBox(ex);
+            inspectionType.RollBackTransaction("OnEditInspectionType");
           }
         }
       }

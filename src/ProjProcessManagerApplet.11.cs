@@ -128,7 +128,7 @@ namespace Welririx.CDR.Project
                                             = (IReviewTypeCollection)this.CompList.GetByID
                                                                       (m_ReviewTypeCollCompId);
 
-                                        if (oColl != null)
+                                        if (result.IsSuccess && oColl != null)
                                         {
                                             this.IsClean = true;
                                             result = oColl.RemoveByKey(iValue);
@@ -329,27 +329,35 @@ namespace Welririx.CDR.Project
                                         {
                                             result = oReviewType.BeginTransaction("OnCreateReviewType");
 
-                                            result = oReviewType.Add();
                                             if (result.IsSuccess)
                                             {
-                                                // The access group result is folded into the add
-                                                // result, and the transaction commits only if both
-                                                // succeed.
-                                                result += CreateReviewTypeAccessGroup(ref oReviewType);
-
-                                                // CR B1294
+                                                result = oReviewType.Add();
                                                 if (result.IsSuccess)
                                                 {
-                                                    result
-                                                        = oReviewType.CommitTransaction("OnCreateReviewType");
+                                                    // The access group result is folded into the add
+                                                    // result, and the transaction commits only if both
+                                                    // succeed.
+                                                    result += CreateReviewTypeAccessGroup(ref oReviewType);
+
+                                                    // CR B1294
                                                     if (result.IsSuccess)
                                                     {
-                                                        // refresh the app type grid
+                                                        result
+                                                            = oReviewType.CommitTransaction("OnCreateReviewType");
+                                                        if (result.IsSuccess)
+                                                        {
+                                                            // refresh the app type grid
 
-                                                        this.IsClean = true;
-                                                        // The new record joins the cached collection only
-                                                        // after a successful commit.
-                                                        oColl.Add(oReviewType);
+                                                            this.IsClean = true;
+                                                            // The new record joins the cached collection only
+                                                            // after a successful commit.
+                                                            oColl.Add(oReviewType);
+                                                        }
+                                                    }
+                                                    else
+                                                    {
+                                                        oReviewType
+                                                            .RollBackTransaction("OnCreateReviewType");
                                                     }
                                                 }
                                                 else
@@ -357,11 +365,6 @@ namespace Welririx.CDR.Project
                                                     oReviewType
                                                         .RollBackTransaction("OnCreateReviewType");
                                                 }
-                                            }
-                                            else
-                                            {
-                                                oReviewType
-                                                    .RollBackTransaction("OnCreateReviewType");
                                             }
                                         }
                                     } // result.NoDataFound
@@ -376,6 +379,7 @@ namespace Welririx.CDR.Project
                     catch (Exception e)
                     {
                         this.OpenErrorBox(e);
+                        oReviewType.RollBackTransaction("OnCreateReviewType");
                     }
                 }
             }
@@ -464,6 +468,7 @@ namespace Welririx.CDR.Project
             catch (Exception e)
             {
                 this.OpenErrorBox(e);
+                iResult += new Result((long)ErrorNumberEnum.UnexpectedError, ResultSeverity.Error, e.Message, e);
             }
             return iResult;
         }
@@ -625,6 +630,7 @@ namespace Welririx.CDR.Project
             catch (Exception e)
             {
                 this.OpenErrorBox(e);
+                iResult += new Result((long)ErrorNumberEnum.UnexpectedError, ResultSeverity.Error, e.Message, e);
             }
             return iResult;
         }
@@ -697,8 +703,9 @@ namespace Welririx.CDR.Project
                                     oReviewType.Description
                                         = row.Cells["gcDescription"].Value.ToString();
 
-                                    oReviewType.AddOnProcessState.ProcessStateKey
-                                        = int.Parse(row.Cells["gcProcessStateKey"].Value.ToString());
+                                    if (row.Cells["gcProcessStateKey"].Value.ToString().Length > 0)
+                                        oReviewType.AddOnProcessState.ProcessStateKey
+                                            = int.Parse(row.Cells["gcProcessStateKey"].Value.ToString());
 
                                     oReviewType.ApplicationType.ApplicationTypeKey
                                         = iAppTypeKey;
@@ -753,12 +760,13 @@ namespace Welririx.CDR.Project
                                                 }
                                                 else if (bind == "AddOnProcessState.Code")
                                                 {
-                                                    // A blank process state code sets the key to 1. The
-                                                    // ProcessStateKey branch below then leaves a key of
-                                                    // 1 alone.
+                                                    // A blank process state code sets the key to 1 and
+                                                    // drops the loaded code. The ProcessStateKey branch
+                                                    // below then leaves a key of 1 alone.
                                                     if ((string)cell.Value == "")
                                                     {
                                                         oReviewType.AddOnProcessState.ProcessStateKey = 1;
+                                                        oReviewType.AddOnProcessState.Code = "";
                                                     }
                                                     else
                                                     {
@@ -878,6 +886,7 @@ namespace Welririx.CDR.Project
                     catch (Exception e)
                     {
                         this.OpenErrorBox(e);
+                        oReviewType.RollBackTransaction("OnEditReviewType");
                     }
                 }
             }

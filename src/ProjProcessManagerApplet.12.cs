@@ -163,6 +163,7 @@ namespace Welririx.CDR.Project
 	        catch (Exception exception)
 	        {
 		        OpenErrorBox(exception);
+		        retResult += new Result((long)ErrorNumberEnum.UnexpectedError, ResultSeverity.Error, exception.Message, exception);
 	        }
 	        return retResult;
         }
@@ -199,6 +200,7 @@ namespace Welririx.CDR.Project
             catch (Exception exception)
             {
                 OpenErrorBox(exception);
+                retResult += new Result((long)ErrorNumberEnum.UnexpectedError, ResultSeverity.Error, exception.Message, exception);
             }
             return retResult;
         }
@@ -263,6 +265,7 @@ namespace Welririx.CDR.Project
 			catch (Exception exception)
 			{
 				OpenErrorBox(exception);
+				retResult += new Result((long)ErrorNumberEnum.UnexpectedError, ResultSeverity.Error, exception.Message, exception);
 			}
 			return retResult;
 		}

@@ -64,9 +64,9 @@ namespace Welririx.CDR.Project
       }
       catch (Exception exception)
       {
-        // The exception is only shown; the returned Result keeps whatever value it had before the
-        // throw.
+        // The exception is shown and returned as a failure, so the caller rolls the type back.
         OpenErrorBox(exception);
+        _Result += new Result((long)ErrorNumberEnum.UnexpectedError, ResultSeverity.Error, exception.Message, exception);
       }
       return _Result;
     }
@@ -126,7 +126,7 @@ namespace Welririx.CDR.Project
                     ref lGetAccessIdRslt);
 
                   IAccessItem lAccessItem = (IAccessItem)NewComponent("Welririx.Core.AccessControl.AccessItem");
-                  if (lAccessItem != null)
+                  if (lAccessItem != null && iSourceParentAccessId > 0)
                   {
                     // Get the prototype Access Group for Inspection Types
                     lAccessItem.AccessId = iSourceParentAccessId;
@@ -167,7 +167,7 @@ namespace Welririx.CDR.Project
 
                 // Get the Access Item
                 IAccessItem lAccessItem = (IAccessItem)NewComponent("Welririx.Core.AccessControl.AccessItem");
-                if (lAccessItem != null)
+                if (lAccessItem != null && iSourceParentAccessId > 0)
                 {
                   // Get the prototype Access Group for Inspection Types
                   lAccessItem.AccessId = iSourceParentAccessId;
@@ -185,6 +185,7 @@ namespace Welririx.CDR.Project
       catch (Exception exception)
       {
         OpenErrorBox(exception);
+        _Result += new Result((long)ErrorNumberEnum.UnexpectedError, ResultSeverity.Error, exception.Message, exception);
       }
       return _Result;
     }
@@ -376,31 +377,34 @@ namespace Welririx.CDR.Project
                     // committed without a successful group step.
                     oResult = ((IComponent)oInspType).BeginTransaction("OnCreateInspectionType");
 
-                    oResult = ((IComponent)oInspType).Add();
                     if (oResult.IsSuccess)
                     {
-                      //Add a corresponding Insp types access group based on the Application app level access
-                      oResult += CreateInspectionTypeAccessGroup(ref oInspType);
+                      oResult = ((IComponent)oInspType).Add();
                       if (oResult.IsSuccess)
                       {
-                        oResult = ((IComponent)oInspType).CommitTransaction("OnCreateInspectionType");
+                        //Add a corresponding Insp types access group based on the Application app level access
+                        oResult += CreateInspectionTypeAccessGroup(ref oInspType);
                         if (oResult.IsSuccess)
                         {
-                          IsClean = true;
-                          // The type joins the in-memory collection only after the commit
-                          // succeeds, so the list holds only saved rows.
-                          oInspTypeColl.Add(oInspType);                          
+                          oResult = ((IComponent)oInspType).CommitTransaction("OnCreateInspectionType");
+                          if (oResult.IsSuccess)
+                          {
+                            IsClean = true;
+                            // The type joins the in-memory collection only after the commit
+                            // succeeds, so the list holds only saved rows.
+                            oInspTypeColl.Add(oInspType);                          
+                          }
+                        }
+                        else
+                        {
+                          // Rollback the comp if we couldn't create our security group.
+                          ((IComponent)oInspType).RollBackTransaction("OnCreateInspectionType");
                         }
                       }
                       else
                       {
-                        // Rollback the comp if we couldn't create our security group.
                         ((IComponent)oInspType).RollBackTransaction("OnCreateInspectionType");
                       }
-                    }
-                    else
-                    {
-                      ((IComponent)oInspType).RollBackTransaction("OnCreateInspectionType");
                     }
                   }
                 }
@@ -414,6 +418,7 @@ namespace Welririx.CDR.Project
           catch (Exception exc)
           {
             OpenErrorBox(exc);
+            ((IComponent)oInspType).RollBackTransaction("OnCreateInspectionType");
           }
         }
       }
@@ -493,7 +498,7 @@ namespace Welririx.CDR.Project
                     oResult = ((IComponent)oConditionType).CommitTransaction();
 
                     IConditionTypeCollection oCondTypeColl = (IConditionTypeCollection)CompList.GetByID(m_ConditionTypeCollCompId);
-                    if (oCondTypeColl != null)
+                    if (oResult.IsSuccess && oCondTypeColl != null)
                     {
                       IsClean = true;
                       // The cached collection is trimmed only after a successful delete and
@@ -513,7 +518,7 @@ namespace Welririx.CDR.Project
                 }
               }
             }
-            else
+            else if (bInUse)
             {
               OpenMessageBox(oConditionType.Code + " is In Use.");
               // The grid is refreshed after the refusal so it matches the type that was kept.
@@ -648,7 +653,10 @@ namespace Welririx.CDR.Project
 									int oldConditionTypeKey =  int.Parse(lGridRow.Cells["gcKey"].Value.ToString());
 									
 									oConditionType.Code = lGridRow.Cells["gcType"].Value.ToString();
-									oConditionType.AddOnProcessState.ProcessStateKey = int.Parse(lGridRow.Cells["gcProcessStateKey"].Value.ToString());
+									if (lGridRow.Cells["gcProcessStateKey"].Value.ToString().Length > 0)
+									{
+										oConditionType.AddOnProcessState.ProcessStateKey = int.Parse(lGridRow.Cells["gcProcessStateKey"].Value.ToString());
+									}
 									oConditionType.ApplicationType.ApplicationTypeKey = iAppTypeKey;
 									((IComponent)oConditionType.ApplicationType).LoadByKey();
 									
@@ -682,12 +690,13 @@ namespace Welririx.CDR.Project
 											}
 											else if (sBind == "AddOnProcessState.Code")
 											{
-												// An empty state code sets the blank state key,
+												// An empty state code sets the blank state key and drops the loaded code,
 												// which the ProcessStateKey cell below then leaves
 												// alone.
 												if (string.IsNullOrEmpty(lGridCell.Value.ToString().Trim()))
 												{
 													oConditionType.AddOnProcessState.ProcessStateKey = Lookup.PROCESSSTATE_Blank_Key;
+													oConditionType.AddOnProcessState.Code = "";
 												}
 												else
 												{
@@ -725,18 +734,21 @@ namespace Welririx.CDR.Project
 										}
 										
 										_Result = ((IComponent)oConditionType).BeginTransaction();
-										_Result = ((IComponent)oConditionType).Update();
 										if (_Result.IsSuccess)
 										{
-											IsClean = true;
-											_Result = ((IComponent)oConditionType).CommitTransaction();
-										}
-										else
-										{
-											((IComponent)oConditionType).RollBackTransaction();
-											// A failed row shows its message, but later rows are
-											// still tried only while _Result is a success.
-											OpenMessageBox(_Result.Description);
+											_Result = ((IComponent)oConditionType).Update();
+											if (_Result.IsSuccess)
+											{
+												IsClean = true;
+												_Result = ((IComponent)oConditionType).CommitTransaction();
+											}
+											else
+											{
+												((IComponent)oConditionType).RollBackTransaction();
+												// A failed row shows its message, but later rows are
+												// still tried only while _Result is a success.
+												OpenMessageBox(_Result.Description);
+											}
 										}
 									} // if loadbykey
 								} // if oConditionType
@@ -751,6 +763,7 @@ namespace Welririx.CDR.Project
 					catch(Exception exc)
 					{
 						OpenErrorBox(exc);
+						((IComponent)oConditionType).RollBackTransaction();
 					} // catch
 				} // if oConditionType != null
 			} // try

@@ -92,6 +92,8 @@ namespace Welririx.CDR.Project.Tests
 			browser.Post(grid + "$act", "lookup|gcMaxInspFormula|" + row.Substring(row.LastIndexOf("$r") + 2)).Post("gridFormulas$sel", "903", "__call", "OnSelect");
 			browser.Post(grid + "$act", "change");
 			Assert.Equal("903", Stored("PROJINSPECTIONTYPE", "Code = 'ROOFING9'", "MaximumInspectionFormula"));
+			browser.Post(browser.RowOf("gcType", "FRAMING9") + "$gcProcessState", "", grid + "$act", "change");
+			Assert.Equal("1", Stored("PROJINSPECTIONTYPE", framing, "AddOnProcessState"));
 			browser.Post(grid + "$sel", key, grid + "$act", "delete");
 			Assert.DoesNotContain("ROOFING9", browser.Column("gcType"));
 			Assert.Empty(Browser.Data("ACCESSGROUP", "AccessGroupName = 'ROOFING9'"));
@@ -124,6 +126,8 @@ namespace Welririx.CDR.Project.Tests
 			browser.Post(row + "$gcType", "STRUCTR9", row + "$gcProcessState", "PLANREV", row + "$gcConditionFormula", "", grid + "$act", "change");
 			Assert.Equal("1", Stored("PROJREVIEWTYPE", "Code = 'STRUCTR9'", "AddOnConditionFormula"));
 			Assert.Single(Browser.Data("ACCESSGROUP", "AccessGroupName = 'STRUCTR9'"));
+			browser.Post(browser.RowOf("gcType", "STRUCTR9") + "$gcProcessState", "", grid + "$act", "change");
+			Assert.Equal("1", Stored("PROJREVIEWTYPE", "Code = 'STRUCTR9'", "AddOnProcessState"));
 
 			browser.Post(grid + "$sel", Stored("PROJREVIEWTYPE", "Code = 'STRUCTR9'", "ReviewTypeKey"), grid + "$act", "delete");
 			Assert.Empty(Browser.Data("PROJREVIEWTYPE", "Code = 'STRUCTR9'"));
@@ -171,6 +175,9 @@ namespace Welririx.CDR.Project.Tests
 			Add(browser, grid, "gcType", "SIGNOFF9", "gcProcessState", "PLANREV");
 			Assert.Contains("SIGNOFF9", browser.Column("gcType"));
 			Assert.Equal("3", Stored("PROJCONDITIONTYPE", "Code = 'SIGNOFF9'", "AddOnProcessState"));
+			browser = Select("CCAT_2@AT");
+			browser.Post(browser.RowOf("gcType", "SIGNOFF9") + "$gcProcessState", "", grid + "$act", "change");
+			Assert.Equal("1", Stored("PROJCONDITIONTYPE", "Code = 'SIGNOFF9'", "AddOnProcessState"));
 		}
 
 		[Fact]
