@@ -120,23 +120,23 @@ namespace Welririx.CDR.Project
                   if (actionResult.IsSuccess)
                   {
                     actionResult = (Result)conditionType.Add();
+                  }
 
+                  if (actionResult.IsSuccess)
+                  {
+                    // Add to the Collection
+                    actionResult = (Result)conditionType.CommitTransaction();
+                    // The component joins the in-memory collection only after a successful commit,
+                    // so the collection never lists rows the database lacks.
                     if (actionResult.IsSuccess)
                     {
-                      // Add to the Collection
-                      actionResult = (Result)conditionType.CommitTransaction();
-                      // The component joins the in-memory collection only after a successful commit,
-                      // so the collection never lists rows the database lacks.
-                      if (actionResult.IsSuccess)
-                      {
-                        this.IsClean = true;
-                        conditionTypeColl.Add(conditionType);
-                      }
+                      this.IsClean = true;
+                      conditionTypeColl.Add(conditionType);
                     }
-                    else
-                    {
-                      conditionType.RollBackTransaction();
-                    }
+                  }
+                  else
+                  {
+                    conditionType.RollBackTransaction();
                   }
                 }
               }

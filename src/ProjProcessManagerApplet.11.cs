@@ -330,34 +330,27 @@ namespace Welririx.CDR.Project
                                             result = oReviewType.BeginTransaction("OnCreateReviewType");
 
                                             if (result.IsSuccess)
-                                            {
                                                 result = oReviewType.Add();
+                                            if (result.IsSuccess)
+                                            {
+                                                // The access group result is folded into the add
+                                                // result, and the transaction commits only if both
+                                                // succeed.
+                                                result += CreateReviewTypeAccessGroup(ref oReviewType);
+
+                                                // CR B1294
                                                 if (result.IsSuccess)
                                                 {
-                                                    // The access group result is folded into the add
-                                                    // result, and the transaction commits only if both
-                                                    // succeed.
-                                                    result += CreateReviewTypeAccessGroup(ref oReviewType);
-
-                                                    // CR B1294
+                                                    result
+                                                        = oReviewType.CommitTransaction("OnCreateReviewType");
                                                     if (result.IsSuccess)
                                                     {
-                                                        result
-                                                            = oReviewType.CommitTransaction("OnCreateReviewType");
-                                                        if (result.IsSuccess)
-                                                        {
-                                                            // refresh the app type grid
+                                                        // refresh the app type grid
 
-                                                            this.IsClean = true;
-                                                            // The new record joins the cached collection only
-                                                            // after a successful commit.
-                                                            oColl.Add(oReviewType);
-                                                        }
-                                                    }
-                                                    else
-                                                    {
-                                                        oReviewType
-                                                            .RollBackTransaction("OnCreateReviewType");
+                                                        this.IsClean = true;
+                                                        // The new record joins the cached collection only
+                                                        // after a successful commit.
+                                                        oColl.Add(oReviewType);
                                                     }
                                                 }
                                                 else
@@ -365,6 +358,11 @@ namespace Welririx.CDR.Project
                                                     oReviewType
                                                         .RollBackTransaction("OnCreateReviewType");
                                                 }
+                                            }
+                                            else
+                                            {
+                                                oReviewType
+                                                    .RollBackTransaction("OnCreateReviewType");
                                             }
                                         }
                                     } // result.NoDataFound

@@ -380,31 +380,31 @@ namespace Welririx.CDR.Project
                     if (oResult.IsSuccess)
                     {
                       oResult = ((IComponent)oInspType).Add();
+                    }
+                    if (oResult.IsSuccess)
+                    {
+                      //Add a corresponding Insp types access group based on the Application app level access
+                      oResult += CreateInspectionTypeAccessGroup(ref oInspType);
                       if (oResult.IsSuccess)
                       {
-                        //Add a corresponding Insp types access group based on the Application app level access
-                        oResult += CreateInspectionTypeAccessGroup(ref oInspType);
+                        oResult = ((IComponent)oInspType).CommitTransaction("OnCreateInspectionType");
                         if (oResult.IsSuccess)
                         {
-                          oResult = ((IComponent)oInspType).CommitTransaction("OnCreateInspectionType");
-                          if (oResult.IsSuccess)
-                          {
-                            IsClean = true;
-                            // The type joins the in-memory collection only after the commit
-                            // succeeds, so the list holds only saved rows.
-                            oInspTypeColl.Add(oInspType);                          
-                          }
-                        }
-                        else
-                        {
-                          // Rollback the comp if we couldn't create our security group.
-                          ((IComponent)oInspType).RollBackTransaction("OnCreateInspectionType");
+                          IsClean = true;
+                          // The type joins the in-memory collection only after the commit
+                          // succeeds, so the list holds only saved rows.
+                          oInspTypeColl.Add(oInspType);                          
                         }
                       }
                       else
                       {
+                        // Rollback the comp if we couldn't create our security group.
                         ((IComponent)oInspType).RollBackTransaction("OnCreateInspectionType");
                       }
+                    }
+                    else
+                    {
+                      ((IComponent)oInspType).RollBackTransaction("OnCreateInspectionType");
                     }
                   }
                 }
@@ -737,18 +737,18 @@ namespace Welririx.CDR.Project
 										if (_Result.IsSuccess)
 										{
 											_Result = ((IComponent)oConditionType).Update();
-											if (_Result.IsSuccess)
-											{
-												IsClean = true;
-												_Result = ((IComponent)oConditionType).CommitTransaction();
-											}
-											else
-											{
-												((IComponent)oConditionType).RollBackTransaction();
-												// A failed row shows its message, but later rows are
-												// still tried only while _Result is a success.
-												OpenMessageBox(_Result.Description);
-											}
+										}
+										if (_Result.IsSuccess)
+										{
+											IsClean = true;
+											_Result = ((IComponent)oConditionType).CommitTransaction();
+										}
+										else
+										{
+											((IComponent)oConditionType).RollBackTransaction();
+											// A failed row shows its message, but later rows are
+											// still tried only while _Result is a success.
+											OpenMessageBox(_Result.Description);
 										}
 									} // if loadbykey
 								} // if oConditionType
