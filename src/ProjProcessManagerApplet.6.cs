@@ -277,7 +277,7 @@ namespace Welririx.CDR.Project
           if (pTagGrid != null)          
           {
             string pConId = "";
-            pConId = pTagGrid.SelectedKey.ToString();
+            pConId = (pTagGrid.SelectedKey == null) ? null : pTagGrid.SelectedKey.ToString();
             if (pConId !=null )   
             {
               // The popup source is consumed here so it is not left behind for the next popup.

@@ -220,7 +220,7 @@ namespace Welririx.CDR.Project
                                             }
                                             else
                                             {
-                                                result = m_ApProcState.RollBackTransaction();
+                                                result += m_ApProcState.RollBackTransaction();
                                             }
                                         }
                                     }
@@ -279,7 +279,7 @@ namespace Welririx.CDR.Project
                                     // The cached parent collection is updated only after the
                                     // delete has been committed.
                                     IApplicationProcessState m_parent = (IApplicationProcessState)CompList.GetByID(m_ProjProcessState);
-                                    if (m_parent != null)
+                                    if (m_parent != null && result.IsSuccess)
                                         m_parent.ApplicationType.ApplicationProcessStates.RemoveByKey(profKey);
                                 }
                                 else
@@ -396,11 +396,12 @@ namespace Welririx.CDR.Project
                                 if (result.IsSuccess)
                                 {
                                     result = m_ApProcState.CommitTransaction();
-                                    CloseModalView("OnProjApTypeRefreshGrid");
+                                    if (result.IsSuccess)
+                                        CloseModalView("OnProjApTypeRefreshGrid");
                                 }
                                 else
                                 {
-                                    result = m_ApProcState.RollBackTransaction();
+                                    result += m_ApProcState.RollBackTransaction();
                                 }
                             }
                         }
@@ -510,8 +511,7 @@ namespace Welririx.CDR.Project
                 {
                     GridState.GridRow rw = (GridState.GridRow)enumerator.Current;
 
-                    // A new component is created for each row, unlike the milestone path, which
-                    // reuses one cached component.
+                    // A new component is created for each row, as in the milestone path.
                     ILicenseGroupType lgt = (ILicenseGroupType)ServerApplication.NewComponent("Welririx.CDR.Project.LicenseGroupType", null, CurrentUser);
                     if ((result.IsSuccess) && (lgt != null))
                     {
@@ -576,7 +576,7 @@ namespace Welririx.CDR.Project
                                 }
                                 else
                                 {
-                                    result = lgt.RollBackTransaction();
+                                    result += lgt.RollBackTransaction();
                                 }
                             }
 

@@ -237,23 +237,34 @@ namespace Welririx.CDR.Project
 								// the error result.
 								licGroup.BeginTransaction();
 
-								if (sCurMode.Equals("Add"))
+								try
 								{
-									result += licGroup.Add();
+									if (sCurMode.Equals("Add"))
+									{
+										result += licGroup.Add();
+									}
+									else
+									{
+										result += licGroup.Update();
+									}
 								}
-								else
+								catch
 								{
-									result += licGroup.Update();
+									licGroup.RollBackTransaction();
+									throw;
 								}
 
 								if (result.IsSuccess)
 								{
-									licGroup.CommitTransaction();
+									result = licGroup.CommitTransaction();
 									// The page is marked unchanged before the dialog closes.
 									// Closing calls ReloadLicenseGrid so the grid shows the saved
 									// group.
-									IsClean = true;
-									return CloseModalView("ReloadLicenseGrid");
+									if (result.IsSuccess)
+									{
+										IsClean = true;
+										return CloseModalView("ReloadLicenseGrid");
+									}
 								}
 								else
 								{
@@ -464,7 +475,7 @@ namespace Welririx.CDR.Project
 						processState.Code = licGroup.AddOnProcessState.Code;
 						processState.ApplicationType = licGroup.ApplicationType;
 						result = processState.LoadByID();
-						if (result.IsSuccess)
+						if (result.IsSuccess && !result.IsNoDataFound)
 						{
 							licGroup.AddOnProcessState.ProcessStateKey = processState.ProcessStateKey;
 						}

@@ -246,6 +246,11 @@ namespace Welririx.CDR.Project.Tests
 			browser.Post("trProcessManagerTree$act", "menu|PS@2|OnEditProcessState");
 			browser.Post("gApplicationTypes$new$gcType", "ELEC", "gApplicationTypes$act", "add");
 			Assert.Contains("Record already exists.", browser.Messages);
+			browser.Post("gApplicationTypes$new$gcType", "SIGN", "gApplicationTypes$act", "add");
+			browser.Post(browser.RowOf("gcType", "SIGN") + "$gcType", "ELEC", "gApplicationTypes$act", "change");
+			Assert.Contains("Record already exists.", browser.Messages);
+			browser.Post("gApplicationTypes$sel", Stored("PROJPROCESSSTATE", "Code = 'SUBMIT' AND ApplicationType = 4", "ProcessStateKey"), "gApplicationTypes$act", "delete");
+			Assert.Empty(Browser.Data("PROJPROCESSSTATE", "Code = 'SUBMIT' AND ApplicationType = 4"));
 		}
 
 		[Fact]

@@ -71,6 +71,9 @@ namespace Welririx.CDR.Project.Tests
 			browser.Post("EBDescription", name + " Renamed", "__call", "OnSaveLicenseGroup");
 			Assert.Contains(name + " Renamed", browser.Column("gcDescription"));
 			Assert.Single(Browser.Data("PROJLICGROUP", "Description = '" + name + " Renamed'"));
+			browser.Post("gContractorLicenseGrid$sel", group, "gContractorLicenseGrid$act", "select");
+			browser.Post("EBAddOnProcessState", "NOPE", "__call", "OnSaveLicenseGroup");
+			Assert.Single(Browser.Data("PROJLICGROUP", "LicenseGroupKey = " + group + " AND AddOnProcessState = 5"));
 
 			browser.Post("gContractorLicenseGrid$sel", group, "gContractorLicenseGrid$act", "delete");
 			Assert.DoesNotContain(name + " Renamed", browser.Column("gcDescription"));
