@@ -237,21 +237,13 @@ namespace Welririx.CDR.Project
 								// the error result.
 								licGroup.BeginTransaction();
 
-								try
+								if (sCurMode.Equals("Add"))
 								{
-									if (sCurMode.Equals("Add"))
-									{
-										result += licGroup.Add();
-									}
-									else
-									{
-										result += licGroup.Update();
-									}
+									result += licGroup.Add();
 								}
-								catch
+								else
 								{
-									licGroup.RollBackTransaction();
-									throw;
+									result += licGroup.Update();
 								}
 
 								if (result.IsSuccess)
