@@ -248,12 +248,15 @@ namespace Welririx.CDR.Project
 
 								if (result.IsSuccess)
 								{
-									licGroup.CommitTransaction();
+									result = licGroup.CommitTransaction();
 									// The page is marked unchanged before the dialog closes.
 									// Closing calls ReloadLicenseGrid so the grid shows the saved
 									// group.
-									IsClean = true;
-									return CloseModalView("ReloadLicenseGrid");
+									if (result.IsSuccess)
+									{
+										IsClean = true;
+										return CloseModalView("ReloadLicenseGrid");
+									}
 								}
 								else
 								{
@@ -464,7 +467,7 @@ namespace Welririx.CDR.Project
 						processState.Code = licGroup.AddOnProcessState.Code;
 						processState.ApplicationType = licGroup.ApplicationType;
 						result = processState.LoadByID();
-						if (result.IsSuccess)
+						if (result.IsSuccess && !result.IsNoDataFound)
 						{
 							licGroup.AddOnProcessState.ProcessStateKey = processState.ProcessStateKey;
 						}
