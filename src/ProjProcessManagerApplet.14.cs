@@ -865,7 +865,7 @@ namespace Welririx.CDR.Project
         /// Carries an edited constraint's setting forward to later milestones of the same
         /// application type. A constraint is picked if its milestone belongs to that application
         /// type, its milestone's DisplayOrder is greater than the edited one's, and its
-        /// ConstraintControlType matches. The match is by control type, not by constraint key or
+        /// ConstraintControlType matches, as does its ConstraintName: the match is by constraint
         /// name. Example: an edit on a milestone with DisplayOrder 2 updates matching constraints
         /// on milestones with DisplayOrder 3, 4 and so on, never on 2 or lower.
         /// </summary>
@@ -882,6 +882,7 @@ namespace Welririx.CDR.Project
                 operatives.Add(new IDOperativeByCommonID("CDR.Project", "Constraint.Milestone.ApplicationType.ApplicationTypeKey", ComparisonOperator.Equals, oConstraintComp.Milestone.ApplicationType.ApplicationTypeKey));
                 operatives.Add(new IDOperativeByCommonID("CDR.Project", "Constraint.Milestone.DisplayOrder", ComparisonOperator.GreaterThan, oConstraintComp.Milestone.DisplayOrder));
                 operatives.Add(new IDOperativeByCommonID("CDR.Project", "Constraint.ConstraintControlType", ComparisonOperator.Equals, oConstraintComp.ConstraintControlType));
+                operatives.Add(new IDOperativeByCommonID("CDR.Project", "Constraint.ConstraintName", ComparisonOperator.Equals, oConstraintComp.ConstraintName));
                 result = constriantsToUpdate.Load(operatives);
                 // With no later milestones, the load's NoDataFound result is returned unchanged
                 // and no update runs.

@@ -412,7 +412,7 @@ namespace Welririx.CDR.Project
 
 			base.Page.AddCommand(new CmdTreeReplaceNode(m_PROCESSMANAGER_TREE_ID, sNodeId, strChildNode));
 			// Marks the node as a leaf so the tree does not try to expand it.
-			base.Page.AddCommand(new CmdNoMoreTreeNodes(m_PROCESSMANAGER_TREE_ID, strNodeId));
+			base.Page.AddCommand(new CmdNoMoreTreeNodes(m_PROCESSMANAGER_TREE_ID, sNodeId));
 		}
 
 		public Result OnAddFeeType()

@@ -236,10 +236,10 @@ namespace Welririx.CDR.Project {
 			
 			IApplicationType applicationType = null;
 			applicationType = (IApplicationType)CompList.GetByID(m_AppTypeCompId);
-			applicationType.Load();
-			paramList[1] = applicationType.ApplicationTypeKey;
 			
 			if (applicationType != null) {
+				applicationType.Load();
+				paramList[1] = applicationType.ApplicationTypeKey;
 				VContext.Session[this.SessionPopupSource] = VContext.SourceID; 
 				res = CallChildApplet("Welririx.CDR.Project.ProjInspectionTypePopupApplet", new EventDelegate(this.OnFeeInspectionReviewPopupClose), paramList);
 			}
@@ -257,10 +257,10 @@ namespace Welririx.CDR.Project {
 			
 			IApplicationType applicationType = null;
 			applicationType = (IApplicationType)CompList.GetByID(m_AppTypeCompId);
-			applicationType.Load();
-			paramList[1] = applicationType.ApplicationTypeKey;
 
 			if (applicationType != null) {
+				applicationType.Load();
+				paramList[1] = applicationType.ApplicationTypeKey;
 				VContext.Session[this.SessionPopupSource] = VContext.SourceID; 
 				res = CallChildApplet("Welririx.CDR.Project.ProjReviewTypePopupApplet", new EventDelegate(this.OnFeeInspectionReviewPopupClose), paramList);
 			}
@@ -592,9 +592,9 @@ namespace Welririx.CDR.Project {
 			VContext.Session[this.SessionPopupSource] = VContext.SourceID;
 
 			IFeeType feeType = (IFeeType)CompList.GetByID(m_FeeType);
-			feeType.Load();
 
 			if (feeType != null) {
+				feeType.Load();
 				res = CallChildApplet("Welririx.CDR.Project.ProjFeeDescPopupApplet", new EventDelegate(this.ReturnInitialDepsoit), new object[] {feeType});
 			}
 			
@@ -831,7 +831,7 @@ namespace Welririx.CDR.Project {
 								feeType.AddOnProcessState.ProcessStateKey = iMoveNext;
 								feeType.ApplicationType.ApplicationTypeKey = iApplicationTypeKey;
 								feeType.FeeTypeKey = 1;
-								feeType.FeeLibraryType.CDRProductFamily = CDRProductFamily.AtCost;
+								feeType.FeeLibraryType.CDRProductFamily = CDRProductFamily.Project;
 								
 								// The window opens only when the process state loads.
 								res = feeType.AddOnProcessState.LoadByKey();

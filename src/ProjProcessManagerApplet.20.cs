@@ -378,7 +378,7 @@ namespace Welririx.CDR.Project
 					}
 				}		
 			}
-			grid.Refresh(true);
+			if (grid!=null) grid.Refresh(true);
 			return result;
 		}
 

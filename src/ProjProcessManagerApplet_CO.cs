@@ -112,7 +112,7 @@ namespace Welririx.CDR.Project
                                     {
                                         OpenMessageBox("Unable to find Code Violation Group " + (string)row.Cells[GetRGIndex(m_ReviewCVGrpCVGrpGridColumn, gs.DisplayedGroups)].Value + ".");
                                     }
-                                    else
+                                    else if (result.IsSuccess)
                                     {
                                         reviewTypeCVGrp.CodeViolationGroup.Code = (string)row.Cells[GetRGIndex(m_ReviewCVGrpCVGrpGridColumn, gs.DisplayedGroups)].Value;
                                         int keyIndex = doesReviewLinkExist(reviewTypeCVGrp.ReviewType.ReviewTypeKey, reviewTypeCVGrp.CodeViolationGroup.Code);
@@ -775,10 +775,12 @@ namespace Welririx.CDR.Project
                     else if (nodeID.EndsWith("@PS"))
                     {
                         SwapView("uccTypes", this.PagePath + "/ProjProcessManagerCheckTypeGridEmpty.ascx");
+                        bHandled = true;
                     }
                     else if (nodeID.CompareTo(m_ProcessState_ID) == 0)
                     {
                         SwapView("uccTypes", this.PagePath + "/ProjProcessManagerCheckTypeGridEmpty.ascx");
+                        bHandled = true;
                     }
                     else if (nodeID.StartsWith("PSL_"))
                     {

@@ -214,6 +214,12 @@ namespace Welririx.CDR.Project.Tests
 			Assert.Equal("4", Stored("PROJCONSTRAINT", "ConstraintKey = 904", "Setting"));
 			Assert.Equal("0", Stored("PROJCONSTRAINT", "ConstraintKey = 902", "Setting"));
 			Assert.Equal("0", Stored("PROJCONSTRAINT", "ConstraintKey = 905", "Setting"));
+
+			string squareFootage = Stored("PROJCONSTRAINT", "ConstraintKey = 4", "Setting");
+			browser.Post("trProcessManagerTree$act", "expand|PS@2").Post("trProcessManagerTree$act", "select|PSCS_2@2");
+			browser.Post(SettingOf(browser, "Valuation"), "Available", "gConstraintsGrid$act", "change");
+			Assert.Equal("1", Stored("PROJCONSTRAINT", "ConstraintKey = 903", "Setting"));
+			Assert.Equal(squareFootage, Stored("PROJCONSTRAINT", "ConstraintKey = 4", "Setting"));
 		}
 
 		/// <summary>The posted name of the setting choice of the constraint row with the name.</summary>

@@ -51,6 +51,8 @@ namespace Welririx.CDR.Project.Tests
 			browser.Post("trProcessManagerTree$act", "expand|IPS_2@PS");
 			AssertNode(browser, "PS@2", "SUBMIT", "OnEditProcessState", "OnDeleteProcessState");
 			AssertNode(browser, "PS@4", "ISSUE");
+			browser.Post("trProcessManagerTree$act", "select|IPS_2@PS");
+			Assert.Contains("There is nothing to set for this item.", browser.Html);
 
 			browser.Post("trProcessManagerTree$act", "select|TYPE_2@AT");
 			Assert.Contains("<h3>Application Types</h3>", browser.Html);
