@@ -197,7 +197,7 @@ namespace Welririx.CDR.Project
                                             }
                                             else
                                             {
-                                                m_ApProcState.RollBackTransaction();
+                                                result += m_ApProcState.RollBackTransaction();
                                             }
                                         }
                                     }
