@@ -148,7 +148,7 @@ namespace Welririx.Core
 			if (group > 0 && items.Load(where).IsSuccess && items.Count > 0)
 			{
 				result = Result.Success;
-				return ((AccessItem)items[0]).AccessId;
+				return items[0].AccessId;
 			}
 			result = group == 0 ? new Result(2934001, ResultSeverity.Error, "Access group of " + string.Join("/", path) + " not found.")
 				: new Result(2934002, ResultSeverity.Error, "Access item " + string.Join("/", path) + " not found.");
@@ -169,7 +169,7 @@ namespace Welririx.Core
 				{
 					return 0;
 				}
-				parent = ((AccessGroup)groups[0]).AccessGroupKey;
+				parent = groups[0].AccessGroupKey;
 			}
 			return parent;
 		}

@@ -33,7 +33,7 @@ namespace Welririx.UI.Web
 		/// <summary>Creates the component a moniker names and adds it.</summary>
 		public Result Add(string moniker, string id)
 		{
-			return Add((IComponent)ServerApplication.NewComponent(moniker, null, m_User), id);
+			return Add(ServerApplication.NewComponent(moniker, null, m_User), id);
 		}
 
 		/// <summary>The component with the id; null if there is none.</summary>
