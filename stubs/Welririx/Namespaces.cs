@@ -8,6 +8,5 @@ namespace Welririx.UI.Data.Web { internal static class NamespaceAnchor { } }
 namespace Welririx.UI.Web.Utilities { internal static class NamespaceAnchor { } }
 namespace Welririx.UI.Util { internal static class NamespaceAnchor { } }
 namespace Welririx.Core.IO { internal static class NamespaceAnchor { } }
-namespace Welririx.UI.Web.Events { internal static class NamespaceAnchor { } }
 namespace Welririx.CDR.ApplicationFramework { internal static class NamespaceAnchor { } }
 namespace Welririx.Database.ApplicationFramework { internal static class NamespaceAnchor { } }
