@@ -352,11 +352,11 @@ namespace Welririx.UI.Web.Controls
 
 		/// <summary>The text a cell (of the row whose fields the prefix names) shows: in the editor's row, the value put
 		/// into it, if any; else what was typed in it before a lookup; else its value.</summary>
-		private string Shown(string row, GridState.GridColumn column, bool editing, object value)
+		private string Shown(string prefix, GridState.GridColumn column, bool editing, object value)
 		{
 			object edited;
 			string typed;
-			return editing && State.EditorValues.TryGetValue(column.ID, out edited) ? FormatCell(edited) : State.TypedCells.TryGetValue(UniqueID + row + column.ID, out typed) ? typed : FormatCell(value);
+			return editing && State.EditorValues.TryGetValue(column.ID, out edited) ? FormatCell(edited) : State.TypedCells.TryGetValue(UniqueID + prefix + column.ID, out typed) ? typed : FormatCell(value);
 		}
 
 		private void RenderLookup(HtmlTextWriter writer, GridColumn column, string row)
