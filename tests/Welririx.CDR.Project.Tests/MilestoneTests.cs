@@ -12,12 +12,12 @@ namespace Welririx.CDR.Project.Tests
 	public class MilestoneTests
 	{
 		#region Helpers
-		private const string Bldg = "IPS_2@PS";
+		private const string BldgMilestones = "IPS_2@PS";
 
 		/// <summary>Opens the manager with the milestones of BLDG (2) and of SIGN (4) expanded.</summary>
 		private static Browser OpenMilestones()
 		{
-			return ProcessManagerTests.Open("treeNodeApplicationTypes", "2@AT", "TYPE_2@AT", Bldg, "TYPE_4@AT");
+			return ProcessManagerTests.Open("treeNodeApplicationTypes", "2@AT", "TYPE_2@AT", BldgMilestones, "TYPE_4@AT");
 		}
 
 		/// <summary>A column's value in the first stored row that meets the filter.</summary>
@@ -62,7 +62,7 @@ namespace Welririx.CDR.Project.Tests
 		public void CreateAMilestone()
 		{
 			Browser browser = OpenMilestones();
-			browser.Post("trProcessManagerTree$act", "menu|" + Bldg + "|OnCreateProcessState");
+			browser.Post("trProcessManagerTree$act", "menu|" + BldgMilestones + "|OnCreateProcessState");
 			browser.Post("ebProcessState", "PLANREV", "ebApplicationStatus", "OPEN", "__call", "OnProcessStateSave");
 			Assert.Contains("Milestone PLANREV already exists.", browser.Messages);
 			browser.Post("ebProcessState", "MS1B", "ebApplicationStatus", "OKWIRE", "__call", "OnProcessStateSave");
@@ -71,7 +71,7 @@ namespace Welririx.CDR.Project.Tests
 			Assert.Contains("Application Type already has an Initial Milestone", browser.Messages);
 			browser.Post("cbInitialProcessState", null, "ebDisplayOrder", "9", "__call", "OnProcessStateSave");
 			string second = Stored("PROJPROCESSSTATE", "Code = 'MS1B'", "ProcessStateKey");
-			string first = CreateMilestone(browser, Bldg, "ebProcessState", "MS1A", "ebDisplayOrder", "8");
+			string first = CreateMilestone(browser, BldgMilestones, "ebProcessState", "MS1A", "ebDisplayOrder", "8");
 
 			Assert.InRange(browser.Html.IndexOf(">MS1A<"), 0, browser.Html.IndexOf(">MS1B<"));
 			Assert.Contains("value=\"menu|PS@" + second + "|OnEditProcessState\"", browser.Html);
@@ -123,7 +123,7 @@ namespace Welririx.CDR.Project.Tests
 		[Fact]
 		public void AddAndDeleteAStatusCheckOfEachKind()
 		{
-			Browser browser = ProcessManagerTests.Open("treeNodeApplicationTypes", "2@AT", "TYPE_2@AT", Bldg, "PS@3");
+			Browser browser = ProcessManagerTests.Open("treeNodeApplicationTypes", "2@AT", "TYPE_2@AT", BldgMilestones, "PS@3");
 			browser.Post("trProcessManagerTree$act", "select|PSSTACHK_3");
 			int before = browser.Column("gcCheckType").Count;
 			string condition = AddCheck(browser, "1", () =>
@@ -188,7 +188,7 @@ namespace Welririx.CDR.Project.Tests
 		[Fact]
 		public void ChangeTheStatusChecksOfAMilestone()
 		{
-			Browser browser = ProcessManagerTests.Open("treeNodeApplicationTypes", "2@AT", "TYPE_2@AT", Bldg, "PS@3");
+			Browser browser = ProcessManagerTests.Open("treeNodeApplicationTypes", "2@AT", "TYPE_2@AT", BldgMilestones, "PS@3");
 			browser.Post("trProcessManagerTree$act", "select|PSSTACHK_3");
 			string fee = AddCheck(browser, "3", () =>
 			{
@@ -222,7 +222,7 @@ namespace Welririx.CDR.Project.Tests
 		[Fact]
 		public void AChangeToARowOfACheckDeletedMeanwhileIsReported()
 		{
-			Browser browser = ProcessManagerTests.Open("treeNodeApplicationTypes", "2@AT", "TYPE_2@AT", Bldg, "PS@3");
+			Browser browser = ProcessManagerTests.Open("treeNodeApplicationTypes", "2@AT", "TYPE_2@AT", BldgMilestones, "PS@3");
 			browser.Post("trProcessManagerTree$act", "select|PSSTACHK_3");
 			string[][] checks =
 			{
@@ -236,7 +236,7 @@ namespace Welririx.CDR.Project.Tests
 				string check = AddCheck(browser, c[0], () => browser.Post(c.Skip(5).Select((f, i) => i % 2 == 0 ? c[1] + "$new$" + f : f)
 					.Concat(new[] { c[1] + "$new$" + c[2], c[3], c[1] + "$act", "add" }).ToArray()));
 				browser.Post("gProjStatusChecks$sel", check, "gProjStatusChecks$act", "change");
-				Browser other = ProcessManagerTests.Open("treeNodeApplicationTypes", "2@AT", "TYPE_2@AT", Bldg, "PS@3");
+				Browser other = ProcessManagerTests.Open("treeNodeApplicationTypes", "2@AT", "TYPE_2@AT", BldgMilestones, "PS@3");
 				other.Post("trProcessManagerTree$act", "select|PSSTACHK_3").Post("gProjStatusChecks$sel", check, "gProjStatusChecks$act", "delete");
 				browser.Post(browser.RowOf(c[2], c[3]) + "$" + c[2], c[4], c[1] + "$act", "change");
 				Assert.Contains("Record not found.", browser.Messages);
@@ -283,7 +283,7 @@ namespace Welririx.CDR.Project.Tests
 		{
 			Browser browser = OpenMilestones();
 			browser.Post("trProcessManagerTree$act", "expand|GRP_2@AT").Post("trProcessManagerTree$act", "select|VCAT_2@AT");
-			browser.Post("trProcessManagerTree$act", "menu|" + Bldg + "|OnCreateProcessState");
+			browser.Post("trProcessManagerTree$act", "menu|" + BldgMilestones + "|OnCreateProcessState");
 			browser.Post("ebProcessState", "MS6", "__call", "OnProcessDefultMileStone");
 			Assert.Equal(new[] { "SUBMIT", "PLANREV", "ISSUE" }, browser.Column("gcCode").Take(3));
 			Select(browser, "ISSUE");
