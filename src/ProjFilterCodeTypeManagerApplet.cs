@@ -78,7 +78,7 @@ namespace Welririx.CDR.Project
 			{
 				// The key is prefixed with the applet instance id so two open instances do not
 				// overwrite each other's popup source control.
-				return VContext.InstanceId.ToString() + "_SOURCE";
+				return VContext.InstanceId + "_SOURCE";
 			}
 		}
 
@@ -1123,7 +1123,7 @@ namespace Welririx.CDR.Project
 
 								// The deleted grid key is read as an application type key here,
 								// while the add path links by application type code.
-								condLink.FilterGroup.FilterGroupKey = (int)groupKey;
+								condLink.FilterGroup.FilterGroupKey = groupKey;
 								condLink.ApplicationType.ApplicationTypeKey = Converter.CastToInt(key);
 
 								result = condLink.LoadByKey();
@@ -1233,7 +1233,7 @@ namespace Welririx.CDR.Project
 	
 											if (!duplicateFound)
 											{
-												condLink.FilterGroup.FilterGroupKey = (int)groupKey;
+												condLink.FilterGroup.FilterGroupKey = groupKey;
 												condLink.ApplicationType.ApplicationType = (string)cell.Value;
 
 												result = condLink.Add();
@@ -1315,7 +1315,7 @@ namespace Welririx.CDR.Project
 
 								// Here the current group is the work-occupancy side, and the grid
 								// key is the key of the linked application-work group.
-								condLink.WorkOccGroup.FilterGroupKey = (int)groupKey;
+								condLink.WorkOccGroup.FilterGroupKey = groupKey;
 								condLink.ApplWorkGroup.FilterGroupKey = Converter.CastToInt(key);
 
 								// This uses Load, unlike the LoadByKey calls in the other delete
@@ -1501,7 +1501,7 @@ namespace Welririx.CDR.Project
 							{
 								condLink = (IWorkTypeGroupLink) NewComponent("Welririx.CDR.Project.WorkTypeGroupLink", CurrentUser);
 
-								condLink.FilterGroup.FilterGroupKey = (int)groupKey;
+								condLink.FilterGroup.FilterGroupKey = groupKey;
 								condLink.WorkType.Code = Converter.CastToString(key);
 
 								result = condLink.LoadByKey();
@@ -1675,7 +1675,7 @@ namespace Welririx.CDR.Project
 							{
 								condLink = (IOccupancyTypeGroupLink) NewComponent("Welririx.CDR.Project.OccupancyTypeGroupLink", CurrentUser);
 
-								condLink.FilterGroup.FilterGroupKey = (int)groupKey;
+								condLink.FilterGroup.FilterGroupKey = groupKey;
 								condLink.OccupancyType.Code = Converter.CastToString(key);
 
 								result = condLink.LoadByKey();
@@ -1870,7 +1870,7 @@ namespace Welririx.CDR.Project
 							{
 								condLink = (IInspectionTypeGroupLink) NewComponent("Welririx.CDR.Project.InspectionTypeGroupLink", CurrentUser);
 
-								condLink.FilterGroup.FilterGroupKey = (int)groupKey;
+								condLink.FilterGroup.FilterGroupKey = groupKey;
 								condLink.InspectionType.InspectionTypeKey = Converter.CastToInt(key);
 
 								result = condLink.LoadByKey();
@@ -2039,7 +2039,7 @@ namespace Welririx.CDR.Project
 							{
 								condLink = (IInspectionResultGroupLink) NewComponent("Welririx.CDR.Project.InspectionResultGroupLink", CurrentUser);
 
-								condLink.FilterGroup.FilterGroupKey = (int)groupKey;
+								condLink.FilterGroup.FilterGroupKey = groupKey;
 								condLink.InspectionResult.Code = Converter.CastToString(key);
 
 								result = condLink.LoadByKey();
@@ -2233,7 +2233,7 @@ namespace Welririx.CDR.Project
 							{
 								condLink = (IReviewTypeGroupLink) NewComponent("Welririx.CDR.Project.ReviewTypeGroupLink", CurrentUser);
 
-								condLink.FilterGroup.FilterGroupKey = (int)groupKey;
+								condLink.FilterGroup.FilterGroupKey = groupKey;
 								condLink.ReviewType.ReviewTypeKey = Converter.CastToInt(key);
 
 								result = condLink.LoadByKey();
@@ -2398,7 +2398,7 @@ namespace Welririx.CDR.Project
 							{
 								condLink = (IReviewResultGroupLink) NewComponent("Welririx.CDR.Project.ReviewResultGroupLink", CurrentUser);
 
-								condLink.FilterGroup.FilterGroupKey = (int)groupKey;
+								condLink.FilterGroup.FilterGroupKey = groupKey;
 								condLink.ReviewResult.Code = Converter.CastToString(key);
 
 								result = condLink.LoadByKey();
