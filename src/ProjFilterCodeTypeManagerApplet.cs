@@ -968,11 +968,11 @@ namespace Welririx.CDR.Project
 						string oper = (string)GetStateValue("CurrentMode");
 						// A separate component looks up the entered name, so the edited group
 						// itself is not overwritten by the lookup.
-						IFilterGroup temp = (IFilterGroup)NewComponent("Welririx.CDR.Project.FilterGroup", CurrentUser);
-						if (temp != null)
+						IFilterGroup existing = (IFilterGroup)NewComponent("Welririx.CDR.Project.FilterGroup", CurrentUser);
+						if (existing != null)
 						{
-							temp.Name = group.Name;
-							result = temp.LoadByID();
+							existing.Name = group.Name;
+							result = existing.LoadByID();
 														
 							// Perform the Add or Update
 							if (oper.ToUpper() == "ADD")
@@ -1020,7 +1020,7 @@ namespace Welririx.CDR.Project
 								// Update is allowed when the name is unused, or when it belongs to
 								// this same group (an unchanged name). It is refused only when
 								// another group's key holds the name.
-								if (result.IsSuccess && (result.IsNoDataFound || (!result.IsNoDataFound && temp.FilterGroupKey == group.FilterGroupKey)))
+								if (result.IsSuccess && (result.IsNoDataFound || (!result.IsNoDataFound && existing.FilterGroupKey == group.FilterGroupKey)))
 								{	
 									result = group.Update();
 									if (result.IsSuccess)
@@ -2685,20 +2685,20 @@ namespace Welririx.CDR.Project
 			Page.AddCommand(new CmdResetNode(m_treeId, nodeId));
 
 			// Get rid of "GROUP_" in the node ID to derive the group name
-			string Code = nodeId.Substring(6, nodeId.IndexOf("¯")-6);
+			string name = nodeId.Substring(6, nodeId.IndexOf("¯")-6);
 
 			try
 			{
 				if (nodeId.EndsWith("¯AW"))
 				{
 					// then display application type
-					TreeNodeWeb node = new TreeNodeWeb("CODE_" + Code + "¯ApplicationTypeAW", "Application Type");
+					TreeNodeWeb node = new TreeNodeWeb("CODE_" + name + "¯ApplicationTypeAW", "Application Type");
 					node.IconUrl = "none";
 					Page.AddCommand(new CmdAddTreeNode(m_treeId, nodeId, node, true));
 					Page.AddCommand(new CmdNoMoreTreeNodes(m_treeId, node.NodeId));
 
 					// then display work type
-					TreeNodeWeb node2 = new TreeNodeWeb("CODE_" + Code + "¯WorkTypeAW", "Work Type");
+					TreeNodeWeb node2 = new TreeNodeWeb("CODE_" + name + "¯WorkTypeAW", "Work Type");
 					node2.IconUrl = "none";
 					Page.AddCommand(new CmdAddTreeNode(m_treeId, nodeId, node2, true));
 					Page.AddCommand(new CmdNoMoreTreeNodes(m_treeId, node2.NodeId));
@@ -2706,13 +2706,13 @@ namespace Welririx.CDR.Project
 				else if (nodeId.EndsWith("¯WO"))
 				{
 					// then display work type
-					TreeNodeWeb node = new TreeNodeWeb("CODE_" + Code + "¯WorkTypeWO", "Work Group");
+					TreeNodeWeb node = new TreeNodeWeb("CODE_" + name + "¯WorkTypeWO", "Work Group");
 					node.IconUrl = "none";
 					Page.AddCommand(new CmdAddTreeNode(m_treeId, nodeId, node, true));
 					Page.AddCommand(new CmdNoMoreTreeNodes(m_treeId, node.NodeId));
 
 					// then display occupancy type
-					TreeNodeWeb node2 = new TreeNodeWeb("CODE_" + Code + "¯OccupancyTypeWO", "Occupancy Type");
+					TreeNodeWeb node2 = new TreeNodeWeb("CODE_" + name + "¯OccupancyTypeWO", "Occupancy Type");
 					node2.IconUrl = "none";
 					Page.AddCommand(new CmdAddTreeNode(m_treeId, nodeId, node2, true));
 					Page.AddCommand(new CmdNoMoreTreeNodes(m_treeId, node2.NodeId));
@@ -2720,13 +2720,13 @@ namespace Welririx.CDR.Project
 				else if (nodeId.EndsWith("¯IR"))
 				{
 					// then display inspection type
-					TreeNodeWeb node = new TreeNodeWeb("CODE_" + Code + "¯InspectionTypeIR", "Inspection Type");
+					TreeNodeWeb node = new TreeNodeWeb("CODE_" + name + "¯InspectionTypeIR", "Inspection Type");
 					node.IconUrl = "none";
 					Page.AddCommand(new CmdAddTreeNode(m_treeId, nodeId, node, true));
 					Page.AddCommand(new CmdNoMoreTreeNodes(m_treeId, node.NodeId));
 
 					// then display inspection result 
-					TreeNodeWeb node2 = new TreeNodeWeb("CODE_" + Code + "¯ResultIR", "Result");
+					TreeNodeWeb node2 = new TreeNodeWeb("CODE_" + name + "¯ResultIR", "Result");
 					node2.IconUrl = "none";
 					Page.AddCommand(new CmdAddTreeNode(m_treeId, nodeId, node2, true));
 					Page.AddCommand(new CmdNoMoreTreeNodes(m_treeId, node2.NodeId));
@@ -2734,13 +2734,13 @@ namespace Welririx.CDR.Project
 				else if (nodeId.EndsWith("¯RR"))
 				{
 					// then display review type
-					TreeNodeWeb node = new TreeNodeWeb("CODE_" + Code + "¯ReviewTypeRR", "Review Type");
+					TreeNodeWeb node = new TreeNodeWeb("CODE_" + name + "¯ReviewTypeRR", "Review Type");
 					node.IconUrl = "none";
 					Page.AddCommand(new CmdAddTreeNode(m_treeId, nodeId, node, true));
 					Page.AddCommand(new CmdNoMoreTreeNodes(m_treeId, node.NodeId));
 
 					// then display review result
-					TreeNodeWeb node2 = new TreeNodeWeb("CODE_" + Code + "¯ResultRR", "Result");
+					TreeNodeWeb node2 = new TreeNodeWeb("CODE_" + name + "¯ResultRR", "Result");
 					node2.IconUrl = "none";
 					Page.AddCommand(new CmdAddTreeNode(m_treeId, nodeId, node2, true));
 					Page.AddCommand(new CmdNoMoreTreeNodes(m_treeId, node2.NodeId));
