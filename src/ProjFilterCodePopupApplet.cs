@@ -266,21 +266,21 @@ namespace Welririx.CDR.Project
 								// ShowAllCode is met.
 								result = filterGroupCollection.Load(appTypeCodeInfo);
 
-								bool bContinue = false;
+								bool bShowAllCode = false;
 								foreach (IFilterGroup filterGroup in filterGroupCollection)
 								{
 									result += clearedFilterGroupCollections.Add(filterGroup);
 
 									if (filterGroup.ShowAllCode)
 									{
-										bContinue = true;
+										bShowAllCode = true;
 										break;
 									}
 								}
 
 								// If at least one filter says show all of the codes, then we should clear our cleared filter group
 								// collection.
-								if (bContinue)
+								if (bShowAllCode)
 								{
 									// If any group shows all codes, the whole restriction is
 									// dropped. The empty collection then sends LoadFilterCode down
@@ -404,7 +404,7 @@ namespace Welririx.CDR.Project
 
 										if (result.IsSuccess && !result.IsNoDataFound)
 										{
-											bool bContinue = false;
+											bool bShowAllCode = false;
 											foreach (IFilterGroup filterGroup in filterGroupCollection)
 											{
 												// Groups are added until the first one with
@@ -414,14 +414,14 @@ namespace Welririx.CDR.Project
 
 												if (filterGroup.ShowAllCode)
 												{
-													bContinue = true;
+													bShowAllCode = true;
 													break;
 												}
 											}
 
 											// If at least one filter says show all of the codes, then we should clear our cleared filter group
 											// collection.
-											if (bContinue)
+											if (bShowAllCode)
 											{
 												// Assigns rather than adds, so any earlier warnings
 												// in result are replaced by this Clear result.
@@ -464,7 +464,7 @@ namespace Welririx.CDR.Project
 
 								result = filterGroupCollection.Load(codeInfo);
 
-								bool bContinue = false;
+								bool bShowAllCode = false;
 
 								IFilterGroupCollection localCollection = (IFilterGroupCollection)this.NewComponent("Welririx.CDR.Project.FilterGroupCollection");
 
@@ -491,7 +491,7 @@ namespace Welririx.CDR.Project
 											// then discards everything that was collected.
 											if (localFilter.ShowAllCode)
 											{
-												bContinue = true;
+												bShowAllCode = true;
 												break;
 											}
 
@@ -510,7 +510,7 @@ namespace Welririx.CDR.Project
 
 								// If at least one filter says show all of the codes, then we should clear our cleared filter group
 								// collection.
-								if (bContinue)
+								if (bShowAllCode)
 								{
 									result += clearedFilterGroupCollections.Clear();
 								}
@@ -547,21 +547,21 @@ namespace Welririx.CDR.Project
 
 								result = filterGroupCollection.Load(codeInfo);
 
-								bool bContinue = false;
+								bool bShowAllCode = false;
 								foreach (IFilterGroup filterGroup in filterGroupCollection)
 								{
 									result += clearedFilterGroupCollections.Add(filterGroup);
 
 									if (filterGroup.ShowAllCode)
 									{
-										bContinue = true;
+										bShowAllCode = true;
 										break;
 									}
 								}
 
 								// If at least one filter says show all of the codes, then we should clear our cleared filter group
 								// collection.
-								if (bContinue)
+								if (bShowAllCode)
 								{
 									result += clearedFilterGroupCollections.Clear();
 								}
@@ -597,21 +597,21 @@ namespace Welririx.CDR.Project
 
 								result = filterGroupCollection.Load(codeInfo);
 
-								bool bContinue = false;
+								bool bShowAllCode = false;
 								foreach (IFilterGroup filterGroup in filterGroupCollection)
 								{
 									result += clearedFilterGroupCollections.Add(filterGroup);
 
 									if (filterGroup.ShowAllCode)
 									{
-										bContinue = true;
+										bShowAllCode = true;
 										break;
 									}
 								}
 
 								// If at least one filter says show all of the codes, then we should clear our cleared filter group
 								// collection.
-								if (bContinue)
+								if (bShowAllCode)
 								{
 									result += clearedFilterGroupCollections.Clear();
 								}
