@@ -318,7 +318,7 @@ namespace Welririx.CDR.Project
 											// is dropped here.
 											if(oResult.Code == 6012)
 											{
-												oResult	= new Result(2, ResultSeverity.Error, LoadLocalString("CannotDelete"));
+												oResult	= new Result(StatusCodeAppletError.CANNOTDELETE, ResultSeverity.Error, LoadLocalString("CannotDelete"));
 											}
 										}
 									}
@@ -668,7 +668,7 @@ namespace Welririx.CDR.Project
 			}
 			else
 			{
-				oResult	= new Result(oStatus.AccessItem, 1, ResultSeverity.Error, "No group key was found for the Duplicate Per Status Code node.");
+				oResult	= new Result(oStatus.AccessItem, StatusCodeAppletError.NOGROUPKEY, ResultSeverity.Error, StatusCodeAppletErrorMsg.NOGROUPKEY);
 			}
 			return oResult;
 		}
