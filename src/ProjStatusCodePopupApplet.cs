@@ -21,7 +21,7 @@ namespace Welririx.CDR.Project
 	#endregion
 	#region References
 
-	#endregion ReferencesD
+	#endregion References
 /// <summary>
 /// Popup search for a project status code, restricted to one application type.
 /// </summary>
@@ -33,7 +33,7 @@ public class ProjStatusCodePopupApplet : SearchApplet
 		{
 		}
 
-		#endregion ConstructorsD
+		#endregion Constructors
 protected string SessionApplTypeKey
 {
 	get
@@ -67,16 +67,16 @@ if ( component != null )
 		}
 		#region Public Properties
 
-		#endregion Public PropertiesD
+		#endregion Public Properties
 #region Control Event Handlers
 
-		#endregion Control Event HandlersD
+		#endregion Control Event Handlers
 #region Events
 
-		#endregion EventsD
+		#endregion Events
 #region Public Methods
 
-		#endregion Public MethodsD
+		#endregion Public Methods
 #region Protected Methods
 
 		protected override Result InitialLoad()
@@ -155,7 +155,7 @@ if ( effectiveOnlyName == null || ( Boolean ) this.GetControlValue( effectiveOnl
 			ClearStateValue( "ProjTypeKey" );
 			base.CleanUpStateSettings();
 		}
-		#endregion Protected MethodsD
+		#endregion Protected Methods
 }
 #region Struct StatusCodeAppletError
 
