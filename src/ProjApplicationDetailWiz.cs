@@ -266,7 +266,7 @@ namespace Welririx.CDR.Project
 
 		#region Overrides
 		/// <summary>
-		/// Used to remove any U7CV values from memory.
+		/// Used to remove the wizard's state values from memory.
 		/// </summary>
 		protected override void CleanUpStateSettings()
 		{
