@@ -57,7 +57,7 @@ namespace Welririx.CDR.Project
 					// The collection is registered under m_STATUSCODECOL, and every grid handler
 					// fetches it by that ID; if it cannot be created, those handlers fall through
 					// and do nothing.
-					IProjectStatusCodeCollection oStatusCodes = (IProjectStatusCodeCollection)(this).NewComponent(m_Moniker_StatusCodeCollection, base.CurrentUser);
+					IProjectStatusCodeCollection oStatusCodes = (IProjectStatusCodeCollection)this.NewComponent(m_Moniker_StatusCodeCollection, base.CurrentUser);
 					
 					if(oStatusCodes != null)
 					{
