@@ -78,7 +78,7 @@ namespace Welririx.CDR.Project
 			{
 				// The key is prefixed with the applet instance id so two open instances do not
 				// overwrite each other's popup source control.
-				return VContext.InstanceId.ToString() + "_SOURCE";
+				return VContext.InstanceId + "_SOURCE";
 			}
 		}
 
@@ -968,11 +968,11 @@ namespace Welririx.CDR.Project
 						string oper = (string)GetStateValue("CurrentMode");
 						// A separate component looks up the entered name, so the edited group
 						// itself is not overwritten by the lookup.
-						IFilterGroup temp = (IFilterGroup)NewComponent("Welririx.CDR.Project.FilterGroup", CurrentUser);
-						if (temp != null)
+						IFilterGroup existing = (IFilterGroup)NewComponent("Welririx.CDR.Project.FilterGroup", CurrentUser);
+						if (existing != null)
 						{
-							temp.Name = group.Name;
-							result = temp.LoadByID();
+							existing.Name = group.Name;
+							result = existing.LoadByID();
 														
 							// Perform the Add or Update
 							if (oper.ToUpper() == "ADD")
@@ -1020,7 +1020,7 @@ namespace Welririx.CDR.Project
 								// Update is allowed when the name is unused, or when it belongs to
 								// this same group (an unchanged name). It is refused only when
 								// another group's key holds the name.
-								if (result.IsSuccess && (result.IsNoDataFound || (!result.IsNoDataFound && temp.FilterGroupKey == group.FilterGroupKey)))
+								if (result.IsSuccess && (result.IsNoDataFound || (!result.IsNoDataFound && existing.FilterGroupKey == group.FilterGroupKey)))
 								{	
 									result = group.Update();
 									if (result.IsSuccess)
@@ -1123,7 +1123,7 @@ namespace Welririx.CDR.Project
 
 								// The deleted grid key is read as an application type key here,
 								// while the add path links by application type code.
-								condLink.FilterGroup.FilterGroupKey = (int)groupKey;
+								condLink.FilterGroup.FilterGroupKey = groupKey;
 								condLink.ApplicationType.ApplicationTypeKey = Converter.CastToInt(key);
 
 								result = condLink.LoadByKey();
@@ -1233,7 +1233,7 @@ namespace Welririx.CDR.Project
 	
 											if (!duplicateFound)
 											{
-												condLink.FilterGroup.FilterGroupKey = (int)groupKey;
+												condLink.FilterGroup.FilterGroupKey = groupKey;
 												condLink.ApplicationType.ApplicationType = (string)cell.Value;
 
 												result = condLink.Add();
@@ -1315,7 +1315,7 @@ namespace Welririx.CDR.Project
 
 								// Here the current group is the work-occupancy side, and the grid
 								// key is the key of the linked application-work group.
-								condLink.WorkOccGroup.FilterGroupKey = (int)groupKey;
+								condLink.WorkOccGroup.FilterGroupKey = groupKey;
 								condLink.ApplWorkGroup.FilterGroupKey = Converter.CastToInt(key);
 
 								// This uses Load, unlike the LoadByKey calls in the other delete
@@ -1501,7 +1501,7 @@ namespace Welririx.CDR.Project
 							{
 								condLink = (IWorkTypeGroupLink) NewComponent("Welririx.CDR.Project.WorkTypeGroupLink", CurrentUser);
 
-								condLink.FilterGroup.FilterGroupKey = (int)groupKey;
+								condLink.FilterGroup.FilterGroupKey = groupKey;
 								condLink.WorkType.Code = Converter.CastToString(key);
 
 								result = condLink.LoadByKey();
@@ -1675,7 +1675,7 @@ namespace Welririx.CDR.Project
 							{
 								condLink = (IOccupancyTypeGroupLink) NewComponent("Welririx.CDR.Project.OccupancyTypeGroupLink", CurrentUser);
 
-								condLink.FilterGroup.FilterGroupKey = (int)groupKey;
+								condLink.FilterGroup.FilterGroupKey = groupKey;
 								condLink.OccupancyType.Code = Converter.CastToString(key);
 
 								result = condLink.LoadByKey();
@@ -1870,7 +1870,7 @@ namespace Welririx.CDR.Project
 							{
 								condLink = (IInspectionTypeGroupLink) NewComponent("Welririx.CDR.Project.InspectionTypeGroupLink", CurrentUser);
 
-								condLink.FilterGroup.FilterGroupKey = (int)groupKey;
+								condLink.FilterGroup.FilterGroupKey = groupKey;
 								condLink.InspectionType.InspectionTypeKey = Converter.CastToInt(key);
 
 								result = condLink.LoadByKey();
@@ -2039,7 +2039,7 @@ namespace Welririx.CDR.Project
 							{
 								condLink = (IInspectionResultGroupLink) NewComponent("Welririx.CDR.Project.InspectionResultGroupLink", CurrentUser);
 
-								condLink.FilterGroup.FilterGroupKey = (int)groupKey;
+								condLink.FilterGroup.FilterGroupKey = groupKey;
 								condLink.InspectionResult.Code = Converter.CastToString(key);
 
 								result = condLink.LoadByKey();
@@ -2233,7 +2233,7 @@ namespace Welririx.CDR.Project
 							{
 								condLink = (IReviewTypeGroupLink) NewComponent("Welririx.CDR.Project.ReviewTypeGroupLink", CurrentUser);
 
-								condLink.FilterGroup.FilterGroupKey = (int)groupKey;
+								condLink.FilterGroup.FilterGroupKey = groupKey;
 								condLink.ReviewType.ReviewTypeKey = Converter.CastToInt(key);
 
 								result = condLink.LoadByKey();
@@ -2398,7 +2398,7 @@ namespace Welririx.CDR.Project
 							{
 								condLink = (IReviewResultGroupLink) NewComponent("Welririx.CDR.Project.ReviewResultGroupLink", CurrentUser);
 
-								condLink.FilterGroup.FilterGroupKey = (int)groupKey;
+								condLink.FilterGroup.FilterGroupKey = groupKey;
 								condLink.ReviewResult.Code = Converter.CastToString(key);
 
 								result = condLink.LoadByKey();
@@ -2685,20 +2685,20 @@ namespace Welririx.CDR.Project
 			Page.AddCommand(new CmdResetNode(m_treeId, nodeId));
 
 			// Get rid of "GROUP_" in the node ID to derive the group name
-			string Code = nodeId.Substring(6, nodeId.IndexOf("¯")-6);
+			string name = nodeId.Substring(6, nodeId.IndexOf("¯")-6);
 
 			try
 			{
 				if (nodeId.EndsWith("¯AW"))
 				{
 					// then display application type
-					TreeNodeWeb node = new TreeNodeWeb("CODE_" + Code + "¯ApplicationTypeAW", "Application Type");
+					TreeNodeWeb node = new TreeNodeWeb("CODE_" + name + "¯ApplicationTypeAW", "Application Type");
 					node.IconUrl = "none";
 					Page.AddCommand(new CmdAddTreeNode(m_treeId, nodeId, node, true));
 					Page.AddCommand(new CmdNoMoreTreeNodes(m_treeId, node.NodeId));
 
 					// then display work type
-					TreeNodeWeb node2 = new TreeNodeWeb("CODE_" + Code + "¯WorkTypeAW", "Work Type");
+					TreeNodeWeb node2 = new TreeNodeWeb("CODE_" + name + "¯WorkTypeAW", "Work Type");
 					node2.IconUrl = "none";
 					Page.AddCommand(new CmdAddTreeNode(m_treeId, nodeId, node2, true));
 					Page.AddCommand(new CmdNoMoreTreeNodes(m_treeId, node2.NodeId));
@@ -2706,13 +2706,13 @@ namespace Welririx.CDR.Project
 				else if (nodeId.EndsWith("¯WO"))
 				{
 					// then display work type
-					TreeNodeWeb node = new TreeNodeWeb("CODE_" + Code + "¯WorkTypeWO", "Work Group");
+					TreeNodeWeb node = new TreeNodeWeb("CODE_" + name + "¯WorkTypeWO", "Work Group");
 					node.IconUrl = "none";
 					Page.AddCommand(new CmdAddTreeNode(m_treeId, nodeId, node, true));
 					Page.AddCommand(new CmdNoMoreTreeNodes(m_treeId, node.NodeId));
 
 					// then display occupancy type
-					TreeNodeWeb node2 = new TreeNodeWeb("CODE_" + Code + "¯OccupancyTypeWO", "Occupancy Type");
+					TreeNodeWeb node2 = new TreeNodeWeb("CODE_" + name + "¯OccupancyTypeWO", "Occupancy Type");
 					node2.IconUrl = "none";
 					Page.AddCommand(new CmdAddTreeNode(m_treeId, nodeId, node2, true));
 					Page.AddCommand(new CmdNoMoreTreeNodes(m_treeId, node2.NodeId));
@@ -2720,13 +2720,13 @@ namespace Welririx.CDR.Project
 				else if (nodeId.EndsWith("¯IR"))
 				{
 					// then display inspection type
-					TreeNodeWeb node = new TreeNodeWeb("CODE_" + Code + "¯InspectionTypeIR", "Inspection Type");
+					TreeNodeWeb node = new TreeNodeWeb("CODE_" + name + "¯InspectionTypeIR", "Inspection Type");
 					node.IconUrl = "none";
 					Page.AddCommand(new CmdAddTreeNode(m_treeId, nodeId, node, true));
 					Page.AddCommand(new CmdNoMoreTreeNodes(m_treeId, node.NodeId));
 
 					// then display inspection result 
-					TreeNodeWeb node2 = new TreeNodeWeb("CODE_" + Code + "¯ResultIR", "Result");
+					TreeNodeWeb node2 = new TreeNodeWeb("CODE_" + name + "¯ResultIR", "Result");
 					node2.IconUrl = "none";
 					Page.AddCommand(new CmdAddTreeNode(m_treeId, nodeId, node2, true));
 					Page.AddCommand(new CmdNoMoreTreeNodes(m_treeId, node2.NodeId));
@@ -2734,13 +2734,13 @@ namespace Welririx.CDR.Project
 				else if (nodeId.EndsWith("¯RR"))
 				{
 					// then display review type
-					TreeNodeWeb node = new TreeNodeWeb("CODE_" + Code + "¯ReviewTypeRR", "Review Type");
+					TreeNodeWeb node = new TreeNodeWeb("CODE_" + name + "¯ReviewTypeRR", "Review Type");
 					node.IconUrl = "none";
 					Page.AddCommand(new CmdAddTreeNode(m_treeId, nodeId, node, true));
 					Page.AddCommand(new CmdNoMoreTreeNodes(m_treeId, node.NodeId));
 
 					// then display review result
-					TreeNodeWeb node2 = new TreeNodeWeb("CODE_" + Code + "¯ResultRR", "Result");
+					TreeNodeWeb node2 = new TreeNodeWeb("CODE_" + name + "¯ResultRR", "Result");
 					node2.IconUrl = "none";
 					Page.AddCommand(new CmdAddTreeNode(m_treeId, nodeId, node2, true));
 					Page.AddCommand(new CmdNoMoreTreeNodes(m_treeId, node2.NodeId));
