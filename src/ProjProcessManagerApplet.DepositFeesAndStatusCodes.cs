@@ -309,12 +309,12 @@ namespace Welririx.CDR.Project
 						if (scl.StatusCode.Code==oStatus.Code)
 						{
 							add=false;
-							SetValidationMessage(gridCtrlID,Converter.CastToString(STATUSCODEEXISTS));
+							SetValidationMessage(gridCtrlID,STATUSCODEEXISTS);
 							break;
 						}
 					}
 				}
-				else SetValidationMessage(gridCtrlID,Converter.CastToString(INVALIDSTATUSCODE));
+				else SetValidationMessage(gridCtrlID,INVALIDSTATUSCODE);
 			}
 			return add;
 		}

@@ -36,7 +36,7 @@ namespace Welririx.CDR.Project
 						// The node is deleted and added again so its label shows the saved code
 						// and description.
 						CmdTreeDeleteNode deleteCmd = new CmdTreeDeleteNode(m_PROCESSMANAGER_TREE_ID, nodeid);
-						this.Page.AddCommand((Command)deleteCmd);
+						this.Page.AddCommand(deleteCmd);
 						string descrip = "";
 						// For example, code "A1" with description "Base" gives "A1 - Base", and an
 						// empty description gives "A1".
@@ -298,7 +298,7 @@ namespace Welririx.CDR.Project
 								comp.InspectionType.Code = (string)grdRow.Cells["gcInspType"].Value;
 								comp.InspectionType.ApplicationType.ApplicationTypeKey = key;
 
-								IInspectionType theItype = (IInspectionType)ServerApplication.NewComponent("Welririx.CDR.Project.InspectionType", (Welririx.Core.Business.IComponent)null, this.CurrentUser);
+								IInspectionType theItype = (IInspectionType)ServerApplication.NewComponent("Welririx.CDR.Project.InspectionType", null, this.CurrentUser);
 								if (theItype != null)
 								{
 									theItype = comp.InspectionType;
@@ -435,7 +435,7 @@ namespace Welririx.CDR.Project
 									comp.InspectionType.Code = (string)grdRow.Cells["gcInspType"].Value;
 									comp.InspectionType.ApplicationType.ApplicationTypeKey = key;
 
-									IInspectionType theItype = (IInspectionType)ServerApplication.NewComponent("Welririx.CDR.Project.InspectionType", (Welririx.Core.Business.IComponent)null, this.CurrentUser);
+									IInspectionType theItype = (IInspectionType)ServerApplication.NewComponent("Welririx.CDR.Project.InspectionType", null, this.CurrentUser);
 									if (theItype != null)
 									{
 										theItype = comp.InspectionType;
@@ -668,7 +668,7 @@ namespace Welririx.CDR.Project
 								comp.ReviewType.Code = (string)grdRow.Cells["gcReviewType"].Value;
 								comp.ReviewType.ApplicationType.ApplicationTypeKey = key;
 
-								IReviewType theItype = (IReviewType)ServerApplication.NewComponent("Welririx.CDR.Project.ReviewType", (Welririx.Core.Business.IComponent)null, this.CurrentUser);
+								IReviewType theItype = (IReviewType)ServerApplication.NewComponent("Welririx.CDR.Project.ReviewType", null, this.CurrentUser);
 								if (theItype != null)
 								{
 									theItype = comp.ReviewType;

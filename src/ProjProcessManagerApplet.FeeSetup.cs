@@ -655,7 +655,7 @@ namespace Welririx.CDR.Project {
 						// An empty node ID, with neither grid nor saved state supplying one, is
 						// reported as error 21.
 						if (activeNodeId.Length == 0) 
-							res += new Result((long)21,ResultSeverity.Error,"Invalid Node Selection");
+							res += new Result(21,ResultSeverity.Error,"Invalid Node Selection");
 						else {
 							applicationType = (IApplicationType)CompList.GetByID(m_AppTypeCompId);
 							// The application type component is created and registered when it is
@@ -771,7 +771,7 @@ namespace Welririx.CDR.Project {
 						}
 
 						if (activeNodeId.Length == 0) 
-							res += new Result((long)21,ResultSeverity.Error,"Invalid Node Selection");
+							res += new Result(21,ResultSeverity.Error,"Invalid Node Selection");
 						else {
 							applicationType = (IApplicationType)CompList.GetByID(m_AppTypeCompId);
 							if (applicationType == null) {
