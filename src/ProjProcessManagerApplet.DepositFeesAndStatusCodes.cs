@@ -69,12 +69,12 @@ namespace Welririx.CDR.Project
 								// exactly one fee type sits under m_FeeType.
 								CompList.RemoveByID(m_FeeType);
 								CompList.Add(oFeeType,m_FeeType);
-								// The node id is read as an 18-character prefix followed by the
-								// application type key up to the first "@". For example, if "@"
-								// sits at index 21, Substring(18, 3) takes the three digits in
-								// between. int.Parse throws on a non-numeric key, and the catch
+								// The node id is read as the additional deposit prefix followed by
+								// the application type key up to the first "@". For example,
+								// "ADDITIONALDEPOSIT_123@APPLICATIONTYPE" gives the three digits
+								// 123. int.Parse throws on a non-numeric key, and the catch
 								// below reports it through OpenErrorBox.
-								oFeeType.ApplicationType.ApplicationTypeKey=int.Parse(strNode.Substring(18, strNode.IndexOf("@") - 18));
+								oFeeType.ApplicationType.ApplicationTypeKey=int.Parse(strNode.Substring(m_ADDITIONALDEPOSITPREFIX.Length, strNode.IndexOf("@") - m_ADDITIONALDEPOSITPREFIX.Length));
 								SaveStateValue("PROCESSSTATE","Fees");
 								IsMileStone=false;
 								SaveStateValue("CurrentMode", "Add");
@@ -84,7 +84,7 @@ namespace Welririx.CDR.Project
 							else if (strNode.EndsWith(m_ProcessStateNodeSuffix))
 							{
 								//add addon fees
-								int nMSPK=int.Parse(strNode.Substring(18, strNode.IndexOf("*") - 18));
+								int nMSPK=int.Parse(strNode.Substring(m_ADDITIONALDEPOSITPREFIX.Length, strNode.IndexOf("*") - m_ADDITIONALDEPOSITPREFIX.Length));
 								int nAppTypeindex=strNode.IndexOf("*")+1;
 								// With "*" at index 20 and "@" at index 24, the application type
 								// key is Substring(21, 3).
@@ -171,10 +171,9 @@ namespace Welririx.CDR.Project
 								IFeeType oFeeType=(IFeeType)NewComponent("Welririx.CDR.Project.FeeType");
 								CompList.RemoveByID(m_FeeType);
 								CompList.Add(oFeeType,m_FeeType);
-								// The initial deposit prefix is 15 characters, not 18 as in the
-								// additional path, so the key starts at index 15 and ends at the
-								// first "@".
-								oFeeType.ApplicationType.ApplicationTypeKey=int.Parse(strNode.Substring(15, strNode.IndexOf("@") - 15));
+								// As in the additional path, the key starts after the prefix, here
+								// the initial deposit one, and ends at the first "@".
+								oFeeType.ApplicationType.ApplicationTypeKey=int.Parse(strNode.Substring(m_INITIALDEPOSITPREFIX.Length, strNode.IndexOf("@") - m_INITIALDEPOSITPREFIX.Length));
 								SaveStateValue("PROCESSSTATE","Fees");
 								IsMileStone=false;
 								SaveStateValue("CurrentMode", "Add");
@@ -184,7 +183,7 @@ namespace Welririx.CDR.Project
 							else if (strNode.EndsWith(m_ProcessStateNodeSuffix))
 							{
 								//add addon fees
-								int nMSPK=int.Parse(strNode.Substring(15, strNode.IndexOf("*") - 15));
+								int nMSPK=int.Parse(strNode.Substring(m_INITIALDEPOSITPREFIX.Length, strNode.IndexOf("*") - m_INITIALDEPOSITPREFIX.Length));
 								int nAppTypeindex=strNode.IndexOf("*")+1;
 								int nAppTypePK=int.Parse(strNode.Substring(nAppTypeindex, strNode.IndexOf("@") - nAppTypeindex));
 								oApplicationType.ApplicationTypeKey=nAppTypePK;

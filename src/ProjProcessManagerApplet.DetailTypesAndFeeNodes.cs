@@ -836,10 +836,10 @@ namespace Welririx.CDR.Project
                     // If this is a ProcessState node
                     else if (nodeID.EndsWith(m_ProcessStateNodeSuffix))
                     {
-                        // The text from index 15 up to the first '*' is read as the process state
+                        // The text from the prefix up to the first '*' is read as the process state
                         // key and the text between '*' and '@' as the application type key, so
                         // both keys must be plain digits for int.Parse.
-                        int processStateKey = int.Parse(nodeID.Substring( 15 , nodeID.IndexOf("*") - 15));
+                        int processStateKey = int.Parse(nodeID.Substring(m_INITIALDEPOSITPREFIX.Length, nodeID.IndexOf("*") - m_INITIALDEPOSITPREFIX.Length));
                         int appTypeKey = int.Parse(nodeID.Substring(nodeID.IndexOf("*") + 1, nodeID.IndexOf("@") - (nodeID.IndexOf("*") + 1)));
                         appType.ApplicationTypeKey = appTypeKey;
                         appType.Load();
@@ -909,10 +909,10 @@ namespace Welririx.CDR.Project
                     // If this is a ProcessState node
                     else if (nodeID.EndsWith(m_ProcessStateNodeSuffix))
                     {
-                        // The text from index 18 up to the first '*' is read as the process state
+                        // The text from the prefix up to the first '*' is read as the process state
                         // key and the text between '*' and '@' as the application type key;
                         // int.Parse throws if either part holds anything but digits.
-                        int processStateKey = int.Parse(nodeID.Substring(18, nodeID.IndexOf("*") - 18 ));
+                        int processStateKey = int.Parse(nodeID.Substring(m_ADDITIONALDEPOSITPREFIX.Length, nodeID.IndexOf("*") - m_ADDITIONALDEPOSITPREFIX.Length));
 						int appTypeKey = int.Parse(nodeID.Substring(nodeID.IndexOf("*") + 1, nodeID.IndexOf("@") - (nodeID.IndexOf("*") + 1)));
                         appType.ApplicationTypeKey = appTypeKey;
                         appType.Load();

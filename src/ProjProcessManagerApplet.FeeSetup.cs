@@ -42,11 +42,11 @@ namespace Welririx.CDR.Project {
 					} 
 					else if (nodeID.EndsWith(m_ProcessStateNodeSuffix)) 
 					{						
-						// Process state node IDs put the process state key between character 7 and
+						// Process state node IDs put the process state key between the prefix and
 						// the first "*", and the application type key between that "*" and the
-						// first "@". For example, "ABCDEFG12*345@..." gives process state 12 and
+						// first "@". For example, "ATCOST_12*345@..." gives process state 12 and
 						// application type 345.
-						int moveNext = int.Parse(nodeID.Substring(7, nodeID.IndexOf("*") - 7));
+						int moveNext = int.Parse(nodeID.Substring(m_ATCOSTPREFIX.Length, nodeID.IndexOf("*") - m_ATCOSTPREFIX.Length));
 						int moveNextIndex = nodeID.IndexOf("*") + 1;
 						int applicationTypeKeyMS = int.Parse(nodeID.Substring(moveNextIndex, nodeID.IndexOf("@")-moveNextIndex));
 						applicationType.ApplicationTypeKey = applicationTypeKeyMS;
@@ -100,8 +100,8 @@ namespace Welririx.CDR.Project {
 					else if (nodeID.EndsWith(m_ProcessStateNodeSuffix)) 
 					{				
 							// Same layout as the at-cost process state node, but the process state
-							// key starts at character 8 instead of 7.
-							int moveNext = int.Parse(nodeID.Substring(8, nodeID.IndexOf("*")-8));
+							// key starts after the regular prefix.
+							int moveNext = int.Parse(nodeID.Substring(m_REGULARPREFIX.Length, nodeID.IndexOf("*") - m_REGULARPREFIX.Length));
 							int moveNextIndex = nodeID.IndexOf("*") + 1;
 							int applicationTypeKeyMS = int.Parse(nodeID.Substring(moveNextIndex, nodeID.IndexOf("@")-moveNextIndex));
 							applicationType.ApplicationTypeKey = applicationTypeKeyMS;
@@ -675,9 +675,9 @@ namespace Welririx.CDR.Project {
 									CompList.RemoveByID(m_FeeType);
 									CompList.Add(feeType, m_FeeType);
 								
-									// The application type key is read from character 7 up to the
-									// first "@", the same position the at-cost grid loader uses.
-									feeType.ApplicationType.ApplicationTypeKey = int.Parse(activeNodeId.Substring(7, activeNodeId.IndexOf("@") - 7));	
+									// The application type key is read from the end of the prefix up to
+									// the first "@", the same position the at-cost grid loader uses.
+									feeType.ApplicationType.ApplicationTypeKey = int.Parse(activeNodeId.Substring(m_ATCOSTPREFIX.Length, activeNodeId.IndexOf("@") - m_ATCOSTPREFIX.Length));	
 									SaveStateValue("PROCESSSTATE", "Fees");
 
                   // IsMileStone tells the add window whether the fee is tied to a process state.
@@ -690,7 +690,7 @@ namespace Welririx.CDR.Project {
 								} 
 							else if (activeNodeId.EndsWith(m_ProcessStateNodeSuffix)) {
 								
-								int iMoveNext = int.Parse(activeNodeId.Substring(7, activeNodeId.IndexOf("*")-7));
+								int iMoveNext = int.Parse(activeNodeId.Substring(m_ATCOSTPREFIX.Length, activeNodeId.IndexOf("*") - m_ATCOSTPREFIX.Length));
 								int iMoveNextIndex = activeNodeId.IndexOf("*") + 1;
 								int iApplicationTypeKey = int.Parse(activeNodeId.Substring(iMoveNextIndex, activeNodeId.IndexOf("@")-iMoveNextIndex));
 								
@@ -796,7 +796,7 @@ namespace Welririx.CDR.Project {
                   CompList.Add(feeTypeCommon, m_FeeTypeLib);
 								
 								feeType.FeeLibraryType = feeTypeCommon;
-								feeType.ApplicationType.ApplicationTypeKey = int.Parse(activeNodeId.Substring(8, activeNodeId.IndexOf("@") - 8));	
+								feeType.ApplicationType.ApplicationTypeKey = int.Parse(activeNodeId.Substring(m_REGULARPREFIX.Length, activeNodeId.IndexOf("@") - m_REGULARPREFIX.Length));	
 								SaveStateValue("PROCESSSTATE", "Fees");
                   																
                 IsMileStone = false;
@@ -808,9 +808,9 @@ namespace Welririx.CDR.Project {
 
 							} else if (activeNodeId.EndsWith(m_ProcessStateNodeSuffix)) 
 							{								
-								// Process state key from character 8 to the first "*", and
+								// Process state key from the end of the prefix to the first "*", and
 								// application type key from there to the first "@".
-								int iMoveNext = int.Parse(activeNodeId.Substring(8, activeNodeId.IndexOf("*")-8));
+								int iMoveNext = int.Parse(activeNodeId.Substring(m_REGULARPREFIX.Length, activeNodeId.IndexOf("*") - m_REGULARPREFIX.Length));
 								int iMoveNextIndex = activeNodeId.IndexOf("*") + 1;
 								int iApplicationTypeKey = int.Parse(activeNodeId.Substring(iMoveNextIndex, activeNodeId.IndexOf("@")-iMoveNextIndex));
 								
