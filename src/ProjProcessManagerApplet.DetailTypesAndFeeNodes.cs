@@ -624,20 +624,20 @@ namespace Welririx.CDR.Project
 
                     if (parentNodeType == DetailsParentNodeType.ProcessStateNode)
                     {
-                        int parentAppTypeKey = 0;
                         int parentProcessStateKey = 0;
+                        int parentAppTypeKey = 0;
 
-                        // The application type key sits between index 3 and the first '*', and the
-                        // process state key between that '*' and the first '@'; for "abc12*34@..."
+                        // The process state key sits between index 3 and the first '*', and the
+                        // application type key between that '*' and the first '@'; for "PF_12*34@..."
                         // this gives 12 and 34.
-                        parentAppTypeKey = int.Parse(parentNodeID.Substring(3, parentNodeID.IndexOf("*") - 3));
-                        int temp = parentNodeID.IndexOf("*") + 1;
-                        parentProcessStateKey = int.Parse(parentNodeID.Substring(temp, parentNodeID.IndexOf("@") - temp));
+                        parentProcessStateKey = int.Parse(parentNodeID.Substring(3, parentNodeID.IndexOf("*") - 3));
+                        int appTypeKeyStart = parentNodeID.IndexOf("*") + 1;
+                        parentAppTypeKey = int.Parse(parentNodeID.Substring(appTypeKeyStart, parentNodeID.IndexOf("@") - appTypeKeyStart));
 
-                        // The new node ID keeps both parent keys, application type first, so the
+                        // The new node ID keeps both parent keys, process state first, so the
                         // same "12*34" pair reappears between the deposit prefix and the process
                         // state suffix.
-                        nodeID = m_INITIALDEPOSITPREFIX + parentAppTypeKey.ToString() + "*" + parentProcessStateKey.ToString() + m_ProcessStateNodeSuffix;
+                        nodeID = m_INITIALDEPOSITPREFIX + parentProcessStateKey.ToString() + "*" + parentAppTypeKey.ToString() + m_ProcessStateNodeSuffix;
                     }
 					else if (parentNodeType == DetailsParentNodeType.ApplicationTypeNode)
                     {
@@ -678,14 +678,14 @@ namespace Welririx.CDR.Project
 
                     if (parentNodeType == DetailsParentNodeType.ProcessStateNode)
                     {
-                        int parentAppTypeKey = 0;
                         int parentProcessStateKey = 0;
+                        int parentAppTypeKey = 0;
 
-                        parentAppTypeKey = int.Parse(parentNodeID.Substring(3, parentNodeID.IndexOf("*") - 3));
-                        int temp = parentNodeID.IndexOf("*") + 1;
-                        parentProcessStateKey = int.Parse(parentNodeID.Substring(temp, parentNodeID.IndexOf("@") - temp));
+                        parentProcessStateKey = int.Parse(parentNodeID.Substring(3, parentNodeID.IndexOf("*") - 3));
+                        int appTypeKeyStart = parentNodeID.IndexOf("*") + 1;
+                        parentAppTypeKey = int.Parse(parentNodeID.Substring(appTypeKeyStart, parentNodeID.IndexOf("@") - appTypeKeyStart));
 
-                        nodeID = m_ADDITIONALDEPOSITPREFIX + parentAppTypeKey.ToString() + "*" + parentProcessStateKey.ToString() + m_ProcessStateNodeSuffix;
+                        nodeID = m_ADDITIONALDEPOSITPREFIX + parentProcessStateKey.ToString() + "*" + parentAppTypeKey.ToString() + m_ProcessStateNodeSuffix;
                     }
                     else if (parentNodeType == DetailsParentNodeType.ApplicationTypeNode)
                     {
@@ -722,14 +722,14 @@ namespace Welririx.CDR.Project
 
                     if (parentNodeType == DetailsParentNodeType.ProcessStateNode)
                     {
-                        int parentAppTypeKey = 0;
                         int parentProcessStateKey = 0;
+                        int parentAppTypeKey = 0;
 
-                        parentAppTypeKey = int.Parse(parentNodeID.Substring(3, parentNodeID.IndexOf("*") - 3));
-                        int temp = parentNodeID.IndexOf("*") + 1;
-                        parentProcessStateKey = int.Parse(parentNodeID.Substring(temp, parentNodeID.IndexOf("@") - temp));
+                        parentProcessStateKey = int.Parse(parentNodeID.Substring(3, parentNodeID.IndexOf("*") - 3));
+                        int appTypeKeyStart = parentNodeID.IndexOf("*") + 1;
+                        parentAppTypeKey = int.Parse(parentNodeID.Substring(appTypeKeyStart, parentNodeID.IndexOf("@") - appTypeKeyStart));
 
-                        nodeID = m_ATCOSTPREFIX + parentAppTypeKey.ToString() + "*" + parentProcessStateKey.ToString() + m_ProcessStateNodeSuffix;
+                        nodeID = m_ATCOSTPREFIX + parentProcessStateKey.ToString() + "*" + parentAppTypeKey.ToString() + m_ProcessStateNodeSuffix;
                     }
                     else if (parentNodeType == DetailsParentNodeType.ApplicationTypeNode)
                     {
@@ -766,14 +766,14 @@ namespace Welririx.CDR.Project
 
                     if (parentNodeType == DetailsParentNodeType.ProcessStateNode)
                     {
-                        int parentAppTypeKey = 0;
                         int parentProcessStateKey = 0;
+                        int parentAppTypeKey = 0;
 
-                        parentAppTypeKey = int.Parse(parentNodeID.Substring(3, parentNodeID.IndexOf("*") - 3));
-                        int temp = parentNodeID.IndexOf("*") + 1;
-                        parentProcessStateKey = int.Parse(parentNodeID.Substring(temp, parentNodeID.IndexOf("@") - temp));
+                        parentProcessStateKey = int.Parse(parentNodeID.Substring(3, parentNodeID.IndexOf("*") - 3));
+                        int appTypeKeyStart = parentNodeID.IndexOf("*") + 1;
+                        parentAppTypeKey = int.Parse(parentNodeID.Substring(appTypeKeyStart, parentNodeID.IndexOf("@") - appTypeKeyStart));
 
-                        nodeID = m_REGULARPREFIX + parentAppTypeKey.ToString() + "*" + parentProcessStateKey.ToString() + m_ProcessStateNodeSuffix;
+                        nodeID = m_REGULARPREFIX + parentProcessStateKey.ToString() + "*" + parentAppTypeKey.ToString() + m_ProcessStateNodeSuffix;
                     }
                     else if (parentNodeType == DetailsParentNodeType.ApplicationTypeNode)
                     {
