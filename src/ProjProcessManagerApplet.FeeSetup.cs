@@ -46,15 +46,15 @@ namespace Welririx.CDR.Project {
 						// the first "*", and the application type key between that "*" and the
 						// first "@". For example, "ATCOST_12*345@..." gives process state 12 and
 						// application type 345.
-						int moveNext = int.Parse(nodeID.Substring(m_ATCOSTPREFIX.Length, nodeID.IndexOf("*") - m_ATCOSTPREFIX.Length));
-						int moveNextIndex = nodeID.IndexOf("*") + 1;
-						int applicationTypeKeyMS = int.Parse(nodeID.Substring(moveNextIndex, nodeID.IndexOf("@")-moveNextIndex));
+						int processStateKey = int.Parse(nodeID.Substring(m_ATCOSTPREFIX.Length, nodeID.IndexOf("*") - m_ATCOSTPREFIX.Length));
+						int appTypeKeyStart = nodeID.IndexOf("*") + 1;
+						int applicationTypeKeyMS = int.Parse(nodeID.Substring(appTypeKeyStart, nodeID.IndexOf("@")-appTypeKeyStart));
 						applicationType.ApplicationTypeKey = applicationTypeKeyMS;
 						// This branch uses Load where the application type branch uses LoadByKey.
 						// Setting AddOnProcessState before FeeTypes.Load limits the grid to fees
 						// added at that process state.
 						applicationType.Load();
-						applicationType.FeeTypes.AddOnProcessState = moveNext;
+						applicationType.FeeTypes.AddOnProcessState = processStateKey;
 						applicationType.FeeTypes.Load();
 
 						CmdSwapView swapView;
@@ -101,12 +101,12 @@ namespace Welririx.CDR.Project {
 					{				
 							// Same layout as the at-cost process state node, but the process state
 							// key starts after the regular prefix.
-							int moveNext = int.Parse(nodeID.Substring(m_REGULARPREFIX.Length, nodeID.IndexOf("*") - m_REGULARPREFIX.Length));
-							int moveNextIndex = nodeID.IndexOf("*") + 1;
-							int applicationTypeKeyMS = int.Parse(nodeID.Substring(moveNextIndex, nodeID.IndexOf("@")-moveNextIndex));
+							int processStateKey = int.Parse(nodeID.Substring(m_REGULARPREFIX.Length, nodeID.IndexOf("*") - m_REGULARPREFIX.Length));
+							int appTypeKeyStart = nodeID.IndexOf("*") + 1;
+							int applicationTypeKeyMS = int.Parse(nodeID.Substring(appTypeKeyStart, nodeID.IndexOf("@")-appTypeKeyStart));
 							applicationType.ApplicationTypeKey = applicationTypeKeyMS;
 							applicationType.Load();
-							applicationType.FeeTypes.AddOnProcessState = moveNext;
+							applicationType.FeeTypes.AddOnProcessState = processStateKey;
 							applicationType.FeeTypes.Load();
 							CmdSwapView swapView;
 							SwapView("uccTypes", this.PagePath + "/ProjRegularFeeTypeGridMileStone.ascx", out swapView);
@@ -130,7 +130,7 @@ namespace Welririx.CDR.Project {
 		public void OnFeeMinBalanceSelect() 
 		{	
 			String objId = null;
-			String enumId = null;
+			String selectedValue = null;
 		
 
 			//Find out what in the dropdown was selcted
@@ -142,12 +142,12 @@ namespace Welririx.CDR.Project {
 					objId = enumerator.Key.ToString();
 					if (objId.EndsWith("ddMinBalance")) 
 					{
-						enumId = enumerator.Value.ToString();
-						if (enumId.CompareTo("QtyDecimalValue") == 0)
+						selectedValue = enumerator.Value.ToString();
+						if (selectedValue.CompareTo("QtyDecimalValue") == 0)
 						{
 							SwapView("uccMinBal",this.PagePath + "/ProjFeeInitialValueMinBalanceQty.ascx");
 						} 
-						else if (enumId.CompareTo("QtyCalculationID") == 0)
+						else if (selectedValue.CompareTo("QtyCalculationID") == 0)
 						{
 							SwapView("uccMinBal",this.PagePath + "/ProjFeeInitialValueMinBalanceFormula.ascx");
 						}
@@ -565,14 +565,14 @@ namespace Welririx.CDR.Project {
 
 			IFeeType feeType = (IFeeType)NewComponent("Welririx.CDR.Project.FeeType");
 			IApplicationType applicationType = (IApplicationType)CompList.GetByID(m_AppTypeCompId);
-			IFeeType feeTypeKey = (IFeeType)CompList.GetByID(m_FeeType);
+			IFeeType currentFeeType = (IFeeType)CompList.GetByID(m_FeeType);
 
 
 
 			// All three components must exist, or no popup opens and Success is returned.
-			if (feeType != null && applicationType != null && feeTypeKey != null) {
+			if (feeType != null && applicationType != null && currentFeeType != null) {
 				feeType.ApplicationType.ApplicationTypeKey = applicationType.ApplicationTypeKey;
-				feeType.FeeDescription = feeTypeKey.InitialDepositFeeLibraryType.FeeDescription;
+				feeType.FeeDescription = currentFeeType.InitialDepositFeeLibraryType.FeeDescription;
 
 				feeType.ApplicationType.LoadByKey();
 				res = CallChildApplet("Welririx.CDR.Project.ProjFeeDescPopupApplet", new EventDelegate(this.ReturnInitialDepsoit), new object[] {feeType});
@@ -690,15 +690,15 @@ namespace Welririx.CDR.Project {
 								} 
 							else if (activeNodeId.EndsWith(m_ProcessStateNodeSuffix)) {
 								
-								int iMoveNext = int.Parse(activeNodeId.Substring(m_ATCOSTPREFIX.Length, activeNodeId.IndexOf("*") - m_ATCOSTPREFIX.Length));
-								int iMoveNextIndex = activeNodeId.IndexOf("*") + 1;
-								int iApplicationTypeKey = int.Parse(activeNodeId.Substring(iMoveNextIndex, activeNodeId.IndexOf("@")-iMoveNextIndex));
+								int iProcessStateKey = int.Parse(activeNodeId.Substring(m_ATCOSTPREFIX.Length, activeNodeId.IndexOf("*") - m_ATCOSTPREFIX.Length));
+								int iAppTypeKeyStart = activeNodeId.IndexOf("*") + 1;
+								int iApplicationTypeKey = int.Parse(activeNodeId.Substring(iAppTypeKeyStart, activeNodeId.IndexOf("@")-iAppTypeKeyStart));
 								
 
 									
 								applicationType.ApplicationTypeKey = iApplicationTypeKey;
 								applicationType.FeeTypes.ApplicationType = iApplicationTypeKey;
-								applicationType.FeeTypes.AddOnProcessState = iMoveNext;
+								applicationType.FeeTypes.AddOnProcessState = iProcessStateKey;
 
 								// Loading the existing fee types for this process state happens
 								// before the new fee type is built.
@@ -712,7 +712,7 @@ namespace Welririx.CDR.Project {
 								//Clear in case something is left over;
 								feeType.Clear();
 
-								feeType.AddOnProcessState.ProcessStateKey = iMoveNext;
+								feeType.AddOnProcessState.ProcessStateKey = iProcessStateKey;
 								feeType.ApplicationType.ApplicationTypeKey = iApplicationTypeKey;
 								// The key is set to 1 before the process state is loaded.
 								feeType.FeeTypeKey = 1;
@@ -810,13 +810,13 @@ namespace Welririx.CDR.Project {
 							{								
 								// Process state key from the end of the prefix to the first "*", and
 								// application type key from there to the first "@".
-								int iMoveNext = int.Parse(activeNodeId.Substring(m_REGULARPREFIX.Length, activeNodeId.IndexOf("*") - m_REGULARPREFIX.Length));
-								int iMoveNextIndex = activeNodeId.IndexOf("*") + 1;
-								int iApplicationTypeKey = int.Parse(activeNodeId.Substring(iMoveNextIndex, activeNodeId.IndexOf("@")-iMoveNextIndex));
+								int iProcessStateKey = int.Parse(activeNodeId.Substring(m_REGULARPREFIX.Length, activeNodeId.IndexOf("*") - m_REGULARPREFIX.Length));
+								int iAppTypeKeyStart = activeNodeId.IndexOf("*") + 1;
+								int iApplicationTypeKey = int.Parse(activeNodeId.Substring(iAppTypeKeyStart, activeNodeId.IndexOf("@")-iAppTypeKeyStart));
 								
 								applicationType.ApplicationTypeKey = iApplicationTypeKey;
 								applicationType.FeeTypes.ApplicationType = iApplicationTypeKey;
-								applicationType.FeeTypes.AddOnProcessState = iMoveNext;
+								applicationType.FeeTypes.AddOnProcessState = iProcessStateKey;
 
 								res = applicationType.FeeTypes.Load();
 							
@@ -828,7 +828,7 @@ namespace Welririx.CDR.Project {
 								//Clear in case something is left over;
 								feeType.Clear();
 
-								feeType.AddOnProcessState.ProcessStateKey = iMoveNext;
+								feeType.AddOnProcessState.ProcessStateKey = iProcessStateKey;
 								feeType.ApplicationType.ApplicationTypeKey = iApplicationTypeKey;
 								feeType.FeeTypeKey = 1;
 								feeType.FeeLibraryType.CDRProductFamily = CDRProductFamily.Project;
