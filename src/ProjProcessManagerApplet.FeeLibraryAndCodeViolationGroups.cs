@@ -122,7 +122,6 @@ namespace Welririx.CDR.Project
 
 			if (this.VContext.Session[SessionPopupSource] != null)
 			{
-				string popupSrc = (string)this.VContext.Session[SessionPopupSource];
 				// Removed on every close so a stale source is not left for the next popup.
 				this.VContext.Session.Remove(SessionPopupSource);
 			}
@@ -275,7 +274,6 @@ namespace Welririx.CDR.Project
 			if (comp != null && comp_all != null && comp_cvg != null)
 			{
 				int key = (int)GetStateValue("AppTypeKey");
-				int inspType = comp.InspectionType.InspectionTypeKey;
 
 				try
 				{
@@ -332,9 +330,9 @@ namespace Welririx.CDR.Project
 										/// Get all components ready for the save
 										comp.CodeViolationGroup.Code = (string)grdRow.Cells["gcCVGrp"].Value;
 										/// New Record
-										int res = doesInspLinkExist(comp.InspectionType.InspectionTypeKey, comp.CodeViolationGroup.Code);
+										int existingLinkKey = doesInspLinkExist(comp.InspectionType.InspectionTypeKey, comp.CodeViolationGroup.Code);
 										// 0 means no link exists yet for this type and group.
-										if (res == 0)
+										if (existingLinkKey == 0)
 										{
 											r = comp.Add();
 										}
@@ -403,17 +401,16 @@ namespace Welririx.CDR.Project
 			if (comp != null && comp_all != null && comp_cvg != null)
 			{
 				int key = (int)GetStateValue("AppTypeKey");
-				int inspType = comp.InspectionType.InspectionTypeKey;
 
 				try
 				{
-					GridState grdAdd = (GridState)this.GetControlValueContaining("grInspTypeCVGrps");
-					if (grdAdd != null && grdAdd.UpdatedRows.Count == 1)
+					GridState grdUpdate = (GridState)this.GetControlValueContaining("grInspTypeCVGrps");
+					if (grdUpdate != null && grdUpdate.UpdatedRows.Count == 1)
 					{
 						comp.BeginTransaction();
 						try
 						{
-							foreach (GridState.GridRow grdRow in grdAdd.UpdatedRows)
+							foreach (GridState.GridRow grdRow in grdUpdate.UpdatedRows)
 							{
 								// Cleared first so only the gcKey value set below drives the load.
 								comp.Clear();
@@ -463,14 +460,14 @@ namespace Welririx.CDR.Project
 										{
 											/// Get all components ready for the save
 											comp.CodeViolationGroup.Code = (string)grdRow.Cells["gcCVGrp"].Value;
-											int res = doesInspLinkExist(comp.InspectionType.InspectionTypeKey, comp.CodeViolationGroup.Code);
+											int existingLinkKey = doesInspLinkExist(comp.InspectionType.InspectionTypeKey, comp.CodeViolationGroup.Code);
 											// A match on the row's own key means the pair is
 											// unchanged, so it is not a duplicate. For example,
 											// with gcKey 42 a lookup of 42 updates, a lookup of 0
 											// (no link yet) updates, and a lookup of 57 is
 											// rejected. The cast requires gcKey to hold a boxed
 											// int.
-											if (res == (int)grdRow.Cells["gcKey"].Value || res == 0)
+											if (existingLinkKey == (int)grdRow.Cells["gcKey"].Value || existingLinkKey == 0)
 											{
 												r = comp.Update();
 											}
@@ -501,7 +498,7 @@ namespace Welririx.CDR.Project
 							/// Display updated data
 							comp_all.Clear();
 							comp_all.LoadByAppType(key);
-							grdAdd.Refresh(true);
+							grdUpdate.Refresh(true);
 						}
 						catch (Exception ex)
 						{
@@ -647,7 +644,6 @@ namespace Welririx.CDR.Project
 			if (comp != null && comp_all != null && comp_cvg != null)
 			{
 				int key = (int)GetStateValue("AppTypeKey");
-				int inspType = comp.ReviewType.ReviewTypeKey;
 
 				try
 				{
@@ -668,18 +664,18 @@ namespace Welririx.CDR.Project
 								comp.ReviewType.Code = (string)grdRow.Cells["gcReviewType"].Value;
 								comp.ReviewType.ApplicationType.ApplicationTypeKey = key;
 
-								IReviewType theItype = (IReviewType)ServerApplication.NewComponent("Welririx.CDR.Project.ReviewType", null, this.CurrentUser);
-								if (theItype != null)
+								IReviewType theReviewType = (IReviewType)ServerApplication.NewComponent("Welririx.CDR.Project.ReviewType", null, this.CurrentUser);
+								if (theReviewType != null)
 								{
-									theItype = comp.ReviewType;
+									theReviewType = comp.ReviewType;
 								}
 
-								r = this.ValidateReviewType(ref theItype, comp.ReviewType.ApplicationType, false, "");
+								r = this.ValidateReviewType(ref theReviewType, comp.ReviewType.ApplicationType, false, "");
 								// The validated review type is assigned only when validation
 								// succeeds. The NoDataFound message is checked separately below.
 								if (r.IsSuccess)
 								{
-									comp.ReviewType = theItype;
+									comp.ReviewType = theReviewType;
 								}
 
 								if (r.IsNoDataFound)
@@ -700,10 +696,10 @@ namespace Welririx.CDR.Project
 										/// Get all components ready for the save
 										comp.CodeViolationGroup.Code = (string)grdRow.Cells["gcCVGrp"].Value;
 										/// New Record
-										int res = doesReviewLinkExist(comp.ReviewType.ReviewTypeKey, comp.CodeViolationGroup.Code);
+										int existingLinkKey = doesReviewLinkExist(comp.ReviewType.ReviewTypeKey, comp.CodeViolationGroup.Code);
 										// 0 means no link exists yet for this review type and
 										// group.
-										if (res == 0)
+										if (existingLinkKey == 0)
 										{
 											r = comp.Add();
 										}
