@@ -164,7 +164,7 @@ namespace Welririx.CDR.Project
 		public Result OnSaveFeeType ()
 		{
 			Result result = Result.Success;
-			bool bFlag = false;
+			bool bValidFeeClass = false;
 			int applicationTypeKey = 1;
 			try
 			{
@@ -190,9 +190,9 @@ namespace Welririx.CDR.Project
 					{
 						Welririx.CDR.ApplicationFeeType classType = GetFeeTypeClass();
 						if(classType == feeType.FeeLibraryType.FeeClass)
-							bFlag = true;
+							bValidFeeClass = true;
 					}
-					if (!bFlag)
+					if (!bValidFeeClass)
 					{
 						string errMsg = LoadLocalString("InvalidFeeLibraryTypeMsg", typeof(ProjProcessManagerApplet));
 						
@@ -230,7 +230,7 @@ namespace Welririx.CDR.Project
 						feeType.FeeGroup.Clear();
 				}
 
-				if (bFlag == true && ValidatePageControls ())
+				if (bValidFeeClass == true && ValidatePageControls ())
 				{
 					string currentMode = (string)GetStateValue("CurrentMode");
 					// In update mode the duplicate check is skipped and the dialog closes straight
@@ -397,20 +397,19 @@ namespace Welririx.CDR.Project
 		private void ReplaceNodeFeeTypeTreeCommands(string sNodeId, string strGroup, string strFeeTypeDesc, int nFeeTypeKey)
 		{
 			//adding new Tree node
-			string strNodeId = nFeeTypeKey.ToString ();
 			// The replacement node keeps the old node id; only its text and context menu change.
-			TreeNodeWeb strChildNode = new TreeNodeWeb (sNodeId, strFeeTypeDesc);
-			strChildNode.IconUrl	=	"none";
+			TreeNodeWeb feeTypeNode = new TreeNodeWeb (sNodeId, strFeeTypeDesc);
+			feeTypeNode.IconUrl	=	"none";
 
-			MenuCommand menuEditFeeType = new MenuCommand(EditFeeTypeDisplayText, EditFeeTypeHandler);
-			menuEditFeeType.ViewAccessId = EditFeeTypeAccessID;
-			strChildNode.ContextMenu.Add(menuEditFeeType);
+			MenuCommand menuCommand = new MenuCommand(EditFeeTypeDisplayText, EditFeeTypeHandler);
+			menuCommand.ViewAccessId = EditFeeTypeAccessID;
+			feeTypeNode.ContextMenu.Add(menuCommand);
 
-			menuEditFeeType = new MenuCommand(DeleteFeeTypeDisplayText, DeleteFeeTypeHandler);
-			menuEditFeeType.ViewAccessId = DeleteFeeTypeAccessID;
-			strChildNode.ContextMenu.Add(menuEditFeeType);
+			menuCommand = new MenuCommand(DeleteFeeTypeDisplayText, DeleteFeeTypeHandler);
+			menuCommand.ViewAccessId = DeleteFeeTypeAccessID;
+			feeTypeNode.ContextMenu.Add(menuCommand);
 
-			base.Page.AddCommand(new CmdTreeReplaceNode(m_PROCESSMANAGER_TREE_ID, sNodeId, strChildNode));
+			base.Page.AddCommand(new CmdTreeReplaceNode(m_PROCESSMANAGER_TREE_ID, sNodeId, feeTypeNode));
 			// Marks the node as a leaf so the tree does not try to expand it.
 			base.Page.AddCommand(new CmdNoMoreTreeNodes(m_PROCESSMANAGER_TREE_ID, sNodeId));
 		}
