@@ -419,7 +419,7 @@ namespace Welririx.CDR.Project
 		public void OnFeeQtySelect()
 		{
 			string childID = null;
-			string selectedChildID = null;
+			string selectedValue = null;
 			System.Collections.IDictionaryEnumerator myEnumerator = base.VContext.ControlValues.GetEnumerator();
 
 			if (myEnumerator != null)
@@ -432,13 +432,13 @@ namespace Welririx.CDR.Project
 					childID = myEnumerator.Key.ToString();
 					if(childID.EndsWith("ddbFeeQty"))
 					{
-						selectedChildID = myEnumerator.Value.ToString();
-						if (selectedChildID.CompareTo("QtyDecimalValue") == 0)
+						selectedValue = myEnumerator.Value.ToString();
+						if (selectedValue.CompareTo("QtyDecimalValue") == 0)
 						{
 							this.SwapView ("uccQtySwap", this.PagePath + "/ProjFeeSetupQty.ascx");
 							break;
 						}
-						else if (selectedChildID.CompareTo("QtyCalculationID") == 0)
+						else if (selectedValue.CompareTo("QtyCalculationID") == 0)
 						{
 							this.SwapView ("uccQtySwap", this.PagePath + "/ProjFeeSetupQtyCalcID.ascx");
 							break;
@@ -455,7 +455,7 @@ namespace Welririx.CDR.Project
 		public void OnFeeValueSelect()
 		{
 			string childID = null;
-			string selectedChildID = null;
+			string selectedValue = null;
 			System.Collections.IDictionaryEnumerator myEnumerator = base.VContext.ControlValues.GetEnumerator();
 
 			if (myEnumerator != null)
@@ -467,13 +467,13 @@ namespace Welririx.CDR.Project
 					childID = myEnumerator.Key.ToString();
 					if(childID.EndsWith("ddbFeeValue"))
 					{
-						selectedChildID = myEnumerator.Value.ToString();
-						if (selectedChildID.CompareTo("ValDecimalValue") == 0)
+						selectedValue = myEnumerator.Value.ToString();
+						if (selectedValue.CompareTo("ValDecimalValue") == 0)
 						{
 							this.SwapView ("uccValueSwap", this.PagePath + "/ProjFeeSetupValue.ascx");
 							break;
 						}
-						else if (selectedChildID.CompareTo("ValCalculationID") == 0)
+						else if (selectedValue.CompareTo("ValCalculationID") == 0)
 						{
 							this.SwapView ("uccValueSwap", this.PagePath + "/ProjFeeSetupValueCalcID.ascx");
 							break;
@@ -541,17 +541,17 @@ namespace Welririx.CDR.Project
 			return recordFound;
 		}
 
-		private void AddFeeGroupTreeCommands (string strGroup, string sNodeId)
+		private void AddFeeGroupTreeCommands (string strGroupText, string sGroupCode)
 		{
 			Result r = Result.Success;
 			
 			// When a fee group has fee types it gets no Rename item, and its node is not marked as
 			// a leaf, so it can be expanded.
-			bool recordFound = this.CheckFeeNodes (sNodeId);
+			bool recordFound = this.CheckFeeNodes (sGroupCode);
 			// The "@FS" suffix marks this node as a fee schedule group; the group code comes
 			// before it.
-			string sGroupNodeId = sNodeId + "@FS";
-			TreeNodeWeb tn = new TreeNodeWeb (sGroupNodeId, strGroup);
+			string sGroupNodeId = sGroupCode + "@FS";
+			TreeNodeWeb tn = new TreeNodeWeb (sGroupNodeId, strGroupText);
 			MenuCommand mc = null;
 
 			// add create fee group context menu
@@ -717,7 +717,7 @@ namespace Welririx.CDR.Project
 		{
 			Result r = Result.Success;
 			bool FeeTypeInUse = false;
-			string messageKey = "";
+			string inUseBy = "";
 			message = "";
             
 			// Check if there are any fees setup with this fee type
@@ -727,7 +727,7 @@ namespace Welririx.CDR.Project
 			r = fees.LoadByFeeType (TypeKey, ProductFamily);
 			if (fees.Count > 0)
 			{
-				messageKey = base.LoadLocalString ("Fees");
+				inUseBy = base.LoadLocalString ("Fees");
 				FeeTypeInUse = true;
 			}
             
@@ -739,7 +739,7 @@ namespace Welririx.CDR.Project
 				r = statusChecks.Load ();
 				if (statusChecks.Count > 0)
 				{
-					messageKey = base.LoadLocalString ("FeeStatusChecks");
+					inUseBy = base.LoadLocalString ("FeeStatusChecks");
 					FeeTypeInUse = true;
 				}
 			}
@@ -752,7 +752,7 @@ namespace Welririx.CDR.Project
 				r = inspections.Load ();
 				if (inspections.Count > 0)
 				{
-					messageKey = base.LoadLocalString ("InspectionTypes");
+					inUseBy = base.LoadLocalString ("InspectionTypes");
 					FeeTypeInUse = true;
 				}
 			}
@@ -761,7 +761,7 @@ namespace Welririx.CDR.Project
 			{
 				if (FeeTypeInUse)
 				{
-					message = LoadLocalString ("CannotDeleteFeeTypeMessage", messageKey);
+					message = LoadLocalString ("CannotDeleteFeeTypeMessage", inUseBy);
 				}
 			}
           
@@ -855,16 +855,15 @@ namespace Welririx.CDR.Project
 											// nothing else is undone.
 											if (nAccessGrp > 1 )
 											{
-												Welririx.Core.AccessControl.IAccessGroup acPackage = (Welririx.Core.AccessControl.IAccessGroup)this.NewComponent("Welririx.Core.AccessControl.AccessGroup");
+												Welririx.Core.AccessControl.IAccessGroup accessGroup = (Welririx.Core.AccessControl.IAccessGroup)this.NewComponent("Welririx.Core.AccessControl.AccessGroup");
 												// This deletion happens after the fee type commit
 												// and outside its transaction, so a failure here
 												// leaves the fee type deleted.
-												r = acPackage.DeleteAccessGrp(nAccessGrp);
+												r = accessGroup.DeleteAccessGrp(nAccessGrp);
 											}
 											else
 											{
-												string strFile = this.LoadLocalString("FeeTypeDeletedNoAccessGroupFound", feeType.FeeCode, feeType.FeeDescription);
-												this.OpenMessageBox(strFile);
+												this.OpenMessageBox(this.LoadLocalString("FeeTypeDeletedNoAccessGroupFound", feeType.FeeCode, feeType.FeeDescription));
 											}
 										}
 									}
@@ -887,8 +886,7 @@ namespace Welririx.CDR.Project
 						}
 						else
 						{
-							string strFile = this.LoadLocalString("UnableToLoadFeeType");
-							this.OpenMessageBox(strFile);
+							this.OpenMessageBox(this.LoadLocalString("UnableToLoadFeeType"));
 						}
 					}
 				}
