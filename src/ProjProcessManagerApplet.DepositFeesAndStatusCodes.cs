@@ -628,7 +628,7 @@ namespace Welririx.CDR.Project
 			return result;
 		}
 
-		private Result ValidateOpenCases(IProcessStateCaseStatusCheck oOpen,IProcessStateStatusCheck obj, bool bAdd)
+		private Result ValidateOpenCases(IProcessStateCaseStatusCheck oOpen,IProcessStateStatusCheck oStatusCheck, bool bAdd)
 		{ 
 			Result result=Result.Success;
 			// An empty case status skips every check and returns success.
@@ -655,7 +655,7 @@ namespace Welririx.CDR.Project
 				if (result.IsSuccess && !result.IsNoDataFound)
 				{
 					string strGridName, sgcValidControlID;
-					foreach (IProcessStateCaseStatusCheck oCheck in obj.ProcessStateCaseStatusCheck)
+					foreach (IProcessStateCaseStatusCheck oCheck in oStatusCheck.ProcessStateCaseStatusCheck)
 					{
 						// When adding, every existing check is compared. When editing, the record
 						// being edited is skipped so it does not clash with itself.
