@@ -7,7 +7,8 @@ namespace Welririx.CDR.Project
 {
 	/// <summary>
 	/// Members the other pieces of the process manager name but do not hold: the names the review
-	/// type code violation group grid uses (as its inspection twin in .17.cs does) and the close
+	/// type code violation group grid uses (as its inspection twin in
+	/// ProjProcessManagerApplet.FeeLibraryAndCodeViolationGroups.cs does) and the close
 	/// handler of the category lookup.
 	/// </summary>
 	public partial class ProjProcessManagerApplet
