@@ -333,7 +333,9 @@ namespace Welririx.CDR.Project
 								 "AddOnCondition",
 								 -1,
 								 "Formula Popup",
-								 1882, 1883, 1884
+								 CDRMessages.COLUMN_ADD_ON_CONDITION_FORMULA_RULE,
+								 CDRMessages.EDITOR_ADD_ON_CONDITION_FORMULA_RULE,
+								 CDRMessages.EDITOR_ADD_ON_CONDITION_FORMULA_RULE_TITLE_ADD
 							 });
 
 			return r;
