@@ -42,19 +42,19 @@ namespace Welririx.CDR.Project {
 					} 
 					else if (nodeID.EndsWith(m_ProcessStateNodeSuffix)) 
 					{						
-						// Process state node IDs put the process state key between character 7 and
+						// Process state node IDs put the process state key between the prefix and
 						// the first "*", and the application type key between that "*" and the
-						// first "@". For example, "ABCDEFG12*345@..." gives process state 12 and
+						// first "@". For example, "ATCOST_12*345@..." gives process state 12 and
 						// application type 345.
-						int moveNext = int.Parse(nodeID.Substring(7, nodeID.IndexOf("*") - 7));
-						int moveNextIndex = nodeID.IndexOf("*") + 1;
-						int applicationTypeKeyMS = int.Parse(nodeID.Substring(moveNextIndex, nodeID.IndexOf("@")-moveNextIndex));
+						int processStateKey = int.Parse(nodeID.Substring(m_ATCOSTPREFIX.Length, nodeID.IndexOf("*") - m_ATCOSTPREFIX.Length));
+						int appTypeKeyStart = nodeID.IndexOf("*") + 1;
+						int applicationTypeKeyMS = int.Parse(nodeID.Substring(appTypeKeyStart, nodeID.IndexOf("@")-appTypeKeyStart));
 						applicationType.ApplicationTypeKey = applicationTypeKeyMS;
 						// This branch uses Load where the application type branch uses LoadByKey.
 						// Setting AddOnProcessState before FeeTypes.Load limits the grid to fees
 						// added at that process state.
 						applicationType.Load();
-						applicationType.FeeTypes.AddOnProcessState = moveNext;
+						applicationType.FeeTypes.AddOnProcessState = processStateKey;
 						applicationType.FeeTypes.Load();
 
 						CmdSwapView swapView;
@@ -100,13 +100,13 @@ namespace Welririx.CDR.Project {
 					else if (nodeID.EndsWith(m_ProcessStateNodeSuffix)) 
 					{				
 							// Same layout as the at-cost process state node, but the process state
-							// key starts at character 8 instead of 7.
-							int moveNext = int.Parse(nodeID.Substring(8, nodeID.IndexOf("*")-8));
-							int moveNextIndex = nodeID.IndexOf("*") + 1;
-							int applicationTypeKeyMS = int.Parse(nodeID.Substring(moveNextIndex, nodeID.IndexOf("@")-moveNextIndex));
+							// key starts after the regular prefix.
+							int processStateKey = int.Parse(nodeID.Substring(m_REGULARPREFIX.Length, nodeID.IndexOf("*") - m_REGULARPREFIX.Length));
+							int appTypeKeyStart = nodeID.IndexOf("*") + 1;
+							int applicationTypeKeyMS = int.Parse(nodeID.Substring(appTypeKeyStart, nodeID.IndexOf("@")-appTypeKeyStart));
 							applicationType.ApplicationTypeKey = applicationTypeKeyMS;
 							applicationType.Load();
-							applicationType.FeeTypes.AddOnProcessState = moveNext;
+							applicationType.FeeTypes.AddOnProcessState = processStateKey;
 							applicationType.FeeTypes.Load();
 							CmdSwapView swapView;
 							SwapView("uccTypes", this.PagePath + "/ProjRegularFeeTypeGridMileStone.ascx", out swapView);
@@ -130,7 +130,7 @@ namespace Welririx.CDR.Project {
 		public void OnFeeMinBalanceSelect() 
 		{	
 			String objId = null;
-			String enumId = null;
+			String selectedValue = null;
 		
 
 			//Find out what in the dropdown was selcted
@@ -142,12 +142,12 @@ namespace Welririx.CDR.Project {
 					objId = enumerator.Key.ToString();
 					if (objId.EndsWith("ddMinBalance")) 
 					{
-						enumId = enumerator.Value.ToString();
-						if (enumId.CompareTo("QtyDecimalValue") == 0)
+						selectedValue = enumerator.Value.ToString();
+						if (selectedValue.CompareTo("QtyDecimalValue") == 0)
 						{
 							SwapView("uccMinBal",this.PagePath + "/ProjFeeInitialValueMinBalanceQty.ascx");
 						} 
-						else if (enumId.CompareTo("QtyCalculationID") == 0)
+						else if (selectedValue.CompareTo("QtyCalculationID") == 0)
 						{
 							SwapView("uccMinBal",this.PagePath + "/ProjFeeInitialValueMinBalanceFormula.ascx");
 						}
@@ -565,14 +565,14 @@ namespace Welririx.CDR.Project {
 
 			IFeeType feeType = (IFeeType)NewComponent("Welririx.CDR.Project.FeeType");
 			IApplicationType applicationType = (IApplicationType)CompList.GetByID(m_AppTypeCompId);
-			IFeeType feeTypeKey = (IFeeType)CompList.GetByID(m_FeeType);
+			IFeeType currentFeeType = (IFeeType)CompList.GetByID(m_FeeType);
 
 
 
 			// All three components must exist, or no popup opens and Success is returned.
-			if (feeType != null && applicationType != null && feeTypeKey != null) {
+			if (feeType != null && applicationType != null && currentFeeType != null) {
 				feeType.ApplicationType.ApplicationTypeKey = applicationType.ApplicationTypeKey;
-				feeType.FeeDescription = feeTypeKey.InitialDepositFeeLibraryType.FeeDescription;
+				feeType.FeeDescription = currentFeeType.InitialDepositFeeLibraryType.FeeDescription;
 
 				feeType.ApplicationType.LoadByKey();
 				res = CallChildApplet("Welririx.CDR.Project.ProjFeeDescPopupApplet", new EventDelegate(this.ReturnInitialDepsoit), new object[] {feeType});
@@ -655,7 +655,7 @@ namespace Welririx.CDR.Project {
 						// An empty node ID, with neither grid nor saved state supplying one, is
 						// reported as error 21.
 						if (activeNodeId.Length == 0) 
-							res += new Result((long)21,ResultSeverity.Error,"Invalid Node Selection");
+							res += new Result(21,ResultSeverity.Error,"Invalid Node Selection");
 						else {
 							applicationType = (IApplicationType)CompList.GetByID(m_AppTypeCompId);
 							// The application type component is created and registered when it is
@@ -675,9 +675,9 @@ namespace Welririx.CDR.Project {
 									CompList.RemoveByID(m_FeeType);
 									CompList.Add(feeType, m_FeeType);
 								
-									// The application type key is read from character 7 up to the
-									// first "@", the same position the at-cost grid loader uses.
-									feeType.ApplicationType.ApplicationTypeKey = int.Parse(activeNodeId.Substring(7, activeNodeId.IndexOf("@") - 7));	
+									// The application type key is read from the end of the prefix up to
+									// the first "@", the same position the at-cost grid loader uses.
+									feeType.ApplicationType.ApplicationTypeKey = int.Parse(activeNodeId.Substring(m_ATCOSTPREFIX.Length, activeNodeId.IndexOf("@") - m_ATCOSTPREFIX.Length));	
 									SaveStateValue("PROCESSSTATE", "Fees");
 
                   // IsMileStone tells the add window whether the fee is tied to a process state.
@@ -690,15 +690,15 @@ namespace Welririx.CDR.Project {
 								} 
 							else if (activeNodeId.EndsWith(m_ProcessStateNodeSuffix)) {
 								
-								int iMoveNext = int.Parse(activeNodeId.Substring(7, activeNodeId.IndexOf("*")-7));
-								int iMoveNextIndex = activeNodeId.IndexOf("*") + 1;
-								int iApplicationTypeKey = int.Parse(activeNodeId.Substring(iMoveNextIndex, activeNodeId.IndexOf("@")-iMoveNextIndex));
+								int iProcessStateKey = int.Parse(activeNodeId.Substring(m_ATCOSTPREFIX.Length, activeNodeId.IndexOf("*") - m_ATCOSTPREFIX.Length));
+								int iAppTypeKeyStart = activeNodeId.IndexOf("*") + 1;
+								int iApplicationTypeKey = int.Parse(activeNodeId.Substring(iAppTypeKeyStart, activeNodeId.IndexOf("@")-iAppTypeKeyStart));
 								
 
 									
 								applicationType.ApplicationTypeKey = iApplicationTypeKey;
 								applicationType.FeeTypes.ApplicationType = iApplicationTypeKey;
-								applicationType.FeeTypes.AddOnProcessState = iMoveNext;
+								applicationType.FeeTypes.AddOnProcessState = iProcessStateKey;
 
 								// Loading the existing fee types for this process state happens
 								// before the new fee type is built.
@@ -712,7 +712,7 @@ namespace Welririx.CDR.Project {
 								//Clear in case something is left over;
 								feeType.Clear();
 
-								feeType.AddOnProcessState.ProcessStateKey = iMoveNext;
+								feeType.AddOnProcessState.ProcessStateKey = iProcessStateKey;
 								feeType.ApplicationType.ApplicationTypeKey = iApplicationTypeKey;
 								// The key is set to 1 before the process state is loaded.
 								feeType.FeeTypeKey = 1;
@@ -771,7 +771,7 @@ namespace Welririx.CDR.Project {
 						}
 
 						if (activeNodeId.Length == 0) 
-							res += new Result((long)21,ResultSeverity.Error,"Invalid Node Selection");
+							res += new Result(21,ResultSeverity.Error,"Invalid Node Selection");
 						else {
 							applicationType = (IApplicationType)CompList.GetByID(m_AppTypeCompId);
 							if (applicationType == null) {
@@ -796,7 +796,7 @@ namespace Welririx.CDR.Project {
                   CompList.Add(feeTypeCommon, m_FeeTypeLib);
 								
 								feeType.FeeLibraryType = feeTypeCommon;
-								feeType.ApplicationType.ApplicationTypeKey = int.Parse(activeNodeId.Substring(8, activeNodeId.IndexOf("@") - 8));	
+								feeType.ApplicationType.ApplicationTypeKey = int.Parse(activeNodeId.Substring(m_REGULARPREFIX.Length, activeNodeId.IndexOf("@") - m_REGULARPREFIX.Length));	
 								SaveStateValue("PROCESSSTATE", "Fees");
                   																
                 IsMileStone = false;
@@ -808,15 +808,15 @@ namespace Welririx.CDR.Project {
 
 							} else if (activeNodeId.EndsWith(m_ProcessStateNodeSuffix)) 
 							{								
-								// Process state key from character 8 to the first "*", and
+								// Process state key from the end of the prefix to the first "*", and
 								// application type key from there to the first "@".
-								int iMoveNext = int.Parse(activeNodeId.Substring(8, activeNodeId.IndexOf("*")-8));
-								int iMoveNextIndex = activeNodeId.IndexOf("*") + 1;
-								int iApplicationTypeKey = int.Parse(activeNodeId.Substring(iMoveNextIndex, activeNodeId.IndexOf("@")-iMoveNextIndex));
+								int iProcessStateKey = int.Parse(activeNodeId.Substring(m_REGULARPREFIX.Length, activeNodeId.IndexOf("*") - m_REGULARPREFIX.Length));
+								int iAppTypeKeyStart = activeNodeId.IndexOf("*") + 1;
+								int iApplicationTypeKey = int.Parse(activeNodeId.Substring(iAppTypeKeyStart, activeNodeId.IndexOf("@")-iAppTypeKeyStart));
 								
 								applicationType.ApplicationTypeKey = iApplicationTypeKey;
 								applicationType.FeeTypes.ApplicationType = iApplicationTypeKey;
-								applicationType.FeeTypes.AddOnProcessState = iMoveNext;
+								applicationType.FeeTypes.AddOnProcessState = iProcessStateKey;
 
 								res = applicationType.FeeTypes.Load();
 							
@@ -828,7 +828,7 @@ namespace Welririx.CDR.Project {
 								//Clear in case something is left over;
 								feeType.Clear();
 
-								feeType.AddOnProcessState.ProcessStateKey = iMoveNext;
+								feeType.AddOnProcessState.ProcessStateKey = iProcessStateKey;
 								feeType.ApplicationType.ApplicationTypeKey = iApplicationTypeKey;
 								feeType.FeeTypeKey = 1;
 								feeType.FeeLibraryType.CDRProductFamily = CDRProductFamily.Project;
