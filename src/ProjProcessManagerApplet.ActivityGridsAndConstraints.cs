@@ -520,7 +520,7 @@ namespace Welririx.CDR.Project
                 ComponentList compList = CompList;
                 // The collection is cleared or created before the node prefix is checked. This way
                 // it is in the component list for OnUpdateConstraint whichever branch runs.
-                IConstraintCollection constriantsColl = (IConstraintCollection)compList.GetByID(m_ConstriantsCollCompId);
+                IConstraintCollection constriantsColl = (IConstraintCollection)compList.GetByID(m_ConstraintsCollCompId);
                 if (constriantsColl != null)
                 {
                     constriantsColl.Clear();
@@ -528,7 +528,7 @@ namespace Welririx.CDR.Project
                 else
                 {
                     constriantsColl = (IConstraintCollection)ServerApplication.NewComponent("Welririx.CDR.Project.ConstraintCollection", null, CurrentUser);
-                    compList.Add(constriantsColl, m_ConstriantsCollCompId);
+                    compList.Add(constriantsColl, m_ConstraintsCollCompId);
                 }
 
                 // A "PSCS_" id selects by milestone, with the application type fixed at 1. The
@@ -717,7 +717,7 @@ namespace Welririx.CDR.Project
             {
                 ComponentList compList = CompList;
                 IConstraintCollection constriantsColl = null;
-                constriantsColl = (IConstraintCollection)compList.GetByID(m_ConstriantsCollCompId);
+                constriantsColl = (IConstraintCollection)compList.GetByID(m_ConstraintsCollCompId);
                 // The collection must already be in the component list, where LoadConstraintsGrid
                 // puts it. Without it the save stops before any row is read.
                 if (constriantsColl == null)

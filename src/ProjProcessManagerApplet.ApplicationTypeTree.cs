@@ -90,7 +90,7 @@ namespace Welririx.CDR.Project
 				{
 					// Constraints repair ApplicationTypeKey rather than ApplicationType. The
 					// process-state constraint rule built from the same ID repairs only Milestone.
-					CloningRule ConstraintsClonerule = new CloningRule(m_ConstriantsCollCompId);
+					CloningRule ConstraintsClonerule = new CloningRule(m_ConstraintsCollCompId);
 
 					ConstraintsClonerule.m_oReferenceRepairItems.Add("ApplicationTypeKey");
 					ConstraintsClonerule.m_oReferenceRepairItems.Add("Milestone");
@@ -193,7 +193,7 @@ namespace Welririx.CDR.Project
 					AppPrsFeeStatusChkClonerule.m_oReferenceRepairItems.Add(m_ProjProcessStateStatusCheck);
 
 					// Add ProcessStateWorkflow Constraint
-					CloningRule AppPrsTaskConstraintrule = new CloningRule(m_ConstriantsCollCompId);
+					CloningRule AppPrsTaskConstraintrule = new CloningRule(m_ConstraintsCollCompId);
 					AppPrsTaskConstraintrule.m_oReferenceRepairItems.Add("Milestone");
 					
 

@@ -512,7 +512,7 @@ namespace Welririx.CDR.Project
             }
             return r;
         }
-        private Result DeleteCatogary()
+        private Result DeleteCategory()
         {
             Result r = Result.Success;
             try
@@ -575,7 +575,7 @@ namespace Welririx.CDR.Project
             // The same exact "Yes" rule as for application types applies here.
             if (obj.Length > 0 && Converter.CastToString(obj[0]).Equals("Yes"))
             {
-                r += DeleteCatogary();
+                r += DeleteCategory();
             }
             return r;
         }

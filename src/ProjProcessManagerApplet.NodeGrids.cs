@@ -215,7 +215,7 @@ namespace Welririx.CDR.Project
                     {
                         // Need to create the node for each Status Check Type
                         String strDispNode = "CSCAT_" + nodeID.Substring(4);
-                        TreeNodeWeb detailNode = new TreeNodeWeb(strDispNode, m_ConstriantsCollCompId);
+                        TreeNodeWeb detailNode = new TreeNodeWeb(strDispNode, m_ConstraintsCollCompId);
                         detailNode.IconUrl = "none";
                         Page.AddCommand(new
                                     CmdAddTreeNode(m_PROCESSMANAGER_TREE_ID, nodeID, detailNode,
@@ -229,7 +229,7 @@ namespace Welririx.CDR.Project
                         // Gives ids such as "PSCS_5@3" for application type 5 and process state 3.
                         // DisplayNodeGrid routes the "PSCS_" prefix to LoadConstraintsGrid.
                         string strDispNode = "PSCS_" + dApTypeKey.ToString() + "@" + dProcStateKey.ToString();
-                        TreeNodeWeb detailNode = new TreeNodeWeb(strDispNode, m_ConstriantsCollCompId);
+                        TreeNodeWeb detailNode = new TreeNodeWeb(strDispNode, m_ConstraintsCollCompId);
                         detailNode.IconUrl = "none";
                         Page.AddCommand(new
                                     CmdAddTreeNode(m_PROCESSMANAGER_TREE_ID, nodeID, detailNode,

@@ -82,7 +82,7 @@ namespace Welririx.CDR.Project
 		const string m_ApProcessState = "ApplicationTypeProcessState";
 		const string m_AllChecks = "AllChecks";
 		const string m_CheckKey = "StatusCheckKey";
-		const string m_ConstriantsCollCompId = "Constraints";
+		const string m_ConstraintsCollCompId = "Constraints";
 
 		const string m_CONTRACTORLIC_ID	= "treeNodeContractorLicenses";
 		const string m_LicGroup = "LicenseGroup";
