@@ -193,7 +193,7 @@ namespace Welririx.CDR.Project
                 // into the error box.
                 if (nodeID == m_APPLICATIONTYPES_ID)
                 {
-                    key = 1; 
+                    key = m_RootKey; 
                 }
                 else
                 {

@@ -697,7 +697,7 @@ namespace Welririx.CDR.Project
 				// Without access right 2680 no node is added, and the call still succeeds.
 				if(CurrentUser.HasAccess(2680))
 				{
-					if(dProcStateKey == 1)
+					if(dProcStateKey == (int)ProcessState.AppTypes)
 					{
 						// For process state 1, the ID reuses the parent's text after its
 						// four-character prefix, so "CAF_42@AT" gives "CCAT_42@AT". The node is
@@ -746,7 +746,7 @@ namespace Welririx.CDR.Project
 				// Without access right 2699 no node is added, and the call still succeeds.
 				if(CurrentUser.HasAccess(2699))
 				{
-					if(dProcStateKey == 1)
+					if(dProcStateKey == (int)ProcessState.AppTypes)
 					{
 						// For process state 1, "CAF_42@AT" gives "PCAT_42@AT".
 						TreeNodeWeb conditEntryNode = new TreeNodeWeb("PCAT_" + nodeID.Substring(4),"Reviews");
@@ -792,7 +792,7 @@ namespace Welririx.CDR.Project
 				// Without access right 2688 no node is added, and the call still succeeds.
 				if(CurrentUser.HasAccess(2688))
 				{
-					if(dProcStateKey == 1)
+					if(dProcStateKey == (int)ProcessState.AppTypes)
 					{
 						// For process state 1, "CAF_42@AT" gives "ICAT_42@AT".
 						TreeNodeWeb inspEntryNode = new TreeNodeWeb("ICAT_" + nodeID.Substring(4),"Inspections");

@@ -51,7 +51,7 @@ namespace Welririx.CDR.Project
                                 // Category key 1 stands for the tree root, so its types are
                                 // refreshed through m_APPLICATIONTYPES_ID rather than "1@AT". A
                                 // true NoColl forces the same root refresh whatever the category.
-                                if (Key == 1 || NoColl)
+                                if (Key == m_RootKey || NoColl)
                                 {
                                     r = PopulateApplicationTypesChildNodes(m_APPLICATIONTYPES_ID);
                                 }
@@ -427,7 +427,7 @@ namespace Welririx.CDR.Project
                                     AppType.CommitTransaction(DeleteApplicationTypeHandler);
                                     AppType.Clear();
 
-                                    if (ApplTypeCatKey == 1)
+                                    if (ApplTypeCatKey == m_RootKey)
                                     {
                                         r = PopulateApplicationTypesChildNodes(m_APPLICATIONTYPES_ID);
                                     }
@@ -542,7 +542,7 @@ namespace Welririx.CDR.Project
                             AppTypeCat.CommitTransaction();
                             AppTypeCat.Clear();
 
-                            if (ApplTypeCatKey == 1)
+                            if (ApplTypeCatKey == m_RootKey)
                             {
                                 r = PopulateApplicationTypesChildNodes(m_APPLICATIONTYPES_ID);
                             }
@@ -605,7 +605,7 @@ namespace Welririx.CDR.Project
                             int iNodeKey = AppTypeCat.ParentCategory.ApplicationTypeCategoryKey;
                             string sNodeKey = iNodeKey.ToString() + "@AT";
 
-                            if (iNodeKey == 1)
+                            if (iNodeKey == m_RootKey)
                             {
                                 r = PopulateApplicationTypesChildNodes(m_APPLICATIONTYPES_ID);
                             }
@@ -703,7 +703,7 @@ namespace Welririx.CDR.Project
                 // selected node is the parent category itself, so "12@AT" gives 12.
                 if (ApplicationTypeId == m_APPLICATIONTYPES_ID)
                 {
-                    PCategoryKey = 1;
+                    PCategoryKey = m_RootKey;
                 }
                 else
                 {
@@ -830,7 +830,7 @@ namespace Welririx.CDR.Project
                 // to its own key.
                 if (ApplicationTypeId == m_APPLICATIONTYPES_ID)
                 {
-                    PCategoryKey = 1;
+                    PCategoryKey = m_RootKey;
                 }
                 else
                 {
