@@ -36,7 +36,7 @@ namespace Welririx.CDR.Project
 			try
 			{
 				// Cloning Inspection Types
-				if (((IApplicationTypeBase)objAppType).InspectionTypes.Count > 0)
+				if (objAppType.InspectionTypes.Count > 0)
 				{
 					CloningRule InspectionClonerule = new CloningRule("InspectionTypes");
 					CloningRule InspectionDetailClonerule = new CloningRule(m_INSPECTIONDETAILTYPECOLLECTION_ID);
@@ -57,7 +57,7 @@ namespace Welririx.CDR.Project
 				}
 
 				// Cloning Review Types
-				if (((IApplicationTypeBase)objAppType).ReviewTypes.Count > 0)
+				if (objAppType.ReviewTypes.Count > 0)
 				{
 					CloningRule ReviewTypeClonerule = new CloningRule("ReviewTypes");
 					CloningRule ReviewDetailClonerule = new CloningRule(m_REVIEWDETAILTYPECOLLECTION_ID);
@@ -75,7 +75,7 @@ namespace Welririx.CDR.Project
 				}
 
 				// Cloning Condition Types
-				if (((IApplicationTypeBase)objAppType).ConditionTypes.Count > 0)
+				if (objAppType.ConditionTypes.Count > 0)
 				{
 					CloningRule ConditionTypeClonerule = new CloningRule("ConditionTypes");
 
@@ -86,7 +86,7 @@ namespace Welririx.CDR.Project
 				}
 
 				// Cloning Constraints
-				if (((IApplicationTypeBase)objAppType).Constraints.Count > 0)
+				if (objAppType.Constraints.Count > 0)
 				{
 					// Constraints repair ApplicationTypeKey rather than ApplicationType. The
 					// process-state constraint rule built from the same ID repairs only Milestone.
@@ -99,7 +99,7 @@ namespace Welririx.CDR.Project
 				}
 
 				// Cloning Filter groups
-				if (((IApplicationTypeBase)objAppType).FilterGroupLinks.Count > 0)
+				if (objAppType.FilterGroupLinks.Count > 0)
 				{
 					CloningRule TypeGrpclonerule = new CloningRule("FilterGroupLinks");
 
@@ -109,7 +109,7 @@ namespace Welririx.CDR.Project
 
 				
 				// Cloning Fees
-				if (((IApplicationTypeBase)objAppType).FeeTypes.Count > 0)
+				if (objAppType.FeeTypes.Count > 0)
 				{
 					CloningRule FeeClonerule = new CloningRule("FeeTypes");
 
@@ -123,7 +123,7 @@ namespace Welririx.CDR.Project
 				
 
 				// Cloning License Groups 
-				if (((IApplicationTypeBase)objAppType).LicenseGroups.Count > 0)
+				if (objAppType.LicenseGroups.Count > 0)
 				{
 					CloningRule LickCollrule = new CloningRule(m_LicGroupColl);
 					CloningRule LickRule = new CloningRule("LicenseGroupTypes");
@@ -139,7 +139,7 @@ namespace Welririx.CDR.Project
 				}
 
 				// cloning application detail fields
-				if (((IApplicationTypeBase)objAppType).ApplicationDetailTypes.Count > 0)
+				if (objAppType.ApplicationDetailTypes.Count > 0)
 				{
 					// Cloning Application detail field collection rule
 
@@ -152,7 +152,7 @@ namespace Welririx.CDR.Project
 				}
 
 				// Cloning Application ProcessStates 
-				if (((IApplicationTypeBase)objAppType).ApplicationProcessStates.Count > 0)
+				if (objAppType.ApplicationProcessStates.Count > 0)
 				{
 					//Add ProcessState 
 					CloningRule AppPrsStatecollrle = new CloningRule("ApplicationProcessStates");
@@ -435,9 +435,9 @@ namespace Welririx.CDR.Project
 					objBillType.Clear();
 				}
 
-				((IApplicationTypeBase)objApplication).DynamicPORTALDisplayLevel = DPLevel.Hidden;
+				objApplication.DynamicPORTALDisplayLevel = DPLevel.Hidden;
 				// The page name and Add mode are saved before the modal window opens.
-				SaveStateValue("CurrentPage", (object) "ProjApplicationTypeData.aspx");
+				SaveStateValue("CurrentPage", "ProjApplicationTypeData.aspx");
 				SaveStateValue("CurrentMode", ApplicationPageMode.Add);
 				res = OpenModalWindow(PagePath + "/ProjApplicationTypeData.aspx?Mode=Add", 635, 726, "Application Type");
 			}
