@@ -135,8 +135,7 @@ namespace Welririx.CDR.Project
                 int key = -1;                              // Key of application type, -1 means invalid
                 // "TYPE_12@AT" gives key 12. A non-numeric key makes int.Parse throw into the
                 // error box.
-                string keyStr = nodeID.Substring(5, nodeID.LastIndexOf("@AT") - 5);
-                key = int.Parse(keyStr);
+                key = int.Parse(nodeID.Substring(5, nodeID.LastIndexOf("@AT") - 5));
      
                 IApplicationType applType = (IApplicationType)NewComponent(ApplicationTypeMoniker, CurrentUser);
                 if (applType == null)
@@ -197,8 +196,7 @@ namespace Welririx.CDR.Project
                 }
                 else
                 {
-                    string nodeId2 = nodeID.Substring(0, nodeID.LastIndexOf("@AT"));
-                    key = int.Parse(nodeId2);
+                    key = int.Parse(nodeID.Substring(0, nodeID.LastIndexOf("@AT")));
                 }
                 return PopulateApplicationCategory(key, nodeID);
             }
@@ -232,8 +230,7 @@ namespace Welririx.CDR.Project
                
                if (treeSelState != null)
                {
-                  string nodeId = treeSelState.ActionNodeId;
-                  r = PopulateApplicationTypesChildNodes(nodeId);
+                  r = PopulateApplicationTypesChildNodes(treeSelState.ActionNodeId);
                }
             } 
             catch(Exception error) 
@@ -589,8 +586,7 @@ namespace Welririx.CDR.Project
                     if (constriantsColl != null)
                     {
                         // Set the view on the component
-                        string applType = nodeID.Substring(6, nodeID.LastIndexOf("@") - 6 );
-                        constriantsColl.ApplicationTypeKey = int.Parse(applType);
+                        constriantsColl.ApplicationTypeKey = int.Parse(nodeID.Substring(6, nodeID.LastIndexOf("@") - 6 ));
                         constriantsColl.Milestone = 1;
                         constriantsColl.Load();
                         if (swapView)

@@ -188,7 +188,6 @@ namespace Welririx.CDR.Project
                                 // Store the state indicating what link was just clicked
                                 SaveStateValue("CategoryKey", AppType.ApplicationTypeCategory.ApplicationTypeCategoryKey);
                                 this.SaveStateValue("CurrentPage", ApplicationCurrentPage.ApplicationType);
-                                this.SaveStateValue("CurrentPage", ApplicationCurrentPage.ApplicationType);
                                 this.SaveStateValue("CurrentMode", ApplicationPageMode.Update);
                                 this.SaveStateValue("Action", "Clone");
                                 r = base.OpenModalWindow(base.PagePath + @"/ProjApplicationTypeData.aspx?Mode=Update", 635, 726, "Application Type");
@@ -603,7 +602,6 @@ namespace Welririx.CDR.Project
                             // A category is refreshed at its parent node, and parent key 1 is
                             // refreshed through the root id.
                             int iNodeKey = AppTypeCat.ParentCategory.ApplicationTypeCategoryKey;
-                            string sNodeKey = iNodeKey.ToString() + "@AT";
 
                             if (iNodeKey == m_RootKey)
                             {
@@ -611,7 +609,7 @@ namespace Welririx.CDR.Project
                             }
                             else
                             {
-                                r = PopulateApplicationTypesChildNodes(sNodeKey);
+                                r = PopulateApplicationTypesChildNodes(iNodeKey.ToString() + "@AT");
                             }
                         }
                         else
@@ -842,11 +840,9 @@ namespace Welririx.CDR.Project
                     AppType.ApplicationTypeCategory.ApplicationTypeCategoryKey = PCategoryKey;
                     //Set the effective date to default if not specified
 
-                    DateTime MinDefaultDate = new DateTime(1, 1, 1);
-
                     // An EffectiveDate equal to DateTime.MinValue, the value of an unset DateTime,
                     // is treated as not entered and replaced with the server's current date.
-                    if (AppType.EffectiveDate.CompareTo(MinDefaultDate) == 0)
+                    if (AppType.EffectiveDate.CompareTo(DateTime.MinValue) == 0)
                     {
                         AppType.EffectiveDate = ServerApplication.GetDateToday();
                     }

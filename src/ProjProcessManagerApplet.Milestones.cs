@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using System.Web.UI;
-using CXN = Welririx.CDR.Project;
 using Welririx.Core;
 using Welririx.Billing;
 using Welririx.Core.Business;

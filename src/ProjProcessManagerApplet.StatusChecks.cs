@@ -689,7 +689,6 @@ namespace Welririx.CDR.Project
       {
           string strFormula = "";
           string sKey = null;
-          string sValue = null;
           IDictionaryEnumerator enumerator = VContext.ControlValues.GetEnumerator();
           if (enumerator != null)
           {
@@ -700,8 +699,7 @@ namespace Welririx.CDR.Project
                   // the id.
                   if (sKey.EndsWith(sID))
                   {
-                      sValue = enumerator.Value.ToString();
-                      strFormula = sValue;
+                      strFormula = enumerator.Value.ToString();
                       break;
                   }
               }
