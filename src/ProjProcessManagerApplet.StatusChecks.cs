@@ -52,22 +52,22 @@ namespace Welririx.CDR.Project
                 //Retrieving details from control
                 ProjProcessState.ProjectApplicationStatus.Code = GetControlValue("ebApplicationStatus").ToString();
                 // Load the status only when needed; an empty code skips the type validation below
-                // and leaves tmp as Success.
+                // and leaves statusCodeResult as Success.
                 if (!ProjProcessState.ProjectApplicationStatus.IsLoaded)
                 {
                     ProjProcessState.ProjectApplicationStatus.Load();
                 }
 
-                Result tmp = Result.Success;
+                Result statusCodeResult = Result.Success;
 
                 // A blank status code is allowed; only a non-empty code must belong to the
                 // application type.
                 if (ProjProcessState.ProjectApplicationStatus.Code.Length > 0)
-                    tmp = ProjProcessState.ApplicationType.ValidateStatusCode(ProjProcessState.ProjectApplicationStatus);
+                    statusCodeResult = ProjProcessState.ApplicationType.ValidateStatusCode(ProjProcessState.ProjectApplicationStatus);
           
-                if (tmp.IsSuccess == false)
+                if (statusCodeResult.IsSuccess == false)
                 {
-                    SetValidationMessage("ebApplicationStatus", tmp.Description);
+                    SetValidationMessage("ebApplicationStatus", statusCodeResult.Description);
                 }
                 else 
                 {
@@ -106,13 +106,13 @@ namespace Welririx.CDR.Project
 
                     // A fresh component is used for the lookup so the state being edited is not
                     // overwritten by the load.
-                    IApplicationProcessState tmp1 = (IApplicationProcessState)ServerApplication.NewComponent(ProcessStateMoniker, null, CurrentUser);
+                    IApplicationProcessState lookupState = (IApplicationProcessState)ServerApplication.NewComponent(ProcessStateMoniker, null, CurrentUser);
                 
-                    if (tmp1 != null)
+                    if (lookupState != null)
                     {
-                        tmp1.Code = strNewName;
-                        tmp1.ApplicationType = ProjProcessState.ApplicationType;
-                        result = tmp1.LoadByID();
+                        lookupState.Code = strNewName;
+                        lookupState.ApplicationType = ProjProcessState.ApplicationType;
+                        result = lookupState.LoadByID();
                         // A successful load that is not NoDataFound means a milestone with this
                         // trimmed code already exists, so the add is refused and the dialog stays
                         // open.
@@ -152,10 +152,10 @@ namespace Welririx.CDR.Project
             {
                 //perform a refresh only if the grid was there in the first place
                 //In other words it is possible it is not there. This can happen when swithing between types of checks
-                string str = GetGridName("gProjStatusChecks");
+                string gridName = GetGridName("gProjStatusChecks");
                 // The status check grid is only present for some check types, so it is refreshed
                 // only when its name resolves.
-                if (str != null && str.Length > 0)
+                if (gridName != null && gridName.Length > 0)
                 {
                     result = ProjProcessState.LoadByKey();
                     
@@ -164,10 +164,10 @@ namespace Welririx.CDR.Project
                         
                     // The grid is found by partial name because control ids are decorated by their
                     // container.
-                    GridState OccGrid = (GridState)GetControlValueContaining(str);
-                    if (OccGrid != null)
+                    GridState statusChecksGrid = (GridState)GetControlValueContaining(gridName);
+                    if (statusChecksGrid != null)
                     {
-                        OccGrid.Refresh(true);
+                        statusChecksGrid.Refresh(true);
                     }
                 }
 
@@ -337,18 +337,18 @@ namespace Welririx.CDR.Project
             // Keys 0 and 1 stand for "no state", so nothing opens unless a real state is selected.
             if (nProcessKey > 1)           // a hack, no key o is null
             {
-                IProcessStateStatusCheck ScSer = (IProcessStateStatusCheck)CompList.GetByID(m_ProjProcessStateStatusCheck);
-                if (ScSer != null)
+                IProcessStateStatusCheck psSc = (IProcessStateStatusCheck)CompList.GetByID(m_ProjProcessStateStatusCheck);
+                if (psSc != null)
                 {
                     // The shared check object is cleared so values from a previously edited check
                     // do not carry into the new one.
-                    ScSer.Clear();                  // from any old state values
+                    psSc.Clear();                  // from any old state values
                     // we need to set the iKey with the current Proj Operation Type
                     // Since this is a new add and as modal window is complicated to handle in this situation via custom ascx
                     // we want to pass the state as type since that will be used to put the mode onto the situation for
                     // Cancel/OK from the status page
                     // the process needs to tie it back to the custom control, for no add. it will not find the old custom control
-                    ScSer.ProcessState.ProcessStateKey = nProcessKey;
+                    psSc.ProcessState.ProcessStateKey = nProcessKey;
                     // The mode saved here is read by OnProcessStateStatusCheckSave to choose
                     // between Add and Update.
                     SaveStateValue("CurrentStatusCheckMode", "Add");
@@ -377,15 +377,15 @@ namespace Welririx.CDR.Project
             {
                 Result result = Result.Success;
 
-                IProcessStateStatusCheck ScSer = (IProcessStateStatusCheck)CompList.GetByID(m_ProjProcessStateStatusCheck);
+                IProcessStateStatusCheck psSc = (IProcessStateStatusCheck)CompList.GetByID(m_ProjProcessStateStatusCheck);
 
                 // The key is cast straight to int, so the grid must pass an int; keys of 1 or less
                 // mean an empty row and are ignored.
-                if (ScSer != null && ((int)key) > 1) // a hack, no key o is null
+                if (psSc != null && ((int)key) > 1) // a hack, no key o is null
                 {
-                    ScSer.ProcessStateStatusCheckKey = (int)key;
+                    psSc.ProcessStateStatusCheckKey = (int)key;
 
-                    result = ScSer.LoadByKey();
+                    result = psSc.LoadByKey();
                     // The dialog opens in Update mode only when the check was actually found.
                     if (result.IsSuccess && result != Result.NoDataFound)
                     {
@@ -416,42 +416,42 @@ namespace Welririx.CDR.Project
                     }
 
                     // Only the first deleted key is handled; one check is deleted per call.
-                    int nProcessKey = (int)gridState.DeletedKeys[0];
+                    int nStatusCheckKey = (int)gridState.DeletedKeys[0];
                     // A new component is used so the check being edited in the dialog is not
                     // disturbed.
-                    IProcessStateStatusCheck ScSer = (IProcessStateStatusCheck)ServerApplication.NewComponent("Welririx.CDR.Project.ProcessStateStatusCheck", null, CurrentUser);
-                    if (ScSer != null)
+                    IProcessStateStatusCheck psSc = (IProcessStateStatusCheck)ServerApplication.NewComponent("Welririx.CDR.Project.ProcessStateStatusCheck", null, CurrentUser);
+                    if (psSc != null)
                     {
-                        ScSer.ProcessStateStatusCheckKey = nProcessKey;
-                        result = ScSer.LoadByKey();
+                        psSc.ProcessStateStatusCheckKey = nStatusCheckKey;
+                        result = psSc.LoadByKey();
                         if (result.IsSuccess && result != Result.NoDataFound)
                         {
-                            result = ScSer.BeginTransaction();
+                            result = psSc.BeginTransaction();
                             if (result.IsSuccess)
                             {
                                 try
                                 {
-                                    result = ScSer.Delete();
+                                    result = psSc.Delete();
 
                                     if (result.IsSuccess)
                                     {
                                         // The cached check is dropped from the state's collection
                                         // only after the database delete commits, keeping the two
                                         // in step.
-                                        result = ScSer.CommitTransaction();
+                                        result = psSc.CommitTransaction();
 
                                         IApplicationProcessState ProjProcessState = (IApplicationProcessState)this.CompList.GetByID(m_ProjProcessState);
                                         if (ProjProcessState != null)
-                                            ProjProcessState.ProcessStateStatusChecks.RemoveByKey(nProcessKey);
+                                            ProjProcessState.ProcessStateStatusChecks.RemoveByKey(nStatusCheckKey);
 
                                     }
                                     else
-                                        ScSer.RollBackTransaction();
+                                        psSc.RollBackTransaction();
 
                                 }
                                 catch (Exception exception)
                                 {
-                                    ScSer.RollBackTransaction();
+                                    psSc.RollBackTransaction();
                                     OpenErrorBox(exception);
                                 }
                             }
@@ -578,7 +578,7 @@ namespace Welririx.CDR.Project
         {
             string strFormulaName = "";
             Result result = Result.Success;
-            int FormulaKey1 = 0;
+            int nFormulaKey = 0;
             string strFamily = "Welririx.CDR.Project.ProjectApplication";
             string strName = "CheckFormula";
 
@@ -606,21 +606,21 @@ namespace Welririx.CDR.Project
                         // Matching is by display name, ignoring case, and the first match wins.
                         if (handler.HandlerDisplayName.Equals(strFormulaName, StringComparison.InvariantCultureIgnoreCase))
                         {
-                            FormulaKey1 = handler.HandlerKey;
+                            nFormulaKey = handler.HandlerKey;
                             break;
                         }
                     }
                     
                     // if the form exists assign the value to the formula object
 
-                    if (FormulaKey1 > 1)
+                    if (nFormulaKey > 1)
                     {
                         // the check formula is on the check object
-                        IProcessStateStatusCheck IPsSc;
-                        IPsSc = (IProcessStateStatusCheck)CompList.GetByID(m_ProjProcessStateStatusCheck);
-                        if (IPsSc != null)
+                        IProcessStateStatusCheck psSc;
+                        psSc = (IProcessStateStatusCheck)CompList.GetByID(m_ProjProcessStateStatusCheck);
+                        if (psSc != null)
                         {
-	                        IPsSc.CheckFormula.HandlerKey = FormulaKey1;
+	                        psSc.CheckFormula.HandlerKey = nFormulaKey;
                         }
                     }
                 }
@@ -657,11 +657,11 @@ namespace Welririx.CDR.Project
                             // the check formula is on the check object
                             if (ctrlId.EndsWith("CheckFormula"))
                             {
-                                IProcessStateStatusCheck IPsSc;
-                                IPsSc = (IProcessStateStatusCheck)CompList.GetByID(m_ProjProcessStateStatusCheck);
-                                if (IPsSc != null)
+                                IProcessStateStatusCheck psSc;
+                                psSc = (IProcessStateStatusCheck)CompList.GetByID(m_ProjProcessStateStatusCheck);
+                                if (psSc != null)
                                 {
-                                    IPsSc.CheckFormula.HandlerKey = nselect;
+                                    psSc.CheckFormula.HandlerKey = nselect;
                                 }
                             }
                             else // it is the main one 
