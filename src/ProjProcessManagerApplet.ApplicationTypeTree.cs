@@ -125,17 +125,17 @@ namespace Welririx.CDR.Project
 				// Cloning License Groups 
 				if (objAppType.LicenseGroups.Count > 0)
 				{
-					CloningRule LickCollrule = new CloningRule(m_LicGroupColl);
-					CloningRule LickRule = new CloningRule("LicenseGroupTypes");
+					CloningRule LicGroupClonerule = new CloningRule(m_LicGroupColl);
+					CloningRule LicGroupTypeClonerule = new CloningRule("LicenseGroupTypes");
 
 					// License group types nest under the license group collection rule and repair
 					// the m_LicGroup reference.
-					LickRule.m_oReferenceRepairItems.Add(m_LicGroup);
-					LickCollrule.m_oReferenceRepairItems.Add("ApplicationType");
-					LickCollrule.m_oReferenceRepairItems.Add("AddOnProcessState");
+					LicGroupTypeClonerule.m_oReferenceRepairItems.Add(m_LicGroup);
+					LicGroupClonerule.m_oReferenceRepairItems.Add("ApplicationType");
+					LicGroupClonerule.m_oReferenceRepairItems.Add("AddOnProcessState");
 
-					cRule.AddChildCloningRule(LickCollrule);    
-					LickCollrule.AddChildCloningRule(LickRule);
+					cRule.AddChildCloningRule(LicGroupClonerule);    
+					LicGroupClonerule.AddChildCloningRule(LicGroupTypeClonerule);
 				}
 
 				// cloning application detail fields
@@ -155,11 +155,11 @@ namespace Welririx.CDR.Project
 				if (objAppType.ApplicationProcessStates.Count > 0)
 				{
 					//Add ProcessState 
-					CloningRule AppPrsStatecollrle = new CloningRule("ApplicationProcessStates");
+					CloningRule AppPrsStateClonerule = new CloningRule("ApplicationProcessStates");
 					// Only effective process states are copied. Status checks get the same filter
 					// on the next rule, but the inspection, review, condition, case and fee checks
 					// under them are not filtered.
-					AppPrsStatecollrle.Filter = delegate(IComponent c) { return c.IsEffective; };
+					AppPrsStateClonerule.Filter = delegate(IComponent c) { return c.IsEffective; };
 
 					// Add ProcessState Status Check
 					CloningRule AppPrsStatusChkClonerule = new CloningRule("ProcessStateStatusChecks");
@@ -198,17 +198,17 @@ namespace Welririx.CDR.Project
 					
 
 					// DefaultNextState is repaired together with ApplicationType.
-					AppPrsStatecollrle.m_oReferenceRepairItems.Add("ApplicationType");
-					AppPrsStatecollrle.m_oReferenceRepairItems.Add("DefaultNextState");
+					AppPrsStateClonerule.m_oReferenceRepairItems.Add("ApplicationType");
+					AppPrsStateClonerule.m_oReferenceRepairItems.Add("DefaultNextState");
 					
 					AppPrsStatusChkClonerule.m_oReferenceRepairItems.Add("ProcessState");
 
 					// Process states hang off the root rule. Their constraints and status checks
 					// nest under them, and the five kinds of typed status checks nest under the
 					// status checks.
-					cRule.AddChildCloningRule(AppPrsStatecollrle);
-					AppPrsStatecollrle.AddChildCloningRule(AppPrsTaskConstraintrule);
-					AppPrsStatecollrle.AddChildCloningRule(AppPrsStatusChkClonerule);
+					cRule.AddChildCloningRule(AppPrsStateClonerule);
+					AppPrsStateClonerule.AddChildCloningRule(AppPrsTaskConstraintrule);
+					AppPrsStateClonerule.AddChildCloningRule(AppPrsStatusChkClonerule);
 
 					AppPrsStatusChkClonerule.AddChildCloningRule(AppPrsInspStatusChkClonerule);
 					AppPrsStatusChkClonerule.AddChildCloningRule(AppPrsRevwStatusChkClonerule);
@@ -456,7 +456,7 @@ namespace Welririx.CDR.Project
 		/// <returns>if success true else false</returns>
 		private bool CategoryHasChildNodes(int nodeKey)
 		{
-			bool b = false;
+			bool bHasChildNodes = false;
 			// Unlike the tree-building methods, a failed creation throws here. When this is called
 			// from AddAppCategoryNodes, that method's catch reports it.
 			IApplicationTypeCategoryCollection appTypeCatColl = (IApplicationTypeCategoryCollection)NewComponent("Welririx.CDR.Project.ApplicationTypeCategoryCollection", CurrentUser);
@@ -471,7 +471,7 @@ namespace Welririx.CDR.Project
 			// found.
 			if (res.IsSuccess && (res != Result.NoDataFound))
 			{
-				b = true;
+				bHasChildNodes = true;
 
 			}
 			else
@@ -486,11 +486,11 @@ namespace Welririx.CDR.Project
 				res = appTypeColl.Load();
 				if (res.IsSuccess && (res != Result.NoDataFound))
 				{
-					b = true;
+					bHasChildNodes = true;
 				}
 
 			}
-			return b;
+			return bHasChildNodes;
 		}
 		
 		
@@ -749,9 +749,9 @@ namespace Welririx.CDR.Project
 					if(dProcStateKey == (int)ProcessState.AppTypes)
 					{
 						// For process state 1, "CAF_42@AT" gives "PCAT_42@AT".
-						TreeNodeWeb conditEntryNode = new TreeNodeWeb("PCAT_" + nodeID.Substring(4),"Reviews");
-						conditEntryNode.IconUrl = "none";
-						Page.AddCommand(new CmdAddTreeNode(m_PROCESSMANAGER_TREE_ID, nodeID, conditEntryNode, true));
+						TreeNodeWeb reviewEntryNode = new TreeNodeWeb("PCAT_" + nodeID.Substring(4),"Reviews");
+						reviewEntryNode.IconUrl = "none";
+						Page.AddCommand(new CmdAddTreeNode(m_PROCESSMANAGER_TREE_ID, nodeID, reviewEntryNode, true));
 						Page.AddCommand(new CmdNoMoreTreeNodes(m_PROCESSMANAGER_TREE_ID, "PCAT_" + nodeID.Substring(4)));
 					}
 					else
@@ -761,9 +761,9 @@ namespace Welririx.CDR.Project
 						string sReviewNodeId = "PSR_" + dApTypeKey.ToString() + "@" + dProcStateKey.ToString();					
 
 						// No need to Templatize another node "Reviews","PCat".
-						TreeNodeWeb conditEntryNode = new TreeNodeWeb(sReviewNodeId,"Reviews");
-						conditEntryNode.IconUrl = "none";
-						Page.AddCommand(new CmdAddTreeNode(m_PROCESSMANAGER_TREE_ID, nodeID, conditEntryNode, true));
+						TreeNodeWeb reviewEntryNode = new TreeNodeWeb(sReviewNodeId,"Reviews");
+						reviewEntryNode.IconUrl = "none";
+						Page.AddCommand(new CmdAddTreeNode(m_PROCESSMANAGER_TREE_ID, nodeID, reviewEntryNode, true));
 						Page.AddCommand(new CmdNoMoreTreeNodes(m_PROCESSMANAGER_TREE_ID, sReviewNodeId));
 					}
 				}
