@@ -29,8 +29,8 @@ namespace Welririx.CDR.Project
             {
                 // This reads CurrentMode as a string and compares it to the enum's name.
                 // InitialLoadApplicationTypeData casts the same state value to the enum instead.
-                string ssCurrentMode = Converter.CastToString(GetStateValue("CurrentMode"));
-                if (ssCurrentMode == ApplicationPageMode.Update.ToString())
+                string sCurrentMode = Converter.CastToString(GetStateValue("CurrentMode"));
+                if (sCurrentMode == ApplicationPageMode.Update.ToString())
                 {
                     // If the page is not a ProjFeeGroup, oPage is null, and the FindControl call
                     // throws into the catch below.
@@ -71,12 +71,12 @@ namespace Welririx.CDR.Project
                 if (currentMode == ApplicationPageMode.Update)
                 {
                     // hide the 'Add' link on grids
-                    NavigationBar _nbCreateAppCond =
+                    NavigationBar nbCreateApplType =
                         base.FindControl("nbCreateProjApplType") as NavigationBar;
                     // Access id 2628 controls whether the Add link on the application type grid is
                     // shown in Update mode.
-                    if (_nbCreateAppCond != null)
-                        _nbCreateAppCond.Items[0].ViewAccessId = 2628;
+                    if (nbCreateApplType != null)
+                        nbCreateApplType.Items[0].ViewAccessId = 2628;
                     //if invoked for Clone - make Category visible
                     if (GetStateValue("Action") != null)
                     {
@@ -681,10 +681,10 @@ namespace Welririx.CDR.Project
                 // None is created here.
                 if (oPS != null)
                 {
-                    string[] typeID = sSelNode.Split('@');
+                    string[] nodeParts = sSelNode.Split('@');
                     oPS.Clear();
                     // The key is the text after '@', so "PS@42" gives 42.
-                    oPS.ProcessStateKey = Int32.Parse(typeID[1]);
+                    oPS.ProcessStateKey = Int32.Parse(nodeParts[1]);
                     result = oPS.LoadByKey();
                     if (result.IsSuccess && result != Result.NoDataFound)
                     {
@@ -735,8 +735,8 @@ namespace Welririx.CDR.Project
 
                 if (oPS != null)
                 {
-                    string[] typeID = sSelNode.Split('@');
-                    oPS.ProcessStateKey = Int32.Parse(typeID[1]);
+                    string[] nodeParts = sSelNode.Split('@');
+                    oPS.ProcessStateKey = Int32.Parse(nodeParts[1]);
                     result = oPS.LoadByKey();
 
                     if (result.IsSuccess && result != Result.NoDataFound)
@@ -816,19 +816,19 @@ namespace Welririx.CDR.Project
                 bool isComplete = (bool)GetControlValue("cbCompletedProcessState");
                 int appTypeKey = oCurProcessState.ApplicationType.ApplicationTypeKey;
 
-                IApplicationType oAppTypes = ServerApplication.NewComponent(ApplicationTypeMoniker, null, CurrentUser) as IApplicationType;
-                if (oAppTypes != null)
+                IApplicationType oAppType = ServerApplication.NewComponent(ApplicationTypeMoniker, null, CurrentUser) as IApplicationType;
+                if (oAppType != null)
                 {
                     Result result = Result.Success;
-                    oAppTypes.ApplicationTypeKey = appTypeKey;
+                    oAppType.ApplicationTypeKey = appTypeKey;
                     // The application type has to be loaded with its collections, or
                     // ApplicationProcessStates would have nothing to check against.
-                    oAppTypes.ProcessCollectionsRecursively = true;
-                    result = oAppTypes.LoadByKey();
+                    oAppType.ProcessCollectionsRecursively = true;
+                    result = oAppType.LoadByKey();
 
                     if (!result.IsNoDataFound)
                     {
-                        foreach (IApplicationProcessState pState in oAppTypes.ApplicationProcessStates)
+                        foreach (IApplicationProcessState pState in oAppType.ApplicationProcessStates)
                         {
                             if (pState.IsCompletedProcessState)
                             {
