@@ -735,7 +735,7 @@ namespace Welririx.CDR.Project
                         return new Result(100L, ResultSeverity.Error, "Could not find grid or updated rows in control list");
                     }
 
-                    foreach (GridState.GridRow con in gConstraints.UpdatedRows)
+                    foreach (GridState.GridRow row in gConstraints.UpdatedRows)
                     {
                         // After the first failing row, later updated rows are skipped, but the
                         // loop, the reload and the grid refresh still run.
@@ -745,14 +745,14 @@ namespace Welririx.CDR.Project
                             // LoadConstraintsGridData, so the column names must match in both
                             // places. An empty or non-numeric cell makes int.Parse throw, which
                             // ends the whole save in the error box.
-                            constraint.ConstraintName = con.Cells["gcConstraint"].Value.ToString();
-                            constraint.ConstraintKey = int.Parse(con.Cells["gcConstraintKey"].Value.ToString());
-                            constraint.ApplicationTypeKey.ApplicationTypeKey = int.Parse(con.Cells["gcApplTypeKey"].Value.ToString());
+                            constraint.ConstraintName = row.Cells["gcConstraint"].Value.ToString();
+                            constraint.ConstraintKey = int.Parse(row.Cells["gcConstraintKey"].Value.ToString());
+                            constraint.ApplicationTypeKey.ApplicationTypeKey = int.Parse(row.Cells["gcApplTypeKey"].Value.ToString());
                             // The application type and milestone are loaded before the constraint
                             // itself. The cascade check and setCascadingMilestone read
                             // Milestone.DisplayOrder and Milestone.ApplicationType from them.
                             constraint.ApplicationTypeKey.LoadByKey();
-                            constraint.Milestone.ProcessStateKey = int.Parse(con.Cells["gcMilestoneKey"].Value.ToString());
+                            constraint.Milestone.ProcessStateKey = int.Parse(row.Cells["gcMilestoneKey"].Value.ToString());
                             constraint.Milestone.LoadByKey();
                             result = constraint.LoadByKey();
 
@@ -766,7 +766,7 @@ namespace Welririx.CDR.Project
                                     // These strings must match the values added in SetEditOptions.
                                     // Any other value leaves the setting as loaded, and the row is
                                     // still saved.
-                                    switch (con.Cells["gcSetting"].Value.ToString())
+                                    switch (row.Cells["gcSetting"].Value.ToString())
                                     {
                                         case "Default" :
                                             constraint.Setting = CDRConstraintsEnum.Default;

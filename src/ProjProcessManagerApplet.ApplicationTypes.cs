@@ -270,13 +270,13 @@ namespace Welririx.CDR.Project
         {
             // This throws rather than returning false when the collection can't be created.
             // OnDeleteApplicationType's catch then shows the error and no deletion is offered.
-            IProjectApplicationCollection ph = (IProjectApplicationCollection)(ServerApplication.NewComponent(@"Welririx.CDR.Project.ProjectApplicationCollection", null, base.CurrentUser));
-            if (ph == null)
+            IProjectApplicationCollection projAppColl = (IProjectApplicationCollection)(ServerApplication.NewComponent(@"Welririx.CDR.Project.ProjectApplicationCollection", null, base.CurrentUser));
+            if (projAppColl == null)
             {
                 throw new Exception("Failed to create Project Application collection component for validation.");
             }
-            ph.ApplicationType = appKey;
-            Result r = ph.Load();
+            projAppColl.ApplicationType = appKey;
+            Result r = projAppColl.Load();
             // Only a successful load with rows counts as a match. NoDataFound and a failed load
             // both return false.
             if (r.IsSuccess && r != Result.NoDataFound)
@@ -414,9 +414,9 @@ namespace Welririx.CDR.Project
                                 int ApplicationTypeGroupId = CurrentUser.GetGroupId(ParentPath, ref r);
                                 if (r.IsSuccess)
                                 {
-                                    IAccessGroup nAccessGroup =
+                                    IAccessGroup accessGroup =
                                        (IAccessGroup)NewComponent("Welririx.Core.AccessControl.AccessGroup");
-                                    r = nAccessGroup.DeleteAccessGrp(ApplicationTypeGroupId);
+                                    r = accessGroup.DeleteAccessGrp(ApplicationTypeGroupId);
                                 }
 
                                 // The transaction commits only after both the type and its access

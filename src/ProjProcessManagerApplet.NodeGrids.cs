@@ -701,15 +701,15 @@ namespace Welririx.CDR.Project
                         {
                             if (gridstate.Columns[i].ID == sColID)
                             {
-                                bool dV = gridstate.Columns[i].Visible;
+                                bool bVisible = gridstate.Columns[i].Visible;
                                 // The test breaks without a match when the column's visibility
                                 // equals whether the node is a process-state node, so bMatch ends
                                 // as Visible != EndsWith(m_ProcessStateNodeSuffix). A visible
                                 // column on an application-type node matches, a visible column on
                                 // a process-state node does not, and a hidden column on a
                                 // process-state node does.
-                                if ((dV == false || (sAction.EndsWith(m_ProcessStateNodeSuffix)))
-                                    && (dV == true || (!(sAction.EndsWith(m_ProcessStateNodeSuffix)))))
+                                if ((bVisible == false || (sAction.EndsWith(m_ProcessStateNodeSuffix)))
+                                    && (bVisible == true || (!(sAction.EndsWith(m_ProcessStateNodeSuffix)))))
                                 {
                                     break;
                                 }

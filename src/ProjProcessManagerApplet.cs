@@ -419,10 +419,10 @@ namespace Welririx.CDR.Project
 
 					if (CompList.GetByID(m_ReviewTypeCollCompId) == null)
 					{
-						IReviewTypeCollection intReviewColl = (IReviewTypeCollection)ServerApplication.NewComponent("Welririx.CDR.Project.ReviewTypeCollection", null, CurrentUser);
-						if (intReviewColl != null)
+						IReviewTypeCollection reviewTypeColl = (IReviewTypeCollection)ServerApplication.NewComponent("Welririx.CDR.Project.ReviewTypeCollection", null, CurrentUser);
+						if (reviewTypeColl != null)
 						{
-							CompList.Add(intReviewColl, m_ReviewTypeCollCompId);
+							CompList.Add(reviewTypeColl, m_ReviewTypeCollCompId);
 						}
 					}
 
