@@ -485,11 +485,11 @@ namespace Welririx.CDR.Project
                 {
                     return r;
                 }
-                string ApplicationTypeId = tss.ActionNodeId;
+                string CategoryNodeId = tss.ActionNodeId;
                 // Category node ids hold the key before the last "@AT" with no prefix, so "12@AT"
                 // gives 12. This is the same form built from a category key when
                 // PopulateApplicationTypesChildNodes refreshes a category node.
-                int CategoryKey = int.Parse(ApplicationTypeId.Substring(0, ApplicationTypeId.LastIndexOf("@AT")));
+                int CategoryKey = int.Parse(CategoryNodeId.Substring(0, CategoryNodeId.LastIndexOf("@AT")));
                 this.SaveStateValue("Key", CategoryKey);
                 if (CategoryHasChildNodes(CategoryKey))
                 {
@@ -659,8 +659,8 @@ namespace Welririx.CDR.Project
                     CompList.Add(AppTypeCat, m_CatTypeCompId);
                 }
 
-                string ApplicationTypeId = tss.ActionNodeId;
-                int CategoryKey = int.Parse(ApplicationTypeId.Substring(0, ApplicationTypeId.LastIndexOf("@AT")));
+                string CategoryNodeId = tss.ActionNodeId;
+                int CategoryKey = int.Parse(CategoryNodeId.Substring(0, CategoryNodeId.LastIndexOf("@AT")));
                 if (AppTypeCat != null)
                 {
                     AppTypeCat.ApplicationTypeCategoryKey = CategoryKey;
@@ -695,17 +695,17 @@ namespace Welririx.CDR.Project
                 {
                     return r;
                 }
-                string ApplicationTypeId = tss.ActionNodeId;
+                string CategoryNodeId = tss.ActionNodeId;
                 int PCategoryKey;
                 // The root node has no key of its own and stands for parent category 1. Any other
                 // selected node is the parent category itself, so "12@AT" gives 12.
-                if (ApplicationTypeId == m_APPLICATIONTYPES_ID)
+                if (CategoryNodeId == m_APPLICATIONTYPES_ID)
                 {
                     PCategoryKey = m_RootKey;
                 }
                 else
                 {
-                    PCategoryKey = int.Parse(ApplicationTypeId.Substring(0, ApplicationTypeId.LastIndexOf("@AT")));
+                    PCategoryKey = int.Parse(CategoryNodeId.Substring(0, CategoryNodeId.LastIndexOf("@AT")));
                 }
                 IApplicationTypeCategory AppTypeCat = (IApplicationTypeCategory)(CompList.GetByID(m_CatTypeCompId));
 
@@ -719,7 +719,7 @@ namespace Welririx.CDR.Project
                     if (r.IsSuccess)
                     {
                         AppTypeCat.CommitTransaction();
-                        r = PopulateChildNodes(ApplicationTypeId);
+                        r = PopulateChildNodes(CategoryNodeId);
                     }
                     else
                     {
@@ -822,17 +822,17 @@ namespace Welririx.CDR.Project
                 {
                     return r;
                 }
-                string ApplicationTypeId = tss.ActionNodeId;
+                string CategoryNodeId = tss.ActionNodeId;
                 int PCategoryKey;
                 // As in SaveCategory, the root node maps to parent category 1 and any other node
                 // to its own key.
-                if (ApplicationTypeId == m_APPLICATIONTYPES_ID)
+                if (CategoryNodeId == m_APPLICATIONTYPES_ID)
                 {
                     PCategoryKey = m_RootKey;
                 }
                 else
                 {
-                    PCategoryKey = int.Parse(ApplicationTypeId.Substring(0, ApplicationTypeId.LastIndexOf("@AT")));
+                    PCategoryKey = int.Parse(CategoryNodeId.Substring(0, CategoryNodeId.LastIndexOf("@AT")));
                 }
                 IApplicationType AppType = (IApplicationType)(CompList.GetByID(m_AppTypeCompId));
                 if (AppType != null)
@@ -885,7 +885,7 @@ namespace Welririx.CDR.Project
 
                             // This refreshes the node the type was added under, using the selected
                             // id rather than a category key.
-                            r = PopulateChildNodes(ApplicationTypeId);
+                            r = PopulateChildNodes(CategoryNodeId);
 
                         }
                         else

@@ -203,8 +203,8 @@ namespace Welririx.CDR.Project
             Result result = Result.Success;
             // This "PS@<key>" id is the format that PopulateProcessStateNode, OnEditProcessState
             // and OnDeleteProcessState parse back. Changing it means changing all three.
-            string tempNodeStr = "PS@" + oPS.ProcessStateKey.ToString();
-            TreeNodeWeb node = new TreeNodeWeb(tempNodeStr, oPS.Code);
+            string sProcessStateNodeId = "PS@" + oPS.ProcessStateKey.ToString();
+            TreeNodeWeb node = new TreeNodeWeb(sProcessStateNodeId, oPS.Code);
 
             //Add context menu items
             MenuCommand menu = null;
@@ -222,7 +222,7 @@ namespace Welririx.CDR.Project
 
             node.IconUrl = "page"; // use icon for grids/pages
             result += Page.AddCommand(new CmdAddTreeNode(m_PROCESSMANAGER_TREE_ID, sNodeId, node));
-            return tempNodeStr;
+            return sProcessStateNodeId;
         }
 
         /// <summary>
