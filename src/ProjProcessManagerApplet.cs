@@ -82,7 +82,7 @@ namespace Welririx.CDR.Project
 		const string m_ApProcessState = "ApplicationTypeProcessState";
 		const string m_AllChecks = "AllChecks";
 		const string m_CheckKey = "StatusCheckKey";
-		const string m_ConstriantsCollCompId = "Constraints";
+		const string m_ConstraintsCollCompId = "Constraints";
 
 		const string m_CONTRACTORLIC_ID	= "treeNodeContractorLicenses";
 		const string m_LicGroup = "LicenseGroup";
@@ -419,10 +419,10 @@ namespace Welririx.CDR.Project
 
 					if (CompList.GetByID(m_ReviewTypeCollCompId) == null)
 					{
-						IReviewTypeCollection intReviewColl = (IReviewTypeCollection)ServerApplication.NewComponent("Welririx.CDR.Project.ReviewTypeCollection", null, CurrentUser);
-						if (intReviewColl != null)
+						IReviewTypeCollection reviewTypeColl = (IReviewTypeCollection)ServerApplication.NewComponent("Welririx.CDR.Project.ReviewTypeCollection", null, CurrentUser);
+						if (reviewTypeColl != null)
 						{
-							CompList.Add(intReviewColl, m_ReviewTypeCollCompId);
+							CompList.Add(reviewTypeColl, m_ReviewTypeCollCompId);
 						}
 					}
 

@@ -51,7 +51,7 @@ namespace Welririx.CDR.Project
                                 // Category key 1 stands for the tree root, so its types are
                                 // refreshed through m_APPLICATIONTYPES_ID rather than "1@AT". A
                                 // true NoColl forces the same root refresh whatever the category.
-                                if (Key == 1 || NoColl)
+                                if (Key == m_RootKey || NoColl)
                                 {
                                     r = PopulateApplicationTypesChildNodes(m_APPLICATIONTYPES_ID);
                                 }
@@ -188,7 +188,6 @@ namespace Welririx.CDR.Project
                                 // Store the state indicating what link was just clicked
                                 SaveStateValue("CategoryKey", AppType.ApplicationTypeCategory.ApplicationTypeCategoryKey);
                                 this.SaveStateValue("CurrentPage", ApplicationCurrentPage.ApplicationType);
-                                this.SaveStateValue("CurrentPage", ApplicationCurrentPage.ApplicationType);
                                 this.SaveStateValue("CurrentMode", ApplicationPageMode.Update);
                                 this.SaveStateValue("Action", "Clone");
                                 r = base.OpenModalWindow(base.PagePath + @"/ProjApplicationTypeData.aspx?Mode=Update", 635, 726, "Application Type");
@@ -271,13 +270,13 @@ namespace Welririx.CDR.Project
         {
             // This throws rather than returning false when the collection can't be created.
             // OnDeleteApplicationType's catch then shows the error and no deletion is offered.
-            IProjectApplicationCollection ph = (IProjectApplicationCollection)(ServerApplication.NewComponent(@"Welririx.CDR.Project.ProjectApplicationCollection", null, base.CurrentUser));
-            if (ph == null)
+            IProjectApplicationCollection projAppColl = (IProjectApplicationCollection)(ServerApplication.NewComponent(@"Welririx.CDR.Project.ProjectApplicationCollection", null, base.CurrentUser));
+            if (projAppColl == null)
             {
                 throw new Exception("Failed to create Project Application collection component for validation.");
             }
-            ph.ApplicationType = appKey;
-            Result r = ph.Load();
+            projAppColl.ApplicationType = appKey;
+            Result r = projAppColl.Load();
             // Only a successful load with rows counts as a match. NoDataFound and a failed load
             // both return false.
             if (r.IsSuccess && r != Result.NoDataFound)
@@ -415,9 +414,9 @@ namespace Welririx.CDR.Project
                                 int ApplicationTypeGroupId = CurrentUser.GetGroupId(ParentPath, ref r);
                                 if (r.IsSuccess)
                                 {
-                                    IAccessGroup nAccessGroup =
+                                    IAccessGroup accessGroup =
                                        (IAccessGroup)NewComponent("Welririx.Core.AccessControl.AccessGroup");
-                                    r = nAccessGroup.DeleteAccessGrp(ApplicationTypeGroupId);
+                                    r = accessGroup.DeleteAccessGrp(ApplicationTypeGroupId);
                                 }
 
                                 // The transaction commits only after both the type and its access
@@ -427,7 +426,7 @@ namespace Welririx.CDR.Project
                                     AppType.CommitTransaction(DeleteApplicationTypeHandler);
                                     AppType.Clear();
 
-                                    if (ApplTypeCatKey == 1)
+                                    if (ApplTypeCatKey == m_RootKey)
                                     {
                                         r = PopulateApplicationTypesChildNodes(m_APPLICATIONTYPES_ID);
                                     }
@@ -486,11 +485,11 @@ namespace Welririx.CDR.Project
                 {
                     return r;
                 }
-                string ApplicationTypeId = tss.ActionNodeId;
+                string CategoryNodeId = tss.ActionNodeId;
                 // Category node ids hold the key before the last "@AT" with no prefix, so "12@AT"
                 // gives 12. This is the same form built from a category key when
                 // PopulateApplicationTypesChildNodes refreshes a category node.
-                int CategoryKey = int.Parse(ApplicationTypeId.Substring(0, ApplicationTypeId.LastIndexOf("@AT")));
+                int CategoryKey = int.Parse(CategoryNodeId.Substring(0, CategoryNodeId.LastIndexOf("@AT")));
                 this.SaveStateValue("Key", CategoryKey);
                 if (CategoryHasChildNodes(CategoryKey))
                 {
@@ -512,7 +511,7 @@ namespace Welririx.CDR.Project
             }
             return r;
         }
-        private Result DeleteCatogary()
+        private Result DeleteCategory()
         {
             Result r = Result.Success;
             try
@@ -542,7 +541,7 @@ namespace Welririx.CDR.Project
                             AppTypeCat.CommitTransaction();
                             AppTypeCat.Clear();
 
-                            if (ApplTypeCatKey == 1)
+                            if (ApplTypeCatKey == m_RootKey)
                             {
                                 r = PopulateApplicationTypesChildNodes(m_APPLICATIONTYPES_ID);
                             }
@@ -575,7 +574,7 @@ namespace Welririx.CDR.Project
             // The same exact "Yes" rule as for application types applies here.
             if (obj.Length > 0 && Converter.CastToString(obj[0]).Equals("Yes"))
             {
-                r += DeleteCatogary();
+                r += DeleteCategory();
             }
             return r;
         }
@@ -603,15 +602,14 @@ namespace Welririx.CDR.Project
                             // A category is refreshed at its parent node, and parent key 1 is
                             // refreshed through the root id.
                             int iNodeKey = AppTypeCat.ParentCategory.ApplicationTypeCategoryKey;
-                            string sNodeKey = iNodeKey.ToString() + "@AT";
 
-                            if (iNodeKey == 1)
+                            if (iNodeKey == m_RootKey)
                             {
                                 r = PopulateApplicationTypesChildNodes(m_APPLICATIONTYPES_ID);
                             }
                             else
                             {
-                                r = PopulateApplicationTypesChildNodes(sNodeKey);
+                                r = PopulateApplicationTypesChildNodes(iNodeKey.ToString() + "@AT");
                             }
                         }
                         else
@@ -661,8 +659,8 @@ namespace Welririx.CDR.Project
                     CompList.Add(AppTypeCat, m_CatTypeCompId);
                 }
 
-                string ApplicationTypeId = tss.ActionNodeId;
-                int CategoryKey = int.Parse(ApplicationTypeId.Substring(0, ApplicationTypeId.LastIndexOf("@AT")));
+                string CategoryNodeId = tss.ActionNodeId;
+                int CategoryKey = int.Parse(CategoryNodeId.Substring(0, CategoryNodeId.LastIndexOf("@AT")));
                 if (AppTypeCat != null)
                 {
                     AppTypeCat.ApplicationTypeCategoryKey = CategoryKey;
@@ -697,17 +695,17 @@ namespace Welririx.CDR.Project
                 {
                     return r;
                 }
-                string ApplicationTypeId = tss.ActionNodeId;
+                string CategoryNodeId = tss.ActionNodeId;
                 int PCategoryKey;
                 // The root node has no key of its own and stands for parent category 1. Any other
                 // selected node is the parent category itself, so "12@AT" gives 12.
-                if (ApplicationTypeId == m_APPLICATIONTYPES_ID)
+                if (CategoryNodeId == m_APPLICATIONTYPES_ID)
                 {
-                    PCategoryKey = 1;
+                    PCategoryKey = m_RootKey;
                 }
                 else
                 {
-                    PCategoryKey = int.Parse(ApplicationTypeId.Substring(0, ApplicationTypeId.LastIndexOf("@AT")));
+                    PCategoryKey = int.Parse(CategoryNodeId.Substring(0, CategoryNodeId.LastIndexOf("@AT")));
                 }
                 IApplicationTypeCategory AppTypeCat = (IApplicationTypeCategory)(CompList.GetByID(m_CatTypeCompId));
 
@@ -721,7 +719,7 @@ namespace Welririx.CDR.Project
                     if (r.IsSuccess)
                     {
                         AppTypeCat.CommitTransaction();
-                        r = PopulateChildNodes(ApplicationTypeId);
+                        r = PopulateChildNodes(CategoryNodeId);
                     }
                     else
                     {
@@ -824,17 +822,17 @@ namespace Welririx.CDR.Project
                 {
                     return r;
                 }
-                string ApplicationTypeId = tss.ActionNodeId;
+                string CategoryNodeId = tss.ActionNodeId;
                 int PCategoryKey;
                 // As in SaveCategory, the root node maps to parent category 1 and any other node
                 // to its own key.
-                if (ApplicationTypeId == m_APPLICATIONTYPES_ID)
+                if (CategoryNodeId == m_APPLICATIONTYPES_ID)
                 {
-                    PCategoryKey = 1;
+                    PCategoryKey = m_RootKey;
                 }
                 else
                 {
-                    PCategoryKey = int.Parse(ApplicationTypeId.Substring(0, ApplicationTypeId.LastIndexOf("@AT")));
+                    PCategoryKey = int.Parse(CategoryNodeId.Substring(0, CategoryNodeId.LastIndexOf("@AT")));
                 }
                 IApplicationType AppType = (IApplicationType)(CompList.GetByID(m_AppTypeCompId));
                 if (AppType != null)
@@ -842,11 +840,9 @@ namespace Welririx.CDR.Project
                     AppType.ApplicationTypeCategory.ApplicationTypeCategoryKey = PCategoryKey;
                     //Set the effective date to default if not specified
 
-                    DateTime MinDefaultDate = new DateTime(1, 1, 1);
-
                     // An EffectiveDate equal to DateTime.MinValue, the value of an unset DateTime,
                     // is treated as not entered and replaced with the server's current date.
-                    if (AppType.EffectiveDate.CompareTo(MinDefaultDate) == 0)
+                    if (AppType.EffectiveDate.CompareTo(DateTime.MinValue) == 0)
                     {
                         AppType.EffectiveDate = ServerApplication.GetDateToday();
                     }
@@ -889,7 +885,7 @@ namespace Welririx.CDR.Project
 
                             // This refreshes the node the type was added under, using the selected
                             // id rather than a category key.
-                            r = PopulateChildNodes(ApplicationTypeId);
+                            r = PopulateChildNodes(CategoryNodeId);
 
                         }
                         else

@@ -135,8 +135,7 @@ namespace Welririx.CDR.Project
                 int key = -1;                              // Key of application type, -1 means invalid
                 // "TYPE_12@AT" gives key 12. A non-numeric key makes int.Parse throw into the
                 // error box.
-                string keyStr = nodeID.Substring(5, nodeID.LastIndexOf("@AT") - 5);
-                key = int.Parse(keyStr);
+                key = int.Parse(nodeID.Substring(5, nodeID.LastIndexOf("@AT") - 5));
      
                 IApplicationType applType = (IApplicationType)NewComponent(ApplicationTypeMoniker, CurrentUser);
                 if (applType == null)
@@ -193,12 +192,11 @@ namespace Welririx.CDR.Project
                 // into the error box.
                 if (nodeID == m_APPLICATIONTYPES_ID)
                 {
-                    key = 1; 
+                    key = m_RootKey; 
                 }
                 else
                 {
-                    string nodeId2 = nodeID.Substring(0, nodeID.LastIndexOf("@AT"));
-                    key = int.Parse(nodeId2);
+                    key = int.Parse(nodeID.Substring(0, nodeID.LastIndexOf("@AT")));
                 }
                 return PopulateApplicationCategory(key, nodeID);
             }
@@ -232,8 +230,7 @@ namespace Welririx.CDR.Project
                
                if (treeSelState != null)
                {
-                  string nodeId = treeSelState.ActionNodeId;
-                  r = PopulateApplicationTypesChildNodes(nodeId);
+                  r = PopulateApplicationTypesChildNodes(treeSelState.ActionNodeId);
                }
             } 
             catch(Exception error) 
@@ -520,7 +517,7 @@ namespace Welririx.CDR.Project
                 ComponentList compList = CompList;
                 // The collection is cleared or created before the node prefix is checked. This way
                 // it is in the component list for OnUpdateConstraint whichever branch runs.
-                IConstraintCollection constriantsColl = (IConstraintCollection)compList.GetByID(m_ConstriantsCollCompId);
+                IConstraintCollection constriantsColl = (IConstraintCollection)compList.GetByID(m_ConstraintsCollCompId);
                 if (constriantsColl != null)
                 {
                     constriantsColl.Clear();
@@ -528,7 +525,7 @@ namespace Welririx.CDR.Project
                 else
                 {
                     constriantsColl = (IConstraintCollection)ServerApplication.NewComponent("Welririx.CDR.Project.ConstraintCollection", null, CurrentUser);
-                    compList.Add(constriantsColl, m_ConstriantsCollCompId);
+                    compList.Add(constriantsColl, m_ConstraintsCollCompId);
                 }
 
                 // A "PSCS_" id selects by milestone, with the application type fixed at 1. The
@@ -589,8 +586,7 @@ namespace Welririx.CDR.Project
                     if (constriantsColl != null)
                     {
                         // Set the view on the component
-                        string applType = nodeID.Substring(6, nodeID.LastIndexOf("@") - 6 );
-                        constriantsColl.ApplicationTypeKey = int.Parse(applType);
+                        constriantsColl.ApplicationTypeKey = int.Parse(nodeID.Substring(6, nodeID.LastIndexOf("@") - 6 ));
                         constriantsColl.Milestone = 1;
                         constriantsColl.Load();
                         if (swapView)
@@ -717,7 +713,7 @@ namespace Welririx.CDR.Project
             {
                 ComponentList compList = CompList;
                 IConstraintCollection constriantsColl = null;
-                constriantsColl = (IConstraintCollection)compList.GetByID(m_ConstriantsCollCompId);
+                constriantsColl = (IConstraintCollection)compList.GetByID(m_ConstraintsCollCompId);
                 // The collection must already be in the component list, where LoadConstraintsGrid
                 // puts it. Without it the save stops before any row is read.
                 if (constriantsColl == null)
@@ -739,7 +735,7 @@ namespace Welririx.CDR.Project
                         return new Result(100L, ResultSeverity.Error, "Could not find grid or updated rows in control list");
                     }
 
-                    foreach (GridState.GridRow con in gConstraints.UpdatedRows)
+                    foreach (GridState.GridRow row in gConstraints.UpdatedRows)
                     {
                         // After the first failing row, later updated rows are skipped, but the
                         // loop, the reload and the grid refresh still run.
@@ -749,14 +745,14 @@ namespace Welririx.CDR.Project
                             // LoadConstraintsGridData, so the column names must match in both
                             // places. An empty or non-numeric cell makes int.Parse throw, which
                             // ends the whole save in the error box.
-                            constraint.ConstraintName = con.Cells["gcConstraint"].Value.ToString();
-                            constraint.ConstraintKey = int.Parse(con.Cells["gcConstraintKey"].Value.ToString());
-                            constraint.ApplicationTypeKey.ApplicationTypeKey = int.Parse(con.Cells["gcApplTypeKey"].Value.ToString());
+                            constraint.ConstraintName = row.Cells["gcConstraint"].Value.ToString();
+                            constraint.ConstraintKey = int.Parse(row.Cells["gcConstraintKey"].Value.ToString());
+                            constraint.ApplicationTypeKey.ApplicationTypeKey = int.Parse(row.Cells["gcApplTypeKey"].Value.ToString());
                             // The application type and milestone are loaded before the constraint
                             // itself. The cascade check and setCascadingMilestone read
                             // Milestone.DisplayOrder and Milestone.ApplicationType from them.
                             constraint.ApplicationTypeKey.LoadByKey();
-                            constraint.Milestone.ProcessStateKey = int.Parse(con.Cells["gcMilestoneKey"].Value.ToString());
+                            constraint.Milestone.ProcessStateKey = int.Parse(row.Cells["gcMilestoneKey"].Value.ToString());
                             constraint.Milestone.LoadByKey();
                             result = constraint.LoadByKey();
 
@@ -770,7 +766,7 @@ namespace Welririx.CDR.Project
                                     // These strings must match the values added in SetEditOptions.
                                     // Any other value leaves the setting as loaded, and the row is
                                     // still saved.
-                                    switch (con.Cells["gcSetting"].Value.ToString())
+                                    switch (row.Cells["gcSetting"].Value.ToString())
                                     {
                                         case "Default" :
                                             constraint.Setting = CDRConstraintsEnum.Default;

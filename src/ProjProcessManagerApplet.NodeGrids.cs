@@ -215,7 +215,7 @@ namespace Welririx.CDR.Project
                     {
                         // Need to create the node for each Status Check Type
                         String strDispNode = "CSCAT_" + nodeID.Substring(4);
-                        TreeNodeWeb detailNode = new TreeNodeWeb(strDispNode, m_ConstriantsCollCompId);
+                        TreeNodeWeb detailNode = new TreeNodeWeb(strDispNode, m_ConstraintsCollCompId);
                         detailNode.IconUrl = "none";
                         Page.AddCommand(new
                                     CmdAddTreeNode(m_PROCESSMANAGER_TREE_ID, nodeID, detailNode,
@@ -229,7 +229,7 @@ namespace Welririx.CDR.Project
                         // Gives ids such as "PSCS_5@3" for application type 5 and process state 3.
                         // DisplayNodeGrid routes the "PSCS_" prefix to LoadConstraintsGrid.
                         string strDispNode = "PSCS_" + dApTypeKey.ToString() + "@" + dProcStateKey.ToString();
-                        TreeNodeWeb detailNode = new TreeNodeWeb(strDispNode, m_ConstriantsCollCompId);
+                        TreeNodeWeb detailNode = new TreeNodeWeb(strDispNode, m_ConstraintsCollCompId);
                         detailNode.IconUrl = "none";
                         Page.AddCommand(new
                                     CmdAddTreeNode(m_PROCESSMANAGER_TREE_ID, nodeID, detailNode,
@@ -701,15 +701,15 @@ namespace Welririx.CDR.Project
                         {
                             if (gridstate.Columns[i].ID == sColID)
                             {
-                                bool dV = gridstate.Columns[i].Visible;
+                                bool bVisible = gridstate.Columns[i].Visible;
                                 // The test breaks without a match when the column's visibility
                                 // equals whether the node is a process-state node, so bMatch ends
                                 // as Visible != EndsWith(m_ProcessStateNodeSuffix). A visible
                                 // column on an application-type node matches, a visible column on
                                 // a process-state node does not, and a hidden column on a
                                 // process-state node does.
-                                if ((dV == false || (sAction.EndsWith(m_ProcessStateNodeSuffix)))
-                                    && (dV == true || (!(sAction.EndsWith(m_ProcessStateNodeSuffix)))))
+                                if ((bVisible == false || (sAction.EndsWith(m_ProcessStateNodeSuffix)))
+                                    && (bVisible == true || (!(sAction.EndsWith(m_ProcessStateNodeSuffix)))))
                                 {
                                     break;
                                 }

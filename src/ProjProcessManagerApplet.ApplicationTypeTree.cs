@@ -36,7 +36,7 @@ namespace Welririx.CDR.Project
 			try
 			{
 				// Cloning Inspection Types
-				if (((IApplicationTypeBase)objAppType).InspectionTypes.Count > 0)
+				if (objAppType.InspectionTypes.Count > 0)
 				{
 					CloningRule InspectionClonerule = new CloningRule("InspectionTypes");
 					CloningRule InspectionDetailClonerule = new CloningRule(m_INSPECTIONDETAILTYPECOLLECTION_ID);
@@ -57,7 +57,7 @@ namespace Welririx.CDR.Project
 				}
 
 				// Cloning Review Types
-				if (((IApplicationTypeBase)objAppType).ReviewTypes.Count > 0)
+				if (objAppType.ReviewTypes.Count > 0)
 				{
 					CloningRule ReviewTypeClonerule = new CloningRule("ReviewTypes");
 					CloningRule ReviewDetailClonerule = new CloningRule(m_REVIEWDETAILTYPECOLLECTION_ID);
@@ -75,7 +75,7 @@ namespace Welririx.CDR.Project
 				}
 
 				// Cloning Condition Types
-				if (((IApplicationTypeBase)objAppType).ConditionTypes.Count > 0)
+				if (objAppType.ConditionTypes.Count > 0)
 				{
 					CloningRule ConditionTypeClonerule = new CloningRule("ConditionTypes");
 
@@ -86,11 +86,11 @@ namespace Welririx.CDR.Project
 				}
 
 				// Cloning Constraints
-				if (((IApplicationTypeBase)objAppType).Constraints.Count > 0)
+				if (objAppType.Constraints.Count > 0)
 				{
 					// Constraints repair ApplicationTypeKey rather than ApplicationType. The
 					// process-state constraint rule built from the same ID repairs only Milestone.
-					CloningRule ConstraintsClonerule = new CloningRule(m_ConstriantsCollCompId);
+					CloningRule ConstraintsClonerule = new CloningRule(m_ConstraintsCollCompId);
 
 					ConstraintsClonerule.m_oReferenceRepairItems.Add("ApplicationTypeKey");
 					ConstraintsClonerule.m_oReferenceRepairItems.Add("Milestone");
@@ -99,7 +99,7 @@ namespace Welririx.CDR.Project
 				}
 
 				// Cloning Filter groups
-				if (((IApplicationTypeBase)objAppType).FilterGroupLinks.Count > 0)
+				if (objAppType.FilterGroupLinks.Count > 0)
 				{
 					CloningRule TypeGrpclonerule = new CloningRule("FilterGroupLinks");
 
@@ -109,7 +109,7 @@ namespace Welririx.CDR.Project
 
 				
 				// Cloning Fees
-				if (((IApplicationTypeBase)objAppType).FeeTypes.Count > 0)
+				if (objAppType.FeeTypes.Count > 0)
 				{
 					CloningRule FeeClonerule = new CloningRule("FeeTypes");
 
@@ -123,23 +123,23 @@ namespace Welririx.CDR.Project
 				
 
 				// Cloning License Groups 
-				if (((IApplicationTypeBase)objAppType).LicenseGroups.Count > 0)
+				if (objAppType.LicenseGroups.Count > 0)
 				{
-					CloningRule LickCollrule = new CloningRule(m_LicGroupColl);
-					CloningRule LickRule = new CloningRule("LicenseGroupTypes");
+					CloningRule LicGroupClonerule = new CloningRule(m_LicGroupColl);
+					CloningRule LicGroupTypeClonerule = new CloningRule("LicenseGroupTypes");
 
 					// License group types nest under the license group collection rule and repair
 					// the m_LicGroup reference.
-					LickRule.m_oReferenceRepairItems.Add(m_LicGroup);
-					LickCollrule.m_oReferenceRepairItems.Add("ApplicationType");
-					LickCollrule.m_oReferenceRepairItems.Add("AddOnProcessState");
+					LicGroupTypeClonerule.m_oReferenceRepairItems.Add(m_LicGroup);
+					LicGroupClonerule.m_oReferenceRepairItems.Add("ApplicationType");
+					LicGroupClonerule.m_oReferenceRepairItems.Add("AddOnProcessState");
 
-					cRule.AddChildCloningRule(LickCollrule);    
-					LickCollrule.AddChildCloningRule(LickRule);
+					cRule.AddChildCloningRule(LicGroupClonerule);    
+					LicGroupClonerule.AddChildCloningRule(LicGroupTypeClonerule);
 				}
 
 				// cloning application detail fields
-				if (((IApplicationTypeBase)objAppType).ApplicationDetailTypes.Count > 0)
+				if (objAppType.ApplicationDetailTypes.Count > 0)
 				{
 					// Cloning Application detail field collection rule
 
@@ -152,14 +152,14 @@ namespace Welririx.CDR.Project
 				}
 
 				// Cloning Application ProcessStates 
-				if (((IApplicationTypeBase)objAppType).ApplicationProcessStates.Count > 0)
+				if (objAppType.ApplicationProcessStates.Count > 0)
 				{
 					//Add ProcessState 
-					CloningRule AppPrsStatecollrle = new CloningRule("ApplicationProcessStates");
+					CloningRule AppPrsStateClonerule = new CloningRule("ApplicationProcessStates");
 					// Only effective process states are copied. Status checks get the same filter
 					// on the next rule, but the inspection, review, condition, case and fee checks
 					// under them are not filtered.
-					AppPrsStatecollrle.Filter = delegate(IComponent c) { return c.IsEffective; };
+					AppPrsStateClonerule.Filter = delegate(IComponent c) { return c.IsEffective; };
 
 					// Add ProcessState Status Check
 					CloningRule AppPrsStatusChkClonerule = new CloningRule("ProcessStateStatusChecks");
@@ -193,22 +193,22 @@ namespace Welririx.CDR.Project
 					AppPrsFeeStatusChkClonerule.m_oReferenceRepairItems.Add(m_ProjProcessStateStatusCheck);
 
 					// Add ProcessStateWorkflow Constraint
-					CloningRule AppPrsTaskConstraintrule = new CloningRule(m_ConstriantsCollCompId);
+					CloningRule AppPrsTaskConstraintrule = new CloningRule(m_ConstraintsCollCompId);
 					AppPrsTaskConstraintrule.m_oReferenceRepairItems.Add("Milestone");
 					
 
 					// DefaultNextState is repaired together with ApplicationType.
-					AppPrsStatecollrle.m_oReferenceRepairItems.Add("ApplicationType");
-					AppPrsStatecollrle.m_oReferenceRepairItems.Add("DefaultNextState");
+					AppPrsStateClonerule.m_oReferenceRepairItems.Add("ApplicationType");
+					AppPrsStateClonerule.m_oReferenceRepairItems.Add("DefaultNextState");
 					
 					AppPrsStatusChkClonerule.m_oReferenceRepairItems.Add("ProcessState");
 
 					// Process states hang off the root rule. Their constraints and status checks
 					// nest under them, and the five kinds of typed status checks nest under the
 					// status checks.
-					cRule.AddChildCloningRule(AppPrsStatecollrle);
-					AppPrsStatecollrle.AddChildCloningRule(AppPrsTaskConstraintrule);
-					AppPrsStatecollrle.AddChildCloningRule(AppPrsStatusChkClonerule);
+					cRule.AddChildCloningRule(AppPrsStateClonerule);
+					AppPrsStateClonerule.AddChildCloningRule(AppPrsTaskConstraintrule);
+					AppPrsStateClonerule.AddChildCloningRule(AppPrsStatusChkClonerule);
 
 					AppPrsStatusChkClonerule.AddChildCloningRule(AppPrsInspStatusChkClonerule);
 					AppPrsStatusChkClonerule.AddChildCloningRule(AppPrsRevwStatusChkClonerule);
@@ -435,9 +435,9 @@ namespace Welririx.CDR.Project
 					objBillType.Clear();
 				}
 
-				((IApplicationTypeBase)objApplication).DynamicPORTALDisplayLevel = DPLevel.Hidden;
+				objApplication.DynamicPORTALDisplayLevel = DPLevel.Hidden;
 				// The page name and Add mode are saved before the modal window opens.
-				SaveStateValue("CurrentPage", (object) "ProjApplicationTypeData.aspx");
+				SaveStateValue("CurrentPage", "ProjApplicationTypeData.aspx");
 				SaveStateValue("CurrentMode", ApplicationPageMode.Add);
 				res = OpenModalWindow(PagePath + "/ProjApplicationTypeData.aspx?Mode=Add", 635, 726, "Application Type");
 			}
@@ -456,7 +456,7 @@ namespace Welririx.CDR.Project
 		/// <returns>if success true else false</returns>
 		private bool CategoryHasChildNodes(int nodeKey)
 		{
-			bool b = false;
+			bool bHasChildNodes = false;
 			// Unlike the tree-building methods, a failed creation throws here. When this is called
 			// from AddAppCategoryNodes, that method's catch reports it.
 			IApplicationTypeCategoryCollection appTypeCatColl = (IApplicationTypeCategoryCollection)NewComponent("Welririx.CDR.Project.ApplicationTypeCategoryCollection", CurrentUser);
@@ -471,7 +471,7 @@ namespace Welririx.CDR.Project
 			// found.
 			if (res.IsSuccess && (res != Result.NoDataFound))
 			{
-				b = true;
+				bHasChildNodes = true;
 
 			}
 			else
@@ -486,11 +486,11 @@ namespace Welririx.CDR.Project
 				res = appTypeColl.Load();
 				if (res.IsSuccess && (res != Result.NoDataFound))
 				{
-					b = true;
+					bHasChildNodes = true;
 				}
 
 			}
-			return b;
+			return bHasChildNodes;
 		}
 		
 		
@@ -697,7 +697,7 @@ namespace Welririx.CDR.Project
 				// Without access right 2680 no node is added, and the call still succeeds.
 				if(CurrentUser.HasAccess(2680))
 				{
-					if(dProcStateKey == 1)
+					if(dProcStateKey == (int)ProcessState.AppTypes)
 					{
 						// For process state 1, the ID reuses the parent's text after its
 						// four-character prefix, so "CAF_42@AT" gives "CCAT_42@AT". The node is
@@ -746,12 +746,12 @@ namespace Welririx.CDR.Project
 				// Without access right 2699 no node is added, and the call still succeeds.
 				if(CurrentUser.HasAccess(2699))
 				{
-					if(dProcStateKey == 1)
+					if(dProcStateKey == (int)ProcessState.AppTypes)
 					{
 						// For process state 1, "CAF_42@AT" gives "PCAT_42@AT".
-						TreeNodeWeb conditEntryNode = new TreeNodeWeb("PCAT_" + nodeID.Substring(4),"Reviews");
-						conditEntryNode.IconUrl = "none";
-						Page.AddCommand(new CmdAddTreeNode(m_PROCESSMANAGER_TREE_ID, nodeID, conditEntryNode, true));
+						TreeNodeWeb reviewEntryNode = new TreeNodeWeb("PCAT_" + nodeID.Substring(4),"Reviews");
+						reviewEntryNode.IconUrl = "none";
+						Page.AddCommand(new CmdAddTreeNode(m_PROCESSMANAGER_TREE_ID, nodeID, reviewEntryNode, true));
 						Page.AddCommand(new CmdNoMoreTreeNodes(m_PROCESSMANAGER_TREE_ID, "PCAT_" + nodeID.Substring(4)));
 					}
 					else
@@ -761,9 +761,9 @@ namespace Welririx.CDR.Project
 						string sReviewNodeId = "PSR_" + dApTypeKey.ToString() + "@" + dProcStateKey.ToString();					
 
 						// No need to Templatize another node "Reviews","PCat".
-						TreeNodeWeb conditEntryNode = new TreeNodeWeb(sReviewNodeId,"Reviews");
-						conditEntryNode.IconUrl = "none";
-						Page.AddCommand(new CmdAddTreeNode(m_PROCESSMANAGER_TREE_ID, nodeID, conditEntryNode, true));
+						TreeNodeWeb reviewEntryNode = new TreeNodeWeb(sReviewNodeId,"Reviews");
+						reviewEntryNode.IconUrl = "none";
+						Page.AddCommand(new CmdAddTreeNode(m_PROCESSMANAGER_TREE_ID, nodeID, reviewEntryNode, true));
 						Page.AddCommand(new CmdNoMoreTreeNodes(m_PROCESSMANAGER_TREE_ID, sReviewNodeId));
 					}
 				}
@@ -792,7 +792,7 @@ namespace Welririx.CDR.Project
 				// Without access right 2688 no node is added, and the call still succeeds.
 				if(CurrentUser.HasAccess(2688))
 				{
-					if(dProcStateKey == 1)
+					if(dProcStateKey == (int)ProcessState.AppTypes)
 					{
 						// For process state 1, "CAF_42@AT" gives "ICAT_42@AT".
 						TreeNodeWeb inspEntryNode = new TreeNodeWeb("ICAT_" + nodeID.Substring(4),"Inspections");
