@@ -61,7 +61,7 @@ namespace Welririx.CDR.Project
                 // above.
                 if (grdState.SelectedKey != null)
                 {
-                    return SetControlValue(crossPageAttribute, (object)Converter.CastToString(grdState.SelectedKey));
+                    return SetControlValue(crossPageAttribute, Converter.CastToString(grdState.SelectedKey));
                 }
 
             }
@@ -98,7 +98,7 @@ namespace Welririx.CDR.Project
 
                 if (grdState.SelectedKey != null)
                 {
-                    return SetControlValue(crossPageAttribute, (object)Converter.CastToString(grdState.SelectedKey));
+                    return SetControlValue(crossPageAttribute, Converter.CastToString(grdState.SelectedKey));
                 }
 
             }

@@ -222,7 +222,7 @@ namespace Welririx.CDR.Project
 						{
 							// An empty formula field clears the formula so no stale handler is
 							// saved.
-							if ((string)GetFormulaString("EBAddOnConditionFormula") == "")
+							if (GetFormulaString("EBAddOnConditionFormula") == "")
 							{
 								licGroup.AddOnConditionFormula.Clear();
 							}

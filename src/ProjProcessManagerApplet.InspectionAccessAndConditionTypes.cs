@@ -32,7 +32,7 @@ namespace Welririx.CDR.Project
           ((IComponent)InspectionType.ApplicationType).LoadByKey();
 
           //Get the Access Id for the Inspection Type.
-          iParentAccessId = CurrentUser.GetAccessId("CDR/Project/Application Types/" + ((IApplicationType)InspectionType.ApplicationType).ApplicationType + "/Inspection/" + ((IInspectionType)InspectionType).Code + "/" + ((IInspectionType)InspectionType).Code,
+          iParentAccessId = CurrentUser.GetAccessId("CDR/Project/Application Types/" + InspectionType.ApplicationType.ApplicationType + "/Inspection/" + InspectionType.Code + "/" + InspectionType.Code,
             ref lGetAccessIdRslt);
 
           // An existing group for this path is reused. A second type with the same code under the
@@ -40,7 +40,7 @@ namespace Welririx.CDR.Project
           if (iParentAccessId == 0)
           {
             // Determine the source parent access Id
-            int iSourceParentAccessId = CurrentUser.GetAccessId("CDR/Project/Application Types/" + ((IApplicationType)InspectionType.ApplicationType).ApplicationType + "/Inspection/Inspection",
+            int iSourceParentAccessId = CurrentUser.GetAccessId("CDR/Project/Application Types/" + InspectionType.ApplicationType.ApplicationType + "/Inspection/Inspection",
               ref lGetAccessIdRslt);
             // If the prototype path "…/Inspection/Inspection" is missing, nothing is created and
             // _Result stays Success, so the caller still commits the type.
@@ -56,7 +56,7 @@ namespace Welririx.CDR.Project
                 ((IComponent)lAccessItem.AccessGroup).LoadByKey();
 
                 // Copy from prototype Access Group to new Access Group.
-                _Result = AddTypeAccessGroup(lAccessItem.AccessGroup.AccessGroupKey, m_InspTypeSourceAccessGroupKey, ((IInspectionType)InspectionType).Code);
+                _Result = AddTypeAccessGroup(lAccessItem.AccessGroup.AccessGroupKey, m_InspTypeSourceAccessGroupKey, InspectionType.Code);
               }
             }
           }
@@ -96,12 +96,12 @@ namespace Welririx.CDR.Project
             lCurrentInspectionType.InspectionTypeKey = InspectionType.InspectionTypeKey;
             ((IComponent)lCurrentInspectionType).LoadByKey();
 
-            iCurrentAccessId = CurrentUser.GetAccessId("CDR/Project/Application Types/" + ((IApplicationType)lCurrentInspectionType.ApplicationType).ApplicationType + "/Inspection/" + lCurrentInspectionType.Code + "/" + lCurrentInspectionType.Code,
+            iCurrentAccessId = CurrentUser.GetAccessId("CDR/Project/Application Types/" + lCurrentInspectionType.ApplicationType.ApplicationType + "/Inspection/" + lCurrentInspectionType.Code + "/" + lCurrentInspectionType.Code,
               ref lGetAccessIdRslt);
-            iNewAccessId = CurrentUser.GetAccessId("CDR/Project/Application Types/" + ((IApplicationType)InspectionType.ApplicationType).ApplicationType + "/Inspection/" + ((IInspectionType)InspectionType).Code + "/" + ((IInspectionType)InspectionType).Code,
+            iNewAccessId = CurrentUser.GetAccessId("CDR/Project/Application Types/" + InspectionType.ApplicationType.ApplicationType + "/Inspection/" + InspectionType.Code + "/" + InspectionType.Code,
               ref lGetAccessIdRslt);
 
-            foreach (IInspectionType iInspectionType in ((IApplicationType)lCurrentInspectionType.ApplicationType).InspectionTypes)
+            foreach (IInspectionType iInspectionType in lCurrentInspectionType.ApplicationType.InspectionTypes)
             {
               // This counts the types under the stored application type that share the stored
               // code, including the one being edited. A count of 1 means no other type uses the
@@ -122,7 +122,7 @@ namespace Welririx.CDR.Project
               {
                 if (iCurrentAccessId == 0)
                 {
-                  int iSourceParentAccessId = CurrentUser.GetAccessId("CDR/Project/Application Types/" + ((IApplicationType)((IInspectionType)InspectionType).ApplicationType).ApplicationType + "/Inspection/Inspection",
+                  int iSourceParentAccessId = CurrentUser.GetAccessId("CDR/Project/Application Types/" + InspectionType.ApplicationType.ApplicationType + "/Inspection/Inspection",
                     ref lGetAccessIdRslt);
 
                   IAccessItem lAccessItem = (IAccessItem)NewComponent("Welririx.Core.AccessControl.AccessItem");
@@ -134,7 +134,7 @@ namespace Welririx.CDR.Project
                     ((IComponent)lAccessItem.AccessGroup).LoadByKey();
 
                     // Copy from prototype Access Group to new Access Group.
-                    _Result += AddTypeAccessGroup(lAccessItem.AccessGroup.AccessGroupKey, m_InspTypeSourceAccessGroupKey, ((IInspectionType)InspectionType).Code);
+                    _Result += AddTypeAccessGroup(lAccessItem.AccessGroup.AccessGroupKey, m_InspTypeSourceAccessGroupKey, InspectionType.Code);
                   }
                 }
               }
@@ -152,7 +152,7 @@ namespace Welririx.CDR.Project
               else
               {
                 // Update the security access group with the new Inspection Type code.
-                _Result += UpdateTypeAccessGroup(iCurrentAccessId, ((IInspectionType)InspectionType).Code);
+                _Result += UpdateTypeAccessGroup(iCurrentAccessId, InspectionType.Code);
               }
             }
             // The code was changed and is NOT the ONLY one with its old code.
@@ -162,7 +162,7 @@ namespace Welririx.CDR.Project
               if (iNewAccessId <= 0)
               {
                 // Create a new access group.
-                int iSourceParentAccessId = CurrentUser.GetAccessId("CDR/Project/Application Types/" + ((IApplicationType)((IInspectionType)InspectionType).ApplicationType).ApplicationType + "/Inspection/Inspection",
+                int iSourceParentAccessId = CurrentUser.GetAccessId("CDR/Project/Application Types/" + InspectionType.ApplicationType.ApplicationType + "/Inspection/Inspection",
                   ref lGetAccessIdRslt);
 
                 // Get the Access Item
@@ -175,7 +175,7 @@ namespace Welririx.CDR.Project
                   ((IComponent)lAccessItem.AccessGroup).LoadByKey();
 
                   // Copy from prototype Access Group to new Access Group.
-                  _Result += AddTypeAccessGroup(lAccessItem.AccessGroup.AccessGroupKey, m_InspTypeSourceAccessGroupKey, ((IInspectionType)InspectionType).Code);
+                  _Result += AddTypeAccessGroup(lAccessItem.AccessGroup.AccessGroupKey, m_InspTypeSourceAccessGroupKey, InspectionType.Code);
                 }
               }
             }

@@ -84,7 +84,7 @@ namespace Welririx.CDR.Project
                     }
                     else
                     {
-                      actionResult += (Result)conditionType.SetProperty(bindString, cell.Value);
+                      actionResult += conditionType.SetProperty(bindString, cell.Value);
                     }
                   }
                   // A process state key of 1 or below on the collection is not pushed onto the new
@@ -98,7 +98,7 @@ namespace Welririx.CDR.Project
                   // scoped to this application type.
                   conditionType.ApplicationType.ApplicationTypeKey = appTypeKey;
                   conditionType.ApplicationType.LoadByKey();
-                  actionResult += (Result)conditionType.LoadByID();
+                  actionResult += conditionType.LoadByID();
                   // A blank process state code detaches the add-on state; otherwise it is loaded
                   // by code within the same application type.
                   if (conditionType.AddOnProcessState.Code.Length > 0)
@@ -115,17 +115,17 @@ namespace Welririx.CDR.Project
                   // A cell that could not be set fails the row, so it is not added.
                   if (actionResult.IsSuccess)
                   {
-                    actionResult = (Result)conditionType.BeginTransaction();
+                    actionResult = conditionType.BeginTransaction();
                   }
                   if (actionResult.IsSuccess)
                   {
-                    actionResult = (Result)conditionType.Add();
+                    actionResult = conditionType.Add();
                   }
 
                   if (actionResult.IsSuccess)
                   {
                     // Add to the Collection
-                    actionResult = (Result)conditionType.CommitTransaction();
+                    actionResult = conditionType.CommitTransaction();
                     // The component joins the in-memory collection only after a successful commit,
                     // so the collection never lists rows the database lacks.
                     if (actionResult.IsSuccess)
@@ -182,7 +182,7 @@ namespace Welririx.CDR.Project
         {
           // The insp key is the primary key
           inspectionType.InspectionTypeKey = inspTypeKey;
-          actionResult = (Result)inspectionType.LoadByKey();
+          actionResult = inspectionType.LoadByKey();
           // NoDataFound is tested on its own, so a missing record ends in the search-failed
           // message and not in a delete attempt.
           if (actionResult.IsSuccess && actionResult != Result.NoDataFound)
@@ -198,7 +198,7 @@ namespace Welririx.CDR.Project
             }
             else
             {
-              actionResult = (Result)inspectionType.BeginTransaction("OnDeleteInspectionType");
+              actionResult = inspectionType.BeginTransaction("OnDeleteInspectionType");
               if (actionResult.IsSuccess)
               {
                 try
@@ -208,7 +208,7 @@ namespace Welririx.CDR.Project
                   string inspectionTypeCode = inspectionType.Code;
 
                   // delete the InspectionType
-                  actionResult = (Result)inspectionType.Delete();
+                  actionResult = inspectionType.Delete();
                   if (actionResult.IsSuccess)
                   {
                     // Check if this is the last of the Inspection Types with this code.
@@ -241,7 +241,7 @@ namespace Welririx.CDR.Project
                     }
                     if (actionResult.IsSuccess)
                     {
-                      actionResult = (Result)inspectionType.CommitTransaction("OnDeleteInspectionType");
+                      actionResult = inspectionType.CommitTransaction("OnDeleteInspectionType");
 
                       // iterate inspection types collection and delete the record from collection
                       IInspectionTypeCollection inspTypeColl = (IInspectionTypeCollection)CompList.GetByID(m_InspTypeCollCompId);
@@ -337,7 +337,7 @@ namespace Welririx.CDR.Project
       Result actionResult = Result.Success;
       VContext.Session[SessionPopupSource] = VContext.SourceID;
 
-      actionResult = (Result)CallChildApplet("Welririx.CDR.Project.ProjFeeSetupCalcIDPopupApplet", new EventDelegate(InspectionConditionFormulaPopupClosed), true, ProjCommon.cApplicationComponent, ConditionType.Event_AddOn, -1, CDRMessage.GetMessageString(CDRMessages.HSP_FORMULAID_POPUP_MESSAGE), CDRMessages.HSP_PROJECT_SELECT_ADDON_CONDITION, CDRMessages.HSP_PROJECT_SELECT_ADDON_FAIL_EVENT, CDRMessages.HSP_PROJECT_COUNT_SELECT_ADDON_EVENT);
+      actionResult = CallChildApplet("Welririx.CDR.Project.ProjFeeSetupCalcIDPopupApplet", new EventDelegate(InspectionConditionFormulaPopupClosed), true, ProjCommon.cApplicationComponent, ConditionType.Event_AddOn, -1, CDRMessage.GetMessageString(CDRMessages.HSP_FORMULAID_POPUP_MESSAGE), CDRMessages.HSP_PROJECT_SELECT_ADDON_CONDITION, CDRMessages.HSP_PROJECT_SELECT_ADDON_FAIL_EVENT, CDRMessages.HSP_PROJECT_COUNT_SELECT_ADDON_EVENT);
       return actionResult;
     }
 
@@ -392,7 +392,7 @@ namespace Welririx.CDR.Project
       // Session flag to tell us which field to write back to when the popup closes.
       Result actionResult = Result.Success;
       VContext.Session[SessionPopupSource] = VContext.SourceID;
-      actionResult = (Result)CallChildApplet("Welririx.CDR.Project.ProjFeeSetupCalcIDPopupApplet", new EventDelegate(MaxInspectionConditionFormulaPopupClosed), true, ProjCommon.cApplicationComponent, ConditionType.Event_MaximumInspection, -1, CDRMessage.GetMessageString(CDRMessages.HSP_FORMULAID_POPUP_MESSAGE), 0, 0, 0);
+      actionResult = CallChildApplet("Welririx.CDR.Project.ProjFeeSetupCalcIDPopupApplet", new EventDelegate(MaxInspectionConditionFormulaPopupClosed), true, ProjCommon.cApplicationComponent, ConditionType.Event_MaximumInspection, -1, CDRMessage.GetMessageString(CDRMessages.HSP_FORMULAID_POPUP_MESSAGE), 0, 0, 0);
       return actionResult;
     }
 
@@ -416,7 +416,7 @@ namespace Welririx.CDR.Project
           feeType.ApplicationType.ApplicationTypeKey = inspTypeColl.ApplicationType;
         }
         VContext.Session[SessionPopupSource] = VContext.SourceID;
-        actionResult = (Result)CallChildApplet("Welririx.CDR.Project.ProjFeeDescPopupApplet", new EventDelegate(MaxInspFeePopupClosed), feeType);
+        actionResult = CallChildApplet("Welririx.CDR.Project.ProjFeeDescPopupApplet", new EventDelegate(MaxInspFeePopupClosed), feeType);
       }
       return actionResult;
     }
@@ -541,7 +541,7 @@ namespace Welririx.CDR.Project
                   }
                   inspectionType.ApplicationType.ApplicationTypeKey = appTypeKey;
                   inspectionType.ApplicationType.LoadByKey();
-                  actionResult = (Result)inspectionType.LoadByID();
+                  actionResult = inspectionType.LoadByID();
                   if (actionResult.IsNoDataFound == false && inspecKey != inspectionType.InspectionTypeKey)
                   {
                     OpenMessageBox("Inspection Type already exists");
@@ -552,7 +552,7 @@ namespace Welririx.CDR.Project
                     // The row's own key is loaded after the duplicate check so the stored values
                     // are the base that the grid cells overwrite.
                     inspectionType.InspectionTypeKey = inspecKey;
-                    actionResult = (Result)inspectionType.LoadByKey();
+                    actionResult = inspectionType.LoadByKey();
                     if (actionResult.IsSuccess)
                     {
                       foreach (GridState.GridCell cell in row.Cells)
@@ -706,8 +706,8 @@ namespace Welririx.CDR.Project
                       if (inspectionType.AddOnProcessState.Code.Length > 0)
                       {
                         inspectionType.AddOnProcessState.ApplicationType.ApplicationTypeKey = appTypeKey;
-                        actionResult = (Result)inspectionType.AddOnProcessState.ApplicationType.LoadByKey();
-                        actionResult += (Result)inspectionType.AddOnProcessState.Load();
+                        actionResult = inspectionType.AddOnProcessState.ApplicationType.LoadByKey();
+                        actionResult += inspectionType.AddOnProcessState.Load();
                         if (actionResult == Result.NoDataFound)
                         {
                           inspectionType.AddOnProcessState.ProcessStateKey = -1;
@@ -748,7 +748,7 @@ namespace Welririx.CDR.Project
                         inspectionType.MaximumInspectionFee.Clear();
                       }
 
-                      actionResult = (Result)inspectionType.BeginTransaction("OnEditInspectionType");
+                      actionResult = inspectionType.BeginTransaction("OnEditInspectionType");
                       if (actionResult.IsSuccess)
                       {
                         // The access group is updated before the record inside the same
@@ -756,20 +756,20 @@ namespace Welririx.CDR.Project
                         actionResult = UpdateInspectionTypeAccessGroup(ref inspectionType);
                         if (actionResult.IsSuccess)
                         {
-                          actionResult = (Result)inspectionType.Update();
+                          actionResult = inspectionType.Update();
                           if (actionResult.IsSuccess)
                           {
                             this.IsClean = true;
-                            actionResult = (Result)inspectionType.CommitTransaction("OnEditInspectionType");
+                            actionResult = inspectionType.CommitTransaction("OnEditInspectionType");
                           }
                           else
                           {
-                            actionResult += (Result)inspectionType.RollBackTransaction("OnEditInspectionType");
+                            actionResult += inspectionType.RollBackTransaction("OnEditInspectionType");
                           }
                         }
                         else
                         {
-                          actionResult += (Result)inspectionType.RollBackTransaction("OnEditInspectionType");
+                          actionResult += inspectionType.RollBackTransaction("OnEditInspectionType");
                         }
                       }
                     }
@@ -778,7 +778,7 @@ namespace Welririx.CDR.Project
               }
             }
             // refresh the inspection type collection
-            actionResult += (Result)inspTypeColl.Load();
+            actionResult += inspTypeColl.Load();
             grid.Refresh(true);
           }
           catch (Exception ex)
@@ -846,7 +846,7 @@ namespace Welririx.CDR.Project
       Result actionResult = Result.Success;
       VContext.Session[SessionPopupSource] = VContext.SourceID;
 
-      actionResult = (Result)CallChildApplet("Welririx.CDR.Project.ProjFeeSetupCalcIDPopupApplet", new EventDelegate(ReviewConditionFormulaPopupClosed), true, ProjCommon.cApplicationComponent, ConditionType.Event_AddOn, -1, CDRMessage.GetMessageString(CDRMessages.HSP_FORMULAID_POPUP_MESSAGE), CDRMessages.HSP_PROJECT_SELECT_ADDON_CONDITION, CDRMessages.HSP_PROJECT_SELECT_ADDON_FAIL_EVENT, CDRMessages.HSP_PROJECT_COUNT_SELECT_ADDON_EVENT);
+      actionResult = CallChildApplet("Welririx.CDR.Project.ProjFeeSetupCalcIDPopupApplet", new EventDelegate(ReviewConditionFormulaPopupClosed), true, ProjCommon.cApplicationComponent, ConditionType.Event_AddOn, -1, CDRMessage.GetMessageString(CDRMessages.HSP_FORMULAID_POPUP_MESSAGE), CDRMessages.HSP_PROJECT_SELECT_ADDON_CONDITION, CDRMessages.HSP_PROJECT_SELECT_ADDON_FAIL_EVENT, CDRMessages.HSP_PROJECT_COUNT_SELECT_ADDON_EVENT);
       return actionResult;
     }
 

@@ -526,7 +526,7 @@ namespace Welririx.CDR.Project
                         (IProcessStateStatusCheck)CompList.GetByID(
                                 m_ProjProcessStateStatusCheck);
             GridState grid =
-                    (GridState)FindGridState("gCheckTypeCond");
+                    FindGridState("gCheckTypeCond");
 
             if (pStateStatCheck != null && grid != null && pStateStatCheck != null && result.IsSuccess)
             {
@@ -746,7 +746,7 @@ namespace Welririx.CDR.Project
                         (IProcessStateStatusCheck)CompList.GetByID(
                                 m_ProjProcessStateStatusCheck);
             GridState grid =
-                    (GridState)FindGridState("gCheckTypeFee");
+                    FindGridState("gCheckTypeFee");
 
             if (pStateStatCheck != null && grid != null && result.IsSuccess)
             {
