@@ -585,7 +585,7 @@ namespace Welririx.CDR.Project
                           {
                             // A key of 1 and no code mark an emptied process state code; the ProcessStateKey
                             // cell below leaves it alone only if that column comes after this one.
-                            inspectionType.AddOnProcessState.ProcessStateKey = 1;
+                            inspectionType.AddOnProcessState.ProcessStateKey = Lookup.PROCESSSTATE_Blank_Key;
                             inspectionType.AddOnProcessState.Code = "";
                           }
                           else
@@ -682,7 +682,7 @@ namespace Welririx.CDR.Project
                         }
                         else if (bindString.EndsWith("AddOnProcessState.ProcessStateKey"))
                         {
-                          if (inspectionType.AddOnProcessState.ProcessStateKey != 1 && cell.Value.ToString().Length > 0)
+                          if (inspectionType.AddOnProcessState.ProcessStateKey != Lookup.PROCESSSTATE_Blank_Key && cell.Value.ToString().Length > 0)
                           {
                             inspectionType.AddOnProcessState.ProcessStateKey = int.Parse(cell.Value.ToString());
                           }

@@ -271,10 +271,10 @@ namespace Welririx.CDR.Project
                                     // any key cell in the row. This runs after the cell loop so it
                                     // wins whatever the column order.
                                     if (oReviewType.AddOnConditionFormula.HandlerDisplayName.Trim() == "")
-                                        oReviewType.AddOnConditionFormula.HandlerKey = 1;
+                                        oReviewType.AddOnConditionFormula.HandlerKey = Lookup.RULE_Blank_Key;
 
                                     if (oReviewType.AssignmentGroupFormula.HandlerDisplayName.Trim() == "")
-                                        oReviewType.AssignmentGroupFormula.HandlerKey = 1;
+                                        oReviewType.AssignmentGroupFormula.HandlerKey = Lookup.RULE_Blank_Key;
 
                                     // CR 3882
                                     // if the app type key has been passed in, load the app type key I'm working with
@@ -594,7 +594,7 @@ namespace Welririx.CDR.Project
                             }
                         }
                         // Code not updated but access group does not exist
-                        else if (AccessResult.Code == 2934002
+                        else if (AccessResult.Code == CDRMessages.InspectionTypeAccessDescriptionNotFound
                             && iActivityParentId == 0)
                         {
                             // The code is unchanged but the nested access item could not be found,
@@ -763,7 +763,7 @@ namespace Welririx.CDR.Project
                                                     // below then leaves a key of 1 alone.
                                                     if ((string)cell.Value == "")
                                                     {
-                                                        oReviewType.AddOnProcessState.ProcessStateKey = 1;
+                                                        oReviewType.AddOnProcessState.ProcessStateKey = Lookup.PROCESSSTATE_Blank_Key;
                                                         oReviewType.AddOnProcessState.Code = "";
                                                     }
                                                     else
@@ -798,7 +798,7 @@ namespace Welririx.CDR.Project
                                                     // A key of 1, whether loaded or set by a blank code
                                                     // cell earlier in the row, is kept. A blank cell
                                                     // also leaves the key unchanged.
-                                                    if ((oReviewType.AddOnProcessState.ProcessStateKey != 1)
+                                                    if ((oReviewType.AddOnProcessState.ProcessStateKey != Lookup.PROCESSSTATE_Blank_Key)
                                                          && (cell.Value.ToString().Length > 0))
                                                     {
                                                         oReviewType.AddOnProcessState.ProcessStateKey
