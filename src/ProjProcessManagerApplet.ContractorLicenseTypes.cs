@@ -29,10 +29,8 @@ namespace Welririx.CDR.Project
                 GridState grdState = info[0] as GridState;
                 if ((grdState != null) && (grdState.SelectedRows.Count > 0))
                 {
-                    GridState.GridRow row;
-                    foreach (GridState.GridRow row_loopVariable in grdState.SelectedRows)
+                    foreach (GridState.GridRow row in grdState.SelectedRows)
                     {
-                        row = row_loopVariable;
                         foreach (GridState.GridCell cell in row.Cells)
                         {
                             // Only the cell bound to ApplicationProcessState.ProcessStateKey is
@@ -78,10 +76,8 @@ namespace Welririx.CDR.Project
                 GridState grdState = info[0] as GridState;
                 if ((grdState != null) && (grdState.SelectedRows.Count > 0))
                 {
-                    GridState.GridRow row;
-                    foreach (GridState.GridRow row_loopVariable in grdState.SelectedRows)
+                    foreach (GridState.GridRow row in grdState.SelectedRows)
                     {
-                        row = row_loopVariable;
                         foreach (GridState.GridCell cell in row.Cells)
                         {
                             if ((cell.Column.ID != null) && (cell.Column.Bind.CompareTo("ApplicationProcessState.ProcessStateKey") == 0))
@@ -732,8 +728,7 @@ namespace Welririx.CDR.Project
                         // LCAT ids must contain "@AT" after the prefix. "LCAT_12@AT..." gives
                         // Substring(5, 7 - 5) = "12". Without "@AT", LastIndexOf returns -1,
                         // Substring throws, and the catch below shows an error box.
-                        int nAT = int.Parse(nodeID.Substring(5, nodeID.LastIndexOf("@AT") - 5));
-                        licGroupColl.ApplicationType = nAT;
+                        licGroupColl.ApplicationType = int.Parse(nodeID.Substring(5, nodeID.LastIndexOf("@AT") - 5));
 
                         if (bSwapView == false)
                         {
