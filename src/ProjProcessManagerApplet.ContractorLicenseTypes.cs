@@ -24,7 +24,7 @@ namespace Welririx.CDR.Project
             // cannot act on a stale target control.
             if ((info != null) && info.Length > 0 && info[0] is GridState && VContext.Session[SessionPopupSource] != null)
             {
-                string crossPageAttribute = (string)VContext.Session[SessionPopupSource];
+                string sourceId = (string)VContext.Session[SessionPopupSource];
                 VContext.Session.Remove(SessionPopupSource);
                 GridState grdState = info[0] as GridState;
                 if ((grdState != null) && (grdState.SelectedRows.Count > 0))
@@ -59,7 +59,7 @@ namespace Welririx.CDR.Project
                 // above.
                 if (grdState.SelectedKey != null)
                 {
-                    return SetControlValue(crossPageAttribute, Converter.CastToString(grdState.SelectedKey));
+                    return SetControlValue(sourceId, Converter.CastToString(grdState.SelectedKey));
                 }
 
             }
@@ -71,7 +71,7 @@ namespace Welririx.CDR.Project
         {
             if ((info != null) && info.Length > 0 && info[0] is GridState && VContext.Session[SessionPopupSource] != null)
             {
-                string crossPageAttribute = (string)VContext.Session[SessionPopupSource];
+                string sourceId = (string)VContext.Session[SessionPopupSource];
                 VContext.Session.Remove(SessionPopupSource);
                 GridState grdState = info[0] as GridState;
                 if ((grdState != null) && (grdState.SelectedRows.Count > 0))
@@ -94,7 +94,7 @@ namespace Welririx.CDR.Project
 
                 if (grdState.SelectedKey != null)
                 {
-                    return SetControlValue(crossPageAttribute, Converter.CastToString(grdState.SelectedKey));
+                    return SetControlValue(sourceId, Converter.CastToString(grdState.SelectedKey));
                 }
 
             }
@@ -107,7 +107,7 @@ namespace Welririx.CDR.Project
         {
             Result result = Result.Success;
             bool bValid = true;
-            GridState m_grid = FindGridState("gApplicationTypes");
+            GridState grid = FindGridState("gApplicationTypes");
             IApplicationProcessState parentState = (IApplicationProcessState)CompList.GetByID(m_ProjProcessState);
 
             // A parent whose Code is empty or a single space means no milestone is selected.
@@ -120,9 +120,9 @@ namespace Welririx.CDR.Project
                 IEnumerator enumerator;
 
                 if (bAdd)
-                    enumerator = m_grid.AddedRows.GetEnumerator();
+                    enumerator = grid.AddedRows.GetEnumerator();
                 else
-                    enumerator = m_grid.UpdatedRows.GetEnumerator();
+                    enumerator = grid.UpdatedRows.GetEnumerator();
 
                 // Processing stops at the first failing row. Rows handled before it are already
                 // committed and stay so.
@@ -132,25 +132,25 @@ namespace Welririx.CDR.Project
 
                     // Each row gets a new component under the same id, since an added one stays in
                     // the parent's collection. Code is copied from the parent on each pass.
-                    IApplicationProcessState m_ApProcState = (IApplicationProcessState)NewComponent(ProcessStateMoniker, CurrentUser);
+                    IApplicationProcessState apProcState = (IApplicationProcessState)NewComponent(ProcessStateMoniker, CurrentUser);
                     CompList.RemoveByID(m_ApProcessState);
-                    CompList.Add(m_ApProcState, m_ApProcessState);
-                    if (m_ApProcState != null)
+                    CompList.Add(apProcState, m_ApProcessState);
+                    if (apProcState != null)
                     {
-                        m_ApProcState.Clear();
-                        m_ApProcState.Code = parentState.Code;
+                        apProcState.Clear();
+                        apProcState.Code = parentState.Code;
 
                         if (!bAdd)
                         {
-                            int ProcessKey = 0;
+                            int processKey = 0;
                             GridState.GridCell cell = rw.Cells["gcKey"];
-                            ProcessKey = int.Parse(cell.Value.ToString());
+                            processKey = int.Parse(cell.Value.ToString());
                             // Only keys above 1 are loaded from the database. Otherwise the cell
                             // values are applied to the freshly cleared object.
-                            if (ProcessKey > 1)
+                            if (processKey > 1)
                             {
-                                m_ApProcState.ProcessStateKey = ProcessKey;
-                                result = m_ApProcState.LoadByKey();
+                                apProcState.ProcessStateKey = processKey;
+                                result = apProcState.LoadByKey();
                             }
                         }
 
@@ -160,63 +160,63 @@ namespace Welririx.CDR.Project
                             // Each cell's Column.Bind is used as the property path on the
                             // component. The first failed SetProperty ends the cell loop and skips
                             // the save.
-                            result = m_ApProcState.SetProperty(((GridState.GridCell)enumCells.Current).Column.Bind, ((GridState.GridCell)enumCells.Current).Value);
+                            result = apProcState.SetProperty(((GridState.GridCell)enumCells.Current).Column.Bind, ((GridState.GridCell)enumCells.Current).Value);
                         }
 
                         if (result.IsSuccess)
                         {
                             // The second argument is true for an update and false for an add.
-                            bValid = this.CheckBeforeAddOrUpdate(m_ApProcState, (bAdd == false));
+                            bValid = this.CheckBeforeAddOrUpdate(apProcState, (bAdd == false));
                             if (result.IsSuccess)
                             {
                                 if (bValid)
                                 {
                                     if (bAdd)
                                     {
-                                        result = m_ApProcState.BeginTransaction();
+                                        result = apProcState.BeginTransaction();
                                         if (result.IsSuccess)
                                         {
-                                            result = m_ApProcState.Add();
+                                            result = apProcState.Add();
                                             if (result.IsSuccess)
                                             {
-                                                result = m_ApProcState.CommitTransaction();
+                                                result = apProcState.CommitTransaction();
 
                                                 if (result.IsSuccess)
                                                 {
                                                     // After an add, the cached parent collection is
                                                     // extended in place. After an update (below), the
                                                     // parent is reloaded instead.
-                                                    parentState.ApplicationType.ApplicationProcessStates.Add(m_ApProcState);
-                                                    m_grid.AcceptEdits();
-                                                    m_grid.Refresh(true);
+                                                    parentState.ApplicationType.ApplicationProcessStates.Add(apProcState);
+                                                    grid.AcceptEdits();
+                                                    grid.Refresh(true);
                                                 }
                                             }
                                             else
                                             {
-                                                result += m_ApProcState.RollBackTransaction();
+                                                result += apProcState.RollBackTransaction();
                                             }
                                         }
                                     }
                                     else
                                     {
-                                        result = m_ApProcState.BeginTransaction();
+                                        result = apProcState.BeginTransaction();
                                         if (result.IsSuccess)
                                         {
-                                            result = m_ApProcState.Update();
+                                            result = apProcState.Update();
                                             if (result.IsSuccess)
                                             {
-                                                result = m_ApProcState.CommitTransaction();
+                                                result = apProcState.CommitTransaction();
 
                                                 if (result.IsSuccess)
                                                 {
                                                     result = parentState.LoadByKey();
-                                                    m_grid.AcceptEdits();
-                                                    m_grid.Refresh(true);
+                                                    grid.AcceptEdits();
+                                                    grid.Refresh(true);
                                                 }
                                             }
                                             else
                                             {
-                                                result += m_ApProcState.RollBackTransaction();
+                                                result += apProcState.RollBackTransaction();
                                             }
                                         }
                                     }
@@ -253,41 +253,41 @@ namespace Welririx.CDR.Project
 
                 // Only the first deleted key is handled. It must be a boxed int for the cast to
                 // succeed.
-                int profKey = (int)grid.DeletedKeys[0];
-                IApplicationProcessState m_delApType = (IApplicationProcessState)NewComponent(ProcessStateMoniker, CurrentUser);
-                if (m_delApType != null)
+                int processKey = (int)grid.DeletedKeys[0];
+                IApplicationProcessState apProcState = (IApplicationProcessState)NewComponent(ProcessStateMoniker, CurrentUser);
+                if (apProcState != null)
                 {
-                    m_delApType.ProcessStateKey = profKey;
-                    result = m_delApType.LoadByKey();
+                    apProcState.ProcessStateKey = processKey;
+                    result = apProcState.LoadByKey();
                     // LoadByKey can succeed with NoDataFound when the key no longer exists, so
                     // both conditions are required before deleting.
                     if (result.IsSuccess && result != Result.NoDataFound)
                     {
-                        result = m_delApType.BeginTransaction();
+                        result = apProcState.BeginTransaction();
                         if (result.IsSuccess)
                         {
                             try
                             {
-                                result = m_delApType.Delete();
+                                result = apProcState.Delete();
                                 if (result.IsSuccess)
                                 {
-                                    result = m_delApType.CommitTransaction();
+                                    result = apProcState.CommitTransaction();
                                     // The cached parent collection is updated only after the
                                     // delete has been committed.
-                                    IApplicationProcessState m_parent = (IApplicationProcessState)CompList.GetByID(m_ProjProcessState);
-                                    if (m_parent != null && result.IsSuccess)
-                                        m_parent.ApplicationType.ApplicationProcessStates.RemoveByKey(profKey);
+                                    IApplicationProcessState parentState = (IApplicationProcessState)CompList.GetByID(m_ProjProcessState);
+                                    if (parentState != null && result.IsSuccess)
+                                        parentState.ApplicationType.ApplicationProcessStates.RemoveByKey(processKey);
                                 }
                                 else
                                 {
                                     // The rollback's result is ignored, so the caller still
                                     // receives the failed Delete result.
-                                    m_delApType.RollBackTransaction();
+                                    apProcState.RollBackTransaction();
                                 }
                             }
                             catch (Exception ex)
                             {
-                                m_delApType.RollBackTransaction();
+                                apProcState.RollBackTransaction();
                                 OpenErrorBox(ex);
                             }
                         }
@@ -316,22 +316,22 @@ namespace Welririx.CDR.Project
                 {
                     string state = (string)GetStateValue("CurrentMode");
 
-                    IApplicationProcessState m_ApProcState = (IApplicationProcessState)CompList.GetByID(m_ApProcessState);
-                    if (m_ApProcState != null)
+                    IApplicationProcessState apProcState = (IApplicationProcessState)CompList.GetByID(m_ApProcessState);
+                    if (apProcState != null)
                     {
                         // The type may have been entered by code only, leaving its key at 1 or
                         // less. It is looked up by code, and the key is copied only when the
                         // lookup finds a real one.
-                        if (m_ApProcState.ApplicationType.ApplicationType.Length > 0 && m_ApProcState.ApplicationType.ApplicationTypeKey <= 1)
+                        if (apProcState.ApplicationType.ApplicationType.Length > 0 && apProcState.ApplicationType.ApplicationTypeKey <= 1)
                         {
-                            IApplicationType m_DataObject = (IApplicationType)ServerApplication.NewComponent(ApplicationTypeMoniker, null, CurrentUser);
-                            if (m_DataObject != null)
+                            IApplicationType applType = (IApplicationType)ServerApplication.NewComponent(ApplicationTypeMoniker, null, CurrentUser);
+                            if (applType != null)
                             {
-                                m_DataObject.ApplicationType = m_ApProcState.ApplicationType.ApplicationType;
-                                result = m_DataObject.LoadByID();
+                                applType.ApplicationType = apProcState.ApplicationType.ApplicationType;
+                                result = applType.LoadByID();
 
-                                if (result.IsSuccess && m_DataObject.ApplicationTypeKey > 1)
-                                    m_ApProcState.ApplicationType.ApplicationTypeKey = m_DataObject.ApplicationTypeKey;
+                                if (result.IsSuccess && applType.ApplicationTypeKey > 1)
+                                    apProcState.ApplicationType.ApplicationTypeKey = applType.ApplicationTypeKey;
                             }
                         }
 
@@ -346,7 +346,7 @@ namespace Welririx.CDR.Project
                                 // compared by ProcessStateKey.
                                 foreach (IApplicationProcessState procState in parentState.ApplicationType.ApplicationProcessStates)
                                 {
-                                    if (procState.ApplicationType.ApplicationTypeKey == m_ApProcState.ApplicationType.ApplicationTypeKey)
+                                    if (procState.ApplicationType.ApplicationTypeKey == apProcState.ApplicationType.ApplicationTypeKey)
                                     {
                                         if (state == "Add")
                                         {
@@ -357,7 +357,7 @@ namespace Welririx.CDR.Project
                                             OpenMessageBox("Found existing Application Type");
                                             break;
                                         }
-                                        else if (procState.ProcessStateKey == m_ApProcState.ProcessStateKey)
+                                        else if (procState.ProcessStateKey == apProcState.ProcessStateKey)
                                         {
                                             break;
                                         }
@@ -374,30 +374,30 @@ namespace Welririx.CDR.Project
 
                         if (result.IsSuccess && result != Result.NoDataFound)
                         {
-                            result = m_ApProcState.BeginTransaction();
+                            result = apProcState.BeginTransaction();
                             if (result.IsSuccess)
                             {
                                 // Any mode other than "Update" is treated as an add, and only adds
                                 // stamp the audit fields.
                                 if (state.CompareTo("Update") == 0)
                                 {
-                                    result = m_ApProcState.Update();
+                                    result = apProcState.Update();
                                 }
                                 else
                                 {
-                                    m_ApProcState.AddedBy = CurrentUser.UserName;
-                                    m_ApProcState.AddedDateTime = ServerApplication.GetDateNow();
-                                    result = m_ApProcState.Add();
+                                    apProcState.AddedBy = CurrentUser.UserName;
+                                    apProcState.AddedDateTime = ServerApplication.GetDateNow();
+                                    result = apProcState.Add();
                                 }
                                 if (result.IsSuccess)
                                 {
-                                    result = m_ApProcState.CommitTransaction();
+                                    result = apProcState.CommitTransaction();
                                     if (result.IsSuccess)
                                         CloseModalView("OnProjApTypeRefreshGrid");
                                 }
                                 else
                                 {
-                                    result += m_ApProcState.RollBackTransaction();
+                                    result += apProcState.RollBackTransaction();
                                 }
                             }
                         }
@@ -588,7 +588,7 @@ namespace Welririx.CDR.Project
             return result;
         }
 
-        private Result AddContractorLicenseNode(int dApTypeKey, int dProcStateKey, string nodeID)
+        private Result AddContractorLicenseNode(int nApTypeKey, int nProcStateKey, string nodeID)
         {
             Result result = Result.Success;
             try
@@ -599,7 +599,7 @@ namespace Welririx.CDR.Project
                     // Throughout this class a process state key of 1 or less means no milestone.
                     // Such a node is keyed by the parent node; a real milestone node is keyed by
                     // both numeric keys.
-                    if (dProcStateKey == 1)
+                    if (nProcStateKey == Lookup.PROCESSSTATE_Blank_Key)
                     {
                         // The LCAT key keeps everything after the first four characters of the
                         // parent node id. LoadContractorLicensesGrid later reads the application
@@ -618,7 +618,7 @@ namespace Welririx.CDR.Project
                         // This format, "PSL_<appTypeKey>@<procStateKey>", is the one
                         // LoadContractorLicensesGrid parses back. Changing it here means changing
                         // that parser too.
-                        string strKey = "PSL_" + dApTypeKey.ToString() + "@" + dProcStateKey.ToString();
+                        string strKey = "PSL_" + nApTypeKey.ToString() + "@" + nProcStateKey.ToString();
                         const string strName = "Required Licenses";
                         TreeNodeWeb trLicense = new TreeNodeWeb(strKey, strName);
                         trLicense.IconUrl = "none";
@@ -645,7 +645,7 @@ namespace Welririx.CDR.Project
             {
                 if (nodeID.StartsWith("PSL_"))
                 {
-                    IApplicationType m_ApplType = (IApplicationType)CompList.GetByID(m_AppTypeCompId);
+                    IApplicationType applType = (IApplicationType)CompList.GetByID(m_AppTypeCompId);
 
 
                     ILicenseGroupCollection licGroupColl = (ILicenseGroupCollection)CompList.GetByID(m_LicGroupColl);
@@ -772,7 +772,7 @@ namespace Welririx.CDR.Project
             if ((lg != null) && (grid != null))
             {
                 string strMessage = "";
-                bool bUnique = false;
+                bool bDuplicate = false;
                 string licenseType = "";
                 short groupNumber = 0;
                 if (bAddLicense)
@@ -795,15 +795,15 @@ namespace Welririx.CDR.Project
                     // number is allowed.
                     if ((licenseType == lgt.ContractorLicenseType.Code) && (groupNumber == lgt.GroupNumber))
                     {
-                        // bUnique is set when a matching entry already exists. In that case
+                        // bDuplicate is set when a matching entry already exists. In that case
                         // nothing is saved and the message is attached to the grid.
-                        bUnique = true;
+                        bDuplicate = true;
                         lg.LicenseGroupTypes.SetDirty();
                         strMessage = strMessage + licenseType + " already present for group " + groupNumber.ToString() + ".";
                         break;
                     }
                 }
-                if (bUnique)
+                if (bDuplicate)
                 {
                     grid.Refresh(true);
                     SetValidationMessage(GetDecoratedName("gLicenseGroupTypes"), strMessage);
