@@ -12,9 +12,9 @@ namespace Welririx.CDR.Project
 {
   public partial class ProjProcessManagerApplet : CDRProcessManagerAppletBase
 	{
-    private Result ValidateInspections(IProcessStateInspectionStatusCheck oInsp, IProcessStateStatusCheck obj, bool bAdd)
+    private Result ValidateInspections(IProcessStateInspectionStatusCheck oInsp, IProcessStateStatusCheck oStatusCheck, bool bAdd)
     {
-      Result m_Result = Result.Success;
+      Result result = Result.Success;
 
       if (oInsp.InspectionType != null && oInsp.InspectionType.Code.Length > 0)
       {
@@ -27,23 +27,23 @@ namespace Welririx.CDR.Project
           string pValidationControl = pGridName + "!" + "gcInspectionType";
           // The type is passed by ref and may be replaced by the validated instance. It is written
           // back to the check only when validation succeeds.
-          m_Result = this.ValidateInspectionType(ref pInspType, oInsp.InspectionType.ApplicationType, true, pValidationControl);
+          result = this.ValidateInspectionType(ref pInspType, oInsp.InspectionType.ApplicationType, true, pValidationControl);
 
-          if (m_Result.IsSuccess)
+          if (result.IsSuccess)
             oInsp.InspectionType = pInspType;
         }
       }
       // Each stage runs only while the previous one succeeded and found data. An unknown type or
       // result therefore stops the duplicate scan, and the first message stays on screen.
-      if (m_Result.IsSuccess && !m_Result.IsNoDataFound)
+      if (result.IsSuccess && !result.IsNoDataFound)
       {
         if (oInsp.InspectionResult.Code != null && oInsp.InspectionResult.Code.Length > 0)
         {
-          m_Result = oInsp.InspectionResult.CheckInDatabase();
+          result = oInsp.InspectionResult.CheckInDatabase();
 
           // A result code that is not found counts as invalid, just like a failed lookup. The
           // message goes on the result column, not the type column.
-          if (m_Result.HasFailed || m_Result.IsNoDataFound)
+          if (result.HasFailed || result.IsNoDataFound)
           {
             string pGridName        = this.GetGridName ("gCheckTypeInspection");
             string pValidationControl = pGridName + "!" + "gcInspectionResult";
@@ -52,9 +52,9 @@ namespace Welririx.CDR.Project
         }
       }
 
-      if (m_Result.IsSuccess && !m_Result.IsNoDataFound)
+      if (result.IsSuccess && !result.IsNoDataFound)
       {
-        foreach (IProcessStateInspectionStatusCheck oInspection in obj.ProcessStateInspStatusChecks)
+        foreach (IProcessStateInspectionStatusCheck oInspection in oStatusCheck.ProcessStateInspStatusChecks)
         {
           // On add, every existing check is compared. On update, the row being edited is skipped
           // by its key so it cannot match itself.
@@ -70,7 +70,7 @@ namespace Welririx.CDR.Project
               {
                 // Duplicates use result code 21 with Error severity, the same code the review
                 // check uses.
-                m_Result = new Result (21, ResultSeverity.Error, "Found existing Inspection Type and Inspection Result check");
+                result = new Result (21, ResultSeverity.Error, "Found existing Inspection Type and Inspection Result check");
                 string sGridName = GetGridName ("gCheckTypeInspection");
                 string sValidationControl = sGridName + "!" + "gcInspectionType";
                 SetValidationMessage (sValidationControl, "Found existing Inspection Type and Inspection Result check");
@@ -82,12 +82,12 @@ namespace Welririx.CDR.Project
         }
       }
 
-      return (m_Result);
+      return (result);
     }
 
-    private Result ValidateReviews(IProcessStateReviewStatusCheck oReview, IProcessStateStatusCheck obj, bool bAdd)
+    private Result ValidateReviews(IProcessStateReviewStatusCheck oReview, IProcessStateStatusCheck oStatusCheck, bool bAdd)
     {
-      Result m_Result = Result.Success;
+      Result result = Result.Success;
 
       if (oReview.ReviewType != null && oReview.ReviewType.Code.Length > 0)
       {
@@ -98,19 +98,19 @@ namespace Welririx.CDR.Project
           pRevType = oReview.ReviewType;
           string pGridName = this.GetGridName ("gCheckTypeReview");
           string pValidationControl = pGridName + "!" + "gcReviewType";
-          m_Result = this.ValidateReviewType(ref pRevType, oReview.ReviewType.ApplicationType, true, pValidationControl);
+          result = this.ValidateReviewType(ref pRevType, oReview.ReviewType.ApplicationType, true, pValidationControl);
 
-          if (m_Result.IsSuccess)
+          if (result.IsSuccess)
             oReview.ReviewType = pRevType;
         }
       }
-      if (m_Result.IsSuccess && !m_Result.IsNoDataFound)
+      if (result.IsSuccess && !result.IsNoDataFound)
       {
         if (oReview.ReviewResult.Code != null && oReview.ReviewResult.Code.Length > 0)
         {
-          m_Result = oReview.ReviewResult.CheckInDatabase();
+          result = oReview.ReviewResult.CheckInDatabase();
 
-          if (m_Result.HasFailed || m_Result.IsNoDataFound)
+          if (result.HasFailed || result.IsNoDataFound)
           {
             string pGridName        = this.GetGridName ("gCheckTypeReview");
             string pValidationControl = pGridName + "!" + "gcReviewResult";
@@ -119,9 +119,9 @@ namespace Welririx.CDR.Project
         }
       }
 
-      if (m_Result.IsSuccess && !m_Result.IsNoDataFound)
+      if (result.IsSuccess && !result.IsNoDataFound)
       {
-        foreach (IProcessStateReviewStatusCheck oReviewStatusCheck in obj.ProcessStateReviewStatusChecks)
+        foreach (IProcessStateReviewStatusCheck oReviewStatusCheck in oStatusCheck.ProcessStateReviewStatusChecks)
         {
           if (bAdd || (!bAdd && oReviewStatusCheck.ProcessStateReviewStatusCheckKey != oReview.ProcessStateReviewStatusCheckKey))
           {
@@ -132,7 +132,7 @@ namespace Welririx.CDR.Project
               if ((oReview.ReviewResult.Code.Length == 0 && (oReviewStatusCheck.ReviewResult.Code.Length == 0 || oReviewStatusCheck.ReviewResult.Code.CompareTo(" ") == 0)) ||
                 (oReview.ReviewResult.Code.Length > 0 && oReviewStatusCheck.ReviewResult.Code.ToUpper() == oReview.ReviewResult.Code.ToUpper()))
               {
-                m_Result = new Result (21, ResultSeverity.Error, "Found existing Review Type and Review Result check");
+                result = new Result (21, ResultSeverity.Error, "Found existing Review Type and Review Result check");
                 string sGridName = GetGridName ("gCheckTypeReview");
                 string sValidationControl = sGridName + "!" + "gcReviewType";
                 SetValidationMessage (sValidationControl, "Found existing Review Type and Review Result check");
@@ -143,7 +143,7 @@ namespace Welririx.CDR.Project
         }
       }
 
-      return (m_Result);
+      return (result);
     }
 
     public void OnStatusCheckOptionSelect()
@@ -161,7 +161,7 @@ namespace Welririx.CDR.Project
 
     public Result OnFeeTypePopup()
     {
-      Result        m_Result     = Result.Success;
+      Result        result     = Result.Success;
       IFeeType      pFeeType = (IFeeType) ServerApplication.NewComponent("Welririx.CDR.Project.FeeType", null, CurrentUser);
 
       if (pFeeType != null)
@@ -177,9 +177,9 @@ namespace Welririx.CDR.Project
         // The calling control's ID is kept in session so the closed handler knows which control to
         // fill. Each handler reads the entry and removes it so a later popup cannot reuse it.
         VContext.Session[SessionPopupSource] = VContext.SourceID;
-        m_Result = CallChildApplet ("Welririx.CDR.Project.ProjFeeDescPopupApplet", new EventDelegate (FeeTypePopupClosed), pFeeType);
+        result = CallChildApplet ("Welririx.CDR.Project.ProjFeeDescPopupApplet", new EventDelegate (FeeTypePopupClosed), pFeeType);
       }
-      return (m_Result);
+      return (result);
     }
 
     public Result   FeeTypePopupClosed(params object[] val)
@@ -329,7 +329,7 @@ namespace Welririx.CDR.Project
     /// </summary>
     private bool OnProjApTypeIsInitialCheck()
     {
-      Result m_Result = Result.Success;
+      Result result = Result.Success;
       bool bIsDuplicate = false;
 
       //Validation name
@@ -354,8 +354,8 @@ namespace Welririx.CDR.Project
 
               if (oAppltypeProc.IsInitialProcessState)
               {
-                m_Result = pApplType.LoadByKey();
-                if (m_Result.IsSuccess)
+                result = pApplType.LoadByKey();
+                if (result.IsSuccess)
                 {
                   string pInitPSCode = "";
                   bool pStatus = pApplType.CheckInitialState(ref pInitPSCode);
@@ -377,33 +377,33 @@ namespace Welririx.CDR.Project
     }
 
     /// <summary>
-    /// Returns true when obj may be saved. The checks run in order: the application type exists, it
+    /// Returns true when oApProcState may be saved. The checks run in order: the application type exists, it
     /// is not already listed, and it does not create a second initial milestone. Each check runs
     /// only if the earlier ones passed.
     /// </summary>
-    private bool CheckBeforeAddOrUpdate(IApplicationProcessState obj, bool bUpdate)
+    private bool CheckBeforeAddOrUpdate(IApplicationProcessState oApProcState, bool bUpdate)
     {
       //Validation name
       string pGridName = GetGridName ("gApplicationTypes");
       string pValidationControl = pGridName + "!" + "gcType";
-      bool m_Validate = true;
-      Result	m_Result = Result.Success;
+      bool bValid = true;
+      Result	result = Result.Success;
 
-      if (obj != null)
+      if (oApProcState != null)
       {
-        if (obj.ApplicationType.ApplicationType.Length > 0)
+        if (oApProcState.ApplicationType.ApplicationType.Length > 0)
         {
-          m_Result = obj.ApplicationType.LoadByID();
+          result = oApProcState.ApplicationType.LoadByID();
           // Only a not-found load marks the application type invalid here.
-          if (m_Result.IsNoDataFound) 
+          if (result.IsNoDataFound) 
           {
             SetValidationMessage (pValidationControl, "Invalid value for Application Type");
-            m_Validate = false;
+            bValid = false;
           }
         }
       }
 
-      if (m_Validate)
+      if (bValid)
       {
         IApplicationProcessState oApplProc = (IApplicationProcessState) CompList.GetByID (m_ProjProcessState);
 
@@ -411,27 +411,27 @@ namespace Welririx.CDR.Project
         {
           foreach (IApplicationProcessState oAP in oApplProc.ApplicationType.ApplicationProcessStates)
           {
-            if (oAP.ApplicationType.ApplicationTypeKey == obj.ApplicationType.ApplicationTypeKey)
+            if (oAP.ApplicationType.ApplicationTypeKey == oApProcState.ApplicationType.ApplicationTypeKey)
             {
               // On update, finding its own entry (same ProcessStateKey) ends the scan as valid.
               // Any other entry with the same application type is reported as existing.
               if (bUpdate)
               {
-                if (oAP.ProcessStateKey == obj.ProcessStateKey)
+                if (oAP.ProcessStateKey == oApProcState.ProcessStateKey)
                 {
                   break;
                 }
                 else
                 {
                   SetValidationMessage (pValidationControl, "Found existing Application Type");
-                  m_Validate = false;
+                  bValid = false;
                   break;
                 }
               }
               else
               {
                 SetValidationMessage (pValidationControl, "Found existing Application Type");
-                m_Validate = false;
+                bValid = false;
                 break;
               }
             }
@@ -439,14 +439,14 @@ namespace Welririx.CDR.Project
         }
       }
 
-      if (m_Validate)
+      if (bValid)
       {
         // This runs last because it can clear the initial flag on the state. It should only touch
         // a state that passed the other checks.
-        m_Validate = !OnProjApTypeIsInitialCheck();
+        bValid = !OnProjApTypeIsInitialCheck();
       }
 
-      return m_Validate;
+      return bValid;
 
     }
     #endregion
@@ -462,12 +462,12 @@ namespace Welririx.CDR.Project
 		/// </summary>
 		public Result OnProcessDefultMileStone()
 		{
-			Result m_Result = Result.Success;
+			Result result = Result.Success;
 			// Popup arguments: [0] is always true and [1] is the application type key. [1] stays
 			// null when no application type component is found.
-			object[] obj = new object[2];
+			object[] args = new object[2];
 
-			obj[0] = true;
+			args[0] = true;
 
 			IApplicationType pNewApplType = (IApplicationType) CompList.GetByID (m_AppTypeCompId);
 			IApplicationProcessState pNewAC = (IApplicationProcessState) CompList.GetByID (m_ProjProcessState);
@@ -476,7 +476,7 @@ namespace Welririx.CDR.Project
 				if (pNewApplType != null)
 				{
 					pNewApplType.ApplicationTypeKey = pNewAC.ApplicationType.ApplicationTypeKey;
-					obj[1] = pNewApplType.ApplicationTypeKey;
+					args[1] = pNewApplType.ApplicationTypeKey;
 
 					pNewApplType.LoadByKey();
 
@@ -493,22 +493,22 @@ namespace Welririx.CDR.Project
 			switch(pStateValue)
 			{
 				case "Inspections":
-					m_Result = CallChildApplet ("Welririx.CDR.Project.ProjProcessStatePopupApplet", new EventDelegate(InspectionAddOnPopupClosed), obj);
+					result = CallChildApplet ("Welririx.CDR.Project.ProjProcessStatePopupApplet", new EventDelegate(InspectionAddOnPopupClosed), args);
 					break;
 				case "Reviews":
-					m_Result = CallChildApplet ("Welririx.CDR.Project.ProjProcessStatePopupApplet", new EventDelegate(ReviewAddOnPopupClosed), obj);
+					result = CallChildApplet ("Welririx.CDR.Project.ProjProcessStatePopupApplet", new EventDelegate(ReviewAddOnPopupClosed), args);
 					break;
 				case "Conditions":
-					m_Result = CallChildApplet ("Welririx.CDR.Project.ProjProcessStatePopupApplet", new EventDelegate(ConditionAddOnPopupClosed), obj);
+					result = CallChildApplet ("Welririx.CDR.Project.ProjProcessStatePopupApplet", new EventDelegate(ConditionAddOnPopupClosed), args);
 					break;
 				case "Fees":
-					m_Result = CallChildApplet ("Welririx.CDR.Project.ProjProcessStatePopupApplet", new EventDelegate(FeeAddOnPopupClosed), obj);
+					result = CallChildApplet ("Welririx.CDR.Project.ProjProcessStatePopupApplet", new EventDelegate(FeeAddOnPopupClosed), args);
 					break;
 				case "Licenses":
-					m_Result = CallChildApplet ("Welririx.CDR.Project.ProjProcessStatePopupApplet", new EventDelegate(ContractorLicenseAddOnPopupClosed), obj);
+					result = CallChildApplet ("Welririx.CDR.Project.ProjProcessStatePopupApplet", new EventDelegate(ContractorLicenseAddOnPopupClosed), args);
 					break;
 				case m_DetailsGroupNodeDisplayText:
-					m_Result = CallChildApplet ("Welririx.CDR.Project.ProjProcessStatePopupApplet", new EventDelegate(DetailsAddOnPopupClosed), obj);
+					result = CallChildApplet ("Welririx.CDR.Project.ProjProcessStatePopupApplet", new EventDelegate(DetailsAddOnPopupClosed), args);
 					break;
 
 				// With no state value, the application type is reloaded from the milestone being
@@ -517,17 +517,17 @@ namespace Welririx.CDR.Project
 					if (pNewAC != null)
 					{
 						pNewApplType.ApplicationTypeKey = pNewAC.ApplicationType.ApplicationTypeKey;
-						obj[1] = pNewApplType.ApplicationTypeKey;
+						args[1] = pNewApplType.ApplicationTypeKey;
 
 						pNewApplType.LoadByKey();
 
 						pNewApplType.ApplicationProcessStates.ApplicationType = pNewAC.ApplicationType.ApplicationTypeKey;
 					}
-					m_Result = CallChildApplet ("Welririx.CDR.Project.ProjProcessStatePopupApplet", new EventDelegate(ProcessStatePopupClosed), obj);
+					result = CallChildApplet ("Welririx.CDR.Project.ProjProcessStatePopupApplet", new EventDelegate(ProcessStatePopupClosed), args);
 					break;
 			}  
 
-			return m_Result;
+			return result;
 		}
 
 		/// <summary>
@@ -538,10 +538,10 @@ namespace Welririx.CDR.Project
 		/// the successful return of the applet or otherwise. </returns>
 		public Result	ProcessStatePopup()
 		{
-			Result m_Result = Result.Success;
-			object[] obj = new object[2];
+			Result result = Result.Success;
+			object[] args = new object[2];
 
-			obj[0] = true;
+			args[0] = true;
 
 			IApplicationType pNewApplType = (IApplicationType) CompList.GetByID (m_AppTypeCompId);
 
@@ -551,7 +551,7 @@ namespace Welririx.CDR.Project
 				if (pNewApplType.IsLoaded == false)
 					pNewApplType.LoadByKey();
 
-				obj[1] = pNewApplType.ApplicationTypeKey;
+				args[1] = pNewApplType.ApplicationTypeKey;
 			}
 
 			VContext.Session[SessionPopupSource] = VContext.SourceID;
@@ -561,41 +561,41 @@ namespace Welririx.CDR.Project
 			switch(pStateValue)
 			{
 				case "Inspections":
-					m_Result = CallChildApplet ("Welririx.CDR.Project.ProjProcessStatePopupApplet", new EventDelegate(InspectionAddOnPopupClosed), obj);
+					result = CallChildApplet ("Welririx.CDR.Project.ProjProcessStatePopupApplet", new EventDelegate(InspectionAddOnPopupClosed), args);
 					break;
 				case "Reviews":
-					m_Result = CallChildApplet ("Welririx.CDR.Project.ProjProcessStatePopupApplet", new EventDelegate(ReviewAddOnPopupClosed), obj);
+					result = CallChildApplet ("Welririx.CDR.Project.ProjProcessStatePopupApplet", new EventDelegate(ReviewAddOnPopupClosed), args);
 					break;
 				case "Conditions":
-					m_Result = CallChildApplet ("Welririx.CDR.Project.ProjProcessStatePopupApplet", new EventDelegate(ConditionAddOnPopupClosed), obj);
+					result = CallChildApplet ("Welririx.CDR.Project.ProjProcessStatePopupApplet", new EventDelegate(ConditionAddOnPopupClosed), args);
 					break;
 				case "Fees":
-					m_Result = CallChildApplet ("Welririx.CDR.Project.ProjProcessStatePopupApplet", new EventDelegate(FeeAddOnPopupClosed), obj);
+					result = CallChildApplet ("Welririx.CDR.Project.ProjProcessStatePopupApplet", new EventDelegate(FeeAddOnPopupClosed), args);
 					break;
 				case "Licenses":
-					m_Result = CallChildApplet ("Welririx.CDR.Project.ProjProcessStatePopupApplet", new EventDelegate(ContractorLicenseAddOnPopupClosed), obj);
+					result = CallChildApplet ("Welririx.CDR.Project.ProjProcessStatePopupApplet", new EventDelegate(ContractorLicenseAddOnPopupClosed), args);
 					break;
                         case m_DetailsGroupNodeDisplayText:
-                            m_Result = CallChildApplet ("Welririx.CDR.Project.ProjProcessStatePopupApplet", new EventDelegate(DetailsAddOnPopupClosed), obj);
+                            result = CallChildApplet ("Welririx.CDR.Project.ProjProcessStatePopupApplet", new EventDelegate(DetailsAddOnPopupClosed), args);
                             break;
 				case null:
 
-					// With no state value, the key in obj[1] is taken from the edited milestone's
+					// With no state value, the key in args[1] is taken from the edited milestone's
 					// application type, not the loaded one.
 					IApplicationProcessState pNewAC = (IApplicationProcessState) CompList.GetByID (m_ProjProcessState);
 					if (pNewAC != null)
 					{
 						pNewApplType.ApplicationTypeKey = pNewAC.ApplicationType.ApplicationTypeKey;
-						obj[1] = pNewApplType.ApplicationTypeKey;
+						args[1] = pNewApplType.ApplicationTypeKey;
 
 						pNewApplType.LoadByKey();
 
 						pNewApplType.ApplicationProcessStates.ApplicationType = pNewAC.ApplicationType.ApplicationTypeKey;
 					}
-					m_Result = CallChildApplet ("Welririx.CDR.Project.ProjProcessStatePopupApplet", new EventDelegate(ProcessStatePopupClosed), obj);
+					result = CallChildApplet ("Welririx.CDR.Project.ProjProcessStatePopupApplet", new EventDelegate(ProcessStatePopupClosed), args);
 					break;
 			}
-			return (m_Result);
+			return (result);
 		}
 
     /// <summary>
