@@ -31,10 +31,10 @@ namespace Welririx.CDR.Project
             // grid as case status checks under the current status check.
             Result res = Result.Success;
             Result res1 = Result.Success;
-            IProcessStateStatusCheck obj = (IProcessStateStatusCheck)CompList.GetByID( m_ProjProcessStateStatusCheck ); 
+            IProcessStateStatusCheck oStatusCheck = (IProcessStateStatusCheck)CompList.GetByID( m_ProjProcessStateStatusCheck ); 
             GridState grid = FindGridState("gOpenCheckTypeStatus");
 
-            if (obj != null  && grid != null && res.IsSuccess ) 
+            if (oStatusCheck != null  && grid != null && res.IsSuccess ) 
 			{
 			
                 try
@@ -77,7 +77,7 @@ namespace Welririx.CDR.Project
                                     // read from and written to the database. Before that, children
                                     // live only in the parent's in-memory collection and are found
                                     // there by key.
-                                    if (obj.IsLoaded)
+                                    if (oStatusCheck.IsLoaded)
                                     {
                                         ocasecheck.ProcessStateCaseStatusCheckKey = iKey;
 										res = ocasecheck.LoadByKey();
@@ -85,7 +85,7 @@ namespace Welririx.CDR.Project
                                     else
                                     {
                                         IComponent foundComponent = null;
-                                        res = grid.FindSelectedComponent(iKey, obj.ProcessStateCaseStatusCheck, out foundComponent);
+                                        res = grid.FindSelectedComponent(iKey, oStatusCheck.ProcessStateCaseStatusCheck, out foundComponent);
                                         if (foundComponent != null)
                                         {
                                             ocasecheck = (IProcessStateCaseStatusCheck)foundComponent;
@@ -110,13 +110,13 @@ namespace Welririx.CDR.Project
 
                             if ( res.IsSuccess)
                             {
-								res1 = ValidateOpenCases( ocasecheck, obj, bAdd );
+								res1 = ValidateOpenCases( ocasecheck, oStatusCheck, bAdd );
 								// res1 is kept apart from res. A validation failure or NoDataFound
 								// skips the save without setting res, so the loop goes on to the
 								// next row and this method can still return success.
 								if (res.IsSuccess && res1.IsSuccess && !res1.IsNoDataFound )
 								{
-									if ( !obj.IsLoaded ) 
+									if ( !oStatusCheck.IsLoaded ) 
 									{
 										if ( bAdd ) 
 										{
@@ -125,7 +125,7 @@ namespace Welririx.CDR.Project
 											// update path find the child again with
 											// FindSelectedComponent.
 											ocasecheck.ProcessStateCaseStatusCheckKey = NextProcessStateStatusCheckKey;
-											res = obj.ProcessStateCaseStatusCheck.Add( ocasecheck );
+											res = oStatusCheck.ProcessStateCaseStatusCheck.Add( ocasecheck );
 										}
 										grid.AcceptEdits();
 										grid.Refresh( true );
@@ -134,7 +134,7 @@ namespace Welririx.CDR.Project
 									{
 										// The child is linked to the parent's key before it is
 										// written, so the stored row belongs to this status check.
-										ocasecheck.ProcessStateStatusCheck.ProcessStateStatusCheckKey = obj.ProcessStateStatusCheckKey;
+										ocasecheck.ProcessStateStatusCheck.ProcessStateStatusCheckKey = oStatusCheck.ProcessStateStatusCheckKey;
 									
 										if (bAdd) 
 										{
@@ -151,7 +151,7 @@ namespace Welririx.CDR.Project
 														// after the commit. If the insert fails, the
 														// transaction is rolled back and the collection does
 														// not change.
-														res = obj.ProcessStateCaseStatusCheck.Add( ocasecheck );
+														res = oStatusCheck.ProcessStateCaseStatusCheck.Add( ocasecheck );
 														grid.AcceptEdits();
 														grid.Refresh( true );
 													}
@@ -176,7 +176,7 @@ namespace Welririx.CDR.Project
 														// After an update the parent is reloaded so its
 														// collections show the stored values, and then the
 														// grid edits are accepted.
-														res = obj.LoadByKey();
+														res = oStatusCheck.LoadByKey();
 														grid.AcceptEdits();
 														grid.Refresh( true );
 													}
@@ -211,10 +211,10 @@ namespace Welririx.CDR.Project
             // resolves the inspection type before validating.
             Result res = Result.Success;
             Result res1 = Result.Success;
-            IProcessStateStatusCheck obj = (IProcessStateStatusCheck)CompList.GetByID( m_ProjProcessStateStatusCheck ); 
+            IProcessStateStatusCheck oStatusCheck = (IProcessStateStatusCheck)CompList.GetByID( m_ProjProcessStateStatusCheck ); 
             GridState grid = FindGridState("gCheckTypeInspection");
 
-            if (obj != null  && grid != null && res.IsSuccess ) 
+            if (oStatusCheck != null  && grid != null && res.IsSuccess ) 
 			{
 			
                 try
@@ -233,9 +233,9 @@ namespace Welririx.CDR.Project
                     while (res.IsSuccess && ir.MoveNext())
                     {
                         GridState.GridRow gridRow = (GridState.GridRow)ir.Current;
-                        IProcessStateInspectionStatusCheck objApi = (IProcessStateInspectionStatusCheck)ServerApplication.NewComponent( "Welririx.CDR.Project.ProcessStateInspectionStatusCheck", null, CurrentUser );
+                        IProcessStateInspectionStatusCheck oInspCheck = (IProcessStateInspectionStatusCheck)ServerApplication.NewComponent( "Welririx.CDR.Project.ProcessStateInspectionStatusCheck", null, CurrentUser );
 
-                        if (res.IsSuccess && objApi != null)
+                        if (res.IsSuccess && oInspCheck != null)
                         {
                             if (!bAdd) //update
                             {
@@ -246,18 +246,18 @@ namespace Welririx.CDR.Project
 
                                 if (iKey >= 1)
                                 {
-                                    if (obj.IsLoaded)
+                                    if (oStatusCheck.IsLoaded)
                                     {
-                                        objApi.ProcessStateInspectionStatusCheckKey = iKey;
-										res = objApi.LoadByKey();
+                                        oInspCheck.ProcessStateInspectionStatusCheckKey = iKey;
+										res = oInspCheck.LoadByKey();
                                     }
                                     else
                                     {
                                         IComponent foundComponent = null;
-                                        res = grid.FindSelectedComponent(iKey, obj.ProcessStateInspStatusChecks, out foundComponent);
+                                        res = grid.FindSelectedComponent(iKey, oStatusCheck.ProcessStateInspStatusChecks, out foundComponent);
                                         if (foundComponent != null)
                                         {
-                                            objApi = (IProcessStateInspectionStatusCheck)foundComponent;
+                                            oInspCheck = (IProcessStateInspectionStatusCheck)foundComponent;
                                         }
                                     }
                                 }
@@ -267,7 +267,7 @@ namespace Welririx.CDR.Project
                             IEnumerator gcells = gridRow.Cells.GetEnumerator(); 
                             while (res.IsSuccess && gcells.MoveNext())
                             {
-                                res = objApi.SetProperty(((GridState.GridCell)gcells.Current).Column.Bind, ((GridState.GridCell)gcells.Current).Value);
+                                res = oInspCheck.SetProperty(((GridState.GridCell)gcells.Current).Column.Bind, ((GridState.GridCell)gcells.Current).Value);
                             }
 
 
@@ -277,74 +277,74 @@ namespace Welririx.CDR.Project
                                 // having no inspection type. The type is cleared and given key 1.
                                 // Otherwise the type is bound to the parent's application type, so
                                 // the lookup uses it.
-                                if ( objApi.InspectionType.Code.Length > 0 && objApi.InspectionType.Code.CompareTo(" ") != 0)
+                                if ( oInspCheck.InspectionType.Code.Length > 0 && oInspCheck.InspectionType.Code.CompareTo(" ") != 0)
 								{
-									objApi.InspectionType.ApplicationType =  obj.ProcessState.ApplicationType;
+									oInspCheck.InspectionType.ApplicationType =  oStatusCheck.ProcessState.ApplicationType;
 								}
 								else
 								{
-									objApi.InspectionType.Clear();
-									objApi.InspectionType.InspectionTypeKey  = 1;
+									oInspCheck.InspectionType.Clear();
+									oInspCheck.InspectionType.InspectionTypeKey  = 1;
 								}
 							
-								res1 = ValidateInspections( objApi, obj, bAdd );
+								res1 = ValidateInspections( oInspCheck, oStatusCheck, bAdd );
 								if (res.IsSuccess && res1.IsSuccess && !res1.IsNoDataFound )
 								{
-									if ( !obj.IsLoaded ) 
+									if ( !oStatusCheck.IsLoaded ) 
 									{
 										if ( bAdd ) 
 										{
-											objApi.ProcessStateInspectionStatusCheckKey = NextProcessStateStatusCheckKey;
-											res = obj.ProcessStateInspStatusChecks.Add( objApi );
+											oInspCheck.ProcessStateInspectionStatusCheckKey = NextProcessStateStatusCheckKey;
+											res = oStatusCheck.ProcessStateInspStatusChecks.Add( oInspCheck );
 										}
 										grid.AcceptEdits();
 										grid.Refresh( true );
 									}
 									else
 									{
-										objApi.ProcessStateStatusCheck.ProcessStateStatusCheckKey = obj.ProcessStateStatusCheckKey;
+										oInspCheck.ProcessStateStatusCheck.ProcessStateStatusCheckKey = oStatusCheck.ProcessStateStatusCheckKey;
 									
 										if (bAdd) 
 										{
-											res = objApi.BeginTransaction();
+											res = oInspCheck.BeginTransaction();
 											if ( res.IsSuccess ) 
 											{
-												res = objApi.Add();
+												res = oInspCheck.Add();
 												if (res.IsSuccess) 
 												{
-													res = objApi.CommitTransaction();
+													res = oInspCheck.CommitTransaction();
 													if ( res.IsSuccess ) 
 													{
-														res = obj.ProcessStateInspStatusChecks.Add( objApi );
+														res = oStatusCheck.ProcessStateInspStatusChecks.Add( oInspCheck );
 														grid.AcceptEdits();
 														grid.Refresh( true );
 													}
 												}
 												else
 												{
-													res += objApi.RollBackTransaction();
+													res += oInspCheck.RollBackTransaction();
 												}
 											}
 										} 
 										else 
 										{	
-											res = objApi.BeginTransaction();
+											res = oInspCheck.BeginTransaction();
 											if ( res.IsSuccess ) 
 											{
-												res = objApi.Update();
+												res = oInspCheck.Update();
 												if (res.IsSuccess) 
 												{
-													res = objApi.CommitTransaction();
+													res = oInspCheck.CommitTransaction();
 													if ( res.IsSuccess ) 
 													{
-														res = obj.LoadByKey();
+														res = oStatusCheck.LoadByKey();
 														grid.AcceptEdits();
 														grid.Refresh( true );
 													}
 												}
 												else
 												{
-													res += objApi.RollBackTransaction();
+													res += oInspCheck.RollBackTransaction();
 												}
 											}
 										}
@@ -370,10 +370,10 @@ namespace Welririx.CDR.Project
             // This does the same as the inspection save but for the review grid and review types.
             Result res = Result.Success;
             Result res1 = Result.Success;
-            IProcessStateStatusCheck obj = (IProcessStateStatusCheck)CompList.GetByID( m_ProjProcessStateStatusCheck ); 
+            IProcessStateStatusCheck oStatusCheck = (IProcessStateStatusCheck)CompList.GetByID( m_ProjProcessStateStatusCheck ); 
             GridState grid = FindGridState("gCheckTypeReview");
 
-            if (obj != null  && grid != null && res.IsSuccess ) 
+            if (oStatusCheck != null  && grid != null && res.IsSuccess ) 
 			{
 			
                 try
@@ -392,10 +392,10 @@ namespace Welririx.CDR.Project
                     while (res.IsSuccess && ir.MoveNext())
                     {
                         GridState.GridRow gridRow = (GridState.GridRow)ir.Current;
-                        IProcessStateReviewStatusCheck objApi = (IProcessStateReviewStatusCheck)ServerApplication.NewComponent( "Welririx.CDR.Project.ProcessStateReviewStatusCheck", null, CurrentUser );
+                        IProcessStateReviewStatusCheck oReviewCheck = (IProcessStateReviewStatusCheck)ServerApplication.NewComponent( "Welririx.CDR.Project.ProcessStateReviewStatusCheck", null, CurrentUser );
 
 
-                        if (res.IsSuccess && objApi != null)
+                        if (res.IsSuccess && oReviewCheck != null)
                         {
                             if (!bAdd) //update
                             {
@@ -406,18 +406,18 @@ namespace Welririx.CDR.Project
 
                                 if (iKey >= 1)
                                 {
-                                    if (obj.IsLoaded)
+                                    if (oStatusCheck.IsLoaded)
                                     {
-                                        objApi.ProcessStateReviewStatusCheckKey = iKey;
-										res = objApi.LoadByKey();
+                                        oReviewCheck.ProcessStateReviewStatusCheckKey = iKey;
+										res = oReviewCheck.LoadByKey();
                                     }
                                     else
                                     {
                                         IComponent foundComponent = null;
-                                        res = grid.FindSelectedComponent(iKey, obj.ProcessStateReviewStatusChecks, out foundComponent);
+                                        res = grid.FindSelectedComponent(iKey, oStatusCheck.ProcessStateReviewStatusChecks, out foundComponent);
                                         if (foundComponent != null)
                                         {
-                                            objApi = (IProcessStateReviewStatusCheck)foundComponent;
+                                            oReviewCheck = (IProcessStateReviewStatusCheck)foundComponent;
                                         }
                                     }
                                 }
@@ -427,7 +427,7 @@ namespace Welririx.CDR.Project
                             IEnumerator gcells = gridRow.Cells.GetEnumerator(); 
                             while (res.IsSuccess && gcells.MoveNext())
                             {
-                                res = objApi.SetProperty(((GridState.GridCell)gcells.Current).Column.Bind, ((GridState.GridCell)gcells.Current).Value);
+                                res = oReviewCheck.SetProperty(((GridState.GridCell)gcells.Current).Column.Bind, ((GridState.GridCell)gcells.Current).Value);
                             }
 
 
@@ -435,75 +435,75 @@ namespace Welririx.CDR.Project
                             {
                                 // A blank or single-space review code is stored as key 1. Any
                                 // other code is looked up under the parent's application type.
-                                if ( objApi.ReviewType.Code.Length > 0 && objApi.ReviewType.Code.CompareTo(" ") != 0)
+                                if ( oReviewCheck.ReviewType.Code.Length > 0 && oReviewCheck.ReviewType.Code.CompareTo(" ") != 0)
 								{
-									objApi.ReviewType.ApplicationType =  obj.ProcessState.ApplicationType;
+									oReviewCheck.ReviewType.ApplicationType =  oStatusCheck.ProcessState.ApplicationType;
 								}
 								else
 								{
-									objApi.ReviewType.Clear();
-									objApi.ReviewType.ReviewTypeKey  = 1;
+									oReviewCheck.ReviewType.Clear();
+									oReviewCheck.ReviewType.ReviewTypeKey  = 1;
 								}
 							
-								res1 = ValidateReviews( objApi, obj, bAdd );
+								res1 = ValidateReviews( oReviewCheck, oStatusCheck, bAdd );
 								if (res.IsSuccess && res1.IsSuccess && !res1.IsNoDataFound )
 								{
 							
-									if ( !obj.IsLoaded ) 
+									if ( !oStatusCheck.IsLoaded ) 
 									{
 										if ( bAdd ) 
 										{
-											objApi.ProcessStateReviewStatusCheckKey = NextProcessStateStatusCheckKey;
-											res = obj.ProcessStateReviewStatusChecks.Add( objApi );
+											oReviewCheck.ProcessStateReviewStatusCheckKey = NextProcessStateStatusCheckKey;
+											res = oStatusCheck.ProcessStateReviewStatusChecks.Add( oReviewCheck );
 										}
 										grid.AcceptEdits();
 										grid.Refresh( true );
 									}
 									else
 									{
-										objApi.ProcessStateStatusCheck.ProcessStateStatusCheckKey = obj.ProcessStateStatusCheckKey;
+										oReviewCheck.ProcessStateStatusCheck.ProcessStateStatusCheckKey = oStatusCheck.ProcessStateStatusCheckKey;
 									
 										if (bAdd) 
 										{
-											res = objApi.BeginTransaction();
+											res = oReviewCheck.BeginTransaction();
 											if ( res.IsSuccess ) 
 											{
-												res = objApi.Add();
+												res = oReviewCheck.Add();
 												if (res.IsSuccess) 
 												{
-													res = objApi.CommitTransaction();
+													res = oReviewCheck.CommitTransaction();
 													if ( res.IsSuccess ) 
 													{
-														res = obj.ProcessStateReviewStatusChecks.Add( objApi );
+														res = oStatusCheck.ProcessStateReviewStatusChecks.Add( oReviewCheck );
 														grid.AcceptEdits();
 														grid.Refresh( true );
 													}
 												}
 												else
 												{
-													res += objApi.RollBackTransaction();
+													res += oReviewCheck.RollBackTransaction();
 												}
 											}
 										} 
 										else 
 										{	
-											res = objApi.BeginTransaction();
+											res = oReviewCheck.BeginTransaction();
 											if ( res.IsSuccess ) 
 											{
-												res = objApi.Update();
+												res = oReviewCheck.Update();
 												if (res.IsSuccess) 
 												{
-													res = objApi.CommitTransaction();
+													res = oReviewCheck.CommitTransaction();
 													if ( res.IsSuccess ) 
 													{
-														res = obj.LoadByKey();
+														res = oStatusCheck.LoadByKey();
 														grid.AcceptEdits();
 														grid.Refresh( true );
 													}
 												}
 												else
 												{
-													res += objApi.RollBackTransaction();
+													res += oReviewCheck.RollBackTransaction();
 												}
 											}
 										}
@@ -523,7 +523,7 @@ namespace Welririx.CDR.Project
 
 
 		
-		private Result ValidateConditions(IProcessStateConditionStatusCheck oCond, IProcessStateStatusCheck obj, bool bAdd)
+		private Result ValidateConditions(IProcessStateConditionStatusCheck oCond, IProcessStateStatusCheck oStatusCheck, bool bAdd)
 		{
 			Result res = Result.Success;
 
@@ -547,16 +547,16 @@ namespace Welririx.CDR.Project
 					}
 					else if( oCond.ConditionType.ConditionTypeKey > 1)
 					{
-                        IConditionType obj1 = (IConditionType)ServerApplication.NewComponent("Welririx.CDR.Project.ConditionType", null, CurrentUser);
+                        IConditionType oCondTypeByKey = (IConditionType)ServerApplication.NewComponent("Welririx.CDR.Project.ConditionType", null, CurrentUser);
 
-						if ( obj1 != null )
+						if ( oCondTypeByKey != null )
 						{
-							obj1.ConditionTypeKey = oCond.ConditionType.ConditionTypeKey;
-							obj1.LoadByKey();
-							if ( oCond.ConditionType.Code.ToUpper().Equals(obj1.Code.ToUpper()) &&
-								oCond.ConditionType.Description.ToUpper().Equals ( obj1.Description.ToUpper() ) )
+							oCondTypeByKey.ConditionTypeKey = oCond.ConditionType.ConditionTypeKey;
+							oCondTypeByKey.LoadByKey();
+							if ( oCond.ConditionType.Code.ToUpper().Equals(oCondTypeByKey.Code.ToUpper()) &&
+								oCond.ConditionType.Description.ToUpper().Equals ( oCondTypeByKey.Description.ToUpper() ) )
 							{
-								oCond.ConditionType = obj1;
+								oCond.ConditionType = oCondTypeByKey;
 							}
 
 							else
@@ -589,7 +589,7 @@ namespace Welririx.CDR.Project
 
 			if (res.IsSuccess && !res.IsNoDataFound)
 			{
-				foreach(IProcessStateConditionStatusCheck objItemCond in obj.ProcessStateConditionStatusChecks)
+				foreach(IProcessStateConditionStatusCheck objItemCond in oStatusCheck.ProcessStateConditionStatusChecks)
 				{
 					// When updating, the row being edited is already in the parent's collection,
 					// so it is skipped by key. Otherwise it would always be found as a duplicate
@@ -598,7 +598,7 @@ namespace Welririx.CDR.Project
 					{
 						if (objItemCond.ConditionType.ConditionTypeKey == oCond.ConditionType.ConditionTypeKey)
 						{
-                            if ((int)obj.CheckType == (int)CheckType.StatusConditionClass)
+                            if ((int)oStatusCheck.CheckType == (int)CheckType.StatusConditionClass)
 							{
                                 // A duplicate is returned as a Warning with code 21 rather than a
                                 // failure. The loop stops at the first duplicate, so only one
@@ -611,7 +611,7 @@ namespace Welririx.CDR.Project
 								break;
 							}
 
-                            if ((int)obj.CheckType == (int)CheckType.StatusConditionTypeAndApprovalClass)
+                            if ((int)oStatusCheck.CheckType == (int)CheckType.StatusConditionTypeAndApprovalClass)
 							{
 								// Under the type-and-approval check, two blank approval codes
 								// count as a duplicate. A stored code of a single space counts as
