@@ -542,8 +542,8 @@ namespace Welririx.CDR.Project
 					{
 						//for 3850078: Condition failed Validate
 						string gridGroup = GetGridName( "gCheckTypeCond" );
-						string iKey = gridGroup + "!" + "gcConditionType";
-						SetValidationMessage( iKey, "Invalid value for Condition Type");
+						string sKey = gridGroup + "!" + "gcConditionType";
+						SetValidationMessage( sKey, "Invalid value for Condition Type");
 					}
 					else if( oCond.ConditionType.ConditionTypeKey > 1)
 					{
@@ -582,8 +582,8 @@ namespace Welririx.CDR.Project
 				if (res.HasFailed || res.IsNoDataFound)
 				{
 					string gridGroup = GetGridName( "gCheckTypeCond" );
-					string iKey = gridGroup + "!" + "gcApproval";
-					SetValidationMessage( iKey, "Invalid value for Approval Code");
+					string sKey = gridGroup + "!" + "gcApproval";
+					SetValidationMessage( sKey, "Invalid value for Approval Code");
 				}
 			}
 
@@ -605,9 +605,9 @@ namespace Welririx.CDR.Project
                                 // message is set.
                                 res = new Result(21L, ResultSeverity.Warning, "Found existing Condition Type check");
                                 string gridGroup = GetGridName("gCheckTypeCond");
-                                string igridcondtypeKey = gridGroup + "!" + "gcConditionType";
+                                string sKey = gridGroup + "!" + "gcConditionType";
 
-                                SetValidationMessage(igridcondtypeKey, "Found existing Condition Type check");
+                                SetValidationMessage(sKey, "Found existing Condition Type check");
 								break;
 							}
 
@@ -623,9 +623,9 @@ namespace Welririx.CDR.Project
 								{
                                     res = new Result(21L, ResultSeverity.Warning, "Found existing Condition Type and Approval Code check");
                                     string gridGroup = GetGridName("gCheckTypeCond");
-                                    string igrid = gridGroup + "!" + "gcConditionType";
+                                    string sKey = gridGroup + "!" + "gcConditionType";
 
-                                    SetValidationMessage(igrid, "Found existing Condition Type and Approval Code check");
+                                    SetValidationMessage(sKey, "Found existing Condition Type and Approval Code check");
 									break;
 								}
 							}
@@ -661,18 +661,18 @@ namespace Welririx.CDR.Project
 					if ( res.HasFailed || res.IsNoDataFound)
 					{
 						string gridGroup = GetGridName( "gCheckTypeFee" );
-						string iKey = gridGroup + "!" + "gcFeeCode";
-						SetValidationMessage( iKey, "Invalid value for Fee Type");
-						iKey = gridGroup + "!" + "gcFeeType";
-						SetValidationMessage( iKey, "Invalid value for Fee Type");
+						string sKey = gridGroup + "!" + "gcFeeCode";
+						SetValidationMessage( sKey, "Invalid value for Fee Type");
+						sKey = gridGroup + "!" + "gcFeeType";
+						SetValidationMessage( sKey, "Invalid value for Fee Type");
 					}
 					else if (oFeeCheck.FeeType.FeeTypeKey <= 1)
 					{
 						string gridGroup = GetGridName( "gCheckTypeFee" );
-						string iKey = gridGroup + "!" + "gcFeeCode";
-						SetValidationMessage( iKey, "Invalid value for Fee Type");
-						iKey = gridGroup + "!" + "gcFeeType";
-						SetValidationMessage( iKey, "Invalid value for Fee Type");
+						string sKey = gridGroup + "!" + "gcFeeCode";
+						SetValidationMessage( sKey, "Invalid value for Fee Type");
+						sKey = gridGroup + "!" + "gcFeeType";
+						SetValidationMessage( sKey, "Invalid value for Fee Type");
 						res = new Result( 3857004L, ResultSeverity.Error, "Invalid value for Fee Type");
 					}
 				}
@@ -680,16 +680,16 @@ namespace Welririx.CDR.Project
 					oFeeCheck.FeeType.FeeDescription.Length > 0)
 				{
 					string gridGroup = GetGridName( "gCheckTypeFee" );
-					string iKey = gridGroup + "!" + "gcFeeCode";
-					SetValidationMessage( iKey, "Invalid value for Fee Type");
+					string sKey = gridGroup + "!" + "gcFeeCode";
+					SetValidationMessage( sKey, "Invalid value for Fee Type");
 					res += Result.NoDataFound;
 				}
 				else if (oFeeCheck.FeeType.FeeCode.Length > 0 && 
 					oFeeCheck.FeeType.FeeDescription.Length == 0)
 				{
 					string gridGroup = GetGridName( "gCheckTypeFee" );
-					string iKey = gridGroup + "!" + "gcFeeType";
-					SetValidationMessage( iKey, "Invalid value for Fee Type");
+					string sKey = gridGroup + "!" + "gcFeeType";
+					SetValidationMessage( sKey, "Invalid value for Fee Type");
 					res += Result.NoDataFound;
 				}
 				else
@@ -705,8 +705,8 @@ namespace Welririx.CDR.Project
 				oFeeCheck.FeeStatus == FeeStatus.None)
 			{
 				string gridGroup = GetGridName( "gCheckTypeFee" );
-				string iKey = gridGroup + "!" + "gcFeeStatus";
-				SetValidationMessage( iKey, "Fee Status cannot be None");
+				string sKey = gridGroup + "!" + "gcFeeStatus";
+				SetValidationMessage( sKey, "Fee Status cannot be None");
 				res = new Result(3857004L, ResultSeverity.Error, "Fee Status cannnot be None");
 			}
 			return  res;
