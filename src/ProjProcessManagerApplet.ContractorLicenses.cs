@@ -65,11 +65,11 @@ namespace Welririx.CDR.Project
 					// Any other node id carries the process state key after the last "@", and the
 					// application type key between index 4 and that "@". For example, "ABC_12@34"
 					// gives process state 34 and application type 12.
-					int ProcessStateKey = Int32.Parse(ts.ActionNodeId.Substring(ts.ActionNodeId.LastIndexOf("@") + 1));
+					int processStateKey = Int32.Parse(ts.ActionNodeId.Substring(ts.ActionNodeId.LastIndexOf("@") + 1));
 					int appTypeKey = Int32.Parse(ts.ActionNodeId.Substring(4, ts.ActionNodeId.LastIndexOf("@") - 4));
 					appType.ApplicationTypeKey = appTypeKey;
 					appType.LicenseGroups.ApplicationType=appTypeKey;
-					appType.LicenseGroups.AddOnProcessState=ProcessStateKey;
+					appType.LicenseGroups.AddOnProcessState=processStateKey;
 					result = appType.LicenseGroups.Load();
 
 					ILicenseGroup LicenseGrp= (ILicenseGroup) CompList.GetByID(m_LicGroup);
@@ -80,7 +80,7 @@ namespace Welririx.CDR.Project
 					}
 
 					LicenseGrp.Clear();
-					LicenseGrp.AddOnProcessState.ProcessStateKey = ProcessStateKey;
+					LicenseGrp.AddOnProcessState.ProcessStateKey = processStateKey;
 					LicenseGrp.ApplicationType.ApplicationTypeKey = appTypeKey;
 					result = LicenseGrp.AddOnProcessState.LoadByKey();
 
@@ -163,7 +163,7 @@ namespace Welririx.CDR.Project
 		public Result OnSaveLicenseGroup()
 		{
 			Result result = Result.Success;
-			bool bHasErr = true;
+			bool bHasNoErr = true;
 
 			try
 			{
@@ -229,8 +229,8 @@ namespace Welririx.CDR.Project
 
 							// The flag is true when no duplicate group was found. Only then is the
 							// save attempted.
-							bHasErr = CheckBeforeAddOrUpdate(sCurMode);
-							if (bHasErr)
+							bHasNoErr = CheckBeforeAddOrUpdate(sCurMode);
+							if (bHasNoErr)
 							{
 								// Add or Update runs inside a transaction. It is committed only on
 								// success and otherwise rolled back, leaving the dialog open with
@@ -279,11 +279,11 @@ namespace Welririx.CDR.Project
 		public Result ReloadLicenseGrid()
 		{
 			Result result = Result.Success; 
-			bool bAnyFound=false;
+			bool bHandled=false;
 			TreeSelectionState ts = GetControlValue(m_PROCESSMANAGER_TREE_ID)as TreeSelectionState;
 			if (ts == null) {return result;}
 
-			LoadContractorLicensesGrid(ts.ActionNodeId, false, out bAnyFound);
+			LoadContractorLicensesGrid(ts.ActionNodeId, false, out bHandled);
 			return result;
 		}
 
@@ -294,14 +294,14 @@ namespace Welririx.CDR.Project
 
 		public Result CLConditionFormulaPopupClosed(params object[] val)
 		{
-			string handlerName = "";
+			string sSourceID = "";
 
 			ILicenseGroup LicenseGroup = (ILicenseGroup) CompList.GetByID(m_LicGroup);
 
 			// The source control id is taken out of the session so a later popup cannot reuse it.
 			if (VContext.Session[SessionPopupSource] != null)
 			{
-				handlerName = (string) VContext.Session[SessionPopupSource];
+				sSourceID = (string) VContext.Session[SessionPopupSource];
 				VContext.Session.Remove(SessionPopupSource);
 			}
 
@@ -319,11 +319,11 @@ namespace Welririx.CDR.Project
 						LicenseGroup.AddOnConditionFormula.HandlerKey = key;
 					}
 
-					if (handlerName != null) 
+					if (sSourceID != null) 
 					{
 						// The display name of the first selected row goes into the control that
 						// opened the popup.
-						return this.SetControlValue(handlerName ,gs.SelectedRows[0].Cells["dispName"].Value.ToString());
+						return this.SetControlValue(sSourceID ,gs.SelectedRows[0].Cells["dispName"].Value.ToString());
 					}
 				}
 			}
@@ -358,7 +358,7 @@ namespace Welririx.CDR.Project
 		{
 			if(info != null && info.Length > 0 && info[0] is GridState && VContext.Session[SessionPopupSource] != null)
 			{
-				string svr = (string) VContext.Session[SessionPopupSource];
+				string sSourceID = (string) VContext.Session[SessionPopupSource];
 				VContext.Session.Remove(SessionPopupSource);
 
 				GridState dataGrid = info[0] as GridState;
@@ -387,7 +387,7 @@ namespace Welririx.CDR.Project
 				// The selected key is written to the calling control even when no row is selected.
 				if (dataGrid.SelectedKey != null) 
 				{
-					return this.SetControlValue(svr, Converter.CastToString(dataGrid.SelectedKey));
+					return this.SetControlValue(sSourceID, Converter.CastToString(dataGrid.SelectedKey));
 				}
 			}
 			return Result.Success;
@@ -520,13 +520,13 @@ namespace Welririx.CDR.Project
 		}
 		public Result OnExpireDateFormulaPopupClosed(params object [] val)
 		{
-			string handlerName = "";
+			string sSourceID = "";
 
 			IApplicationType appType = (IApplicationType) CompList.GetByID(m_AppTypeCompId);
 
 			if (this.VContext.Session[SessionPopupSource] != null)
 			{
-				handlerName = (string) this.VContext.Session[SessionPopupSource];
+				sSourceID = (string) this.VContext.Session[SessionPopupSource];
 				this.VContext.Session.Remove(SessionPopupSource);
 			}
 
@@ -543,9 +543,9 @@ namespace Welririx.CDR.Project
 						appType.ExpirationDateFormula.HandlerKey = key;
 					}
 	  
-					if(handlerName != null) 
+					if(sSourceID != null) 
 					{
-						return this.SetControlValue(handlerName ,gs.SelectedRows[0].Cells["dispName"].Value.ToString());
+						return this.SetControlValue(sSourceID ,gs.SelectedRows[0].Cells["dispName"].Value.ToString());
 					}
 				}
 			}
