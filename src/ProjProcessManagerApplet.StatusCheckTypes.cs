@@ -87,8 +87,8 @@ namespace Welririx.CDR.Project
                     // Only the first updated row is checked for a duplicate. The group number is
                     // unboxed straight to short, so the cell must hold a boxed short. An int or a
                     // string there throws InvalidCastException, which this method does not catch.
-                    String contraclic = grid.UpdatedRows[0].Cells["GDColContractorLicenseType"].Value.ToString();
-                    short contrgroup = (short)grid.UpdatedRows[0].Cells["GDColGroupNumber"].Value; 
+                    String licenseType = grid.UpdatedRows[0].Cells["GDColContractorLicenseType"].Value.ToString();
+                    short groupNumber = (short)grid.UpdatedRows[0].Cells["GDColGroupNumber"].Value; 
 
                     
                     // A pair counts as a duplicate only when both the license code and the group
@@ -97,10 +97,10 @@ namespace Welririx.CDR.Project
                     // one conflict.
                     foreach (ILicenseGroupType licGType in licenseGroup.LicenseGroupTypes)
                     {
-                        if (contraclic == licGType.ContractorLicenseType.Code && contrgroup == licGType.GroupNumber)
+                        if (licenseType == licGType.ContractorLicenseType.Code && groupNumber == licGType.GroupNumber)
                         {
                             IsDuplicate = true;
-                            err = err + contraclic + " already present for group " + contrgroup.ToString () + ".";
+                            err = err + licenseType + " already present for group " + groupNumber.ToString () + ".";
                             break;
                         }
                     }
@@ -528,7 +528,7 @@ namespace Welririx.CDR.Project
             GridState grid =
                     FindGridState("gCheckTypeCond");
 
-            if (pStateStatCheck != null && grid != null && pStateStatCheck != null && result.IsSuccess)
+            if (pStateStatCheck != null && grid != null && result.IsSuccess)
             {
                 try
                 {
