@@ -995,24 +995,24 @@ namespace Welririx.CDR.Project
             VContext.Session[SessionPopupSource] = VContext.SourceID;
 
             // Popup the Applet to load my key.
-            string oWhere = "";
-            int i1 = 0, i2 = 0, i3 = 0;
+            string sEventName = "";
+            int iColumnMessage = 0, iEditorMessage = 0, iTitleMessage = 0;
 
             // Each grid passes its own context name and three numbers to the popup. A source
             // matching neither grid passes an empty name and zeros.
             if (VContext.SourceID.IndexOf("gridInspectionTypes") > -1)
             {
-                oWhere = "InspectionAssignmentGroup";
-                i1 = 3217;
-                i2 = 3218;
-                i3 = 3219;
+                sEventName = "InspectionAssignmentGroup";
+                iColumnMessage = 3217;
+                iEditorMessage = 3218;
+                iTitleMessage = 3219;
             }
             else if (VContext.SourceID.IndexOf("gridReviewTypes") > -1)
             {
-                oWhere = "ReviewAssignmentGroup";
-                i1 = 3221;
-                i2 = 3222;
-                i3 = 3223;
+                sEventName = "ReviewAssignmentGroup";
+                iColumnMessage = 3221;
+                iEditorMessage = 3222;
+                iTitleMessage = 3223;
             }
 
             // The popup's close event calls AssignmentGroupFormulaPopupClosed with the popup's
@@ -1020,7 +1020,7 @@ namespace Welririx.CDR.Project
             result
                 = CallChildApplet("Welririx.CDR.Project.ProjFeeSetupCalcIDPopupApplet",
                                   new EventDelegate(this.AssignmentGroupFormulaPopupClosed),
-                                  new object[] { "Welririx.CDR.Project.ProjectApplication", oWhere, "Formula Popup", i1, i2, i3 });
+                                  new object[] { "Welririx.CDR.Project.ProjectApplication", sEventName, "Formula Popup", iColumnMessage, iEditorMessage, iTitleMessage });
 
             return result;
         }
