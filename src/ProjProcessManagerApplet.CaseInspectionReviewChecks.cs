@@ -30,7 +30,7 @@ namespace Welririx.CDR.Project
             // Saves the added rows (bAdd true) or the updated rows (bAdd false) of the open-case
             // grid as case status checks under the current status check.
             Result res = Result.Success;
-            Result res1 = Result.Success;
+            Result vrResult = Result.Success;
             IProcessStateStatusCheck oStatusCheck = (IProcessStateStatusCheck)CompList.GetByID( m_ProjProcessStateStatusCheck ); 
             GridState grid = FindGridState("gOpenCheckTypeStatus");
 
@@ -110,11 +110,11 @@ namespace Welririx.CDR.Project
 
                             if ( res.IsSuccess)
                             {
-								res1 = ValidateOpenCases( ocasecheck, oStatusCheck, bAdd );
-								// res1 is kept apart from res. A validation failure or NoDataFound
+								vrResult = ValidateOpenCases( ocasecheck, oStatusCheck, bAdd );
+								// vrResult is kept apart from res. A validation failure or NoDataFound
 								// skips the save without setting res, so the loop goes on to the
 								// next row and this method can still return success.
-								if (res.IsSuccess && res1.IsSuccess && !res1.IsNoDataFound )
+								if (res.IsSuccess && vrResult.IsSuccess && !vrResult.IsNoDataFound )
 								{
 									if ( !oStatusCheck.IsLoaded ) 
 									{
@@ -210,7 +210,7 @@ namespace Welririx.CDR.Project
             // This does the same as the open-case save but for the inspection grid, and it also
             // resolves the inspection type before validating.
             Result res = Result.Success;
-            Result res1 = Result.Success;
+            Result vrResult = Result.Success;
             IProcessStateStatusCheck oStatusCheck = (IProcessStateStatusCheck)CompList.GetByID( m_ProjProcessStateStatusCheck ); 
             GridState grid = FindGridState("gCheckTypeInspection");
 
@@ -287,8 +287,8 @@ namespace Welririx.CDR.Project
 									oInspCheck.InspectionType.InspectionTypeKey  = 1;
 								}
 							
-								res1 = ValidateInspections( oInspCheck, oStatusCheck, bAdd );
-								if (res.IsSuccess && res1.IsSuccess && !res1.IsNoDataFound )
+								vrResult = ValidateInspections( oInspCheck, oStatusCheck, bAdd );
+								if (res.IsSuccess && vrResult.IsSuccess && !vrResult.IsNoDataFound )
 								{
 									if ( !oStatusCheck.IsLoaded ) 
 									{
@@ -369,7 +369,7 @@ namespace Welririx.CDR.Project
         {
             // This does the same as the inspection save but for the review grid and review types.
             Result res = Result.Success;
-            Result res1 = Result.Success;
+            Result vrResult = Result.Success;
             IProcessStateStatusCheck oStatusCheck = (IProcessStateStatusCheck)CompList.GetByID( m_ProjProcessStateStatusCheck ); 
             GridState grid = FindGridState("gCheckTypeReview");
 
@@ -445,8 +445,8 @@ namespace Welririx.CDR.Project
 									oReviewCheck.ReviewType.ReviewTypeKey  = 1;
 								}
 							
-								res1 = ValidateReviews( oReviewCheck, oStatusCheck, bAdd );
-								if (res.IsSuccess && res1.IsSuccess && !res1.IsNoDataFound )
+								vrResult = ValidateReviews( oReviewCheck, oStatusCheck, bAdd );
+								if (res.IsSuccess && vrResult.IsSuccess && !vrResult.IsNoDataFound )
 								{
 							
 									if ( !oStatusCheck.IsLoaded ) 
