@@ -407,7 +407,7 @@ namespace Welririx.CDR.Project
         */
         private Result CreateReviewTypeAccessGroup(ref IReviewType ReviewType)
         {
-            Result iResult = Result.Success;
+            Result result = Result.Success;
             try
             {
                 if (ReviewType != null)
@@ -454,7 +454,7 @@ namespace Welririx.CDR.Project
                                 oSourceActAcces.LoadByKey();
                                 oSourceActAcces.AccessGroup.LoadByKey();
 
-                                iResult = this.AddTypeAccessGroup
+                                result = this.AddTypeAccessGroup
                                               (oSourceActAcces.AccessGroup.AccessGroupKey,
                                                ProjProcessManagerApplet.m_ReviewTypeSourceAccessGroupKey,
                                                ReviewType.Code);
@@ -466,9 +466,9 @@ namespace Welririx.CDR.Project
             catch (Exception e)
             {
                 this.OpenErrorBox(e);
-                iResult += new Result((long)ErrorNumberEnum.UnexpectedError, ResultSeverity.Error, e.Message, e);
+                result += new Result((long)ErrorNumberEnum.UnexpectedError, ResultSeverity.Error, e.Message, e);
             }
-            return iResult;
+            return result;
         }
 
         /*M3* UpdateReviewTypeAccessGroup
@@ -490,7 +490,7 @@ namespace Welririx.CDR.Project
         */
         private Result UpdateReviewTypeAccessGroup(ref IReviewType ReviewType)
         {
-            Result iResult = Result.Success;
+            Result result = Result.Success;
             Result AccessResult = Result.Success;
             try
             {
@@ -551,7 +551,7 @@ namespace Welririx.CDR.Project
                                 {
                                     // The new code already has an access group, so the old one is
                                     // only removed, and only when this was its last user.
-                                    iResult += this.DeleteTypeAccessGroup(iActivityParentId);
+                                    result += this.DeleteTypeAccessGroup(iActivityParentId);
                                 }
                             }
                             else
@@ -561,7 +561,7 @@ namespace Welririx.CDR.Project
                                     // The new code has no group yet and the old group is unshared,
                                     // so the old group is moved to the new code rather than
                                     // copied.
-                                    iResult += this.UpdateTypeAccessGroup(iActivityParentId, ReviewType.Code);
+                                    result += this.UpdateTypeAccessGroup(iActivityParentId, ReviewType.Code);
                                 }
                                 else
                                 {
@@ -585,7 +585,7 @@ namespace Welririx.CDR.Project
                                         oSourceActivityAccess.LoadByKey();
                                         oSourceActivityAccess.AccessGroup.LoadByKey();
 
-                                        iResult += this.AddTypeAccessGroup
+                                        result += this.AddTypeAccessGroup
                                                        (oSourceActivityAccess.AccessGroup.AccessGroupKey,
                                                         ProjProcessManagerApplet.m_ReviewTypeSourceAccessGroupKey,
                                                         ReviewType.Code);
@@ -616,7 +616,7 @@ namespace Welririx.CDR.Project
                                 oSourceActivityAccess.LoadByKey();
                                 oSourceActivityAccess.AccessGroup.LoadByKey();
 
-                                iResult += this.AddTypeAccessGroup
+                                result += this.AddTypeAccessGroup
                                                (oSourceActivityAccess.AccessGroup.AccessGroupKey,
                                                 ProjProcessManagerApplet.m_ReviewTypeSourceAccessGroupKey,
                                                 ReviewType.Code);
@@ -628,9 +628,9 @@ namespace Welririx.CDR.Project
             catch (Exception e)
             {
                 this.OpenErrorBox(e);
-                iResult += new Result((long)ErrorNumberEnum.UnexpectedError, ResultSeverity.Error, e.Message, e);
+                result += new Result((long)ErrorNumberEnum.UnexpectedError, ResultSeverity.Error, e.Message, e);
             }
-            return iResult;
+            return result;
         }
 
         /// <summary>
