@@ -271,10 +271,10 @@ namespace Welririx.CDR.Project
                                     // any key cell in the row. This runs after the cell loop so it
                                     // wins whatever the column order.
                                     if (oReviewType.AddOnConditionFormula.HandlerDisplayName.Trim() == "")
-                                        oReviewType.AddOnConditionFormula.HandlerKey = 1;
+                                        oReviewType.AddOnConditionFormula.HandlerKey = Lookup.RULE_Blank_Key;
 
                                     if (oReviewType.AssignmentGroupFormula.HandlerDisplayName.Trim() == "")
-                                        oReviewType.AssignmentGroupFormula.HandlerKey = 1;
+                                        oReviewType.AssignmentGroupFormula.HandlerKey = Lookup.RULE_Blank_Key;
 
                                     // CR 3882
                                     // if the app type key has been passed in, load the app type key I'm working with
@@ -407,7 +407,7 @@ namespace Welririx.CDR.Project
         */
         private Result CreateReviewTypeAccessGroup(ref IReviewType ReviewType)
         {
-            Result iResult = Result.Success;
+            Result result = Result.Success;
             try
             {
                 if (ReviewType != null)
@@ -454,7 +454,7 @@ namespace Welririx.CDR.Project
                                 oSourceActAcces.LoadByKey();
                                 oSourceActAcces.AccessGroup.LoadByKey();
 
-                                iResult = this.AddTypeAccessGroup
+                                result = this.AddTypeAccessGroup
                                               (oSourceActAcces.AccessGroup.AccessGroupKey,
                                                ProjProcessManagerApplet.m_ReviewTypeSourceAccessGroupKey,
                                                ReviewType.Code);
@@ -466,9 +466,9 @@ namespace Welririx.CDR.Project
             catch (Exception e)
             {
                 this.OpenErrorBox(e);
-                iResult += new Result((long)ErrorNumberEnum.UnexpectedError, ResultSeverity.Error, e.Message, e);
+                result += new Result((long)ErrorNumberEnum.UnexpectedError, ResultSeverity.Error, e.Message, e);
             }
-            return iResult;
+            return result;
         }
 
         /*M3* UpdateReviewTypeAccessGroup
@@ -490,7 +490,7 @@ namespace Welririx.CDR.Project
         */
         private Result UpdateReviewTypeAccessGroup(ref IReviewType ReviewType)
         {
-            Result iResult = Result.Success;
+            Result result = Result.Success;
             Result AccessResult = Result.Success;
             try
             {
@@ -551,7 +551,7 @@ namespace Welririx.CDR.Project
                                 {
                                     // The new code already has an access group, so the old one is
                                     // only removed, and only when this was its last user.
-                                    iResult += this.DeleteTypeAccessGroup(iActivityParentId);
+                                    result += this.DeleteTypeAccessGroup(iActivityParentId);
                                 }
                             }
                             else
@@ -561,7 +561,7 @@ namespace Welririx.CDR.Project
                                     // The new code has no group yet and the old group is unshared,
                                     // so the old group is moved to the new code rather than
                                     // copied.
-                                    iResult += this.UpdateTypeAccessGroup(iActivityParentId, ReviewType.Code);
+                                    result += this.UpdateTypeAccessGroup(iActivityParentId, ReviewType.Code);
                                 }
                                 else
                                 {
@@ -585,7 +585,7 @@ namespace Welririx.CDR.Project
                                         oSourceActivityAccess.LoadByKey();
                                         oSourceActivityAccess.AccessGroup.LoadByKey();
 
-                                        iResult += this.AddTypeAccessGroup
+                                        result += this.AddTypeAccessGroup
                                                        (oSourceActivityAccess.AccessGroup.AccessGroupKey,
                                                         ProjProcessManagerApplet.m_ReviewTypeSourceAccessGroupKey,
                                                         ReviewType.Code);
@@ -594,7 +594,7 @@ namespace Welririx.CDR.Project
                             }
                         }
                         // Code not updated but access group does not exist
-                        else if (AccessResult.Code == 2934002
+                        else if (AccessResult.Code == CDRMessages.InspectionTypeAccessDescriptionNotFound
                             && iActivityParentId == 0)
                         {
                             // The code is unchanged but the nested access item could not be found,
@@ -616,7 +616,7 @@ namespace Welririx.CDR.Project
                                 oSourceActivityAccess.LoadByKey();
                                 oSourceActivityAccess.AccessGroup.LoadByKey();
 
-                                iResult += this.AddTypeAccessGroup
+                                result += this.AddTypeAccessGroup
                                                (oSourceActivityAccess.AccessGroup.AccessGroupKey,
                                                 ProjProcessManagerApplet.m_ReviewTypeSourceAccessGroupKey,
                                                 ReviewType.Code);
@@ -628,9 +628,9 @@ namespace Welririx.CDR.Project
             catch (Exception e)
             {
                 this.OpenErrorBox(e);
-                iResult += new Result((long)ErrorNumberEnum.UnexpectedError, ResultSeverity.Error, e.Message, e);
+                result += new Result((long)ErrorNumberEnum.UnexpectedError, ResultSeverity.Error, e.Message, e);
             }
-            return iResult;
+            return result;
         }
 
         /// <summary>
@@ -763,7 +763,7 @@ namespace Welririx.CDR.Project
                                                     // below then leaves a key of 1 alone.
                                                     if ((string)cell.Value == "")
                                                     {
-                                                        oReviewType.AddOnProcessState.ProcessStateKey = 1;
+                                                        oReviewType.AddOnProcessState.ProcessStateKey = Lookup.PROCESSSTATE_Blank_Key;
                                                         oReviewType.AddOnProcessState.Code = "";
                                                     }
                                                     else
@@ -798,7 +798,7 @@ namespace Welririx.CDR.Project
                                                     // A key of 1, whether loaded or set by a blank code
                                                     // cell earlier in the row, is kept. A blank cell
                                                     // also leaves the key unchanged.
-                                                    if ((oReviewType.AddOnProcessState.ProcessStateKey != 1)
+                                                    if ((oReviewType.AddOnProcessState.ProcessStateKey != Lookup.PROCESSSTATE_Blank_Key)
                                                          && (cell.Value.ToString().Length > 0))
                                                     {
                                                         oReviewType.AddOnProcessState.ProcessStateKey
@@ -995,24 +995,24 @@ namespace Welririx.CDR.Project
             VContext.Session[SessionPopupSource] = VContext.SourceID;
 
             // Popup the Applet to load my key.
-            string oWhere = "";
-            int i1 = 0, i2 = 0, i3 = 0;
+            string sEventName = "";
+            int iColumnMessage = 0, iEditorMessage = 0, iTitleMessage = 0;
 
             // Each grid passes its own context name and three numbers to the popup. A source
             // matching neither grid passes an empty name and zeros.
             if (VContext.SourceID.IndexOf("gridInspectionTypes") > -1)
             {
-                oWhere = "InspectionAssignmentGroup";
-                i1 = 3217;
-                i2 = 3218;
-                i3 = 3219;
+                sEventName = "InspectionAssignmentGroup";
+                iColumnMessage = 3217;
+                iEditorMessage = 3218;
+                iTitleMessage = 3219;
             }
             else if (VContext.SourceID.IndexOf("gridReviewTypes") > -1)
             {
-                oWhere = "ReviewAssignmentGroup";
-                i1 = 3221;
-                i2 = 3222;
-                i3 = 3223;
+                sEventName = "ReviewAssignmentGroup";
+                iColumnMessage = 3221;
+                iEditorMessage = 3222;
+                iTitleMessage = 3223;
             }
 
             // The popup's close event calls AssignmentGroupFormulaPopupClosed with the popup's
@@ -1020,7 +1020,7 @@ namespace Welririx.CDR.Project
             result
                 = CallChildApplet("Welririx.CDR.Project.ProjFeeSetupCalcIDPopupApplet",
                                   new EventDelegate(this.AssignmentGroupFormulaPopupClosed),
-                                  new object[] { "Welririx.CDR.Project.ProjectApplication", oWhere, "Formula Popup", i1, i2, i3 });
+                                  new object[] { "Welririx.CDR.Project.ProjectApplication", sEventName, "Formula Popup", iColumnMessage, iEditorMessage, iTitleMessage });
 
             return result;
         }
