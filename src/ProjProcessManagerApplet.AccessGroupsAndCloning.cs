@@ -99,7 +99,7 @@ namespace Welririx.CDR.Project
                                 retResult += UpdateTypeAccessGroup(groupID, newGroupName);
                             }
                         }
-                        else if(findResult.Code == CDRMessages.InspectionTypeAccessDescriptionNotFound && groupID == 0)
+                        else if(findResult.Code == 2934002L && groupID == 0)
                         {
                             int accessID = CurrentUser.GetAccessId("CDR/Project/Application Types/" +
                                 FeeType.ApplicationType.ApplicationType + "/Fee/Fee", ref findResult);
